@@ -1,0 +1,95 @@
+namespace Admissions
+{
+    class JsonKeys
+    {
+        public const string SeatNumberKey = "seat_number";
+        public const string CodeKey = "code";
+        public const string PortNumberKey = "port_number";
+        public const string NameKey = "name";
+        public const string RefreshIntervalKey = "refresh_interval";
+        public const string BusinessNameKey = "business_name";
+        public const string BusinessAddressKey = "business_address";
+        public const string BusinessHandleKey = "business_handle";
+        public const string BusinessShortCodeKey = "business_short_code";
+        //settings
+        public const string SettingsKey = "settings";
+        public const string CommandKey = "command";
+        public const string IpKey = "ip";
+        public const string DataKey = "data";
+        public const string ServerIdKey = "server_id";
+        public const string ServerCodeKey = "server_code";
+        public const string AccountNameKey = "account_name";
+        public const string AccountEmailKey = "account_email";
+        public const string AccountCodeKey = "account_code";
+        public const string ClientVersionKey = "client_version";
+        public const string ClientPathKey = "client_path";
+        public const string LogoPathKey = "logo_path";
+        public const string CountryKey = "country";
+        public const string StateKey = "state";
+        public const string OngoingExamKey = "ongoing_exam";
+        public const string ConnectedKey = "connected";
+        public const string TestDataKey = "test_data";
+        public const string TestCodeKey = "test_code";
+        public const string RegnoKey = "regno";
+        public const string TestAllowLogoutKey = "test_allow_logout";
+        public const string TestIncludeUserColumnKey = "test_include_user_column";
+        public const string TestCalculatorKey = "test_calculator";
+        public const string TestQuickViewKey = "test_quick_view";
+        public const string TestFullScreenKey = "test_full_screen";
+        public const string TestModeKey = "test_mode";
+        public const string TestObtainableMarkKey = "test_obtainable_mark";
+        public const string TestObtainableMarkTypeKey = "test_obtainable_mark_type";
+        public const string TestNegativeMarkKey = "test_negative_mark";
+        public const string TestMinTimeToSubmitKey = "test_min_time_to_submit";
+        public const string ExtraDataKey = "extra_data";
+        public const string EmailKey = "email";
+        public const string PasswordKey = "password";
+        public const string TokenKey = "token";
+        public const string QuantityKey = "quantity";
+        public const string UrlKey = "url";
+        public const string CategoryKey = "category";
+        public const string EntryKey = "entry";
+        public const string LinkCodeKey = "link_code";
+        public const string ReferenceKey = "reference";
+        public const string ReferenceTypeKey = "reference_type";
+        public const string RemarkKey = "remark";
+        public const string DeviceKey = "device";
+        public const string EntryDateKey = "entry_date";
+        public const string TitleKey = "title";
+        public const string StartDateKey = "start_date";
+        public const string EndDateKey = "end_date";
+        public const string SubjectCountKey = "subject_count";
+        public const string TestsKey = "tests";
+        public const string ClassNameKey = "class_name";
+        public const string BatchNoKey = "batch_no";
+        public const string SortKey = "sort";
+        public const string ScoreKey = "score";
+        public const string DateKey = "date";
+        public const string SenderKey = "sender";
+        public const string MessageKey = "message";
+        public const string PhoneKey = "phone";
+        public const string AddressKey = "address";
+        public const string SubjectKey = "subject";
+        public const string BodyKey = "body";
+        public const string IpAddressKey = "ip_address";
+        public const string ProductNameKey = "product_name";
+        public const string ProductVersionKey = "product_version";
+        public const string ProductShortNameKey = "product_short_name";
+        public const string RevisionKey = "revision";
+        public const string AuthorIdKey = "author_id";
+        public const string PhoneNumberKey = "phone_number";
+        public const string EmailAddressKey = "email_address";
+        public const string BankAccountKey = "bank_account";
+        public const string StatusKey = "status";
+        public const string IdKey = "id";
+        public const string CbtKey = "cbt";
+        public const string InfoKey = "info";
+        public const string ConfigKey = "config";
+        //company
+        public const string CompanyNameKey = "company_name";
+        public const string CompanyAddressKey = "company_address";
+        public const string CompanyStateKey = "company_state";
+        public const string AdminPathKey = "admin_path";
+        public const string AdminVersionKey = "admin_version";
+    }
+}

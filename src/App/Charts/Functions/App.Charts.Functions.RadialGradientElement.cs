@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Generic;
+using App;
+using Dialogs;
+using App.Charts.Bars;
+using SkiaSharp;
+using System.Xml.Linq;
+
+namespace App.Charts.Functions
+{
+    /// <summary>
+    /// 径向渐变
+    /// </summary>
+    internal class RadialGradientElement : SvgPaintServer
+    {
+        public RadialGradientElement(ElementRegistry registry, XElement element, SvgElement parent, int index) : base(registry, element, parent, index)
+        {
+            TagName = StringTable.tzx();
+        }
+
+		/// <summary>
+		/// 获取渐变的SKShader
+		/// </summary>
+        public override SKShader CreateShader(SKRect area, SvgElement element)
+        {
+            SKRect bounds = element.GetBounds();
+
+            List<SvgElement> stops = new List<SvgElement>();
+            SKRect rect;
+
+            //check xlink:href
+            if (!string.IsNullOrEmpty(Properties.exy))
+            {
+                // Substring(1) drops the leading reference character. The merged style, where this
+                // element's values are applied over a copy of the referenced one, replaces
+                // Properties on this element beyond this call.
+                SvgElement referenced = Document.GetElement(Properties.exy.Substring(1));
+                stops.AddRange(referenced.Children);
+                stops.AddRange(Children);
+
+                ElementStyle merged = referenced.Properties.ezd();
+                merged.ezc(Properties);
+                Properties = merged;
+            }
+            else
+            {
+                stops = Children;
+            }
+
+            // Element bounds are the default; when the units property matches, the drawing area is
+            // used instead.
+            rect = bounds;
+            if (!string.IsNullOrEmpty(Properties.eyr) && Properties.eyr.Equals(StringTable.xus()))
+            {
+                rect = area;
+            }
+
+            // The centre is a percentage of the rectangle when flagged, otherwise absolute, and is
+            // shifted by the negative left/top. With width 200 and 50%, x is 100 minus Left.
+            float x1 = -rect.Left + (Properties.ezc(StringTable.tws()) ? rect.Width * Properties.exd / 100 : Properties.exd);
+            float y1 = -rect.Top + (Properties.ezc(StringTable.twt()) ? rect.Height * Properties.exe / 100 : Properties.exe);
+
+            // The radius is used as given, with no percentage scaling.
+            float radius = Properties.exc;
+
+            int count = stops.Count;
+            SKColor[] colors = new SKColor[count];
+            float[] positions = new float[count];
+
+            for (int index = 0; index < count; index++)
+            {
+                // Every stop must be a GradientStopElement, or this cast throws.
+                GradientStopElement stop = (GradientStopElement)stops[index];
+
+                colors[index] = stop.ComputeColor(element.ComputedProperties);
+                // Percentage offsets are divided by 100, so 50 becomes 0.5.
+                float offset = stop.Properties.ezc(StringTable.txk()) ? stop.Properties.exz / 100 : stop.Properties.exz;
+                positions[index] = offset;
+            }
+
+            // The element's transform comes first; the gradient's own transform is
+            // pre-concatenated so it acts first on shader coordinates.
+            SKMatrix matrix = SKMatrix.CreateIdentity();
+            if (!element.ComputedProperties.exu.IsIdentity)
+            {
+                matrix = matrix.PostConcat(element.ComputedProperties.exu);
+			}
+			if (!Properties.exx.IsIdentity)
+			{
+				matrix = matrix.PreConcat(Properties.exx);
+			}
+
+            return SKShader.CreateRadialGradient(new SKPoint(x1, y1), radius, colors, positions, Properties.ezp(), matrix);
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Chat
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    internal class Spacer
+    {
+    }
+}
