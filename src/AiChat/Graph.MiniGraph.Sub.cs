@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using System.Drawing;
-using Localization;
+using App;
 using App.Controls;
 using Dialogs;
 using Admissions;

@@ -9,7 +9,7 @@ using App.Editors;
 using App.Navigation;
 using Chat;
 using Dialogs;
-using Localization;
+using App;
 
 namespace AnswerGrid
 {

@@ -8,7 +8,7 @@ using App.Navigation;
 using App.Editors;
 using Chat;
 using Dialogs;
-using Localization;
+using App;
 using ZenteVia;
 
 namespace AnswerGrid

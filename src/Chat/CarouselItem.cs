@@ -10,13 +10,13 @@ namespace Chat
         {
             // Kind starts as the same value as the default in both checks, so an entry with no
             // source is neither a link nor a file.
-            return kind.Equals(Localization.StringTable.GetString1298());
+            return kind.Equals(App.StringTable.GetString1298());
         }
         public bool IsFile()
         {
-            return kind.Equals(Localization.StringTable.GetString2149());
+            return kind.Equals(App.StringTable.GetString2149());
         }
-        protected string kind = Localization.StringTable.GetString3();
+        protected string kind = App.StringTable.GetString3();
         public string GetKind()
         {
             return kind;

@@ -8,7 +8,7 @@ using App.Editors;
 using App.Navigation;
 using App.Pages;
 using Dialogs;
-using Localization;
+using App;
 using Newtonsoft.Json;
 
 namespace Chat

@@ -159,7 +159,7 @@ public bool IsEmpty()
             }
             if (source.Length > 0)
             {
-                App.Navigation.ActivityNames.TryNavigate(source, Localization.StringTable.GetString3());
+                App.Navigation.ActivityNames.TryNavigate(source, App.StringTable.GetString3());
             }
         }
         private void OnTimerTick(object x, System.EventArgs y)

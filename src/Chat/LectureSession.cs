@@ -7,7 +7,7 @@ using Admissions;
 using App.Controls;
 using App.Navigation;
 using Dialogs;
-using Localization;
+using App;
 using Newtonsoft.Json;
 
 namespace Chat

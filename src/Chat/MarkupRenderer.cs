@@ -19,12 +19,12 @@ namespace Chat
         public const string MapFuncPattern = "[`\\r\\n]*mapfunc\\[([^\\[\\]]+)\\][`\\r\\n]*";
         public const string DrawFuncPattern = "[`\\r\\n]*drawfunc\\[([^\\[\\]]+)\\][`\\r\\n]*";
         public const string AnyFuncPattern = "[`\\r\\n]*[a-z]+func\\[([^\\[\\]]+)\\][`\\r\\n]*";
-        public static Regex GraphPattern = new Regex(Localization.StringTable.GetString2164());
-        public static Regex ChartPattern = new Regex(Localization.StringTable.GetString2165());
-        public static Regex MapPattern = new Regex(Localization.StringTable.GetString2166());
-        public static Regex DrawPattern = new Regex(Localization.StringTable.GetString2167());
-        public static Regex TagPattern = new Regex(Localization.StringTable.GetString2168());
-        public static Regex LinkPattern = new Regex(Localization.StringTable.GetString2169());
+        public static Regex GraphPattern = new Regex(App.StringTable.GetString2164());
+        public static Regex ChartPattern = new Regex(App.StringTable.GetString2165());
+        public static Regex MapPattern = new Regex(App.StringTable.GetString2166());
+        public static Regex DrawPattern = new Regex(App.StringTable.GetString2167());
+        public static Regex TagPattern = new Regex(App.StringTable.GetString2168());
+        public static Regex LinkPattern = new Regex(App.StringTable.GetString2169());
         private static Dictionary<string, string> chartTypes = new Dictionary<string, string>();
         private static Dictionary<string, string> GetChartTypes()
         {
@@ -34,27 +34,27 @@ namespace Chat
             {
                 return chartTypes;
             }
-            chartTypes[Localization.StringTable.GetString1556()] = Localization.StringTable.GetString2150();
-            chartTypes[Localization.StringTable.GetString1557()] = Localization.StringTable.GetString2151();
-            chartTypes[Localization.StringTable.GetString1323()] = Localization.StringTable.GetString2152();
-            chartTypes[Localization.StringTable.GetString2153()] = Localization.StringTable.GetString2154();
+            chartTypes[App.StringTable.GetString1556()] = App.StringTable.GetString2150();
+            chartTypes[App.StringTable.GetString1557()] = App.StringTable.GetString2151();
+            chartTypes[App.StringTable.GetString1323()] = App.StringTable.GetString2152();
+            chartTypes[App.StringTable.GetString2153()] = App.StringTable.GetString2154();
             return chartTypes;
         }
         public static string GetGraphScript()
         {
-            return Localization.StringTable.GetString2155();
+            return App.StringTable.GetString2155();
         }
         public static string GetChartScript()
         {
-            return Localization.StringTable.GetString2156();
+            return App.StringTable.GetString2156();
         }
         public static string GetMapScript()
         {
-            return Localization.StringTable.GetString2157();
+            return App.StringTable.GetString2157();
         }
         public static string GetDrawScript()
         {
-            return Localization.StringTable.GetString2158();
+            return App.StringTable.GetString2158();
         }
         public static string ProcessTags(string x, bool y)
         {
@@ -79,7 +79,7 @@ namespace Chat
         public static string ExpandMaps(string x)
         {
             MapRenderer renderer = new MapRenderer();
-            renderer.Separator = new Regex(Localization.StringTable.GetString2159());
+            renderer.Separator = new Regex(App.StringTable.GetString2159());
             x = MapPattern.Replace(x, new MatchEvaluator(renderer.Render));
             return x;
         }
@@ -96,7 +96,7 @@ namespace Chat
         /// </summary>
         public static void DeleteCachedFiles(string x)
         {
-            Regex pattern = new Regex(Localization.StringTable.GetString2160(), RegexOptions.IgnoreCase);
+            Regex pattern = new Regex(App.StringTable.GetString2160(), RegexOptions.IgnoreCase);
             MatchCollection matches = pattern.Matches(x);
             foreach (Match match in matches)
             {
@@ -130,7 +130,7 @@ namespace Chat
         }
         public static string ToFileUrl(string x)
         {
-            return Localization.StringTable.GetString2161() + x;
+            return App.StringTable.GetString2161() + x;
         }
         public static string FormatLink(string x)
         {
@@ -138,13 +138,13 @@ namespace Chat
             if (match.Success)
             {
                 string relative = ToRelativePath(match.Groups[1].Value);
-                return System.String.Format(Localization.StringTable.GetString2162(), relative);
+                return System.String.Format(App.StringTable.GetString2162(), relative);
             }
             return x;
         }
         public static string ToRelativePath(string x)
         {
-            return Localization.StringTable.GetString2163() + x;
+            return App.StringTable.GetString2163() + x;
         }
 
         private sealed class GraphRenderer
@@ -163,15 +163,15 @@ namespace Chat
                 try
                 {
                     var group = x.Groups[1];
-                    string suffix = Localization.StringTable.GetString3();
-                    if (group.Value.Contains(Localization.StringTable.GetString180()) || group.Value.Contains(Localization.StringTable.GetString182()))
+                    string suffix = App.StringTable.GetString3();
+                    if (group.Value.Contains(App.StringTable.GetString180()) || group.Value.Contains(App.StringTable.GetString182()))
                     {
-                        suffix = Localization.StringTable.GetString3765();
+                        suffix = App.StringTable.GetString3765();
                     }
                     // The first 15 hash characters name the file, so identical graph text reuses
                     // one name.
                     string hash = Dialogs.Hasher.ComputeHash(group.Value).Substring(0, 15);
-                    string fileName = Localization.StringTable.GetString3766() + hash + Localization.StringTable.GetString101();
+                    string fileName = App.StringTable.GetString3766() + hash + App.StringTable.GetString101();
                     string fullPath = App.Navigation.AppState.ResolveSharedPath(fileName);
                     string relativePath = MarkupRenderer.ToRelativePath(fileName);
                     var graph = new AiChat.GraphBuilder();
@@ -182,18 +182,18 @@ namespace Chat
                     // failure.
                     if (entries.Count == 0)
                     {
-                        return Localization.StringTable.GetString3767();
+                        return App.StringTable.GetString3767();
                     }
                     graph.ScaleVertically(1.2f, float.MaxValue, 10);
                     var skBitmap = graph.RenderBitmap(1000, 800);
                     var bitmap = AiChat.BitmapConverter.ToBitmap(skBitmap);
                     bitmap.Save(fullPath, System.Drawing.Imaging.ImageFormat.Png);
                     skBitmap.Dispose();
-                    return System.String.Format(Localization.StringTable.GetString3768() + suffix, relativePath);
+                    return System.String.Format(App.StringTable.GetString3768() + suffix, relativePath);
                 }
                 catch (System.Exception)
                 {
-                    return Localization.StringTable.GetString3767();
+                    return App.StringTable.GetString3767();
                 }
             }
         }
@@ -210,15 +210,15 @@ namespace Chat
                 {
                     // The tag body is wrapped before parsing, so it is written without its outer
                     // braces.
-                    var values = Newtonsoft.Json.JsonConvert.DeserializeObject<System.Collections.Generic.Dictionary<string, string>>(Localization.StringTable.GetString1433() + json + Localization.StringTable.GetString1434());
-                    string type = values[Localization.StringTable.GetString1635()].ToLower();
-                    string labels = values[Localization.StringTable.GetString39()];
-                    string data = values[Localization.StringTable.GetString199()];
+                    var values = Newtonsoft.Json.JsonConvert.DeserializeObject<System.Collections.Generic.Dictionary<string, string>>(App.StringTable.GetString1433() + json + App.StringTable.GetString1434());
+                    string type = values[App.StringTable.GetString1635()].ToLower();
+                    string labels = values[App.StringTable.GetString39()];
+                    string data = values[App.StringTable.GetString199()];
                     // Looking the type up throws for an unknown type, sending it to the fallback
                     // before any file is written.
                     _ = Lookup[type];
                     string hash = Dialogs.Hasher.ComputeHash(json).Substring(0, 15);
-                    string fileName = Localization.StringTable.GetString3769() + hash + Localization.StringTable.GetString101();
+                    string fileName = App.StringTable.GetString3769() + hash + App.StringTable.GetString101();
                     string fullPath = App.Navigation.AppState.ResolveSharedPath(fileName);
                     string relativePath = MarkupRenderer.ToRelativePath(fileName);
                     // An existing file with this hash is reused without rendering again.
@@ -232,12 +232,12 @@ namespace Chat
                         bitmap.Save(fullPath, System.Drawing.Imaging.ImageFormat.Png);
                         skBitmap.Dispose();
                     }
-                    return System.String.Format(Localization.StringTable.GetString3770(), relativePath, type.ToUpper());
+                    return System.String.Format(App.StringTable.GetString3770(), relativePath, type.ToUpper());
                 }
                 catch
                 {
                 }
-                return Localization.StringTable.GetString3771();
+                return App.StringTable.GetString3771();
             }
         }
         private sealed class MapRenderer
@@ -253,14 +253,14 @@ namespace Chat
                 string json = x.Groups[1].Value.ToLower();
                 try
                 {
-                    var values = Newtonsoft.Json.JsonConvert.DeserializeObject<System.Collections.Generic.Dictionary<string, string>>(Localization.StringTable.GetString1433() + json + Localization.StringTable.GetString1434());
-                    string mapName = values[Localization.StringTable.GetString3772()];
-                    string regionText = values[Localization.StringTable.GetString3773()];
-                    string colorText = values[Localization.StringTable.GetString3774()];
+                    var values = Newtonsoft.Json.JsonConvert.DeserializeObject<System.Collections.Generic.Dictionary<string, string>>(App.StringTable.GetString1433() + json + App.StringTable.GetString1434());
+                    string mapName = values[App.StringTable.GetString3772()];
+                    string regionText = values[App.StringTable.GetString3773()];
+                    string colorText = values[App.StringTable.GetString3774()];
                     string[] regions = Dialogs.ImageRenderer.ReplaceAliases(Separator.Split(regionText));
                     string[] colors = Separator.Split(colorText);
                     int count = regions.Length;
-                    string legend = Localization.StringTable.GetString3();
+                    string legend = App.StringTable.GetString3();
                     Dictionary<string, string> regionColors = new Dictionary<string, string>();
                     for (int index = 0; index < count; index++)
                     {
@@ -270,10 +270,10 @@ namespace Chat
                         // repeat adds a legend line.
                         string color = colors[index % colors.Length];
                         regionColors[region] = color;
-                        legend += System.String.Format(Localization.StringTable.GetString3775(), App.Controls.StringHelpers.ToTitleCase(region), color);
+                        legend += System.String.Format(App.StringTable.GetString3775(), App.Controls.StringHelpers.ToTitleCase(region), color);
                     }
                     string hash = Dialogs.Hasher.ComputeHash(json).Substring(0, 15);
-                    string fileName = Localization.StringTable.GetString869() + hash + Localization.StringTable.GetString101();
+                    string fileName = App.StringTable.GetString869() + hash + App.StringTable.GetString101();
                     var fullPath = App.Navigation.AppState.ResolveSharedPath(fileName);
                     var relativePath = MarkupRenderer.ToRelativePath(fileName);
                     if (!System.IO.File.Exists(fullPath))
@@ -283,13 +283,13 @@ namespace Chat
                         bitmap.Save(fullPath, System.Drawing.Imaging.ImageFormat.Png);
                         bitmap.Dispose();
                     }
-                    legend = System.String.Format(Localization.StringTable.GetString3776(), legend);
-                    return System.String.Format(Localization.StringTable.GetString3777() + legend, relativePath, mapName.ToUpper());
+                    legend = System.String.Format(App.StringTable.GetString3776(), legend);
+                    return System.String.Format(App.StringTable.GetString3777() + legend, relativePath, mapName.ToUpper());
                 }
                 catch
                 {
                 }
-                return Localization.StringTable.GetString3778();
+                return App.StringTable.GetString3778();
             }
         }
         private sealed class DrawingRenderer
@@ -302,11 +302,11 @@ namespace Chat
             {
                 // Two substrings are stripped before hashing, so drawings differing only by them
                 // share one file.
-                string svg = x.Groups[1].Value.Trim().Replace(Localization.StringTable.GetString878(), Localization.StringTable.GetString3()).Replace(Localization.StringTable.GetString604(), Localization.StringTable.GetString3());
+                string svg = x.Groups[1].Value.Trim().Replace(App.StringTable.GetString878(), App.StringTable.GetString3()).Replace(App.StringTable.GetString604(), App.StringTable.GetString3());
                 try
                 {
                     string hash = Dialogs.Hasher.ComputeHash(svg).Substring(0, 15);
-                    string fileName = Localization.StringTable.GetString3779() + hash + Localization.StringTable.GetString101();
+                    string fileName = App.StringTable.GetString3779() + hash + App.StringTable.GetString101();
                     string fullPath = App.Navigation.AppState.ResolveSharedPath(fileName);
                     string relativePath = MarkupRenderer.ToRelativePath(fileName);
                     var document = new Dialogs.SvgDocument(svg);
@@ -316,12 +316,12 @@ namespace Chat
                     var bitmap = AiChat.BitmapConverter.ToBitmap(skBitmap);
                     bitmap.Save(fullPath, System.Drawing.Imaging.ImageFormat.Png);
                     bitmap.Dispose();
-                    return System.String.Format(Localization.StringTable.GetString3780(), relativePath);
+                    return System.String.Format(App.StringTable.GetString3780(), relativePath);
                 }
                 catch
                 {
                 }
-                return Localization.StringTable.GetString3781();
+                return App.StringTable.GetString3781();
             }
         }
         private sealed class CleanupTask

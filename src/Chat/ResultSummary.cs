@@ -11,7 +11,7 @@ namespace Chat
         {
             userName = x;
         }
-        string userName = Localization.StringTable.GetString3();
+        string userName = App.StringTable.GetString3();
         public string ScoreText()
         {
             return scoreText;
@@ -59,18 +59,18 @@ namespace Chat
             UserName(x.Username);
             // Score and mark are rounded to whole numbers for display, while the percentage below
             // uses the unrounded values.
-            ScoreText(string.Format(Localization.StringTable.GetString2146(), System.Convert.ToInt32(x.TotalScore), System.Convert.ToInt32(x.TotalMark)));
+            ScoreText(string.Format(App.StringTable.GetString2146(), System.Convert.ToInt32(x.TotalScore), System.Convert.ToInt32(x.TotalMark)));
             if (x.TotalMark > 0)
             {
                 // Integer division is avoided only if TotalScore or TotalMark is floating; with
                 // totals 18 of 24 this yields 75. The guard above keeps a zero mark from dividing.
                 double percent = (100 * x.TotalScore) / x.TotalMark;
-                ScoreText(ScoreText() + Localization.StringTable.GetString671() + AiChat.NumericHelpers.FormatNumber(percent, 3) + Localization.StringTable.GetString2147());
+                ScoreText(ScoreText() + App.StringTable.GetString671() + AiChat.NumericHelpers.FormatNumber(percent, 3) + App.StringTable.GetString2147());
             }
 
-            TimeText(Localization.StringTable.GetString2148() + App.Controls.FormatHelper.ToShortDuration(x.TotalTimeSpent));
+            TimeText(App.StringTable.GetString2148() + App.Controls.FormatHelper.ToShortDuration(x.TotalTimeSpent));
             System.DateTime entryDate = App.Controls.FormatHelper.FromUnixSeconds(x.EntryDate);
-            DateText(entryDate.ToString(Localization.StringTable.GetString1804()));
+            DateText(entryDate.ToString(App.StringTable.GetString1804()));
             // Pass means at least half the total mark; 12 of 24 passes, and with a zero mark any
             // score of zero or more passes.
             passed = x.TotalScore >= x.TotalMark / 2;

@@ -1,4 +1,4 @@
-using a;
+using App;
 using Admissions;
 using App.Navigation;
 using Dialogs;

@@ -1,4 +1,4 @@
-using a;
+using App;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using Admissions;
 using App.Controls;
 using App.Navigation;
-using Localization;
+using App;
 using ZenteVia;
 
 namespace Chat

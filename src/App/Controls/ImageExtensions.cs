@@ -9,7 +9,7 @@ using System.Drawing.Text;
 using System.IO;
 using System.Diagnostics;
 using System.Text.RegularExpressions;
-using Localization;
+using App;
 
 namespace App.Controls
 {

@@ -8,17 +8,17 @@ namespace App.Pages
     /// </summary>
     class ImageItem : Chat.CarouselItem
     {
-        private string imagePath = Localization.StringTable.GetString3();
-        private string link = Localization.StringTable.GetString3();
+        private string imagePath = App.StringTable.GetString3();
+        private string link = App.StringTable.GetString3();
         public ImageItem(Dictionary<string, string> x)
         {
-            this.imagePath = x[Localization.StringTable.GetString293()];
-            this.link = x.ContainsKey(Localization.StringTable.GetString294()) ? x[Localization.StringTable.GetString294()] : Localization.StringTable.GetString3();
+            this.imagePath = x[App.StringTable.GetString293()];
+            this.link = x.ContainsKey(App.StringTable.GetString294()) ? x[App.StringTable.GetString294()] : App.StringTable.GetString3();
             if (!string.IsNullOrEmpty(this.link))
             {
                 // A non-empty link becomes a link when it matches whole and a file otherwise; an
                 // empty link keeps the base default kind.
-                this.kind = App.Controls.StringHelpers.IsWholeMatch(this.link) ? Localization.StringTable.GetString1298() : Localization.StringTable.GetString2149();
+                this.kind = App.Controls.StringHelpers.IsWholeMatch(this.link) ? App.StringTable.GetString1298() : App.StringTable.GetString2149();
             }
         }
         public override System.Drawing.Image GetImage(int x, System.Drawing.Size y)

@@ -5,7 +5,7 @@ using Admissions;
 using App.Navigation;
 using Chat;
 using Dialogs;
-using Localization;
+using App;
 
 namespace App.Pages
 {

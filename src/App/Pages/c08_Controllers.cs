@@ -11,7 +11,7 @@ using App.Charts.Bars;
 using App.Navigation;
 using Chat;
 using Dialogs;
-using Localization;
+using App;
 
 namespace App.Pages
 {
