@@ -100,7 +100,7 @@ namespace AiChat
             return bitmap;
         }
 
-        public static Bitmap ToBitmapFromBitmap(this SKBitmap skiaBitmap)
+        public static Bitmap ToBitmap(this SKBitmap skiaBitmap)
         {
             using (SKPixmap pixmap = skiaBitmap.PeekPixels())
             {
@@ -124,7 +124,7 @@ namespace AiChat
             }
         }
 
-        public static SKBitmap ToSkBitmap(this Bitmap bitmap)
+        public static SKBitmap ToSKBitmap(this Bitmap bitmap)
         {
             SKBitmap skiaBitmap = new SKBitmap(new SKImageInfo(bitmap.Width, bitmap.Height));
 

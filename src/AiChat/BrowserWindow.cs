@@ -67,7 +67,7 @@ namespace AiChat {
             Height = UiMetrics.ScreenWorkingHeight() * 2 / 3,
             WindowState = FormWindowState.Maximized,
             Text = StringTable.GetString3(),
-            Icon = ImageCatalog.BrandIcon(),
+            Icon = ImageCatalog.BrandIcon,
             MinimumSize = new Size(UiMetrics.ScreenWorkingWidth() * 4 / 5, 3 * UiMetrics.ScreenWorkingHeight() / 5)
          };
          form.FormClosed += OnFormClosed;
@@ -128,7 +128,7 @@ namespace AiChat {
       private void BuildToolbar() {
          toolbar = new ItemLayoutPanel(Theme.SecondaryColor, 36, 8);
 
-         EventSlot modeButton = ControlFactory.CreateImageMenuItem(StringTable.EraserCaption(), ImageCatalog.EraserImage(), ItemAlignment.Left, StringTable.GetString3(), 26, 36);
+         EventSlot modeButton = ControlFactory.CreateImageMenuItem(StringTable.EraserCaption(), ImageCatalog.EraserImage, ItemAlignment.Left, StringTable.GetString3(), 26, 36);
          toolbar.AddItem(modeButton);
          modeButton.SetClickHandler(modeButton.GetClickHandler() + ((sender, e) => {
             isErasing = !isErasing;
@@ -136,16 +136,16 @@ namespace AiChat {
 
             if (isErasing) {
                modeButton.SetCaption(StringTable.DrawCaption());
-               modeButton.SetIcon(ImageCatalog.DrawImage());
+               modeButton.SetIcon(ImageCatalog.DrawImage);
             } else {
                modeButton.SetCaption(StringTable.EraserCaption());
-               modeButton.SetIcon(ImageCatalog.EraserImage());
+               modeButton.SetIcon(ImageCatalog.EraserImage);
             }
 
             modeButton.Repaint();
          }));
 
-         EventSlot addButton = ControlFactory.CreateImageMenuItem(StringTable.AddCaption(), ImageCatalog.PlusImage(), ItemAlignment.Center, StringTable.GetString3(), 26, 36);
+         EventSlot addButton = ControlFactory.CreateImageMenuItem(StringTable.AddCaption(), ImageCatalog.PlusImage, ItemAlignment.Center, StringTable.GetString3(), 26, 36);
          toolbar.AddItem(addButton);
          form.Controls.Add(toolbar.GetRootControl());
          addButton.SetClickHandler(addButton.GetClickHandler() + ((sender, e) => {
@@ -165,13 +165,13 @@ namespace AiChat {
          themeToggle.SetKnobColor(Theme.BackgroundColor);
          themeToggle.SetClickHandler((sender, e) => ApplyTheme(themeToggle.GetIsOn()));
 
-         EventSlot undoButton = ControlFactory.CreateImageMenuItem(StringTable.UndoCaption(), ImageCatalog.UndoImage(), ItemAlignment.Center, StringTable.GetString3(), 26, 36);
+         EventSlot undoButton = ControlFactory.CreateImageMenuItem(StringTable.UndoCaption(), ImageCatalog.UndoImage, ItemAlignment.Center, StringTable.GetString3(), 26, 36);
          toolbar.AddItem(undoButton);
          undoButton.SetClickHandler(undoButton.GetClickHandler() + ((sender, e) => {
             thumbnailStrip.UndoSelected();
          }));
 
-         EventSlot clearButton = ControlFactory.CreateImageMenuItem(StringTable.ClearCaption(), ImageCatalog.ClearImage(), ItemAlignment.Center, StringTable.GetString3(), 26, 36);
+         EventSlot clearButton = ControlFactory.CreateImageMenuItem(StringTable.ClearCaption(), ImageCatalog.ClearImage, ItemAlignment.Center, StringTable.GetString3(), 26, 36);
          toolbar.AddItem(clearButton);
          clearButton.SetClickHandler(clearButton.GetClickHandler() + ((sender, e) => {
             // The index is -1 when nothing is selected, so the entry is cleared only for a real
@@ -187,7 +187,7 @@ namespace AiChat {
             UpdatePreview();
          }));
 
-         EventSlot removeButton = ControlFactory.CreateImageMenuItem(StringTable.RemoveCaption(), ImageCatalog.RemoveImage(), ItemAlignment.Center, StringTable.GetString3(), 26, 36);
+         EventSlot removeButton = ControlFactory.CreateImageMenuItem(StringTable.RemoveCaption(), ImageCatalog.RemoveImage, ItemAlignment.Center, StringTable.GetString3(), 26, 36);
          toolbar.AddItem(removeButton);
          removeButton.SetClickHandler(removeButton.GetClickHandler() + ((sender, e) => {
             // At least one pad always remains, so there is always something left to select after a
@@ -219,7 +219,7 @@ namespace AiChat {
             }
          }));
 
-         EventSlot graphButton = ControlFactory.CreateImageMenuItem(StringTable.GraphCaption(), ImageCatalog.GraphImage(), ItemAlignment.Center, StringTable.GetString3(), 26, 36);
+         EventSlot graphButton = ControlFactory.CreateImageMenuItem(StringTable.GraphCaption(), ImageCatalog.GraphImage, ItemAlignment.Center, StringTable.GetString3(), 26, 36);
          toolbar.AddItem(graphButton);
          graphButton.SetClickHandler(graphButton.GetClickHandler() + ((sender, e) => {
             TogglePlot();
@@ -227,13 +227,13 @@ namespace AiChat {
             equationPanel.ApplyTheme(themeToggle.GetIsOn());
          }));
 
-         EventSlot sliderButton = ControlFactory.CreateImageMenuItem(StringTable.SliderCaption(), ImageCatalog.SliderImage(), ItemAlignment.Center, StringTable.GetString3(), 26, 36);
+         EventSlot sliderButton = ControlFactory.CreateImageMenuItem(StringTable.SliderCaption(), ImageCatalog.SliderImage, ItemAlignment.Center, StringTable.GetString3(), 26, 36);
          toolbar.AddItem(sliderButton);
          sliderButton.SetClickHandler(sliderButton.GetClickHandler() + ((sender, e) => {
             OpenParameterSlider();
          }));
 
-         EventSlot colorsButton = ControlFactory.CreateImageMenuItem(StringTable.ColorsCaption(), ImageCatalog.BlankNoteImage(), ItemAlignment.Center, StringTable.GetString3(), 26, 36);
+         EventSlot colorsButton = ControlFactory.CreateImageMenuItem(StringTable.ColorsCaption(), ImageCatalog.BlankNoteImage, ItemAlignment.Center, StringTable.GetString3(), 26, 36);
          toolbar.AddItem(colorsButton);
          colorsButton.SetClickHandler(colorsButton.GetClickHandler() + ((sender, e) => {
             ShowThemeDialog();
@@ -251,7 +251,7 @@ namespace AiChat {
          string pageStyle = isLight ? DarkPageUrl : LightPageUrl;
          textLayout.FontFamily = pageStyle;
          foreach (SketchPanel panel in thumbnailStrip.GetPanels()) {
-            panel.Sketch.GetStyle().SetAttribute(StringTable.StyleAttributeName(), pageStyle, true);
+            panel.Sketch.GetRootElement().Properties.SetAttribute(StringTable.StyleAttributeName(), pageStyle, true);
          }
 
          thumbnailStrip.ApplyTheme(themeToggle.GetIsOn());
@@ -475,7 +475,7 @@ namespace AiChat {
          }
 
          ParameterSliderForm slider = new ParameterSliderForm(form, variables);
-         slider.ValueChanged(OnSliderValueChanged);
+         slider.ValueChanged += OnSliderValueChanged;
          slider.SetTheme(themeToggle.GetIsOn());
          slider.ShowFor(item);
       }
@@ -492,8 +492,8 @@ namespace AiChat {
          bool done = false;
          List<AnimatedText> sliderItems = new List<AnimatedText>();
          foreach (ParameterSliderForm slider in ParameterSliderForm.openInstances) {
-            variables[slider.ParameterName()] = slider.CurrentValue();
-            sliderItems.Add(slider.TargetItem());
+            variables[slider.ParameterName] = slider.CurrentValue;
+            sliderItems.Add(slider.TargetItem);
          }
 
          foreach (AnimatedText item in items) {

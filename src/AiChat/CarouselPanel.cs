@@ -177,8 +177,8 @@ namespace AiChat
             gestureDetector = new GestureDetector();
             // Only drag and release are handled; both are reported by the detector, which this
             // panel feeds from its own mouse overrides.
-            gestureDetector.AddDragged(OnDragged);
-            gestureDetector.AddReleased(OnReleased);
+            gestureDetector.Dragged += OnDragged;
+            gestureDetector.Released += OnReleased;
         }
 
         /// <summary>

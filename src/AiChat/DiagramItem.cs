@@ -52,6 +52,8 @@ namespace AiChat
         /// SwatchWidth and the text height.
         /// </summary>
         public abstract void DrawItem(SKCanvas canvas, SKRect bounds);
+
+        protected abstract void Draw(SKCanvas canvas, PlotArea plotArea, HorizontalAxis horizontalAxis, ValueAxisRenderer valueAxis);
         #endregion
 
         #region Public methods

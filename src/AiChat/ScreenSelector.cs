@@ -58,10 +58,10 @@ namespace AiChat
             this.gesture = new GestureDetector();
             // The detector starts disabled.
             this.gesture.Enabled = false;
-            this.gesture.AddPressed(new Action<float, float>(this.OnPressed));
-            this.gesture.AddDoubleTapped(new Action<float, float>(this.OnDoubleTapped));
-            this.gesture.AddDragged(new Action<float, float>(this.OnDragged));
-            this.gesture.AddReleased(new Action<float, float>(this.OnReleased));
+            this.gesture.Pressed += new Action<float, float>(this.OnPressed);
+            this.gesture.DoubleTapped += new Action<float, float>(this.OnDoubleTapped);
+            this.gesture.Dragged += new Action<float, float>(this.OnDragged);
+            this.gesture.Released += new Action<float, float>(this.OnReleased);
             this.pictureBox.MouseDown += new MouseEventHandler(this.PictureBoxMouseDown);
             this.pictureBox.MouseUp += new MouseEventHandler(this.PictureBoxMouseUp);
             this.pictureBox.MouseMove += new MouseEventHandler(this.PictureBoxMouseMove);

@@ -244,11 +244,11 @@ namespace AiChat
 		{
 			SetStyle(ControlStyles.UserPaint | ControlStyles.ResizeRedraw | ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer, value: true);
 			gestures = new GestureDetector();
-			gestures.AddTapped((x, y) => { });
-			gestures.AddDragged(HandleDragged);
-			gestures.AddPressed(HandlePressed);
-			gestures.AddDragStarted((x, y) => { });
-			gestures.AddReleased(HandleReleased);
+			gestures.Tapped += (x, y) => { };
+			gestures.Dragged += HandleDragged;
+			gestures.Pressed += HandlePressed;
+			gestures.DragStarted += (x, y) => { };
+			gestures.Released += HandleReleased;
 			Document = new SvgDocument(StringTable.CanvasSvg());
 			backgroundRect = (Document.GetRootElement().AddChild(string.Format(StringTable.BackgroundRectFormat(), TileSize, TileSize)) as RectangleElement);
 			backgroundRect.SetProperty(StringTable.FillColorAttribute(), ColorTranslator.ToHtml(fillColor));
@@ -266,7 +266,7 @@ namespace AiChat
 			// A quick press and release (under 250 ms) in open mode is treated as a tap. The
 			// stroke that OnPressed just began is removed and the path is rebuilt, so a tap leaves
 			// no mark.
-			if (!isErasing && strokeStartedOpen && gestures.PressDuration() < 250)
+			if (!isErasing && strokeStartedOpen && gestures.PressDuration < 250)
 			{
 				if (Strokes.Count > 0 && Strokes[Strokes.Count - 1].Count > 0)
 				{
@@ -330,11 +330,11 @@ namespace AiChat
 			if (!isErasing)
 			{
 				pathElement.GetCommands().Add(new KeyValuePair<string, float[]>(StringTable.MoveToCommand(), new float[2] {
-					gestures.CurrentX(),
-					gestures.CurrentY()
+					gestures.CurrentX,
+					gestures.CurrentY
 				}));
 				strokes.Add(new List<Point> {
-					new Point(gestures.CurrentX(), gestures.CurrentY())
+					new Point(gestures.CurrentX, gestures.CurrentY)
 				});
 			}
 			strokeCompleted?.Invoke(this);
@@ -347,12 +347,12 @@ namespace AiChat
 			if (!isErasing && Strokes[Strokes.Count - 1].Count > 0)
 			{
 				Point point = Strokes[Strokes.Count - 1][0];
-				if (point.X == gestures.CurrentX() && point.Y == gestures.CurrentY())
+				if (point.X == gestures.CurrentX && point.Y == gestures.CurrentY)
 				{
 					return;
 				}
 			}
-			AddPoint(gestures.CurrentX(), gestures.CurrentY());
+			AddPoint(gestures.CurrentX, gestures.CurrentY);
 			// This flips on every drag event, so only every second drag point triggers a render
 			// and the render cost is halved. Points are still recorded every time.
 			skipNextRedraw = !skipNextRedraw;

@@ -361,7 +361,7 @@ internal class ChatPanel {
 	// 음성기능 수행 여부
 	private void SetSpeechEnabled(bool x) { speechEnabled = x; if (speechButton.Image != null) { speechButton.Image.Dispose(); }
 		if (speechEnabled == true) { speechButton.Image = ImageExtensions.ApplyColorOverlay(ZenteVia.Properties.Resources.speech_icon, Theme.ButtonColor); }
-		else { AudioService.GetInstance().StopSpeaking(); speechButton.Image = ImageExtensions.ApplyColorOverlay(ZenteVia.Properties.Resources.speech_icon, System.Drawing.Color.Black); }
+		else { AudioService.GetInstance().Stop(); speechButton.Image = ImageExtensions.ApplyColorOverlay(ZenteVia.Properties.Resources.speech_icon, System.Drawing.Color.Black); }
 	}
 
 	/// <summary>

@@ -127,7 +127,7 @@ namespace Chat
         public void Refresh(PracticeSession session)
         {
             this.userItem.SetCaption(session.Category);
-            if (session.IsStudyMode)
+            if (session.IsStudyMode())
             {
                 this.progressItem.SetIsVisible(false);
             }
@@ -146,7 +146,7 @@ namespace Chat
         /// </summary>
         public void UpdateTimer(PracticeSession session)
         {
-            if (session.IsStudyMode)
+            if (session.IsStudyMode())
                 return;
             this.progressBar.Value = session.RemainingCount;
             // The same remaining count drives the bar fill and its clock text.

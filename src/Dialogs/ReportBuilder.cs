@@ -8,7 +8,7 @@ namespace Dialogs
     /// Options for one ToastNotification. Each With method returns the same instance so calls can
     /// be chained.
     /// </summary>
-    class ReportBuilder
+    class ToastMessage
     {
         private string title = StringTable.GetString3();
         public string Title
@@ -67,14 +67,14 @@ namespace Dialogs
         }
 
 
-        public ReportBuilder()
+        public ToastMessage()
         {
         }
 
         /// <summary>
         ///  创建弹出窗口对象。指定窗口标题和文本。
         /// </summary>
-        public ReportBuilder(string title, string text)
+        public ToastMessage(string title, string text)
         {
             this.title = title;
             message = text;
@@ -83,7 +83,7 @@ namespace Dialogs
         /// <summary>
         ///  设置弹出窗口标题
         /// </summary>
-        public ReportBuilder WithTitle(String title)
+        public ToastMessage WithTitle(String title)
         {
             this.title = title;
             return this;
@@ -92,7 +92,7 @@ namespace Dialogs
         /// <summary>
         ///  设置弹出窗口文本
         /// </summary>
-        public ReportBuilder WithMessage(String text)
+        public ToastMessage WithMessage(String text)
         {
             message = text;
             return this;
@@ -102,7 +102,7 @@ namespace Dialogs
         ///  设置窗口显示时间（毫秒） 窗口显示之后，持续时间指定为 timeout（单位：毫秒）时窗口自动关闭。<br />
         ///  默认值：5000毫秒 <br />
         /// </summary>
-        public ReportBuilder WithDuration(int timeout)
+        public ToastMessage WithDuration(int timeout)
         {
             duration = timeout;
             return this;
@@ -112,7 +112,7 @@ namespace Dialogs
         ///  设置自动隐藏标志<br />
         ///  默认值：true <br />
         /// </summary>
-        public ReportBuilder WithAutoHide(bool clickToClose)
+        public ToastMessage WithAutoHide(bool clickToClose)
         {
             autoHide = clickToClose;
             return this;
@@ -121,7 +121,7 @@ namespace Dialogs
         /// <summary>
         ///  设置图标
         /// </summary>
-        public ReportBuilder WithIcon(Image icon)
+        public ToastMessage WithIcon(Image icon)
         {
             this.icon = icon;
             return this;
@@ -130,7 +130,7 @@ namespace Dialogs
         /// <summary>
         ///  设置强调色，用于标题文本和窗口背景
         /// </summary>
-        public ReportBuilder WithAccentColor(Color forecolor)
+        public ToastMessage WithAccentColor(Color forecolor)
         {
             accentColor = forecolor;
             return this;
@@ -139,7 +139,7 @@ namespace Dialogs
         /// <summary>
         ///  设置相关数据，用户点击窗口时传给回调.
         /// </summary>
-        public ReportBuilder WithTag(object data)
+        public ToastMessage WithTag(object data)
         {
             tag = data;
             return this;
@@ -149,7 +149,7 @@ namespace Dialogs
         /// ToastNotification invokes the callback with Tag only when the toast is closed by a
         /// click, after its form is released.
         /// </summary>
-        public ReportBuilder WithCallback(Action<object> handle)
+        public ToastMessage WithCallback(Action<object> handle)
         {
             callback = handle;
             return this;

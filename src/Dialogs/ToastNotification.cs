@@ -18,7 +18,7 @@ namespace Dialogs
         private const int iconSize = 40;
         private const int titleHeight = 20;
         private readonly int index;
-        private readonly ReportBuilder options;
+        private readonly ToastMessage options;
         private readonly int width;
         private readonly int minHeight;
         private readonly int maxHeight;
@@ -36,7 +36,7 @@ namespace Dialogs
         private Pen borderPen;
         #endregion
 
-        public ToastNotification(int index, ReportBuilder option, Font titleFont,
+        public ToastNotification(int index, ToastMessage option, Font titleFont,
             int width, int minHeight, int maxHeight, Action<int> closeHandler)
         {
             this.index = index;

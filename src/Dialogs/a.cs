@@ -1032,7 +1032,7 @@ namespace Dialogs
         private int verticalOffset = 4;
 
         //: Represents the internal notifications collection
-        private Dictionary<int, Toast> notifications = new Dictionary<int, Toast>();
+        private Dictionary<int, ToastNotification> notifications = new Dictionary<int, ToastNotification>();
 
         //: Represenets the font used to draw the notification
         private Font font = new Font(StringTable.GetString25(), 12, FontStyle.Regular);
@@ -1080,15 +1080,15 @@ namespace Dialogs
             // dictionary key and as the palette index.
             this.notificationCounter++;
             // if no backgroundColor was set then fetch the next default color
-            if (!message.HasBackColor())
-                message.SetBackColor(ColorTranslator.FromHtml(this.palettes[(this.notificationCounter - 1) % this.palettes.Length]));
+            if (!message.HasAccentColor())
+                message.WithAccentColor(ColorTranslator.FromHtml(this.palettes[(this.notificationCounter - 1) % this.palettes.Length]));
 
             // assign default values to the notification
-            Toast toast = new Toast(this.notificationCounter, message, this.ToastFont, this.notificationWidth, this.PaddingX, this.PaddingY, new Action<int>(this.notificationDeleted));
+            ToastNotification toast = new ToastNotification(this.notificationCounter, message, this.ToastFont, this.notificationWidth, this.PaddingX, this.PaddingY, new Action<int>(this.notificationDeleted));
             // save the notification
             this.notifications[this.notificationCounter] = toast;
             // tell the notification where to place itself on the screen
-            toast.Show(new Point(this.stackLeft, this.verticalOffset));
+            toast.ShowAt(new Point(this.stackLeft, this.verticalOffset));
             // update the position so that the notification following this one can be placed accordingly
             this.verticalOffset -= toast.GetHeight() + this.horizontalOffset;
             // returns the notification ID

@@ -1,18 +1,14 @@
 using System.Windows.Forms;
 using MiniExcelLibs;
-using Microsoft.Web.WebView2.WinForms;
-using Microsoft.Web.WebView2.Core;
 using static App.Controls.ChartRenderer;
 using System.Windows.Forms.DataVisualization.Charting;
 using System.IO.Compression;
 using RestSharp;
 using System.Collections.Concurrent;
-using AxWMPLib;
 using System.Net.Http;
 using Microsoft.ML.OnnxRuntime;
 using Microsoft.ML.OnnxRuntime.Tensors;
 using SkiaSharp;
-using System.Speech.Synthesis;
 using System.Security.Policy;
 using System.CodeDom;
 

@@ -151,9 +151,9 @@ namespace App.Controls {
                 }
                 // half keeps the linear term's original sign. The working copy is forced positive
                 // so that the added square is non-negative.
-                _ = second.Sign2;
+                _ = second.Sign2();
                 Expression3 half = second.Copy();
-                second.Sign2 = MathHelpers.PlusSymbol;
+                second.Sign2(MathHelpers.PlusSymbol);
                 // The square added to both sides is built from the coefficient divided by the
                 // fixed term and then halved. Its sign does not depend on the sign of the linear
                 // term.

@@ -1377,7 +1377,7 @@ namespace App.Controls
             {
                 numAmumAmum++;
                 Equation xie = new Equation(equations[Nil]);
-                xie.Degree(numAmumAmum);
+                xie.Degree = numAmumAmum;
                 steps.AddRange(xie.CollectSideSteps(true,
                    StringTable.GetString3()));
                 steps[steps.Count - 1] += MarkupBuilder.ReplaceWithValue(MarkupBuilder.ReplaceWithValue(numAmumAmum, MarkupBuilder.StepPrefix), MarkupBuilder.FractionCloseMarkup);
@@ -1449,7 +1449,7 @@ namespace App.Controls
                     zerosSet.Add(xstring);
 
                     bottoms[xstring] = thisEquation.RightSide.Clone();
-                    tops[xstring] = thisEquation.Degree();
+                    tops[xstring] = thisEquation.Degree;
 
                     if (thisEquation.IsChanged)
                     {

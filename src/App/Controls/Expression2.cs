@@ -515,7 +515,7 @@ namespace App.Controls
             double total = 0;
             foreach (Expression3 term in Items)
             {
-                total += term.AppendSerialized(values);
+                total += term.Evaluate(values);
                 // A step is recorded after each term is added, so the working shows the running
                 // total term by term.
                 NotifyChanged();
@@ -998,7 +998,7 @@ namespace App.Controls
                     for (int j = 0; j < count - 1; j++)
                     {
                         int next = j + 1;
-                        if (Items[j].Degree(variable) < Items[next].Degree(variable))
+                        if (Items[j].DegreeOf(variable) < Items[next].DegreeOf(variable))
                         {
                             Expression3 term = Items[j];
                             Items[j] = Items[next];
@@ -1018,7 +1018,7 @@ namespace App.Controls
             List<int> list = new List<int>();
             for (int j = 0; j < count; j++)
             {
-                list.Add(Items[j].Degree(variable));
+                list.Add(Items[j].DegreeOf(variable));
             }
             return list;
         }

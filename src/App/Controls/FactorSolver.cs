@@ -270,14 +270,14 @@ namespace App.Controls
       double argumentValue = evaluated.EvaluateWithLog(values);
       // The first logged line is dropped from each evaluation log, so only the substitution steps
       // are kept.
-      evaluated.Context.ccl.RemoveAt(0);
-      List<string> argumentSteps = evaluated.Context.ccl;
+      evaluated.Context.Lines.RemoveAt(0);
+      List<string> argumentSteps = evaluated.Context.Lines;
       steps.AddRange(TermExpander.WrapEach(StringTable.syy() + name + StringTable.GetString350(), argumentSteps, StringTable.GetString164()));
       values[variable] = argumentValue;
       Expression2 evaluatedPolynomial = new Expression2(polynomial?.ToString(), true);
       double remainderValue = evaluatedPolynomial.EvaluateWithLog(values);
-      evaluatedPolynomial.Context.ccl.RemoveAt(0);
-      steps.AddRange(TermExpander.WrapEach(name + StringTable.GetString350() + argumentValue.ToString() + StringTable.syz(), evaluatedPolynomial.Context.ccl, StringTable.GetString3()));
+      evaluatedPolynomial.Context.Lines.RemoveAt(0);
+      steps.AddRange(TermExpander.WrapEach(name + StringTable.GetString350() + argumentValue.ToString() + StringTable.syz(), evaluatedPolynomial.Context.Lines, StringTable.GetString3()));
       result[StringTable.syr()] = remainderValue.ToString();
       result[StringTable.GetString298()] = remainderValue.ToString();
       result[StringTable.GetString82()] = 1;

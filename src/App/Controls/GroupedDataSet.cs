@@ -195,7 +195,7 @@ namespace App.Controls {
 
       expression.Evaluate(null);   
 
-      EquationSolver.AddStepLinesToList(ref lines, StringTable.GetString639(), expression.Context.Steps, StringTable.GetString22());
+      EquationSolver.AddStepLinesToList(ref lines, StringTable.GetString639(), expression.Context.Lines, StringTable.GetString22());
 
       if (keep) { Output.AddRange(lines); }
   
@@ -270,7 +270,7 @@ namespace App.Controls {
 
       expression.Evaluate(null);
 
-      EquationSolver.AddStepLinesToList(ref lines, StringTable.GetString648(), expression.Context.Steps, StringTable.GetString22());
+      EquationSolver.AddStepLinesToList(ref lines, StringTable.GetString648(), expression.Context.Lines, StringTable.GetString22());
 
       if (keep) { Output.AddRange(lines); }
 

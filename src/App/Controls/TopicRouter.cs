@@ -158,7 +158,7 @@ namespace App.Controls
             // as its last argument.
             var expression = new Expression2(expressionText, true, prereqs, null, false, false, false, MathHelpers.ColonSymbol);
             string resultText = expression.EvaluateWithLog(values).ToString();
-            return new QuestionPart(expression.Context.ccl, resultText, false);
+            return new QuestionPart(expression.Context.Lines, resultText, false);
         }
     }
 }

@@ -87,7 +87,7 @@ namespace App.Navigation
         {
             section = examSection;
             Title = examSection.Config.pbu;
-            Subtitle = examSection.IsReadOnly() ? StringTable.wrc() : StringTable.wrb();
+            Subtitle = examSection.IsReadOnly ? StringTable.wrc() : StringTable.wrb();
             // count already starts at 0, so this assignment skips the setter body and Description
             // keeps its xfh() default. Only a later change to Count rebuilds it.
             Count = 0;

@@ -181,8 +181,8 @@ namespace App.Navigation
                 var questionConverter = await Task.Run(GetProfileData);
                 var htmlComponents = ZenteVia.Properties.Resources.latex_note_html;
                 var note = new BrowserWindow(preference, questionConverter, htmlComponents, menu);
-                note.MainForm().Icon = ImageCatalog.BrandIcon();
-                note.MainForm().Text = AppState.BuildBaseUrl() + StringTable.ChatTitleSuffix();
+                note.MainForm.Icon = ImageCatalog.BrandIcon;
+                note.MainForm.Text = AppState.BuildBaseUrl() + StringTable.ChatTitleSuffix();
                 note.IsWebReady(AppState.IsRegistered);
                 note.PendingHtml(StringTable.ChatWelcomeText());
                 // The callback runs on the thread that resumed after the awaits, which is the UI

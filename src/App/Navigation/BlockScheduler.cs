@@ -113,7 +113,7 @@ namespace App.Navigation
                 if (weekdays.Contains(date.ToString(StringTable.WeekdayFormat()).ToUpper()) && !excludedDays.Contains(dayStart))
                 {
                     DaySchedule schedule = new DaySchedule();
-                    schedule.Expiry(dayStart);
+                    schedule.Expiry = dayStart;
                     days.Add(schedule);
                 }
             }

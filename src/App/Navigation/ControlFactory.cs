@@ -75,10 +75,10 @@ internal class ControlFactory
 		};
 		// A radius of half the height makes the ends fully rounded, for example 20 for the default
 		// height of 40.
-		button.CornerRadius(buttonHeight / 2);
+		button.CornerRadius = buttonHeight / 2;
 		button.Width = buttonWidth;
 		button.Text = text;
-		button.FillColor(buttonColor);
+		button.FillColor = buttonColor;
 		button.Font = FontSet.MediumFont;
 		// The text color is picked to contrast with the fill, and the icon below is tinted with
 		// that same color.
@@ -86,15 +86,15 @@ internal class ControlFactory
 		button.Cursor = Cursors.Hand;
 		button.TextAlign = ContentAlignment.MiddleCenter;
 		button.ImageAlign = ContentAlignment.MiddleLeft;
-		button.TextPadding(6);
-		button.BorderWidth(2);
+		button.TextPadding = 6;
+		button.BorderWidth = 2;
 		button.BoldText(fBoldTxt: false);
 		if (icon != null)
 		{
 			button.TextAlign = ContentAlignment.MiddleLeft;
 			button.BoldText(fBoldTxt: true);
 			button.Image = ImageExtensions.ApplyColorOverlay(icon, button.ForeColor);
-			button.TextPadding(8);
+			button.TextPadding = 8;
 		}
 		return button;
 	}
@@ -435,10 +435,10 @@ internal class ControlFactory
 		{
 			Font = FontSet.MediumFont
 		};
-		dialog.WidthSize(widthSize);
-		dialog.HeightSize(heightSize);
+		dialog.WidthSize = widthSize;
+		dialog.HeightSize = heightSize;
 		dialog.HeaderColor(Theme.SecondaryColor);
-		dialog.AccentColor(Theme.ListColor);
+		dialog.AccentColor = Theme.ListColor;
 		dialog.Icon = AppState.AppIcon;
 		dialog.BorderThickness(1);
 		dialog.FooterColor(Theme.TabColor);
@@ -454,7 +454,7 @@ internal class ControlFactory
 			string val = dictionary[key];
 			TextBox textBox = dialog.AddTextField(key, 0.5f, val, false, StringTable.GetString3(), null).GetTextBox();
 			textBox.ReadOnly = true;
-			textBox.BackColor = dialog.BodyColor();
+			textBox.BackColor = dialog.BodyColor;
 		}
 		dialog.SetTitle(entry.Username);
 		dialog.AddCancelButton(StringTable.GetString10());
@@ -529,7 +529,7 @@ internal class ControlFactory
 			Text = text,
 			ForeColor = foreColor
 		};
-		badge.FillColor(badgeColor);
+		badge.FillColor = badgeColor;
 		badge.Font = font;
 		// The width adds the text height twice, giving room for the rounded ends. For example,
 		// text 60 wide and 16 high gives 92.
@@ -601,9 +601,9 @@ internal class ControlFactory
 	{
 		int tileSize = 84;
 		HoverIconPanel tile = new HoverIconPanel();
-		tile.IconImage(icon);
-		tile.HoverColor(Color.White);
-		tile.NormalColor(Theme.SecondaryColor);
+		tile.IconImage = icon;
+		tile.HoverColor = Color.White;
+		tile.NormalColor = Theme.SecondaryColor;
 		tile.Text = text.ToUpper();
 		tile.Font = FontSet.SmallBoldFont;
 		tile.Width = tileSize;

@@ -79,7 +79,7 @@ namespace App.Navigation
             foreach (var selectionElement in element.Elements(StringTable.GetSubjectSelectionTag()))
             {
                 var selection = new SubjectSelection(selectionElement);
-                if (selection.RequiredCount() == 4)
+                if (selection.RequiredCount == 4)
                 {
                     ProjectAssessment = selection;
                 }

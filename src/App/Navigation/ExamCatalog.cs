@@ -256,11 +256,11 @@ namespace App.Navigation
         }
         public bool OwnerCheckPrimary()
         {
-            return Owner.IsReadOnly();
+            return Owner.IsReadOnly;
         }
         public bool OwnerCheckSecondary()
         {
-            return Owner.IsEditable();
+            return Owner.IsEditable;
         }
         public bool IsRandomMode()
         {
@@ -647,7 +647,7 @@ namespace App.Navigation
                 return results;
             }
             System.Text.RegularExpressions.Regex phrase = new System.Text.RegularExpressions.Regex(System.Text.RegularExpressions.Regex.Escape(query.Trim()), System.Text.RegularExpressions.RegexOptions.IgnoreCase);
-            foreach (Question question in record.Questions())
+            foreach (Question question in record.Questions)
             {
                 string content = StringTable.GetString3();
                 if (mode.Equals(StringTable.SearchQuestionOption()))

@@ -792,11 +792,11 @@ namespace App.Navigation
             if (SideMenuPanel.currentMenu == SideMenuPanel.MenuList.ABOUT) { return; }
 
             TopBar og2 = PanelContainer();
-            Size RPSize = og2.ContentControl().Size;
+            Size RPSize = og2.ContentControl.Size;
 
-            PnlMC = og2.ContentControl() as System.Windows.Forms.Panel;
+            PnlMC = og2.ContentControl as System.Windows.Forms.Panel;
             PnlMC.BackColor = Theme.WhiteColor;
-            og2.Title().Text = aboutToolStripMenuItem.Text;
+            og2.Title.Text = aboutToolStripMenuItem.Text;
             int aboutheht = RPSize.Height;
             int Aboutwidth = RPSize.Width;
             int pad = 20;

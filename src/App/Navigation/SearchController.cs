@@ -16,7 +16,7 @@ namespace App.Navigation
         public SearchController(TopBar x, string y)
         {
             topBar = x;
-            BuildView(x.ContentControl(), y);
+            BuildView(x.ContentControl, y);
         }
         public SearchController(Control x, string y)
         {

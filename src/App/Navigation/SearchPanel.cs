@@ -31,9 +31,9 @@ namespace App.Navigation
             // The += handler is then replaced by the plain assignment two lines below, so OnClosed
             // is attached once.
             topBar.RightActivated += new System.EventHandler(OnClosed);
-            topBar.Title().Text = StringTable.DictionaryTitle();
+            topBar.Title.Text = StringTable.DictionaryTitle();
             topBar.RightActivated = new System.EventHandler(OnClosed);
-            Initialize(topBar.ContentControl());
+            Initialize(topBar.ContentControl);
         }
         public SearchPanel(Control host)
         {

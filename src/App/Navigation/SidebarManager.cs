@@ -92,12 +92,12 @@ namespace App.Navigation
             // the busy colour.
             if (mToasts.Count == 0)
             {
-                atoastype.BackgroundColor(readyColor);
+                atoastype.BackgroundColor = readyColor;
                 atoastype.GetRootControl().Visible = false;
             }
             else
             {
-                atoastype.BackgroundColor(busyColor);
+                atoastype.BackgroundColor = busyColor;
                 atoastype.GetRootControl().Visible = true;
             }
             atoastype.RefreshItems();

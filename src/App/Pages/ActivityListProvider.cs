@@ -39,10 +39,10 @@ internal class ActivityListProvider : DataSourceBase
         Dictionary<string, List<LectureEntry>> entriesByFolder = new Dictionary<string, List<LectureEntry>>();
         foreach (LectureFolder item in this.package.ExtraContent.nhg)
         {
-            if (y.Contains(item.Name(), StringComparer.OrdinalIgnoreCase))
+            if (y.Contains(item.Name, StringComparer.OrdinalIgnoreCase))
             {
                 this.folders.Add(item);
-                entriesByFolder[item.Name()] = item.Entries;
+                entriesByFolder[item.Name] = item.Entries;
             }
         }
         // Metrics come back through SetMetrics, which replaces the whole dictionary and raises a
@@ -75,11 +75,11 @@ internal class ActivityListProvider : DataSourceBase
         int num = 40;
         // Until metrics for this folder exist, the card holds only the badge and has no click
         // handler.
-        if (!this.metrics.ContainsKey(folder.Name()))
+        if (!this.metrics.ContainsKey(folder.Name))
         {
             return card;
         }
-        PageMetrics pageMetrics = this.metrics[folder.Name()];
+        PageMetrics pageMetrics = this.metrics[folder.Name];
         ProgressBar2 obj = new ProgressBar2();
         obj.bbx(ProgressBar2.ProgressBarShape.RING);
         obj.Width = num;
@@ -88,14 +88,14 @@ internal class ActivityListProvider : DataSourceBase
         obj.bbx(false);
         obj.bbx(Theme.ProgressBaseColor);
         obj.bby(Theme.BackgroundColor);
-        obj.bbz(pageMetrics.Metric1());
+        obj.bbz(pageMetrics.Metric1);
         obj.bbx(LineCap.NoAnchor);
         obj.bby(LineCap.NoAnchor);
         obj.bce(0);
         obj.bcd(4);
         obj.Font = FontSet.XSmallFont;
         obj.ForeColor = Theme.SecondaryColor;
-        obj.Text = string.Format(StringTable.xqi(), pageMetrics.Metric1());
+        obj.Text = string.Format(StringTable.xqi(), pageMetrics.Metric1);
         ProgressBar2 ring = obj;
         // Right-aligns the ring with a 10 px inset from the 290 px card width.
         ring.Left = 290 - ring.Width - 10;
@@ -116,13 +116,13 @@ internal class ActivityListProvider : DataSourceBase
             Image = cover
         };
         card.Controls.Add(picture);
-        Label nameLabel = ControlFactory.CreateLabel(folder.Name(), picture.Bottom + 10, 10, 0, 0, FontSet.MediumBoldFont);
+        Label nameLabel = ControlFactory.CreateLabel(folder.Name, picture.Bottom + 10, 10, 0, 0, FontSet.MediumBoldFont);
         nameLabel.ForeColor = Theme.SecondaryColor;
         nameLabel.Width = card.Width - 20;
         nameLabel.TextAlign = ContentAlignment.TopCenter;
         card.Controls.Add(nameLabel);
         // Attached last so that every child already added gets the handler too.
-        AttachClickHandler(card, folder.Name());
+        AttachClickHandler(card, folder.Name);
         return card;
     }
 

@@ -51,7 +51,7 @@ internal class ActivityTile : SectionItem
         state.entry = x;
         this.entry = state.entry;
         this.activity = y;
-        this.title = state.entry.Title();
+        this.title = state.entry.Title;
         // The test image is the fallback; flashcard entries get the cards image and file entries
         // an icon chosen by file extension.
         Image image = ImageCatalog.TestImage();
@@ -61,7 +61,7 @@ internal class ActivityTile : SectionItem
         }
         else if (state.entry.IsFileKind())
         {
-            image = ImageCatalog.FileIconFor(state.entry.File().FileExtension);
+            image = ImageCatalog.FileIconFor(state.entry.File.FileExtension);
         }
         this.icon = image;
         this.activated = new EventHandler(state.HandleClick);

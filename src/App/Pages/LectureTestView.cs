@@ -170,7 +170,7 @@ namespace App.Pages
 
         private async Task LoadTestInfo(LectureEntry lecture)
         {
-            ZenteVia.LectureTestAttribute test = lecture.Test();
+            ZenteVia.LectureTestAttribute test = lecture.Test;
             ContentPackage package = host.GetContentPackage();
             int questionCount;
 
@@ -338,8 +338,8 @@ namespace App.Pages
             Dictionary<string, string> details = new Dictionary<string, string>();
             details[StringTable.GetScoreLabel()] = string.Format(StringTable.GetScoreFormat(), result.ScoreWhole(), result.TargetWhole());
             // The value passed for time taken is result.ItemCount(), formatted as a clock.
-            details[StringTable.GetTimeTakenLabel()] = FormatHelper.ToClockText((long)result.ItemCount());
-            DateTime startTime = FormatHelper.FromUnixSeconds((long)result.StartTime());
+            details[StringTable.GetTimeTakenLabel()] = FormatHelper.ToClockText((long)result.ItemCount);
+            DateTime startTime = FormatHelper.FromUnixSeconds((long)result.StartTime);
             details[StringTable.GetDateLabel()] = startTime.ToString(StringTable.GetDateFormat());
 
             int top = titleLabel.Bottom + 20;
@@ -404,7 +404,7 @@ namespace App.Pages
             WebBrowser browser = ControlFactory.CreateWebBrowser(0, 0, 100, 50);
             browser.ScrollBarsEnabled = true;
             ModalDialog dialog = ControlFactory.CreateModal(NiceViews.ModalSize.LARGE, NiceViews.ModalSize.LARGE);
-            List<string> topics = session.TopicKeys();
+            List<string> topics = session.TopicKeys;
             LectureEntry lecture = host.GetLecture();
             string reportName = StringTable.GetReportNamePrefix() + lecture.FlatName();
             // Only the first topic key is rendered; an empty list would throw here.

@@ -196,14 +196,14 @@ namespace App.Pages
 
             //HEADER BAR
             mHeaderBar = new ToolbarPanel();
-            mHeaderBar.DropButton().SetBackColor(Theme.LinkColor);
-            mHeaderBar.Panel().Top = 4;
-            mHeaderBar.Panel().Width = width;
-            splitContainer.Panel1.Controls.Add(mHeaderBar.Panel());
+            mHeaderBar.DropButton.SetBackColor(Theme.LinkColor);
+            mHeaderBar.Panel.Top = 4;
+            mHeaderBar.Panel.Width = width;
+            splitContainer.Panel1.Controls.Add(mHeaderBar.Panel);
             mSearchBar = new SearchBox();
             mSearchBar.Surface().Width = width;
-            mSearchBar.Surface().Height = mHeaderBar.Panel().Height;
-            mSearchBar.Surface().Top = mHeaderBar.Panel().Top;
+            mSearchBar.Surface().Height = mHeaderBar.Panel.Height;
+            mSearchBar.Surface().Top = mHeaderBar.Panel.Top;
             mSearchBar.Surface().Visible = false;
             splitContainer.Panel1.Controls.Add(mSearchBar.Surface());
             // Clearing hides the bar and resets the filter before the box text is emptied; the
@@ -225,7 +225,7 @@ namespace App.Pages
             mListPanel = new Panel()
             {
                 Width = width,
-                Top = mHeaderBar.Panel().Bottom,
+                Top = mHeaderBar.Panel.Bottom,
                 TabStop = true,
             };
             mListPanel.AutoScroll = true;
@@ -304,14 +304,14 @@ namespace App.Pages
             List<LectureEntry> entries = lecture.DownloadableEntries(true);
             if (entries.Count == 0)
             {
-                ControlFactory.ShowMessageDialog(StringTable.GetNoDownloadsPrefix() + lecture.Name() + StringTable.GetNoDownloadsMiddle() + lecture.Name() + StringTable.GetNoDownloadsSuffix(), StringTable.GetDownloadTitle(), StringTable.GetString3(), null, null);
+                ControlFactory.ShowMessageDialog(StringTable.GetNoDownloadsPrefix() + lecture.Name + StringTable.GetNoDownloadsMiddle() + lecture.Name + StringTable.GetNoDownloadsSuffix(), StringTable.GetDownloadTitle(), StringTable.GetString3(), null, null);
                 return;
             }
             int count = entries.Count;
             long totalSize = 0L;
             foreach (LectureEntry entry in entries)
             {
-                totalSize += entry.File().FileSize;
+                totalSize += entry.File.FileSize;
             }
             string sizeText = TextNormalizer.FormatFileSize(totalSize);
             ControlFactory.ShowMessageDialog(string.Format(StringTable.GetDownloadConfirmFormat(), count, sizeText), StringTable.GetDownloadTitle(), StringTable.GetDownloadButtonText(), dialog => mNoteBoard.LoadBatch(entries), null);
@@ -364,7 +364,7 @@ namespace App.Pages
 
         private void ShowActivityReport()
         {
-            ActivityReport report = new ActivityReport(LectureSetAccessor().VisibleEntries(), DisplayName(), lecture.Name());
+            ActivityReport report = new ActivityReport(LectureSetAccessor().VisibleEntries(), DisplayName(), lecture.Name);
             report.ShowReportDialog(mForm);
         }
 
@@ -391,8 +391,8 @@ namespace App.Pages
             // BuildLectureBox adds a section exactly for each path that has at least one visible
             // entry, in the same order; an entry hidden by the tag or name filter gives -1 here
             // and the dictionary lookup below throws.
-            var x = mVisibleIdOrder.IndexOf(currentDoc.Path());
-            var y = mVisibleIdToDocs[currentDoc.Path()].IndexOf(currentDoc);
+            var x = mVisibleIdOrder.IndexOf(currentDoc.Path);
+            var y = mVisibleIdToDocs[currentDoc.Path].IndexOf(currentDoc);
             var z = mRightBox.GetSections()[x];
             if (z.GetIsExpanded() == false)
             {
@@ -437,8 +437,8 @@ namespace App.Pages
         private SectionItem FindCurrentBoxItem()
         {
             LectureEntry x = lecture.CurrentEntry();
-            int y = mVisibleIdOrder.IndexOf(x.Path());
-            int z = mVisibleIdToDocs[x.Path()].IndexOf(x);
+            int y = mVisibleIdOrder.IndexOf(x.Path);
+            int z = mVisibleIdToDocs[x.Path].IndexOf(x);
             return mRightBox.GetSections()[y].GetItemAt(z);
         }
 
@@ -461,25 +461,25 @@ namespace App.Pages
             // filter.
             if (y.Count <= 1)
             {
-                mHeaderBar.DropButton().Visible = false;
+                mHeaderBar.DropButton.Visible = false;
                 return;
             }
             y.Sort();
-            mHeaderBar.Menu().Menu().Items.Clear();
+            mHeaderBar.Menu.Menu().Items.Clear();
             // The all-tags item clears the filter but calls BuildLectureBox directly, so unlike
             // FilterByLectureName it does not reselect a visible entry.
-            mHeaderBar.Menu().AddItem(StringTable.GetAllTagsText(),null,() => { mLectureNameFilter = StringTable.GetString3();  mHeaderBar.TitleLabel().Text = StringTable.GetAllTagsText(); BuildLectureBox(); }, Keys.None);
-            mHeaderBar.TitleLabel().Text = StringTable.GetAllTagsText();
+            mHeaderBar.Menu.AddItem(StringTable.GetAllTagsText(),null,() => { mLectureNameFilter = StringTable.GetString3();  mHeaderBar.TitleLabel().Text = StringTable.GetAllTagsText(); BuildLectureBox(); }, Keys.None);
+            mHeaderBar.TitleLabel.Text = StringTable.GetAllTagsText();
             foreach(string parent in y)
             {
-                mHeaderBar.Menu().AddItem(parent, null, () => { FilterByLectureName(parent); }, Keys.None);
+                mHeaderBar.Menu.AddItem(parent, null, () => { FilterByLectureName(parent); }, Keys.None);
             }
         }
 
         private void FilterByLectureName(string x)
         {
             mLectureNameFilter = x;
-            mHeaderBar.TitleLabel().Text = x;
+            mHeaderBar.TitleLabel.Text = x;
             RefreshList();
         }
 
@@ -531,10 +531,10 @@ namespace App.Pages
                     {
                         continue;
                     }
-                    var type = doc.IsFileKind() ? doc.File().FileType : StringTable.GetString3();
+                    var type = doc.IsFileKind() ? doc.File.FileType : StringTable.GetString3();
                     // The name filter is matched against the flat name, kind and file type joined
                     // into one string, so a search for a file type also finds entries.
-                    var lcMatch = doc.FlatName() + StringTable.GetString49() + doc.Kind() + StringTable.GetString49() + type;
+                    var lcMatch = doc.FlatName() + StringTable.GetString49() + doc.Kind + StringTable.GetString49() + type;
                     if (string.IsNullOrEmpty(mNameFilter) == false && TextNormalizer.ContainsWords(mNameFilter, lcMatch, true, false) == false)
                     {
                         continue;
@@ -702,7 +702,7 @@ namespace App.Pages
             mLessonIdOrder.Clear();
             foreach(var y in lecture.Entries)
             {
-                var id = y.Path();
+                var id = y.Path;
                 if(mLessonIdOrder.Contains(id) == false)
                 {
                     mLessonIdOrder.Add(id);
@@ -711,7 +711,7 @@ namespace App.Pages
                 mLessonIdToDocs[id].Add(y);
             }
 
-            mNotesMenu.SetCaption(lecture.Name());
+            mNotesMenu.SetCaption(lecture.Name);
             mNotesMenu.SetIcon(lecture.HasCover() == true ? ImageExtensions.LoadImageFromFile(lecture.CoverImagePath()) : ImageCatalog.SubjectImage());
             mNotesMenu.Repaint();
 

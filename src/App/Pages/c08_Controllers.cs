@@ -53,7 +53,7 @@ namespace App.Pages
             SaveFileDialog dialog = new SaveFileDialog();
             // The filter is built around the material's own extension, so the dialog offers that
             // file type.
-            dialog.Filter = StringTable.xre() + material.File().FileExtension + StringTable.xrf() + material.File().FileExtension + StringTable.ttw();
+            dialog.Filter = StringTable.xre() + material.File.FileExtension + StringTable.xrf() + material.File.FileExtension + StringTable.ttw();
             if (dialog.ShowDialog() == DialogResult.OK)
             {
                 string fileName = dialog.FileName;
@@ -125,7 +125,7 @@ namespace App.Pages
 
         public override void Reset()
         {
-            carousel.Items().Clear();
+            carousel.Items.Clear();
             soundPlayer.Stop();
         }
 
@@ -151,8 +151,8 @@ namespace App.Pages
             material.LocalFilePath();
             if (material.IsFlashcardKind())
             {
-                this.carousel.Items().Clear();
-                this.carousel.Items().AddRange(material.Labels().Select((string label) =>
+                this.carousel.Items.Clear();
+                this.carousel.Items.AddRange(material.Labels.Select((string label) =>
                 {
                     TextItem item = new TextItem();
                     item.ftp(label);
@@ -161,8 +161,8 @@ namespace App.Pages
                 // Resumes at the saved page, capped at the number of labels. A saved last page or
                 // a non-positive page restarts at 1. With 10 labels, saved 10 gives 1 and saved 4
                 // gives 4.
-                int page = Math.Min(this.host.__n5b09f1760f9afd982528ff0e().kpt().GetPageNumber(), material.Labels().Count);
-                if (page == material.Labels().Count || page <= 0)
+                int page = Math.Min(this.host.__n5b09f1760f9afd982528ff0e().kpt().GetPageNumber(), material.Labels.Count);
+                if (page == material.Labels.Count || page <= 0)
                 {
                     page = 1;
                 }
@@ -193,12 +193,12 @@ namespace App.Pages
         {
             LectureEntry material = this.host.__nabfbd10daf8965c8860b3582();
             StudyProgress progress = this.host.__n5b09f1760f9afd982528ff0e().kpt();
-            int page = this.carousel.SelectedIndex() + 1;
+            int page = this.carousel.SelectedIndex + 1;
             progress.SetPageNumber(page);
             progress.SetPageViewCount(progress.GetPageViewCount() + 1);
             // Percent counts views, not position, so going back also counts. With 20 labels, 7
             // views give 35, and results above 100 are capped when reported.
-            int percent = 100 * progress.GetPageViewCount() / material.Labels().Count;
+            int percent = 100 * progress.GetPageViewCount() / material.Labels.Count;
             this.host.__n5b09f1760f9afd982528ff0e().kpr(progress);
             this.host.__nabfbd10daf8965c8860b3582(Math.Min(100, percent));
         }

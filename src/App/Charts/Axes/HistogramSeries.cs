@@ -173,7 +173,7 @@ namespace App.Charts.Axes
       return paint;
     }
 
-    protected override void DrawBars(SKCanvas canvas, PlotArea area, HorizontalAxis horizontalAxis, ValueAxisRenderer valueAxis)
+    protected override void Draw(SKCanvas canvas, PlotArea area, HorizontalAxis horizontalAxis, ValueAxisRenderer valueAxis)
     {
       if (this.Counts().Length == 0) return;
 
@@ -200,7 +200,7 @@ namespace App.Charts.Axes
       }
     }
 
-    public override void DrawLegend(SKCanvas canvas, SKRect rect)
+    public override void DrawItem(SKCanvas canvas, SKRect rect)
     {
       if (this.Counts().Length == 0) return;
 
@@ -213,7 +213,7 @@ namespace App.Charts.Axes
       if (stroke != null) canvas.DrawRect(rect.Left, rect.Top, rect.Width, rect.Height, stroke);
     }
 
-    public override SKPoint GetMinimumPoint(AxisScale axis)
+    public override SKPoint GetMinPoint(AxisScale axis)
     {
       if (this.Counts().Length == 0) return new SKPoint(Minimum(), 0);
       // Reports the smallest and largest scaled counts as the y range, with the data minimum and
@@ -222,14 +222,14 @@ namespace App.Charts.Axes
       return new SKPoint(this.Minimum(), value);
     }
 
-    public override SKPoint GetMaximumPoint(AxisScale axis)
+    public override SKPoint GetMaxPoint(AxisScale axis)
     {
       if (this.Counts().Length == 0) return new SKPoint(this.Maximum(), 0);
       float value = (float)this.Counts().Max() * this.Scale();
       return new SKPoint(this.Maximum(), value);
     }
 
-    public override SKRect GetBounds4(AxisScale axis)
+    public override SKRect GetBounds5(AxisScale axis)
     {
       if (this.Counts().Length == 0) return new SKRect(this.Minimum(), 0, this.Maximum(), 0);
 

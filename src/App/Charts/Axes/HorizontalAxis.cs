@@ -20,11 +20,11 @@ namespace App.Charts.Axes
         /// Lines are drawn from the origin outward in both directions until both sides leave the
         /// plot. The 10000 cap stops the loop when the spacing is tiny.
         /// </summary>
-        protected override void DrawGridLines(SKCanvas g)
+        protected override void DrawMajorTicks(SKCanvas g)
         {
             PlotArea plot = plotArea;
-            SKPoint po = plot.Origin;
-            SKRect rect = plot.Bounds;
+            SKPoint po = plot.Origin();
+            SKRect rect = plot.Bounds();
             SKPoint axisStart = new SKPoint(rect.Left, po.Y);
             SKPoint axisEnd = new SKPoint(rect.Right, po.Y);
             var majorPaint = GetMajorPaint();
@@ -66,7 +66,7 @@ namespace App.Charts.Axes
             while (draw && i < 10000)
             {
                 i++;
-                if (i != 0 || plot.IsEnabled)
+                if (i != 0 || plot.IsEnabled())
                 {
                     float pxOffset = i * axisLength;
                     var top = new SKPoint(po.X + pxOffset, rect.Top);
@@ -75,10 +75,10 @@ namespace App.Charts.Axes
                     var bottomv = new SKPoint(po.X - pxOffset, rect.Bottom);
                     if (rect.Contains(top))
                     {
-                        if (ShowMinorTicks)
+                        if (ShowMinorTicks())
                             g.DrawLine(top, bottom, minorPaint);
-                        g.DrawLine(top.X, top.Y, top.X, top.Y + TickLength, minorPaint);
-                        g.DrawLine(top.X, bottom.Y, top.X, bottom.Y - TickLength, minorPaint);
+                        g.DrawLine(top.X, top.Y, top.X, top.Y + TickLength(), minorPaint);
+                        g.DrawLine(top.X, bottom.Y, top.X, bottom.Y - TickLength(), minorPaint);
                     }
                     // i = 0 would draw the origin line a second time on the negative side, so
                     // mirroring starts at 1.
@@ -86,10 +86,10 @@ namespace App.Charts.Axes
                     {
                         if (rect.Contains(topv))
                         {
-                            if (ShowMinorTicks)
+                            if (ShowMinorTicks())
                                 g.DrawLine(topv, bottomv, minorPaint);
-                            g.DrawLine(topv.X, topv.Y, topv.X, topv.Y + TickLength, minorPaint);
-                            g.DrawLine(topv.X, bottomv.Y, topv.X, bottomv.Y - TickLength, minorPaint);
+                            g.DrawLine(topv.X, topv.Y, topv.X, topv.Y + TickLength(), minorPaint);
+                            g.DrawLine(topv.X, bottomv.Y, topv.X, bottomv.Y - TickLength(), minorPaint);
                         }
                         draw = top.X <= rect.Right || topv.X >= rect.Left;
                     }
@@ -98,15 +98,15 @@ namespace App.Charts.Axes
 
             // When IsEnabled is false, the axis line itself is drawn across the plot at the
             // origin's Y.
-            if (!plot.IsEnabled && rect.Contains(axisStart))
+            if (!plot.IsEnabled() && rect.Contains(axisStart))
                 g.DrawLine(axisStart, axisEnd, majorPaint);
         }
 
-        protected override void DrawTickLabels(SKCanvas g)
+        protected override void DrawMinorTicks(SKCanvas g)
         {
             PlotArea plot = plotArea;
-            SKPoint po = plot.Origin;
-            SKRect rect = plot.Bounds;
+            SKPoint po = plot.Origin();
+            SKRect rect = plot.Bounds();
             // Grows the bounds by one pixel on each side, so labels exactly on an edge still pass
             // the Contains check.
             SKRect viewRect = new SKRect(rect.Left - 1, rect.Top - 1, rect.Width + 1 + rect.Left, rect.Height + 1 + rect.Top);
@@ -114,7 +114,7 @@ namespace App.Charts.Axes
             SKPoint axisXPoint = new SKPoint(rect.Left, po.Y);
             // When IsEnabled is true, labels sit under the bottom edge instead of following the
             // origin's Y.
-            if (plot.IsEnabled)
+            if (plot.IsEnabled())
                 axisXPoint = new SKPoint(rect.Left, rect.Bottom);
 
 
@@ -132,7 +132,7 @@ namespace App.Charts.Axes
                     string str = FormatTick(i);
                     SKSize strSize = SvgHelpers.MeasureTextSize(str, valuePaint);
                     var strPt = new SKPoint(pt.X - strSize.Width / 2, axisXPoint.Y + majorLineWidth + strSize.Height + 4);
-                    if (!plot.IsEnabled)
+                    if (!plot.IsEnabled())
                     {
                         // Keeps the label baseline between 4px above the plot top and one text
                         // height plus 4px below the plot bottom, so labels stay in view when the
@@ -150,7 +150,7 @@ namespace App.Charts.Axes
                     string str = FormatTick(-i);
                     SKSize strSize = SvgHelpers.MeasureTextSize(str, valuePaint);
                     var strPt = new SKPoint(ptv.X - strSize.Width / 2, axisXPoint.Y + majorLineWidth + strSize.Height + 4);
-                    if (!plot.IsEnabled)
+                    if (!plot.IsEnabled())
                     {
                         strPt = new SKPoint(strPt.X, Math.Min(strPt.Y, rect.Bottom + strSize.Height + 4));
                         strPt = new SKPoint(strPt.X, Math.Max(strPt.Y, rect.Top - 4));
@@ -171,7 +171,7 @@ namespace App.Charts.Axes
             var ptxy = new SKPoint(po.X - szRuleName.Width - majorLineWidth - 2, po.Y + majorLineWidth + szRuleName.Height + 4);
             if (viewRect.Contains(new SKPoint(ptxy.X, rect.Top)))
             {
-                if (!plot.IsEnabled)
+                if (!plot.IsEnabled())
                 {
                     ptxy = new SKPoint(ptxy.X, Math.Min(ptxy.Y, rect.Bottom + szRuleName.Height + 4));
                     ptxy = new SKPoint(ptxy.X, Math.Max(ptxy.Y, rect.Top - 4));
@@ -195,7 +195,7 @@ namespace App.Charts.Axes
                 SKSize strSize = SvgHelpers.MeasureTextSize(title, labPaint);
                 var ptab = new SKPoint(rect.Left + rect.Width / 2 - strSize.Width / 2, ptx.Y + strSize.Height + 4);
 
-                if (plot.IsEnabled)
+                if (plot.IsEnabled())
                 {
                     // When IsEnabled is true, the title is a fixed 24px plus one label height
                     // below the bottom axis.
@@ -216,43 +216,43 @@ namespace App.Charts.Axes
             }
         }
 
-        public override float PixelToValue(float pixel)
+        public override float ToPosition(float pixel)
         {
             PlotArea plot = plotArea;
-            // This divides by GetTickCount(). ApplySettings and GetSettings use the same divisor
+            // This divides by GetTickCount(). SetRange and GetRange use the same divisor
             // to place the origin and to recover the minimum, so the three must stay consistent.
-            return (pixel - plot.Origin.X) / GetTickCount();
+            return (pixel - plot.Origin().X) / GetTickCount();
         }
 
-        public override void ApplySettings(AxisScale scale)
+        public override void SetRange(AxisScale scale)
         {
-            title = scale.Label;
+            title = scale.Label();
             // Clamped to at least 1 pixel so that the tick loops always move forward and the
-            // division in GetSettings never divides by zero.
-            axisLength = Math.Max(1f, plotArea.Bounds.Width / scale.FractionalTickCount);
-            tickInterval = scale.Step;
+            // division in GetRange never divides by zero.
+            axisLength = Math.Max(1f, plotArea.Bounds().Width / scale.FractionalTickCount());
+            tickInterval = scale.Step();
             // Moves the origin so that the value scale.Minimum falls on the left edge of the plot.
-            float originX = plotArea.Bounds.Left - GetTickCount() * scale.Minimum;
-            plotArea.Origin = new SKPoint(originX, plotArea.Origin.Y);
+            float originX = plotArea.Bounds().Left - GetTickCount() * scale.Minimum();
+            plotArea.Origin(new SKPoint(originX, plotArea.Origin().Y));
         }
 
-        public override AxisScale GetSettings()
+        public override AxisScale GetRange()
         {
             // The constructor's -2 to 8 range with step 1 is replaced by the values computed
             // below.
             var scale = new AxisScale(StringTable.GetString3(), -2f, 8f, 1f);
-            scale.Label = title;
-            scale.Step = (float)Math.Round(tickInterval, 5);
-            float min = (plotArea.Bounds.Left - plotArea.Origin.X) / GetTickCount();
-            scale.Minimum = (float)Math.Round(min, 4, MidpointRounding.AwayFromZero);
+            scale.Label(title);
+            scale.Step((float)Math.Round(tickInterval, 5));
+            float min = (plotArea.Bounds().Left - plotArea.Origin().X) / GetTickCount();
+            scale.Minimum((float)Math.Round(min, 4, MidpointRounding.AwayFromZero));
             // Maximum is the minimum plus the visible tick count times the interval. For example,
             // 500px over 50px ticks with an interval of 1 from -2 gives 8.
-            float max = plotArea.Bounds.Width / axisLength * tickInterval + min;
-            scale.Maximum = (float)Math.Round(max, 4, MidpointRounding.AwayFromZero);
+            float max = plotArea.Bounds().Width / axisLength * tickInterval + min;
+            scale.Maximum((float)Math.Round(max, 4, MidpointRounding.AwayFromZero));
             return scale;
         }
 
-        public override float MeasureLabelHeight()
+        public override float GetLength()
         {
             string v = StringTable.GetString11();
             SKSize size = SvgHelpers.MeasureTextSize(v, plotArea.GetPrimaryTextPaint());

@@ -125,7 +125,7 @@ namespace App.Charts.Axes
         /// <summary>Draws this shape.</summary>
         /// <param name="canvas">The canvas.</param>
         /// <param name="drawingRectangle">The drawing rectangle.</param>
-        public override void DrawRect(SKCanvas canvas, SKRect drawingRectangle)
+        public override void DrawItem(SKCanvas canvas, SKRect drawingRectangle)
         {
             SKPaint fillingEditor = fillPaint;
             fillingEditor.Color = this.FillColor;
@@ -139,7 +139,7 @@ namespace App.Charts.Axes
         /// <summary>Returns the right bottom corner of the bounds of this shape.</summary>
         /// <param name="startPoint">The axis scale.</param>
         /// <returns>The right bottom.</returns>
-        public override SKPoint GetAnchorBottomRight(AiChat.AxisScale startPoint)
+        public override SKPoint GetMaxPoint(AiChat.AxisScale startPoint)
         {
             // Transforming by the identity matrix leaves the path's points unchanged.
             this.Path.Transform(SKMatrix.Identity);
@@ -149,7 +149,7 @@ namespace App.Charts.Axes
         /// <summary>Returns the left top corner of the bounds of this shape.</summary>
         /// <param name="startPoint">The axis scale.</param>
         /// <returns>The left top.</returns>
-        public override SKPoint GetAnchorTopLeft(AiChat.AxisScale startPoint)
+        public override SKPoint GetMinPoint(AiChat.AxisScale startPoint)
         {
             this.Path.Transform(SKMatrix.Identity);
             SKRect bounds = this.GetBounds5(startPoint);
@@ -159,7 +159,7 @@ namespace App.Charts.Axes
         /// <param name="startPoint">The axis scale.</param>
         /// <returns>The bounding rectangle.</returns>
         /// <seealso cref="SkiaSharp.SKRect" />
-        public override SKRect GetBounds6(AiChat.AxisScale startPoint)
+        public override SKRect GetBounds5(AiChat.AxisScale startPoint)
         {
             this.Path.Transform(SKMatrix.Identity);
             // GetBounds returns false for a path with no points, and the bounds are then

@@ -104,18 +104,18 @@ namespace App.Charts.Axes
             // per-slice contrast changes.
             labelPaint.Color = originalColor;
         }
-        public override void DrawOverlay(SKCanvas canvas, SKRect rect)
+        public override void DrawItem(SKCanvas canvas, SKRect rect)
         {
         }
-        public override SKPoint MapPointFromY(AxisScale scale)
+        public override SKPoint GetMaxPoint(AxisScale scale)
         {
             return new SKPoint(scale.Maximum, scale.Maximum);
         }
-        public override SKPoint MapPointFromX(AxisScale scale)
+        public override SKPoint GetMinPoint(AxisScale scale)
         {
             return new SKPoint(scale.Minimum, scale.Minimum);
         }
-        public override SKRect MapRect(AxisScale scale)
+        public override SKRect GetBounds5(AxisScale scale)
         {
             return new SKRect(scale.Minimum, scale.Minimum, scale.Maximum, scale.Maximum);
         }

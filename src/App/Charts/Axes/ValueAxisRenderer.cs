@@ -18,7 +18,7 @@ namespace App.Charts.Axes
     {
     }
 
-    protected override void DrawGridLines(SkiaSharp.SKCanvas canvas)
+    protected override void DrawMajorTicks(SkiaSharp.SKCanvas canvas)
     {
       if (!ShowGridLines()) return;
       // Custom labels replace the evenly spaced grid entirely, so the regular steps below are
@@ -146,7 +146,7 @@ namespace App.Charts.Axes
       if (!area.IsEnabled() && bounds.Contains(axisLeft)) canvas.DrawLine(axisLeft, axisRight, majorPaint);
     }
 
-    protected override void DrawLabels(SKCanvas canvas)
+    protected override void DrawMinorTicks(SKCanvas canvas)
     {
       if (!ShowGridLines()) return;
 
@@ -280,12 +280,12 @@ namespace App.Charts.Axes
       }
     }
 
-    public override float ValueToPosition(float position)
+    public override float ToPosition(float position)
     {
       return (plotArea.Origin().Y - position) / GetTickCount();
     }
 
-    public override AxisScale CreateSettings()
+    public override AxisScale GetRange()
     {
       AxisScale settings = new AxisScale(StringTable.GetString3(), -2f, 8f, 1f);
       settings.Label(this.title);
@@ -306,7 +306,7 @@ namespace App.Charts.Axes
       return settings;
     }
 
-    public override void ApplySettings(AxisScale settings)
+    public override void SetRange(AxisScale settings)
     {
       this.title = settings.Label();
       // Clamped to at least 1 px so the grid and label loops always advance.
@@ -314,12 +314,12 @@ namespace App.Charts.Axes
       this.tickInterval = settings.Step();
 
       // Moves the origin so the bottom edge shows settings.Minimum; this is the inverse of the
-      // minimum computed in CreateSettings.
+      // minimum computed in GetRange.
       float originY = plotArea.Bounds().Bottom + GetTickCount() * settings.Minimum();
       plotArea.Origin(new SKPoint(plotArea.Origin().X, originY));
     }
 
-    public override float MeasureLabelSize()
+    public override float GetLength()
     {
       string text = StringTable.GetString11();
       SKSize formatSize = SvgHelpers.MeasureTextSize(NumberFormat(), GetLabelPaint());

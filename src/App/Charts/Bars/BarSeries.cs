@@ -101,7 +101,7 @@ namespace App.Charts.Bars
             return p;
         }
 
-        protected override void DrawBars(SKCanvas g, PlotArea plot, HorizontalAxis xAxis, ValueAxisRenderer yAxis)
+        protected override void Draw(SKCanvas g, PlotArea plot, HorizontalAxis xAxis, ValueAxisRenderer yAxis)
         {
             if (Values.Count == 0)
                 return;
@@ -128,7 +128,7 @@ namespace App.Charts.Bars
             }
         }
 
-        public override void DrawLegendSymbol(SKCanvas g, SKRect rect)
+        public override void DrawItem(SKCanvas g, SKRect rect)
         {
             if (Values.Count == 0)
                 return;
@@ -140,7 +140,7 @@ namespace App.Charts.Bars
                 g.DrawRect(rect, borderPen);
         }
 
-        public override SKPoint GetMaxPoint2(AxisScale scale)
+        public override SKPoint GetMaxPoint(AxisScale scale)
         {
             if (Values.Count == 0 || Positions.Count == 0)
                 return new SKPoint();
@@ -150,7 +150,7 @@ namespace App.Charts.Bars
             return new SKPoint(max, min);
         }
 
-        public override SKPoint GetMinPoint2(AxisScale scale)
+        public override SKPoint GetMinPoint(AxisScale scale)
         {
             if (Values.Count == 0 || Positions.Count == 0)
                 return new SKPoint();
@@ -162,7 +162,7 @@ namespace App.Charts.Bars
         /// Widens the X range by half a bar on each side and always includes zero in the Y range,
         /// so the bars' baseline stays inside the bounds.
         /// </summary>
-        public override SKRect GetBounds2(AxisScale scale)
+        public override SKRect GetBounds5(AxisScale scale)
         {
             if (Values.Count == 0 || Positions.Count == 0)
                 return new SKRect();

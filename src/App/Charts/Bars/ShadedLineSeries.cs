@@ -64,7 +64,7 @@ namespace App.Charts.Bars
         {
             markerColor = value;
 
-            // fillPaint is also the marker fill used in DrawSeries and DrawLegend, so it is kept
+            // fillPaint is also the marker fill used in Draw and DrawItem, so it is kept
             // in step with the colour.
             fillPaint.Color = value;
         }
@@ -374,7 +374,7 @@ namespace App.Charts.Bars
         /// <param name="plot">the graph frame</param>
         /// <param name="horizontalAxis">the horizontal axis of the graph</param>
         /// <param name="valueAxis">the value axis of the graph</param>
-        override protected void DrawSeries(SkiaSharp.SKCanvas canvas, AiChat.PlotArea plot, App.Charts.Axes.HorizontalAxis horizontalAxis, App.Charts.Axes.ValueAxisRenderer valueAxis)
+        override protected void Draw(SkiaSharp.SKCanvas canvas, AiChat.PlotArea plot, App.Charts.Axes.HorizontalAxis horizontalAxis, App.Charts.Axes.ValueAxisRenderer valueAxis)
         {
             SkiaSharp.SKPaint fill = fillPaint;
             SkiaSharp.SKPaint border = hoverPaint;
@@ -576,7 +576,7 @@ namespace App.Charts.Bars
         /// <summary>
         /// draws the legend icon (the "handle") for a graph
         /// </summary>
-        public override void DrawLegend(SkiaSharp.SKCanvas canvas, SkiaSharp.SKRect area)
+        public override void DrawItem(SkiaSharp.SKCanvas canvas, SkiaSharp.SKRect area)
         {   
             SkiaSharp.SKPaint fill = fillPaint;
             SkiaSharp.SKPaint border = hoverPaint;
@@ -584,7 +584,7 @@ namespace App.Charts.Bars
             float centerX = area.Left + area.Width / 2;
             float centerY = area.Top + area.Height / 2;
 
-            // In the legend, markers are drawn without the plot-bounds check used in DrawSeries.
+            // In the legend, markers are drawn without the plot-bounds check used in Draw.
             if (showMarkers == true)
             {
                 canvas.DrawCircle(centerX, centerY, (markerSize + markerBorderWidth) / 2, border);
@@ -606,7 +606,7 @@ namespace App.Charts.Bars
         /// Points at (0,0) are returned only when there are no segments. If every point is
         /// non-finite, float.MaxValue is returned on both axes.
         /// </summary>
-        public override SkiaSharp.SKPoint GetMinPoint3(AiChat.AxisScale range)
+        public override SkiaSharp.SKPoint GetMinPoint(AiChat.AxisScale range)
         {
             
             List<List<SkiaSharp.SKPoint>> segments = BuildSegments(range);
@@ -636,7 +636,7 @@ namespace App.Charts.Bars
         /// Points at (0,0) are returned only when there are no segments. If every point is
         /// non-finite, float.MinValue is returned on both axes.
         /// </summary>
-        public override SkiaSharp.SKPoint GetMaxPoint3(AiChat.AxisScale range)
+        public override SkiaSharp.SKPoint GetMaxPoint(AiChat.AxisScale range)
         {
             List<List<SkiaSharp.SKPoint>> segments = BuildSegments(range);
 
@@ -665,7 +665,7 @@ namespace App.Charts.Bars
         /// An empty rectangle is returned only when there are no segments. If every point is
         /// non-finite, the rectangle is inverted, running from MaxValue to MinValue.
         /// </summary>
-        public override SkiaSharp.SKRect GetBounds3(AiChat.AxisScale range)
+        public override SkiaSharp.SKRect GetBounds5(AiChat.AxisScale range)
         {
             float minX = float.MaxValue;
             float maxX = float.MinValue;

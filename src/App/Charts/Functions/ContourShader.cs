@@ -35,12 +35,12 @@ namespace App.Charts.Functions
         {
             Function = function;
         }
-        protected override List<List<SKPoint>> GetPolylines(AxisScale scale)
+        protected override List<List<SKPoint>> BuildSegments(AxisScale scale)
         {
             // The contour is built from cell segments in Draw, so no polylines are supplied here.
             return new List<List<SKPoint>>();
         }
-        public override SKRect GetBounds(AxisScale scale)
+        public override SKRect GetBounds5(AxisScale scale)
         {
             // Order is left, top, right, bottom; starts inverted with huge magnitudes so the first
             // crossing cell replaces every entry.

@@ -35,7 +35,7 @@ namespace App.Charts.Functions
         /// across a gap such as a pole. A thrown exception just drops that sample without starting
         /// a new segment.
         /// </summary>
-        protected override List<List<SKPoint>> SampleFunction(AxisScale range)
+        protected override List<List<SKPoint>> BuildSegments(AxisScale range)
         {
             if (Function == null)
                 return new List<List<SKPoint>>();

@@ -130,7 +130,7 @@ namespace App.Charts.Functions
             return values;
         }
 
-        protected override List<List<SKPoint>> GetPolylines(AxisScale scale)
+        protected override List<List<SKPoint>> BuildSegments(AxisScale scale)
         {
             return new List<List<SKPoint>>
             {

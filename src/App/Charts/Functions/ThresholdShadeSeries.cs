@@ -68,10 +68,10 @@ namespace App.Charts.Functions
         /// <summary>Gets the point segments of this graph.</summary>
         /// <param name="graphOperation">The axis scale.</param>
         /// <returns>An empty list; this graph has no point segments.</returns>
-        protected override List<List<SKPoint>> GetSegments(AiChat.AxisScale graphOperation)
+        protected override List<List<SKPoint>> BuildSegments(AiChat.AxisScale graphOperation)
         {
             // No point segments are returned, so inherited drawing that walks segments draws
-            // nothing and all output comes from DrawThreshold.
+            // nothing and all output comes from Draw.
             return new List<List<SKPoint>>();
         }
         /// <summary>Draws this graph on the specified plot area.</summary>
@@ -79,7 +79,7 @@ namespace App.Charts.Functions
         /// <param name="graphDividedFragment">The plot area in which this graph is drawn.</param>
         /// <param name="graphOperation">The horizontal axis.</param>
         /// <param name="graphDividedFragmentToBeOperated">The value axis.</param>
-        protected override void DrawThreshold(SKCanvas canvas, AiChat.PlotArea graphDividedFragment, App.Charts.Axes.HorizontalAxis graphOperation, App.Charts.Axes.ValueAxisRenderer graphDividedFragmentToBeOperated)
+        protected override void Draw(SKCanvas canvas, AiChat.PlotArea graphDividedFragment, App.Charts.Axes.HorizontalAxis graphOperation, App.Charts.Axes.ValueAxisRenderer graphDividedFragmentToBeOperated)
         {
             AiChat.AxisScale graphOperationParameter = graphOperation.GetRange();
             // The tolerance is one line width, so a threshold just outside the horizontal range is

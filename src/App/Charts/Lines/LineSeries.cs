@@ -45,7 +45,7 @@ namespace App.Charts.Lines
         /// Each sample point becomes a vertical stem from the origin baseline up to its value, not
         /// a line joining neighbouring points.
         /// </summary>
-        protected override void DrawLines(SKCanvas g, PlotArea plot, HorizontalAxis xAxis, ValueAxisRenderer yAxis)
+        protected override void Draw(SKCanvas g, PlotArea plot, HorizontalAxis xAxis, ValueAxisRenderer yAxis)
         {
             var linePaint = CreateLinePaint();
             var markPaint1 = fillPaint;

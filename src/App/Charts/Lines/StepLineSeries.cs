@@ -120,7 +120,7 @@ namespace App.Charts.Lines
         /// <param name="graphDividedFragment">The plot area in which this graph is drawn.</param>
         /// <param name="graphOperation">The horizontal axis.</param>
         /// <param name="graphDividedFragmentToBeOperated">The value axis.</param>
-        protected override void DrawSteps(SKCanvas canvas, AiChat.PlotArea graphDividedFragment, App.Charts.Axes.HorizontalAxis graphOperation, App.Charts.Axes.ValueAxisRenderer graphDividedFragmentToBeOperated)
+        protected override void Draw(SKCanvas canvas, AiChat.PlotArea graphDividedFragment, App.Charts.Axes.HorizontalAxis graphOperation, App.Charts.Axes.ValueAxisRenderer graphDividedFragmentToBeOperated)
         {
             SKPaint markerEditor = this.CreateLinePaint();
             SKPaint lineEditor = new SKPaint();
