@@ -44,16 +44,16 @@ class LearnerSession
 
     /// <summary>
     /// Reloads the folders from the workspace file at path; an empty path means the package's own
-    /// workspace file. A missing file leaves the workspace empty.
+    /// workspace file. A missing or unreadable file leaves the workspace empty.
     /// </summary>
     public void InitConnectionFromDb(string path)
     {
         _workspacePath = string.IsNullOrEmpty(path) ? Path.Combine(_contentPath, WorkspaceFileName) : path;
         _currentFolder = null;
         Folders.Clear();
-        if (!File.Exists(_workspacePath)) return;
-
         string json = Hasher.ReadProtectedText(_workspacePath, DefaultKey, null);
+        if (json == null) return;
+
         List<Dictionary<string, object>> items = ListConverter.ToTypedList<Dictionary<string, object>>(JsonConvert.DeserializeObject(json));
         foreach (Dictionary<string, object> item in items)
         {

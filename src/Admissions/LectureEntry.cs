@@ -7,6 +7,7 @@ using App;
 using App.Controls;
 using Dialogs;
 using ZenteVia;
+using Newtonsoft.Json.Linq;
 
 /// <summary>
 /// One lecture entry inside a LectureFolder; the entry keeps a back-reference to its folder, so
@@ -202,7 +203,7 @@ class LectureEntry
         }
 
         // File and Test are stored as objects, not flattened; LoadFromDictionary reads them back
-        // through ListConverter.ToObject.
+        // through JToken.ToObject.
         return new Dictionary<string, object>
         {
             [StringTable.IdKey()] = Title,
@@ -258,18 +259,18 @@ class LectureEntry
 
         Category = data[StringTable.CategoryKey()].ToString();
         Author = data[StringTable.AuthorKey()].ToString();
-        File = ListConverter.ToObject<LectureFileAttribute>(data, StringTable.FileKey());
-        Test = ListConverter.ToObject<LectureTestAttribute>(data, StringTable.TestKey());
+        File = JToken.FromObject(data[StringTable.FileKey()]).ToObject<LectureFileAttribute>();
+        Test = JToken.FromObject(data[StringTable.TestKey()]).ToObject<LectureTestAttribute>();
         Checksum = data[StringTable.DescriptionKey()].ToString();
 
         if (data.ContainsKey(StringTable.TagsKey()))
         {
-            Tags = ListConverter.ToTypedList<string>(data, StringTable.TagsKey());
+            Tags = ListConverter.ToTypedList<string>(data[StringTable.TagsKey()]);
         }
 
         if (data.ContainsKey(StringTable.LabelsKey()))
         {
-            Labels = ListConverter.ToTypedList<string>(data, StringTable.LabelsKey());
+            Labels = ListConverter.ToTypedList<string>(data[StringTable.LabelsKey()]);
         }
 
         return true;

@@ -509,7 +509,7 @@ class LectureFolder
         {
             if (Convert.ToInt32(data[StringTable.EntryCountKey()]) > 0)
             {
-                foreach (Dictionary<string, object> item in ListConverter.ToTypedList<Dictionary<string, object>>(data, StringTable.EntriesKey()))
+                foreach (Dictionary<string, object> item in ListConverter.ToTypedList<Dictionary<string, object>>(data[StringTable.EntriesKey()]))
                 {
                     string id = item[StringTable.IdKey()].ToString();
                     string name = item[StringTable.NameKey()].ToString();

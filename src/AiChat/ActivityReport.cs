@@ -35,7 +35,7 @@ class ActivityReport
         var wb = ControlFactory.CreateWebBrowser(0, 0, 100, 50);
         wb.IsWebBrowserContextMenuEnabled = false;
         wb.ScrollBarsEnabled = true;
-        y.SetTitle(StringTable.GetReportTitle());
+        y.Title = StringTable.GetReportTitle();
         y.AddSizedControl(wb, 1f, 1f, false, "");
         y.AddCancelButton(StringTable.GetString10());
         y.PrependActionButton(StringTable.GetString51(), null, (_, _) => wb.ShowPrintDialog(), "", "");
@@ -63,7 +63,7 @@ class ActivityReport
     {
         // The callback's list must line up one-to-one with _items, because each row is matched to
         // its entry by position n; a shorter _items list throws.
-        ActivityStore.LoadMaterialActivity(_subject, _items, materialDataList =>
+        ActivityRepository.LoadMaterialActivity(_subject, _items, materialDataList =>
         {
             // 学习资料表格
             var subTitle = "<caption class=\"caption\" >" + AppState.BuildBaseUrl() + "<b>" + WebUtility.HtmlEncode(_subject) + "</b>" + " " + " " + WebUtility.HtmlEncode(_title) + "</caption>";

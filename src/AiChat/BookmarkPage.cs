@@ -31,7 +31,7 @@ namespace AiChat {
         private void BuildLayout() {
             // Only the first catalog section decides whether the exam type is shown on cards and
             // in titles.
-            hasTheoryBank = App.Navigation.ExamCatalog.GetShared().FirstSection.HasTheoryBank();
+            hasTheoryBank = App.Navigation.ExamCatalog.GetShared().FirstSection().HasTheoryBank();
             int margin = 16;
             System.Windows.Forms.PictureBox icon = new System.Windows.Forms.PictureBox
             {
@@ -60,7 +60,7 @@ namespace AiChat {
             navigator = pager;
             // The content name is prefixed on cards only when the catalog has more than one
             // section.
-            bool showContentName = App.Navigation.ExamCatalog.GetShared().SectionCount > 1;
+            bool showContentName = App.Navigation.ExamCatalog.GetShared().SectionCount() > 1;
             bookmarkList = new App.Charts.Axes.BookmarkList(hasTheoryBank, showContentName, OnBookmarkDeleted);
             navigator.DataSource = bookmarkList;
             // Forces an initial empty render before any bookmarks arrive.

@@ -18,7 +18,7 @@ namespace AiChat
         public static int IconHeight = 20;
         public static int IconSpacing = 8;
         /// <summary>
-        /// Inset in pixels passed to the inner button's BorderSize when it is created.
+        /// Inset in pixels passed to the inner button's ImagePadding when it is created.
         /// </summary>
         public static int IconBorder = 4;
         #endregion
@@ -66,11 +66,11 @@ namespace AiChat
             {
                 Height = IconButton.IconHeight
             };
-            iconButton.BorderSize(IconButton.IconBorder);
+            iconButton.ImagePadding = IconButton.IconBorder;
             iconButton.Width = IconButton.IconWidth;
             iconButton.Cursor = Cursors.Hand;
             iconButton.ImageAlign = ContentAlignment.MiddleCenter;
-            iconButton.BorderWidth(2);
+            iconButton.BorderWidth = 2;
             this.button = iconButton;
             button.Click += HandleClick;
             toolTip.SetToolTip(button, toolTipText);
@@ -82,7 +82,7 @@ namespace AiChat
         public void SetColors(Color borderColor, Color foreColor)
         {
             Dialogs.IconButton iconButton = Icon();
-            iconButton.BorderColor(borderColor);
+            iconButton.FillColor = borderColor;
             iconButton.ForeColor = foreColor;
             iconButton.Image = RenderIconImage(foreColor);
             iconButton.Invalidate();

@@ -49,7 +49,7 @@ namespace AiChat
                 }
                 if (callbacks.MoveHandler != null)
                 {
-                    this.AddFrameHandler(callbacks.MoveHandler);
+                    this.AddProgressHandler(callbacks.MoveHandler);
                 }
 
                 if (callbacks.HideHandler != null)
@@ -133,8 +133,8 @@ namespace AiChat
             // The matrix is rebuilt each frame from the one captured at construction, so per-frame
             // changes never compound.
             SKMatrix matrix = new SKMatrix(startMatrix.Values);
-            matrix = Dialogs.MatrixHelper.esi(matrix, dx, dy);
-            matrix = Dialogs.MatrixHelper.esi(matrix, scale, scale, x, y);
+            matrix = Dialogs.MatrixHelper.Translate(matrix, dx, dy);
+            matrix = Dialogs.MatrixHelper.Scale(matrix, scale, scale, x, y);
 
             this.panel.Matrix = matrix;
             progressHandlers?.Invoke(elapsed, duration);

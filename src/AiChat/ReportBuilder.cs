@@ -185,7 +185,7 @@ namespace AiChat
             ModalDialog dialog = ControlFactory.CreateModal(ModalSize.LARGE, ModalSize.ALMOST_FULL);
             // The browser fills the dialog's sized area.
             dialog.AddSizedControl(browser, 1, 1, false, StringTable.GetString3());
-            dialog.SetTitle(StringTable.GetTrendReportTitle());
+            dialog.Title = StringTable.GetTrendReportTitle();
             dialog.AddCancelButton(StringTable.GetString10());
             dialog.PrependActionButton(
                 StringTable.GetString51(),
@@ -564,11 +564,11 @@ namespace AiChat
                                 JsonConvert.DeserializeObject<
                                 Dictionary<string, object>>
                                 (result.Data))
-                        .ItemResults()[subject];
+                        .ItemResults[subject];
 
-                        foreach (String key in item.AnswerStats().Keys)
+                        foreach (String key in item.GroupTotals.Keys)
                         {
-                            AnswerStat current = item.AnswerStats()[key];
+                            AnswerStat current = item.GroupTotals[key];
                             if (!stats.ContainsKey(key))
                             {
                                 // A new accumulator starts at zero so the first result's figures
@@ -577,9 +577,9 @@ namespace AiChat
                                     key, 0d, 0d, 0);
                             }
 
-                            stats[key].Count(stats[key].Count() + current.Count());
-                            stats[key].Score(stats[key].Score() + current.Score());
-                            stats[key].Correct(stats[key].Correct() + current.Correct());
+                            stats[key].Count += current.Count;
+                            stats[key].Score += current.Score;
+                            stats[key].Time += current.Time;
                         }
                     }
                     catch { }
@@ -597,9 +597,9 @@ namespace AiChat
                 stats.ToList();
             // Answer keys are ranked by total score, highest first. Equal scores put the key with
             // fewer questions first.
-            ranking.Sort((a, b) => a.Value.Score() != b.Value.Score() ?
-                b.Value.Score().CompareTo(a.Value.Score()) :
-                a.Value.Count().CompareTo(b.Value.Count()));
+            ranking.Sort((a, b) => a.Value.Score != b.Value.Score ?
+                b.Value.Score.CompareTo(a.Value.Score) :
+                a.Value.Count.CompareTo(b.Value.Count));
 
             List<String> keys = ranking.Select(p => p.Key).ToList();
 
@@ -609,9 +609,9 @@ namespace AiChat
             foreach (String key in keys)
             {
                 AnswerStat stat = stats[key];
-                countColumn.Add(stat.Count().ToString());
-                scoreColumn.Add(stat.Score().ToString(StringTable.GetString11()));
-                correctColumn.Add(stat.Correct().ToString(StringTable.GetString11()));
+                countColumn.Add(stat.Count.ToString());
+                scoreColumn.Add(stat.Score.ToString(StringTable.GetString11()));
+                correctColumn.Add(stat.Time.ToString(StringTable.GetString11()));
             }
 
             List<String> headers = new List<String>
@@ -668,8 +668,8 @@ namespace AiChat
 
             ModalDialog dialog = ControlFactory.CreateModal(ModalSize.LARGE, ModalSize.ALMOST_FULL);
             dialog.AddSizedControl(browser, 1, 1, false, StringTable.GetString3());
-            dialog.SetTitle(
-                subject + StringTable.GetAnswerReportTitleSuffix());
+            dialog.Title =
+                subject + StringTable.GetAnswerReportTitleSuffix();
             dialog.AddCancelButton(StringTable.GetString10());
             dialog.PrependActionButton(
                 StringTable.GetString51(),
@@ -719,7 +719,7 @@ namespace AiChat
                                 JsonConvert.DeserializeObject<
                                 Dictionary<string, object>>
                                 (result.Data))
-                        .ItemResults()[subject].Questions();
+                        .ItemResults[subject].Questions;
 
                         foreach (QuestionRecord question in questions)
                         {
@@ -875,8 +875,8 @@ namespace AiChat
 
             ModalDialog dialog = ControlFactory.CreateModal(ModalSize.LARGE, ModalSize.ALMOST_FULL);
             dialog.AddSizedControl(browser, 1, 1, false, StringTable.GetString3());
-            dialog.SetTitle(
-                subject + StringTable.GetBreakdownTitleSuffix());
+            dialog.Title =
+                subject + StringTable.GetBreakdownTitleSuffix();
             dialog.AddCancelButton(StringTable.GetString10());
             dialog.PrependActionButton(
                 StringTable.GetString51(),

@@ -27,7 +27,7 @@ namespace AiChat
         bool renderPending = false;
         bool invalidatePending = true;
         bool resetOnDoubleTap = true;
-        ZoomAnimation animation = null;
+        KineticScroller animation = null;
         GestureDetector gestureDetector = null;
         public event Action<SvgPanel, float, float> DoubleTapped;
         public event Action<SvgPanel, float, float> Tapped;
@@ -282,8 +282,8 @@ namespace AiChat
             {
                 SKPoint from = new SKPoint(midX, midY);
                 SKPoint to = new SKPoint(centerX, centerY);
-                animation = new ZoomAnimation(this, from, to, scale, duration, callback);
-                animation.Start();
+                animation = new KineticScroller(this, from, to, scale, duration, callback);
+                animation.RaiseFrame();
                 return;
             }
             // The view is translated first so the rect centre lands on the panel centre, then
@@ -294,8 +294,8 @@ namespace AiChat
         }
         public void StopAnimation()
         {
-            if (IsAnimating()) animation.Stop();
+            if (IsAnimating()) animation.Cancel();
         }
-        public bool IsAnimating() { return animation != null && !animation.IsFinished(); }
+        public bool IsAnimating() { return animation != null && !animation.HasFinished(); }
     }
 }

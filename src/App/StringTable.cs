@@ -26,7 +26,7 @@ namespace App
             return symbols.Substring(shift) + symbols.Substring(0, shift);
         }
 
-        private static uint Hash(string name)
+        internal static uint Hash(string name)
         {
             uint hash = 2166136261;
             foreach (char c in name)

@@ -243,13 +243,13 @@ namespace Chat {
 			// A 10-character key is an activation key, not a product key. It is moved to the
 			// activation tab instead of being activated. Index 1 is that tab only because the
 			// AllowPin tab is added second, and the same flag is tested here.
-			if (AppState.AllowPin && DeviceInfo.IsValidKey10(str)) {
+			if (AppState.AllowPin && App.Navigation.DeviceInfo.IsValidKey10(str)) {
 				mainTabs.SelectTab(1); // proceed to use generation screen
 				activationKeyBox.Text = str;
 				return;
 			}
 			// if key not of proper syntax cancel check
-			if (!DeviceInfo.IsValidKey12(str)) {
+			if (!App.Navigation.DeviceInfo.IsValidKey12(str)) {
 				string txt = StringTable.vop();
 				gen.ShowMessage(txt, StringTable.voq(), StringTable.GetString129(), null, null, null, null, null);
 				return;
@@ -810,7 +810,7 @@ namespace Chat {
 				string key = Parent.activationKeyBox.Text.Trim();
 				// A product key typed on the activation tab is handed to the first tab and checked
 				// there. The background search is not started.
-				if (DeviceInfo.IsValidKey12(key)) { // product key entered, check it on the first tab
+				if (App.Navigation.DeviceInfo.IsValidKey12(key)) { // product key entered, check it on the first tab
 					Parent.mainTabs.SelectTab(0);
 					Parent.productKeyBox.Text = key;
 					Parent.CheckProductKey(key);

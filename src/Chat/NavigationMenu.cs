@@ -99,8 +99,8 @@ namespace Chat
                 ForeColor = Theme.SecondaryShade
             };
             this.progressBar.EndCap = 0;
-            this.progressBar.BackgroundColor = Theme.BackgroundColor;
-            this.progressBar.BarColor = Theme.ButtonColor;
+            this.progressBar.TrackColor = Theme.BackgroundColor;
+            this.progressBar.ProgressColor = Theme.ButtonColor;
             this.progressBar.Minimum = 0;
             this.progressBar.Width = 124;
             this.progressBar.Height = 48;

@@ -1,34 +1,31 @@
 using System.Collections.Generic;
 
-using Controls2;
-using Localization;
-
-namespace App.Banners
+namespace App.Controls.Solver
 {
 	/// <summary>
 	/// Function node for sine. Evaluate treats the argument as degrees when DegRadConversion is
 	/// Deg, otherwise as radians.
 	/// </summary>
-	class Sine : Function
+	class Sine : Operation
 	{
-		public Sine(Expression arg) : base(arg, Expression.SineFunction)
+		public Sine(Expression2 arg) : base(arg, Expression2.MinusMarker)
 		{
 		}
 
-		public Sine(double doubleArg) : base(doubleArg, Expression.SineFunction)
+		public Sine(double doubleArg) : base((Expression2)doubleArg, Expression2.MinusMarker)
 		{
 		}
 
-		public Sine(string strArg) : base(strArg, Expression.SineFunction)
+		public Sine(string strArg) : base((Expression2)strArg, Expression2.MinusMarker)
 		{
 		}
 
 		public override double Evaluate()
 		{
-			double value = Mathematical.ToDouble();
+			double value = Left.SumCoefficients();
 			// In degree mode the argument is converted to radians before Math.Sin, so 90 in Deg
 			// mode evaluates as sin(pi/2) = 1.
-			if (DegRadConversion == DegRad.Deg)
+			if (DefaultAngleUnit == AngleUnit.DEGREE)
 			{
 				value = value * System.Math.PI / 180.0;
 			}
@@ -38,49 +35,49 @@ namespace App.Banners
 
 		public static explicit operator double(Sine arg)
 		{
-			return arg.GetValue();
+			return arg.EvaluateWith(null);
 		}
 
 		public Sine Copy()
 		{
-			return new Sine(Mathematical);
+			return new Sine(Left);
 		}
 
 		/// <summary>
 		/// Chain rule: d/dvar sin(u) = u' * cos(u). When the argument does not contain var, the
 		/// result is whatever Strings.sfh() yields.
 		/// </summary>
-		public override Expression Differentiate(string var, ref List<string> parameters)
+		public override Expression2 ResolveVariable(string var, ref List<string> parameters)
 		{
-			if (!Mathematical.ContainsVariable(var))
+			if (!Left.ContainsVariable(var))
 			{
-				return Strings.sfh();
+				return (Expression2)0D;
 			}
 
-			Expression inner = Mathematical.Clone();
+			Expression2 inner = Left.Clone();
 			Cosine derivative = new Cosine(inner.Clone());
 			// When the argument is exactly the variable, u' is 1, so cos(u) is appended to
 			// parameters as it stands instead of being combined with the inner terms.
 			if (inner.ToString() == var)
 			{
-				inner.DifferentiateTerms(var);
+				inner.GetRenderedTerms(var);
 				parameters.Add(derivative.ToString());
 			}
 			else
 			{
-				parameters = Transformer.Combine(inner.DifferentiateTerms(var), derivative.ToString(), typeof(ExpressionNode), true, false);
+				parameters = TermExpander.ExpandSingle(inner.GetRenderedTerms(var), derivative.ToString(), typeof(Expression3), true, false);
 			}
 
-			Expression ret = null;
+			Expression2 ret = null;
 			// IsOne is checked on the clone that DifferentiateTerms was called on, so a unit
 			// factor is left out of the product.
-			if (inner.IsOne())
+			if (inner.IsSingleNegated())
 			{
-				ret = new Expression(derivative.ToString(), null);
+				ret = new Expression2(derivative.ToString(), null);
 			}
 			else
 			{
-				ret = new Expression(inner.ToFactorString() + Strings.sfa() + derivative.ToString(), null);
+				ret = new Expression2(inner.ToFactorString() + Strings.sfa() + derivative.ToString(), null);
 			}
 
 			return ret;
@@ -89,9 +86,9 @@ namespace App.Banners
 		/// <summary>
 		/// Inverts sin(arg) = C into arg = arcsin(C). Only the principal branch is produced.
 		/// </summary>
-		public override Equation ToEquation(Expression C, string var = "=")
+		public override Equation BuildEquation(Expression2 C, string var = "=")
 		{
-			return new Equation(Mathematical + var + (new ArcSine(C)).ToString());
+			return new Equation(Left + var + (new ArcSine(C)).ToString());
 		}
 	}
 
@@ -99,25 +96,25 @@ namespace App.Banners
 	/// Inverse sine node. In degree mode the result is converted from radians to degrees after
 	/// Math.Asin.
 	/// </summary>
-	class ArcSine : Function
+	class ArcSine : Operation
 	{
-		public ArcSine(Expression arg) : base(arg, Expression.ArcSineFunction)
+		public ArcSine(Expression2 arg) : base(arg, Expression2.TrigMarker)
 		{
 		}
 
-		public ArcSine(double doubleArg) : base(doubleArg, Expression.ArcSineFunction)
+		public ArcSine(double doubleArg) : base((Expression2)doubleArg, Expression2.TrigMarker)
 		{
 		}
 
-		public ArcSine(string strArg) : base(strArg, Expression.ArcSineFunction)
+		public ArcSine(string strArg) : base((Expression2)strArg, Expression2.TrigMarker)
 		{
 		}
 
 		public override double Evaluate()
 		{
 			// Math.Asin returns NaN for an argument outside [-1, 1].
-			double value = System.Math.Asin(Mathematical.ToDouble());
-			if (DegRadConversion == DegRad.Deg)
+			double value = System.Math.Asin(Left.SumCoefficients());
+			if (DefaultAngleUnit == AngleUnit.DEGREE)
 			{
 				value = value * 180.0 / System.Math.PI;
 			}
@@ -127,46 +124,46 @@ namespace App.Banners
 
 		public static explicit operator double(ArcSine arg)
 		{
-			return arg.GetValue();
+			return arg.EvaluateWith(null);
 		}
 
 		public ArcSine Copy()
 		{
-			return new ArcSine(Mathematical);
+			return new ArcSine(Left);
 		}
 
-		public override Expression Differentiate(string var, ref List<string> parameters)
+		public override Expression2 ResolveVariable(string var, ref List<string> parameters)
 		{
-			if (!Mathematical.ContainsVariable(var))
+			if (!Left.ContainsVariable(var))
 			{
-				return Strings.sfh();
+				return (Expression2)0D;
 			}
 
-			Expression inner = Mathematical.Clone();
+			Expression2 inner = Left.Clone();
 			// Builds 1/sqrt(1 - u^2), the derivative of arcsin(u), before the chain-rule factor is
 			// applied.
-			Expression derivative = new Expression(Strings.sfk(), null);
-			derivative = derivative.Subtract(Mathematical.Clone().Pow(2.0));
-			derivative = new SquareRoot(derivative).ToString();
+			Expression2 derivative = new Expression2(Strings.sfk(), null);
+			derivative = derivative.Subtract(Left.Clone().Pow(2.0));
+			derivative = new Reducer(derivative).ToString();
 			derivative = derivative.Reciprocal();
 			if (inner.ToString() == var)
 			{
-				inner.DifferentiateTerms(var);
+				inner.GetRenderedTerms(var);
 				parameters.Add(derivative.ToString());
 			}
 			else
 			{
-				parameters = Transformer.Combine(inner.DifferentiateTerms(var), derivative.ToString(), typeof(ExpressionNode), true, false);
+				parameters = TermExpander.ExpandSingle(inner.GetRenderedTerms(var), derivative.ToString(), typeof(Expression3), true, false);
 			}
 
-			Expression ret = null;
-			if (inner.IsOne())
+			Expression2 ret = null;
+			if (inner.IsSingleNegated())
 			{
 				ret = derivative;
 			}
 			else
 			{
-				ret = new Expression(inner.ToFactorString() + Strings.sfa() + derivative.ToString(), null);
+				ret = new Expression2(inner.ToFactorString() + Strings.sfa() + derivative.ToString(), null);
 			}
 
 			return ret;
@@ -175,33 +172,33 @@ namespace App.Banners
 		/// <summary>
 		/// arcsin(arg) = C inverts to arg = sin(C).
 		/// </summary>
-		public override Equation ToEquation(Expression C, string var = "=")
+		public override Equation BuildEquation(Expression2 C, string var = "=")
 		{
-			return new Equation(Mathematical + var + (new Sine(C)).ToString());
+			return new Equation(Left + var + (new Sine(C)).ToString());
 		}
 	}
 
 	/// <summary>
 	/// Cosine node. In degree mode the argument is converted to radians before Math.Cos.
 	/// </summary>
-	class Cosine : Function
+	class Cosine : Operation
 	{
-		public Cosine(Expression arg) : base(arg, Expression.CosineFunction)
+		public Cosine(Expression2 arg) : base(arg, Expression2.MultiplyMarker)
 		{
 		}
 
-		public Cosine(double doubleArg) : base(doubleArg, Expression.CosineFunction)
+		public Cosine(double doubleArg) : base((Expression2)doubleArg, Expression2.MultiplyMarker)
 		{
 		}
 
-		public Cosine(string strArg) : base(strArg, Expression.CosineFunction)
+		public Cosine(string strArg) : base((Expression2)strArg, Expression2.MultiplyMarker)
 		{
 		}
 
 		public override double Evaluate()
 		{
-			double value = Mathematical.ToDouble();
-			if (DegRadConversion == DegRad.Deg)
+			double value = Left.SumCoefficients();
+			if (DefaultAngleUnit == AngleUnit.DEGREE)
 			{
 				value = value * System.Math.PI / 180.0;
 			}
@@ -211,56 +208,56 @@ namespace App.Banners
 
 		public static explicit operator double(Cosine arg)
 		{
-			return arg.GetValue();
+			return arg.EvaluateWith(null);
 		}
 
 		public Cosine Copy()
 		{
-			return new Cosine(Mathematical);
+			return new Cosine(Left);
 		}
 
-		public override Expression Differentiate(string var, ref List<string> parameters)
+		public override Expression2 ResolveVariable(string var, ref List<string> parameters)
 		{
-			if (!Mathematical.ContainsVariable(var))
+			if (!Left.ContainsVariable(var))
 			{
-				return Strings.sfh();
+				return (Expression2)0D;
 			}
 
-			Expression inner = Mathematical.Clone();
+			Expression2 inner = Left.Clone();
 			Sine derivative = new Sine(inner.Clone());
 			// The inner expression is negated before differentiation, so the chain-rule factor
 			// carries the minus sign of d/du cos(u) = -sin(u).
 			inner = inner.Negate();
 			if (inner.ToString() == var)
 			{
-				inner.DifferentiateTerms(var);
+				inner.GetRenderedTerms(var);
 				// For a bare variable, sfz() is prepended to sin(u) in the recorded parameter so
 				// that it keeps the negative sign.
 				parameters.Add(Strings.sfz() + derivative.ToString());
 			}
 			else
 			{
-				parameters = Transformer.Combine(inner.DifferentiateTerms(var), derivative.ToString(), typeof(ExpressionNode), true, false);
+				parameters = TermExpander.ExpandSingle(inner.GetRenderedTerms(var), derivative.ToString(), typeof(Expression3), true, false);
 			}
 
-			Expression ret = null;
-			if (inner.IsOne())
+			Expression2 ret = null;
+			if (inner.IsSingleNegated())
 			{
 				// A unit factor leaves only sin(u), so the sign is applied here by negation.
-				ret = new Expression(derivative.ToString(), null);
+				ret = new Expression2(derivative.ToString(), null);
 				ret = ret.Negate();
 			}
 			else
 			{
-				ret = new Expression(inner.ToFactorString() + Strings.sfa() + derivative.ToString(), null);
+				ret = new Expression2(inner.ToFactorString() + Strings.sfa() + derivative.ToString(), null);
 			}
 
 			return ret;
 		}
 
-		public override Equation ToEquation(Expression C, string var = "=")
+		public override Equation BuildEquation(Expression2 C, string var = "=")
 		{
-			return new Equation(Mathematical + var + (new ArcCosine(C)).ToString());
+			return new Equation(Left + var + (new ArcCosine(C)).ToString());
 		}
 	}
 
@@ -268,24 +265,24 @@ namespace App.Banners
 	/// Inverse cosine node. The result is converted to degrees in degree mode, and Math.Acos gives
 	/// NaN outside [-1, 1].
 	/// </summary>
-	class ArcCosine : Function
+	class ArcCosine : Operation
 	{
-		public ArcCosine(Expression arg) : base(arg, Expression.ArcCosineFunction)
+		public ArcCosine(Expression2 arg) : base(arg, Expression2.ParenLeftMarker)
 		{
 		}
 
-		public ArcCosine(double doubleArg) : base(doubleArg, Expression.ArcCosineFunction)
+		public ArcCosine(double doubleArg) : base((Expression2)doubleArg, Expression2.ParenLeftMarker)
 		{
 		}
 
-		public ArcCosine(string strArg) : base(strArg, Expression.ArcCosineFunction)
+		public ArcCosine(string strArg) : base((Expression2)strArg, Expression2.ParenLeftMarker)
 		{
 		}
 
 		public override double Evaluate()
 		{
-			double value = System.Math.Acos(Mathematical.ToDouble());
-			if (DegRadConversion == DegRad.Deg)
+			double value = System.Math.Acos(Left.SumCoefficients());
+			if (DefaultAngleUnit == AngleUnit.DEGREE)
 			{
 				value = value * 180.0 / System.Math.PI;
 			}
@@ -295,54 +292,54 @@ namespace App.Banners
 
 		public static explicit operator double(ArcCosine arg)
 		{
-			return arg.GetValue();
+			return arg.EvaluateWith(null);
 		}
 
 		public ArcCosine Copy()
 		{
-			return new ArcCosine(Mathematical);
+			return new ArcCosine(Left);
 		}
 
-		public override Expression Differentiate(string var, ref List<string> parameters)
+		public override Expression2 ResolveVariable(string var, ref List<string> parameters)
 		{
-			if (!Mathematical.ContainsVariable(var))
+			if (!Left.ContainsVariable(var))
 			{
-				return Strings.sfh();
+				return (Expression2)0D;
 			}
 
-			Expression inner = Mathematical.Clone();
-			Expression derivative = new Expression(Strings.sfk(), null);
-			derivative = derivative.Subtract(Mathematical.Clone().Pow(2.0));
-			derivative = new SquareRoot(derivative).ToString();
+			Expression2 inner = Left.Clone();
+			Expression2 derivative = new Expression2(Strings.sfk(), null);
+			derivative = derivative.Subtract(Left.Clone().Pow(2.0));
+			derivative = new Reducer(derivative).ToString();
 			derivative = derivative.Reciprocal();
 			// The derivative of arccos(u) is -1/sqrt(1 - u^2), the arcsin form negated.
 			derivative = derivative.Negate();
 			if (inner.ToString() == var)
 			{
-				inner.DifferentiateTerms(var);
+				inner.GetRenderedTerms(var);
 				parameters.Add(derivative.ToString());
 			}
 			else
 			{
-				parameters = Transformer.Combine(inner.DifferentiateTerms(var), derivative.ToString(), typeof(ExpressionNode), true, false);
+				parameters = TermExpander.ExpandSingle(inner.GetRenderedTerms(var), derivative.ToString(), typeof(Expression3), true, false);
 			}
 
-			Expression ret = null;
-			if (inner.IsOne())
+			Expression2 ret = null;
+			if (inner.IsSingleNegated())
 			{
 				ret = derivative;
 			}
 			else
 			{
-				ret = new Expression(inner.ToFactorString() + Strings.sfa() + derivative.ToString(), null);
+				ret = new Expression2(inner.ToFactorString() + Strings.sfa() + derivative.ToString(), null);
 			}
 
 			return ret;
 		}
 
-		public override Equation ToEquation(Expression C, string var = "=")
+		public override Equation BuildEquation(Expression2 C, string var = "=")
 		{
-			return new Equation(Mathematical + var + (new Cosine(C)).ToString());
+			return new Equation(Left + var + (new Cosine(C)).ToString());
 		}
 	}
 
@@ -350,24 +347,24 @@ namespace App.Banners
 	/// Tangent node. In degree mode the argument is converted to radians. Near odd multiples of 90
 	/// degrees the result grows very large rather than failing.
 	/// </summary>
-	class Tangent : Function
+	class Tangent : Operation
 	{
-		public Tangent(Expression arg) : base(arg, Expression.TangentFunction)
+		public Tangent(Expression2 arg) : base(arg, Expression2.DivideMarker)
 		{
 		}
 
-		public Tangent(double doubleArg) : base(doubleArg, Expression.TangentFunction)
+		public Tangent(double doubleArg) : base((Expression2)doubleArg, Expression2.DivideMarker)
 		{
 		}
 
-		public Tangent(string strArg) : base(strArg, Expression.TangentFunction)
+		public Tangent(string strArg) : base((Expression2)strArg, Expression2.DivideMarker)
 		{
 		}
 
 		public override double Evaluate()
 		{
-			double value = Mathematical.ToDouble();
-			if (DegRadConversion == DegRad.Deg)
+			double value = Left.SumCoefficients();
+			if (DefaultAngleUnit == AngleUnit.DEGREE)
 			{
 				value = value * System.Math.PI / 180.0;
 			}
@@ -377,51 +374,51 @@ namespace App.Banners
 
 		public static explicit operator double(Tangent arg)
 		{
-			return arg.GetValue();
+			return arg.EvaluateWith(null);
 		}
 
 		public Tangent Copy()
 		{
-			return new Tangent(Mathematical);
+			return new Tangent(Left);
 		}
 
-		public override Expression Differentiate(string var, ref List<string> parameters)
+		public override Expression2 ResolveVariable(string var, ref List<string> parameters)
 		{
-			if (!Mathematical.ContainsVariable(var))
+			if (!Left.ContainsVariable(var))
 			{
-				return Strings.sfh();
+				return (Expression2)0D;
 			}
 
-			Expression inner = Mathematical.Clone();
-			Expression derivative = (new Cosine(inner.Clone())).ToString();
+			Expression2 inner = Left.Clone();
+			Expression2 derivative = (new Cosine(inner.Clone())).ToString();
 			// Builds 1/cos(u)^2, the derivative of tan(u).
 			derivative = derivative.Pow(2.0).Reciprocal();
 			if (inner.ToString() == var)
 			{
-				inner.DifferentiateTerms(var);
+				inner.GetRenderedTerms(var);
 				parameters.Add(derivative.ToString());
 			}
 			else
 			{
-				parameters = Transformer.Combine(inner.DifferentiateTerms(var), derivative.ToString(), typeof(ExpressionNode), true, false);
+				parameters = TermExpander.ExpandSingle(inner.GetRenderedTerms(var), derivative.ToString(), typeof(Expression3), true, false);
 			}
 
-			Expression ret = null;
-			if (inner.IsOne())
+			Expression2 ret = null;
+			if (inner.IsSingleNegated())
 			{
-				ret = new Expression(derivative.ToString(), null);
+				ret = new Expression2(derivative.ToString(), null);
 			}
 			else
 			{
-				ret = new Expression(inner.ToFactorString() + Strings.sfa() + derivative.ToString(), null);
+				ret = new Expression2(inner.ToFactorString() + Strings.sfa() + derivative.ToString(), null);
 			}
 
 			return ret;
 		}
 
-		public override Equation ToEquation(Expression C, string var = "=")
+		public override Equation BuildEquation(Expression2 C, string var = "=")
 		{
-			return new Equation(Mathematical + var + (new ArcTangent(C)).ToString());
+			return new Equation(Left + var + (new ArcTangent(C)).ToString());
 		}
 	}
 
@@ -429,24 +426,24 @@ namespace App.Banners
 	/// Inverse tangent node. It is defined for every real argument, and the result is converted to
 	/// degrees in degree mode.
 	/// </summary>
-	class ArcTangent : Function
+	class ArcTangent : Operation
 	{
-		public ArcTangent(Expression arg) : base(arg, Expression.ArcTangentFunction)
+		public ArcTangent(Expression2 arg) : base(arg, Expression2.ParenRightMarker)
 		{
 		}
 
-		public ArcTangent(double doubleArg) : base(doubleArg, Expression.ArcTangentFunction)
+		public ArcTangent(double doubleArg) : base((Expression2)doubleArg, Expression2.ParenRightMarker)
 		{
 		}
 
-		public ArcTangent(string strArg) : base(strArg, Expression.ArcTangentFunction)
+		public ArcTangent(string strArg) : base((Expression2)strArg, Expression2.ParenRightMarker)
 		{
 		}
 
 		public override double Evaluate()
 		{
-			double value = System.Math.Atan(Mathematical.ToDouble());
-			if (DegRadConversion == DegRad.Deg)
+			double value = System.Math.Atan(Left.SumCoefficients());
+			if (DefaultAngleUnit == AngleUnit.DEGREE)
 			{
 				value = value * 180.0 / System.Math.PI;
 			}
@@ -456,116 +453,116 @@ namespace App.Banners
 
 		public static explicit operator double(ArcTangent arg)
 		{
-			return arg.GetValue();
+			return arg.EvaluateWith(null);
 		}
 
 		public ArcTangent Copy()
 		{
-			return new ArcTangent(Mathematical);
+			return new ArcTangent(Left);
 		}
 
-		public override Expression Differentiate(string var, ref List<string> parameters)
+		public override Expression2 ResolveVariable(string var, ref List<string> parameters)
 		{
-			if (!Mathematical.ContainsVariable(var))
+			if (!Left.ContainsVariable(var))
 			{
-				return Strings.sfh();
+				return (Expression2)0D;
 			}
 
-			Expression inner = Mathematical.Clone();
-			Expression derivative = new Expression(Strings.sfk(), null);
+			Expression2 inner = Left.Clone();
+			Expression2 derivative = new Expression2(Strings.sfk(), null);
 			// Builds 1/(1 + u^2), the derivative of arctan(u).
-			derivative = derivative.Add(Mathematical.Clone().Pow(2.0));
+			derivative = derivative.Add(Left.Clone().Pow(2.0));
 			derivative = derivative.Reciprocal();
 			if (inner.ToString() == var)
 			{
-				inner.DifferentiateTerms(var);
+				inner.GetRenderedTerms(var);
 				parameters.Add(derivative.ToString());
 			}
 			else
 			{
-				parameters = Transformer.Combine(inner.DifferentiateTerms(var), derivative.ToString(), typeof(ExpressionNode), true, false);
+				parameters = TermExpander.ExpandSingle(inner.GetRenderedTerms(var), derivative.ToString(), typeof(Expression3), true, false);
 			}
 
-			Expression ret = null;
-			if (inner.IsOne())
+			Expression2 ret = null;
+			if (inner.IsSingleNegated())
 			{
 				ret = derivative;
 			}
 			else
 			{
-				ret = new Expression(inner.ToFactorString() + Strings.sfa() + derivative.ToString(), null);
+				ret = new Expression2(inner.ToFactorString() + Strings.sfa() + derivative.ToString(), null);
 			}
 
 			return ret;
 		}
 
-		public override Equation ToEquation(Expression C, string var = "=")
+		public override Equation BuildEquation(Expression2 C, string var = "=")
 		{
-			return new Equation(Mathematical + var + (new Tangent(C)).ToString());
+			return new Equation(Left + var + (new Tangent(C)).ToString());
 		}
 	}
 
 	/// <summary>
 	/// Exponential node e^u. It ignores degree/radian mode.
 	/// </summary>
-	class Exponential : Function
+	class Exponential : Operation
 	{
-		public Exponential(Expression arg) : base(arg, Expression.ExponentialFunction)
+		public Exponential(Expression2 arg) : base(arg, Expression2.PlusMarker)
 		{
 		}
 
-		public Exponential(double doubleArg) : base(doubleArg, Expression.ExponentialFunction)
+		public Exponential(double doubleArg) : base((Expression2)doubleArg, Expression2.PlusMarker)
 		{
 		}
 
-		public Exponential(string strArg) : base(strArg, Expression.ExponentialFunction)
+		public Exponential(string strArg) : base((Expression2)strArg, Expression2.PlusMarker)
 		{
 		}
 
 		public override double Evaluate()
 		{
-			return System.Math.Exp(Mathematical.ToDouble());
+			return System.Math.Exp(Left.SumCoefficients());
 		}
 
 		public static explicit operator double(Exponential arg)
 		{
-			return arg.GetValue();
+			return arg.EvaluateWith(null);
 		}
 
 		public Exponential Copy()
 		{
-			return new Exponential(Mathematical);
+			return new Exponential(Left);
 		}
 
-		public override Expression Differentiate(string var, ref List<string> parameters)
+		public override Expression2 ResolveVariable(string var, ref List<string> parameters)
 		{
-			if (!Mathematical.ContainsVariable(var))
+			if (!Left.ContainsVariable(var))
 			{
-				return Strings.sfh();
+				return (Expression2)0D;
 			}
 
-			Expression inner = Mathematical.Clone();
+			Expression2 inner = Left.Clone();
 			// d/dvar e^u = u' * e^u, so the node's own text is reused as the derivative.
 			if (inner.ToString() == var)
 			{
-				inner.DifferentiateTerms(var);
+				inner.GetRenderedTerms(var);
 				parameters.Add(ToString());
 			}
 			else
 			{
-				parameters = Transformer.Combine(inner.DifferentiateTerms(var), ToString(), typeof(ExpressionNode), true, false);
+				parameters = TermExpander.ExpandSingle(inner.GetRenderedTerms(var), ToString(), typeof(Expression3), true, false);
 			}
 
-			Expression ret = null;
-			if (inner.IsOne())
+			Expression2 ret = null;
+			if (inner.IsSingleNegated())
 			{
-				ret = new Expression(ToString(), null);
+				ret = new Expression2(ToString(), null);
 			}
 			else
 			{
 				// This branch uses ToString rather than ToFactorString, unlike the other
 				// functions.
-				ret = new Expression(inner.ToString() + Strings.sfa() + ToString(), null);
+				ret = new Expression2(inner.ToString() + Strings.sfa() + ToString(), null);
 			}
 
 			return ret;
@@ -574,9 +571,9 @@ namespace App.Banners
 		/// <summary>
 		/// e^arg = C inverts to arg = ln(C) through a natural-base Logarithm.
 		/// </summary>
-		public override Equation ToEquation(Expression C, string var = "=")
+		public override Equation BuildEquation(Expression2 C, string var = "=")
 		{
-			return new Equation(Mathematical + var + (new Logarithm(C)).ToString());
+			return new Equation(Left + var + (new Logarithm(C)).ToString());
 		}
 	}
 
@@ -584,70 +581,70 @@ namespace App.Banners
 	/// Square root node. Evaluate returns NaN for a negative argument. ComplexSquareRoot covers
 	/// that case.
 	/// </summary>
-	class SquareRoot : Function
+	class Reducer : Operation
 	{
-		public SquareRoot(Expression arg) : base(arg, Expression.SquareRootFunction)
+		public Reducer(Expression2 arg) : base(arg, Expression2.PowerMarker)
 		{
 		}
 
-		public SquareRoot(double doubleArg) : base(doubleArg, Expression.SquareRootFunction)
+		public Reducer(double doubleArg) : base((Expression2)doubleArg, Expression2.PowerMarker)
 		{
 		}
 
-		public SquareRoot(string strArg) : base(strArg, Expression.SquareRootFunction)
+		public Reducer(string strArg) : base((Expression2)strArg, Expression2.PowerMarker)
 		{
 		}
 
 		public override double Evaluate()
 		{
-			return System.Math.Sqrt(Mathematical.ToDouble());
+			return System.Math.Sqrt(Left.SumCoefficients());
 		}
 
 		/// <summary>
 		/// Returns sqrt(|v|) as a real part when v &gt; 0, otherwise as an imaginary part. -4 gives
 		/// 0 + 2i, and 0 gives 0 + 0i.
 		/// </summary>
-		public Complex ComplexSquareRoot()
+		public ComplexNumber Reduce()
 		{
-			double value = Mathematical.ToDouble();
+			double value = Left.SumCoefficients();
 			double root = System.Math.Sqrt(System.Math.Abs(value));
 
 			if (value > 0.0)
 			{
-				return new Complex(root, 0.0);
+				return new ComplexNumber(root, 0.0);
 			}
 			else
 			{
-				return new Complex(0.0, root);
+				return new ComplexNumber(0.0, root);
 			}
 		}
 
-		public Expression HalfPower()
+		public override Expression2 GetOperand()
 		{
-			return Mathematical.Clone().Pow(0.5);
+			return Left.Clone().Pow(0.5);
 		}
 
 		/// <summary>
 		/// Folds a numeric argument to its value. A single factor with an even numeric exponent is
 		/// halved, so x^4 becomes x^2 and x^2 becomes x. Returns null when no rule applies.
 		/// </summary>
-		public override ExpressionNode Simplify()
+		public override Expression3 GetTerm()
 		{
-			if (Mathematical.IsNumber())
+			if (Left.IsSingleConstant())
 			{
-				return new ExpressionNode(base.GetValue(null).ToString(), null);
+				return new Expression3(EvaluateWith(null).ToString(), null);
 			}
 
-			if ((Mathematical.TermCount() == 1) && (Mathematical.Terms()[0].FactorCount() == 1))
+			if ((Left.ItemCount() == 1) && (Left.GetItems()[0].TermCount() == 1))
 			{
-				Expression exponent = Mathematical.Terms()[0].Exponents()[0];
+				Expression2 exponent = Left.GetItems()[0].Factors2()[0];
 				// An odd or non-numeric exponent is left alone, because halving it would not give
 				// an integer power.
-				if ((exponent != null) && (exponent.IsNumber()) && ((exponent.NumberValue() % 2) == 0.0))
+				if ((exponent != null) && (exponent.IsSingleConstant()) && ((exponent.SingleConstantValue() % 2) == 0.0))
 				{
-					ExpressionNode arg = Mathematical.Terms()[0].Clone();
+					Expression3 arg = Left.GetItems()[0].Copy();
 
-					int value = System.Convert.ToInt32(exponent.NumberValue()) / 2;
+					int value = System.Convert.ToInt32(exponent.SingleConstantValue()) / 2;
 					// Exponent 1 is stored as null, meaning no explicit power.
 					if (value == 1)
 					{
@@ -658,7 +655,7 @@ namespace App.Banners
 						exponent = value;
 					}
 
-					arg.Exponents()[0] = exponent;
+					arg.Factors2()[0] = exponent;
 					return arg;
 				}
 			}
@@ -666,14 +663,14 @@ namespace App.Banners
 			return null;
 		}
 
-		public static explicit operator double(SquareRoot arg)
+		public static explicit operator double(Reducer arg)
 		{
-			return arg.GetValue();
+			return arg.EvaluateWith(null);
 		}
 
-		public SquareRoot Copy()
+		public Reducer Copy()
 		{
-			return new SquareRoot(Mathematical);
+			return new Reducer(Left);
 		}
 
 		/// <summary>
@@ -681,29 +678,29 @@ namespace App.Banners
 		/// returned expression is the rewritten power, and the term derivatives go out through
 		/// parameters.
 		/// </summary>
-		public override Expression Differentiate(string var, ref List<string> parameters)
+		public override Expression2 ResolveVariable(string var, ref List<string> parameters)
 		{
-			if (!Mathematical.ContainsVariable(var))
+			if (!Left.ContainsVariable(var))
 			{
-				return Strings.sfh();
+				return (Expression2)0D;
 			}
 
-			Mathematical.Clone();
-			Expression power = HalfPower();
+			Left.Clone();
+			Expression2 power = GetOperand();
 
-			parameters = power.DifferentiateTerms(var);
+			parameters = power.GetRenderedTerms(var);
 			return power;
 		}
 
 		/// <summary>
 		/// sqrt(arg) = C becomes arg = C^2, which can add a root for negative C.
 		/// </summary>
-		public override Equation ToEquation(Expression C, string var = "=")
+		public override Equation BuildEquation(Expression2 C, string var = "=")
 		{
-			Expression result = C.Clone();
+			Expression2 result = C.Clone();
 			result = result.Pow(2.0);
 
-			return new Equation(Mathematical + var + result.ToString());
+			return new Equation(Left + var + result.ToString());
 		}
 	}
 
@@ -711,58 +708,58 @@ namespace App.Banners
 	/// Cube root node computed as Math.Pow(v, 1/3), which gives NaN for negative v instead of a
 	/// negative real root.
 	/// </summary>
-	class CubeRoot : Function
+	class CubeRoot : Operation
 	{
-		public CubeRoot(Expression arg) : base(arg, Expression.CubeRootFunction)
+		public CubeRoot(Expression2 arg) : base(arg, Expression2.RootMarker)
 		{
 		}
 
-		public CubeRoot(double doubleArg) : base(doubleArg, Expression.CubeRootFunction)
+		public CubeRoot(double doubleArg) : base((Expression2)doubleArg, Expression2.RootMarker)
 		{
 		}
 
-		public CubeRoot(string strArg) : base(strArg, Expression.CubeRootFunction)
+		public CubeRoot(string strArg) : base((Expression2)strArg, Expression2.RootMarker)
 		{
 		}
 
 		public override double Evaluate()
 		{
-			return System.Math.Pow(Mathematical.ToDouble(), (1.0 / 3));
+			return System.Math.Pow(Left.SumCoefficients(), (1.0 / 3));
 		}
 
 		public static explicit operator double(CubeRoot arg)
 		{
-			return arg.GetValue();
+			return arg.EvaluateWith(null);
 		}
 
 		public CubeRoot Copy()
 		{
-			return new CubeRoot(Mathematical);
+			return new CubeRoot(Left);
 		}
 
-		public override Expression CubeRootExponent()
+		public override Expression2 GetOperand()
 		{
-			return Mathematical.Clone().Pow(1.0 / 3);
+			return Left.Clone().Pow(1.0 / 3);
 		}
 
 		/// <summary>
-		/// Same folding as SquareRoot, but for exponents divisible by 3. x^6 becomes x^2.
+		/// Same folding as Reducer, but for exponents divisible by 3. x^6 becomes x^2.
 		/// </summary>
-		public override ExpressionNode Simplify()
+		public override Expression3 GetTerm()
 		{
-			if (Mathematical.IsNumber())
+			if (Left.IsSingleConstant())
 			{
-				return new ExpressionNode(base.GetValue(null).ToString(), null);
+				return new Expression3(EvaluateWith(null).ToString(), null);
 			}
 
-			if ((Mathematical.TermCount() == 1) && (Mathematical.Terms()[0].FactorCount() == 1))
+			if ((Left.ItemCount() == 1) && (Left.GetItems()[0].TermCount() == 1))
 			{
-				Expression exponent = Mathematical.Terms()[0].Exponents()[0];
-				if ((exponent != null) && (exponent.IsNumber()) && ((exponent.NumberValue() % 3) == 0.0))
+				Expression2 exponent = Left.GetItems()[0].Factors2()[0];
+				if ((exponent != null) && (exponent.IsSingleConstant()) && ((exponent.SingleConstantValue() % 3) == 0.0))
 				{
-					ExpressionNode arg = Mathematical.Terms()[0].Clone();
+					Expression3 arg = Left.GetItems()[0].Copy();
 
-					int value = System.Convert.ToInt32(exponent.NumberValue()) / 3;
+					int value = System.Convert.ToInt32(exponent.SingleConstantValue()) / 3;
 					if (value == 1)
 					{
 						exponent = null;
@@ -772,7 +769,7 @@ namespace App.Banners
 						exponent = value;
 					}
 
-					arg.Exponents()[0] = exponent;
+					arg.Factors2()[0] = exponent;
 					return arg;
 				}
 			}
@@ -781,78 +778,78 @@ namespace App.Banners
 		}
 
 		/// <summary>
-		/// The root is rewritten as u^(1/3) and handled like SquareRoot.Differentiate.
+		/// The root is rewritten as u^(1/3) and handled like Reducer.Differentiate.
 		/// </summary>
-		public override Expression Differentiate(string var, ref List<string> parameters)
+		public override Expression2 ResolveVariable(string var, ref List<string> parameters)
 		{
-			if (!Mathematical.ContainsVariable(var))
+			if (!Left.ContainsVariable(var))
 			{
-				return Strings.sfh();
+				return (Expression2)0D;
 			}
 
-			Mathematical.Clone();
-			Expression power = CubeRootExponent();
+			Left.Clone();
+			Expression2 power = GetOperand();
 
-			parameters = power.DifferentiateTerms(var);
+			parameters = power.GetRenderedTerms(var);
 			return power;
 		}
 
-		public override Equation ToEquation(Expression C, string var = "=")
+		public override Equation BuildEquation(Expression2 C, string var = "=")
 		{
-			Expression result = C.Clone();
+			Expression2 result = C.Clone();
 			result = result.Pow(3.0);
 
-			return new Equation(Mathematical + var + result.ToString());
+			return new Equation(Left + var + result.ToString());
 		}
 	}
 
 	/// <summary>
 	/// Logarithm node with an optional base. A null base means the natural log.
 	/// </summary>
-	class Logarithm : Function
+	class Logarithm : Operation
 	{
-		static Expression NaturalBase;
+		static Expression2 NaturalBase;
 
 		static Logarithm()
 		{
-			// Stores e as an Expression through an implicit conversion from double.
+			// Stores e as an Expression2 through an implicit conversion from double.
 			NaturalBase = System.Math.Exp(1.0);
 		}
 
-		public Logarithm(Expression arg, Expression argBase = null) : base(arg, Expression.LogarithmFunction)
+		public Logarithm(Expression2 arg, Expression2 argBase = null) : base(arg, Expression2.LogMarker)
 		{
 			SetBase(argBase);
 		}
 
-		public Logarithm(double doubleArg, Expression argBase = null) : base(doubleArg, Expression.LogarithmFunction)
+		public Logarithm(double doubleArg, Expression2 argBase = null) : base((Expression2)doubleArg, Expression2.LogMarker)
 		{
 			SetBase(argBase);
 		}
 
-		public Logarithm(string strArg, Expression argBase = null) : base(strArg, Expression.LogarithmFunction)
+		public Logarithm(string strArg, Expression2 argBase = null) : base((Expression2)strArg, Expression2.LogMarker)
 		{
 			SetBase(argBase);
 		}
 
-		void SetBase(Expression base1)
+		void SetBase(Expression2 base1)
 		{
 			if (base1 == null)
 			{
-				LogBase = NaturalBase;
-				IsNaturalLog = true;
+				Right = NaturalBase;
+				IsUnary = true;
 			}
 			else
 			{
-				LogBase = base1;
+				Right = base1;
 				// A numeric base equal to e after rounding to 7 decimals is also treated as the
 				// natural log, so that the 1/(u ln b) factor is skipped.
-				if ((LogBase.IsNumber()) && (System.Math.Round(LogBase.NumberValue(), 7) == System.Math.Round(System.Math.Exp(1.0), 7)))
+				if ((Right.IsSingleConstant()) && (System.Math.Round(Right.SingleConstantValue(), 7) == System.Math.Round(System.Math.Exp(1.0), 7)))
 				{
-					IsNaturalLog = true;
+					IsUnary = true;
 				}
 				else
 				{
-					IsNaturalLog = false;
+					IsUnary = false;
 				}
 			}
 		}
@@ -861,46 +858,46 @@ namespace App.Banners
 		{
 			// Uses Math.Log(value, base). It gives NaN for a non-positive argument or an invalid
 			// base.
-			return System.Math.Log(Mathematical.ToDouble(), LogBase.ToDouble());
+			return System.Math.Log(Left.SumCoefficients(), Right.SumCoefficients());
 		}
 
 		public static explicit operator double(Logarithm arg)
 		{
-			return arg.GetValue();
+			return arg.EvaluateWith(null);
 		}
 
 		public Logarithm Copy()
 		{
-			return new Logarithm(Mathematical, LogBase);
+			return new Logarithm(Left, Right);
 		}
 
 		/// <summary>
 		/// d/dvar log_b(u) = u' / (u ln b). The ln b factor is dropped when the log is natural.
 		/// </summary>
-		public override Expression Differentiate(string var, ref List<string> parameters)
+		public override Expression2 ResolveVariable(string var, ref List<string> parameters)
 		{
-			if (!Mathematical.ContainsVariable(var))
+			if (!Left.ContainsVariable(var))
 			{
-				return Strings.sfh();
+				return (Expression2)0D;
 			}
 
-			Expression derivative = null;
-			Expression inner = Mathematical.Clone();
-			List<string> param = inner.DifferentiateTerms(var);
-			Expression baseLog = null;
+			Expression2 derivative = null;
+			Expression2 inner = Left.Clone();
+			List<string> param = inner.GetRenderedTerms(var);
+			Expression2 baseLog = null;
 
-			if (!IsNaturalLog)
+			if (!IsUnary)
 			{
-				baseLog = new Logarithm(LogBase.Clone()).ToString();
-				parameters = Transformer.Combine(param, Strings.tff() + Mathematical + Strings.sfa() + baseLog.ToString() + Strings.sle(), typeof(ExpressionNode), false, false);
+				baseLog = new Logarithm(Right.Clone()).ToString();
+				parameters = TermExpander.ExpandSingle(param, Strings.tff() + Left + Strings.sfa() + baseLog.ToString() + Strings.sle(), typeof(Expression3), false, false);
 				// The divisor is u times ln(b). The extra Add arguments select how the factor is
-				// joined; their meaning is defined in Expression.
-				derivative = inner.Divide(Mathematical.Clone().Add(baseLog, -1, true));
+				// joined; their meaning is defined in Expression2.
+				derivative = inner.Divide(Left.Clone().Add(baseLog, -1, true));
 			}
 			else
 			{
-				parameters = Transformer.Combine(param, Strings.tff() + Mathematical + Strings.sle(), typeof(ExpressionNode), false, false);
-				derivative = inner.Divide(Mathematical.Clone());
+				parameters = TermExpander.ExpandSingle(param, Strings.tff() + Left + Strings.sle(), typeof(Expression3), false, false);
+				derivative = inner.Divide(Left.Clone());
 			}
 
 			return derivative;
@@ -909,83 +906,83 @@ namespace App.Banners
 		/// <summary>
 		/// log(arg) = C becomes arg = e^C for the natural log, or arg = base^C otherwise.
 		/// </summary>
-		public override Equation ToEquation(Expression C, string var = "=")
+		public override Equation BuildEquation(Expression2 C, string var = "=")
 		{
-			Expression result = null;
-			if (IsNaturalLog)
+			Expression2 result = null;
+			if (IsUnary)
 			{
-				result = new Expression(new Exponential(C.Clone()).ToString(), null);
+				result = new Expression2(new Exponential(C.Clone()).ToString(), null);
 			}
 			else
 			{
-				result = LogBase.Clone().RaiseTo(C.Clone());
+				result = Right.Clone().RaiseTo(C.Clone());
 			}
 
-			return new Equation(Mathematical + var + result.ToString());
+			return new Equation(Left + var + result.ToString());
 		}
 	}
 
 	/// <summary>
 	/// Absolute value node. It ignores degree/radian mode.
 	/// </summary>
-	class AbsoluteValue : Function
+	class Absolute : Operation
 	{
-		public AbsoluteValue(Expression arg) : base(arg, Expression.AbsoluteValueFunction)
+		public Absolute(Expression2 arg) : base(arg, Expression2.AbsoluteValueValueFunction)
 		{
 		}
 
-		public AbsoluteValue(double doubleArg) : base(doubleArg, Expression.AbsoluteValueFunction)
+		public Absolute(double doubleArg) : base((Expression2)doubleArg, Expression2.AbsoluteValueValueFunction)
 		{
 		}
 
-		public AbsoluteValue(string strArg) : base(strArg, Expression.AbsoluteValueFunction)
+		public Absolute(string strArg) : base((Expression2)strArg, Expression2.AbsoluteValueValueFunction)
 		{
 		}
 
 		public override double Evaluate()
 		{
-			return System.Math.Abs(Mathematical.ToDouble());
+			return System.Math.Abs(Left.SumCoefficients());
 		}
 
-		public static explicit operator double(AbsoluteValue arg)
+		public static explicit operator double(Absolute arg)
 		{
-			return arg.GetValue();
+			return arg.EvaluateWith(null);
 		}
 
-		public AbsoluteValue Copy()
+		public Absolute Copy()
 		{
-			return new AbsoluteValue(Mathematical);
+			return new Absolute(Left);
 		}
 
-		public override Expression Differentiate(string var, ref List<string> parameters)
+		public override Expression2 ResolveVariable(string var, ref List<string> parameters)
 		{
-			if (!Mathematical.ContainsVariable(var))
+			if (!Left.ContainsVariable(var))
 			{
-				return Strings.sfh();
+				return (Expression2)0D;
 			}
 
-			Expression inner = Mathematical.Clone();
-			Expression derivative = Mathematical.Clone();
+			Expression2 inner = Left.Clone();
+			Expression2 derivative = Left.Clone();
 			// d|u|/du = u/|u|, which is undefined where u = 0.
 			derivative = derivative.Divide(Copy().ToString());
 			if (inner.ToString() == var)
 			{
-				inner.DifferentiateTerms(var);
+				inner.GetRenderedTerms(var);
 				parameters.Add(derivative.ToString());
 			}
 			else
 			{
-				parameters = Transformer.Combine(inner.DifferentiateTerms(var), derivative.ToString(), typeof(ExpressionNode), true, false);
+				parameters = TermExpander.ExpandSingle(inner.GetRenderedTerms(var), derivative.ToString(), typeof(Expression3), true, false);
 			}
 
-			Expression ret = null;
-			if (inner.IsOne())
+			Expression2 ret = null;
+			if (inner.IsSingleNegated())
 			{
-				ret = new Expression(derivative.ToString(), null);
+				ret = new Expression2(derivative.ToString(), null);
 			}
 			else
 			{
-				ret = new Expression(inner.ToFactorString() + Strings.sfa() + derivative.ToString(), null);
+				ret = new Expression2(inner.ToFactorString() + Strings.sfa() + derivative.ToString(), null);
 			}
 
 			return ret;
@@ -994,9 +991,9 @@ namespace App.Banners
 		/// <summary>
 		/// Inversion keeps |arg| = C and does not split into ±C.
 		/// </summary>
-		public override Equation ToEquation(Expression C, string var = "=")
+		public override Equation BuildEquation(Expression2 C, string var = "=")
 		{
-			return new Equation(Mathematical + var + C);
+			return new Equation(Left + var + C);
 		}
 	}
 }

@@ -1410,7 +1410,7 @@ namespace App.Controls
                     }
                     else
                     {
-                        Expression3 reducedTerm = copy.GetItems()[index].ExtractFactor(variable, Expression3.TermItemConnector.TIMES, exponent, null);
+                        Expression3 reducedTerm = copy.GetItems()[index].RemoveItem(variable, Expression3.TermItemConnector.TIMES, exponent, null);
                         if (coefficient == null)
                         {
                             coefficient = (Expression2)reducedTerm;

@@ -728,9 +728,9 @@ namespace App.Controls
                 text = text.Replace(l.Value, StringTable.GetString3());
                 powerKey = l.Value;
             }
-            if (text.Contains(Expression2.BaseMarker))
+            if (text.Contains(Expression2.ExponentGroupMarker))
             {
-                Match l = Regex.Match(text, Expression2.BaseMarker + StringTable.GetMarkerPattern() + Expression2.BaseMarker);
+                Match l = Regex.Match(text, Expression2.ExponentGroupMarker + StringTable.GetMarkerPattern() + Expression2.ExponentGroupMarker);
                 text = text.Replace(l.Value, StringTable.GetString3());
                 baseKey = l.Value;
             }

@@ -478,10 +478,10 @@ namespace App.Controls
             // The items are added back in group order: numbers, unknowns, expressions, others. The
             // regrouped text captured next shows this order as its own step.
             term.ClearTerms();
-            term.AddTerms(numberValues, numberKinds, numberFactors, numberExponents, numberConnectors);
-            term.AddTerms(unknownValues, unknownKinds, unknownFactors, unknownExponents, unknownConnectors);
-            term.AddTerms(expressionValues, expressionKinds, expressionFactors, expressionExponents, expressionConnectors);
-            term.AddTerms(otherValues, otherKinds, otherFactors, otherExponents, otherConnectors);
+            term.AppendLists(numberValues, numberKinds, numberFactors, numberExponents, numberConnectors);
+            term.AppendLists(unknownValues, unknownKinds, unknownFactors, unknownExponents, unknownConnectors);
+            term.AppendLists(expressionValues, expressionKinds, expressionFactors, expressionExponents, expressionConnectors);
+            term.AppendLists(otherValues, otherKinds, otherFactors, otherExponents, otherConnectors);
             regrouped = term.ToString();
             hasNumbers = numberValues.Count > 0;
             numbers = CollectNumbers(numberValues, numberKinds, numberConnectors, numberFactors, numberExponents, term, 0);

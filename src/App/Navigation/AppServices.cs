@@ -183,8 +183,8 @@ namespace App.Navigation
                 var note = new BrowserWindow(preference, questionConverter, htmlComponents, menu);
                 note.MainForm.Icon = ImageCatalog.BrandIcon;
                 note.MainForm.Text = AppState.BuildBaseUrl() + StringTable.ChatTitleSuffix();
-                note.IsWebReady(AppState.IsRegistered);
-                note.PendingHtml(StringTable.ChatWelcomeText());
+                note.IsWebReady = AppState.IsRegistered;
+                note.PendingHtml = StringTable.ChatWelcomeText();
                 // The callback runs on the thread that resumed after the awaits, which is the UI
                 // thread only when this method was started from one.
                 callback?.Invoke(note);

@@ -31,7 +31,7 @@ namespace App.Navigation
 
         private bool planned;
 
-        private SchedulePlan plan;
+        private SessionSnapshot plan;
 
         private int remainingMinutes;
 
@@ -66,7 +66,7 @@ namespace App.Navigation
             return statusMessage;
         }
 
-        public SchedulePlan GetPlan()
+        public SessionSnapshot GetPlan()
         {
             return plan;
         }
@@ -139,13 +139,13 @@ namespace App.Navigation
                 DaySchedule day = days[index];
                 // Only the last day passes lastDay, which lets PlanDay keep filling past the
                 // minimum threshold so leftovers are placed.
-                List<Segment> segments = PlanDay(dailyMinutes, index == dayCount - 1);
+                List<ResumeInfo> segments = PlanDay(dailyMinutes, index == dayCount - 1);
                 day.Entries.AddRange(segments);
                 if (day.Entries.Count > 0)
                 {
                     usedDays.Add(day);
                 }
-                remainingMinutes -= Segment.TotalMinutes(segments);
+                remainingMinutes -= ResumeInfo.SumQuantities(segments);
                 int daysLeft = dayCount - index - 1;
                 if (daysLeft > 0)
                 {
@@ -154,7 +154,7 @@ namespace App.Navigation
                     dailyMinutes = (int)System.Math.Ceiling((float)remainingMinutes / (float)daysLeft);
                 }
             }
-            plan = new SchedulePlan();
+            plan = new SessionSnapshot();
             plan.Days.AddRange(usedDays);
             planned = true;
             statusMessage = StringTable.PlanReadyMessage();
@@ -202,12 +202,12 @@ namespace App.Navigation
             return candidates[order[cursor]];
         }
 
-        private List<Segment> PlanDay(int minutes, bool lastDay)
+        private List<ResumeInfo> PlanDay(int minutes, bool lastDay)
         {
             // Each candidate's share is at least 2 minutes, and the divisor is at least 1, so an
             // empty candidate list does not divide by zero.
             int share = System.Math.Max(2, minutes / System.Math.Max(1, candidates.Count));
-            List<Segment> segments = new List<Segment>();
+            List<ResumeInfo> segments = new List<ResumeInfo>();
             // The smallest worthwhile block is 10% of the day's minutes, capped at 15; e.g. 100
             // minutes gives 10, 300 gives 15.
             int minimum = System.Math.Min(15, (int)(0.1 * (double)minutes));
@@ -218,9 +218,9 @@ namespace App.Navigation
                 {
                     break;
                 }
-                List<Segment> taken = candidate.TakeSegments(minutes, share, lastDay, minimum);
+                List<ResumeInfo> taken = candidate.TakeSegments(minutes, share, lastDay, minimum);
                 segments.AddRange(taken);
-                minutes -= Segment.TotalMinutes(taken);
+                minutes -= ResumeInfo.SumQuantities(taken);
                 // On ordinary days, a remainder below the minimum block is left for later days
                 // rather than squeezed in.
                 if (minutes <= 0 || (!lastDay && minutes < minimum))

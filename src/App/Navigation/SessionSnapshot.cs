@@ -102,7 +102,7 @@ namespace App.Navigation
                     {
                         // If an identifier appears in more than one folder, the later folder's
                         // entry wins.
-                        entries[entry.Identifier] = entry;
+                        entries[entry.Identifier()] = entry;
                     }
                 }
             }
@@ -177,7 +177,7 @@ namespace App.Navigation
                 }
                 foreach (LectureEntry lecture in lectureFolder.Entries)
                 {
-                    lookup[lecture.Identifier] = lecture;
+                    lookup[lecture.Identifier()] = lecture;
                 }
             }
             // Evaluation and all counters are updated inside the callback. onComplete runs only

@@ -36,7 +36,7 @@ internal class DaySchedule {
   System.Collections.Generic.Dictionary < string , object > result = new System.Collections.Generic.Dictionary < string , object > (  ) ;
   System.Collections.Generic.List < System.Collections.Generic.Dictionary < string , object > > entries = new System.Collections.Generic.List < System.Collections.Generic.Dictionary < string , object > > (  ) ;
   foreach ( ResumeInfo entry in Entries ) {
-   entries . Add ( entry . rug (  ) ) ;
+   entries . Add ( entry . ToDictionary (  ) ) ;
   }
   result [ StringTable . xgj (  ) ] = entries ;
   result [ StringTable . xgk (  ) ] = Expiry ;
@@ -47,7 +47,7 @@ internal class DaySchedule {
  /// </summary>
  public bool AllDone (  ) {
   foreach ( ResumeInfo entry in Entries ) {
-   if ( ! entry . ruf (  ) ) {
+   if ( ! entry . IsComplete ) {
     return false ;
    }
   }
@@ -56,7 +56,7 @@ internal class DaySchedule {
  public int TotalHours (  ) {
   int total = 0 ;
   foreach ( ResumeInfo entry in Entries ) {
-   total += entry . rud (  ) ;
+   total += entry . Quantity ;
   }
   return total ;
  }
@@ -251,24 +251,24 @@ internal class CalendarForm {
  public void ShowSchedule ( SessionSnapshot plan ) {
   schedule = plan ;
   // After the plan is prepared, the view jumps back to today's month and selects today.
-  plan . rvk ( session , (  ) => {
+  plan . ApplyTablesAsync ( session , (  ) => {
    displayedMonth = new System.DateTime ( System . DateTime . Now . Year , System . DateTime . Now . Month , System . DateTime . Now . Day ) ;
    selectedDate = displayedMonth ;
    RefreshCalendar (  ) ;
    SelectCell ( FindCell ( selectedDate ) ) ;
-   // The ring is given the value of rvk() multiplied by 100, as an integer. The text shows the
+   // The ring is given the value of CompletionRate() multiplied by 100, as an integer. The text shows the
    // same scaled value.
-   progressRing . bbz ( System . Convert . ToInt32 ( plan . rvk (  ) * 100 ) ) ;
-   progressRing . Text = AiChat.NumericHelpers . FormatNumber ( plan . rvk (  ) * 100 , 3 ) + StringTable . typ (  ) ;
-   // A nonzero rvl() count takes priority over rvm(). The last branch is reached only when both
+   progressRing . bbz ( System . Convert . ToInt32 ( plan . CompletionRate (  ) * 100 ) ) ;
+   progressRing . Text = AiChat.NumericHelpers . FormatNumber ( plan . CompletionRate (  ) * 100 , 3 ) + StringTable . typ (  ) ;
+   // A nonzero CompletedCount() takes priority over PartialCount(). The last branch is reached only when both
    // are zero.
-   if ( plan . rvl (  ) > 0 ) {
-    string suffix = plan . rvl (  ) > 1 ? StringTable . GetString72 (  ) : StringTable . GetString3 (  ) ;
-    statusLabel . Text = string . Format ( StringTable . xuh (  ) , plan . rvl (  ) , suffix ) ;
+   if ( plan . CompletedCount (  ) > 0 ) {
+    string suffix = plan . CompletedCount (  ) > 1 ? StringTable . GetString72 (  ) : StringTable . GetString3 (  ) ;
+    statusLabel . Text = string . Format ( StringTable . xuh (  ) , plan . CompletedCount (  ) , suffix ) ;
     statusLabel . ForeColor = Theme . GridColor ;
-   } else if ( plan . rvm (  ) > 0 ) {
-    string suffix = plan . rvm (  ) > 1 ? StringTable . GetString72 (  ) : StringTable . GetString3 (  ) ;
-    statusLabel . Text = string . Format ( StringTable . xui (  ) , plan . rvm (  ) , suffix ) ;
+   } else if ( plan . PartialCount (  ) > 0 ) {
+    string suffix = plan . PartialCount (  ) > 1 ? StringTable . GetString72 (  ) : StringTable . GetString3 (  ) ;
+    statusLabel . Text = string . Format ( StringTable . xui (  ) , plan . PartialCount (  ) , suffix ) ;
     statusLabel . ForeColor = Theme . HoverColor ;
    } else {
     statusLabel . Text = StringTable . xuj (  ) ;
@@ -458,8 +458,8 @@ internal class CalendarForm {
    cell . SetIsHighlighted ( today . Equals ( day ) ) ;
    // The fill band appears only for scheduled days that are past or fully done. Done days fill to
    // 1, past unfinished days to 0, and future unfinished days show no band.
-   if ( schedule . rvk ( day . Year , day . Month , day . Day ) ) {
-    bool isDone = schedule . rvl ( day . Year , day . Month , day . Day ) . AllDone (  ) ;
+   if ( schedule . HasDay ( day . Year , day . Month , day . Day ) ) {
+    bool isDone = schedule . FindDay ( day . Year , day . Month , day . Day ) . AllDone (  ) ;
     if ( day < today | isDone ) {
      cell . SetShowFillBand ( true ) ;
      cell . SetFillLevel ( isDone ? 1f : 0f ) ;
@@ -548,19 +548,19 @@ internal class CalendarForm {
   // the remembered selection.
   selectedDate = date ;
   dayEntriesPanel . Controls . Clear (  ) ;
-  if ( ! schedule . rvk ( year , month , day ) ) {
+  if ( ! schedule . HasDay ( year , month , day ) ) {
    daySummaryLabel . Text = StringTable . xhk (  ) ;
    return ;
   }
-  DaySchedule daySchedule = schedule . rvl ( year , month , day ) ;
+  DaySchedule daySchedule = schedule . FindDay ( year , month , day ) ;
   // TotalHours is converted to minutes for ToShortDuration. For example, 3 hours is passed as 180.
   daySummaryLabel . Text = StringTable . xhn (  ) + App.Controls.FormatHelper . ToShortDuration ( daySchedule . TotalHours (  ) * 60 ) ;
   System.DateTime today = new System.DateTime ( System . DateTime . Now . Year , System . DateTime . Now . Month , System . DateTime . Now . Day ) ;
   // Sessions can be edited only for today or later. Past days are shown read-only.
   bool editable = date >= today ;
   for ( int i = 0 ; i < daySchedule . Entries . Count ; i ++ ) {
-   apn item = new apn ( daySchedule . Entries [ i ] , OnEntryChosen ) ;
-   System.Windows.Forms.Control view = item . ruj ( i , editable ) ;
+   ActivityRecordPanel item = new ActivityRecordPanel ( daySchedule . Entries [ i ] , OnEntryChosen ) ;
+   System.Windows.Forms.Control view = item . BuildPanel ( i , editable ) ;
    view . Margin = entryMargin ;
    dayEntriesPanel . Controls . Add ( view ) ;
   }
@@ -603,17 +603,17 @@ internal class CalendarForm {
   int dayCount ;
   string style , header ;
   {
-   dayCount = schedule . rve . Count ;
+   dayCount = schedule . Days . Count ;
    int index = 0 ;
    for ( ; index < dayCount ; index ++ ) {
     string row = StringTable . urg (  ) + ( index + 1 ) + StringTable . tct (  ) ;
-    DaySchedule day = schedule . rve [ index ] ;
+    DaySchedule day = schedule . Days [ index ] ;
     System.DateTime date = App.Controls.FormatHelper . FromUnixSeconds ( day . Expiry ) ;
     row = row + StringTable . urg (  ) + date . ToString ( StringTable . xhp (  ) ) + StringTable . tct (  ) ;
     string entries = StringTable . GetString3 (  ) ;
     string status ;
     foreach ( ResumeInfo entry in day . Entries ) {
-     entries = entries + StringTable . uvp (  ) + entry . rty (  ) + StringTable . sub (  ) + entry . rua (  ) + StringTable . til (  ) + entry . rue (  ) + StringTable . uvq (  ) ;
+     entries = entries + StringTable . uvp (  ) + entry . Name + StringTable . sub (  ) + entry . Title + StringTable . til (  ) + entry . Note + StringTable . uvq (  ) ;
     }
     row = row + StringTable . xhq (  ) + entries + StringTable . xhr (  ) ;
     row = row + StringTable . urg (  ) + App.Controls.FormatHelper . ToShortDuration ( day . TotalHours (  ) * 60 ) + StringTable . tct (  ) ;
@@ -644,7 +644,7 @@ internal class CalendarForm {
  /// The new-plan dialog is pre-filled with the lectures of the current schedule.
  /// </summary>
  private void OnNewScheduleClick ( object sender , System.EventArgs e ) {
-  ShowNewScheduleDialog ( schedule . rvo (  ) ) ;
+  ShowNewScheduleDialog ( schedule . MaterialCodes (  ) ) ;
  }
  private void OnReportClick ( object sender , System.EventArgs e ) {
   ShowReport (  ) ;

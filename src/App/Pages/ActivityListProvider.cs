@@ -62,9 +62,9 @@ internal class ActivityListProvider : DataSourceBase
             Width = 290,
             Height = 160
         };
-        panel.CornerRadius(10);
-        panel.BorderWidth(0);
-        panel.FillColor(Theme.BeigeColor);
+        panel.CornerRadius = 10;
+        panel.BorderWidth = 0;
+        panel.FillColor = Theme.BeigeColor;
         RoundedPanel card = panel;
         // The badge number is 1-based: index 0 is shown as 1.
         RoundedLabel badge = ControlFactory.CreateTextBadge(StringTable.ssy() + (x + 1), null, null);

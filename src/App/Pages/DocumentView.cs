@@ -75,7 +75,7 @@ namespace App.Pages
 
                 // Set to 100 only after the text is shown, so progress marks completion of the
                 // load.
-                host.SetProgress(100);
+                host.RefreshItem(100);
             }
         }
     }

@@ -171,7 +171,7 @@ namespace App.Pages
         private async Task LoadTestInfo(LectureEntry lecture)
         {
             ZenteVia.LectureTestAttribute test = lecture.Test;
-            ContentPackage package = host.GetContentPackage();
+            ContentPackage package = host.GetContext();
             int questionCount;
 
             // A numeric QuestionNumber is used as is; otherwise the count comes from the question
@@ -203,7 +203,7 @@ namespace App.Pages
 
             // The lookup runs off the UI thread; after the await, execution resumes on the UI
             // thread's synchronization context, so the control updates below stay on that thread.
-            ZenteVia.LectureTestTable record = await Task.Run(() => LectureDataAccess.FindTestByUsernameAndMaterial(host.GetUsername(), lecture.Identifier()));
+            ZenteVia.LectureTestTable record = await Task.Run(() => LectureDataAccess.FindTestByUsernameAndMaterial(host.DisplayName(), lecture.Identifier()));
 
             // Cleared before refilling so loading the material again replaces the tiles rather
             // than appending a second set.
@@ -303,7 +303,7 @@ namespace App.Pages
             titleLabel.Top = 20;
             panel.Controls.Add(titleLabel);
 
-            ZenteVia.LectureTestAttribute test = host.GetLecture().Test();
+            ZenteVia.LectureTestAttribute test = host.CurrentLecture().Test;
             SessionResult result;
             try
             {
@@ -377,7 +377,7 @@ namespace App.Pages
             {
                 IconButton reviewButton = ControlFactory.CreateClickableLabel(StringTable.GetReviewText(), buttonWidth, buttonHeight, 20 + resultButton.Right, top, Theme.GridColor, ZenteVia.Properties.Resources.questionnaire);
                 panel.Controls.Add(reviewButton);
-                reviewButton.Click += (sender, e) => host.GetSessionStore().LoadLastSession(host.GetLecture(), ShowAttemptReport);
+                reviewButton.Click += (sender, e) => host.GetLectureSet().LoadSessionStateAsync(host.CurrentLecture(), ShowAttemptReport);
                 // Because & binds tighter than ||, this reads practice mode OR (pass mode AND
                 // passed).
                 reviewButton.Visible = test.IsPracticeMode() || test.IsPassMode() & passed;
@@ -405,7 +405,7 @@ namespace App.Pages
             browser.ScrollBarsEnabled = true;
             ModalDialog dialog = ControlFactory.CreateModal(NiceViews.ModalSize.LARGE, NiceViews.ModalSize.LARGE);
             List<string> topics = session.TopicKeys;
-            LectureEntry lecture = host.GetLecture();
+            LectureEntry lecture = host.CurrentLecture();
             string reportName = StringTable.GetReportNamePrefix() + lecture.FlatName();
             // Only the first topic key is rendered; an empty list would throw here.
             string html = HtmlReportBuilder.BuildSectionHtml(session, topics[0], reportName, true);

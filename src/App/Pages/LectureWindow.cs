@@ -47,7 +47,7 @@ namespace App.Pages
 
         public string LectureId()
         {
-            return mWorkspace.ExtraContent.CurrentFolder().Name();
+            return mWorkspace.ExtraContent.CurrentFolder().Name;
         }
 
         public string SearchText()
@@ -267,19 +267,19 @@ namespace App.Pages
         /// </summary>
         private void ResumeSavedSession(ResumeInfo x)
         {
-            LectureFolder folder = mWorkspace.ExtraContent.FindFolder(x.LectureName());
+            LectureFolder folder = mWorkspace.ExtraContent.FindFolder(x.Name);
             if (folder != null)
             {
                 foreach (LectureEntry entry in folder.Entries)
                 {
-                    if (entry.Identifier().Equals(x.EntryId()))
+                    if (entry.Identifier().Equals(x.MaterialCode))
                     {
                         entry.Register();
                         break;
                     }
                 }
             }
-            LoadLecture(x.LectureName());
+            LoadLecture(x.Name);
         }
 
         private void ImportMaterials()
@@ -352,7 +352,7 @@ namespace App.Pages
 
         private void ShowProgressStats()
         {
-            LectureStatsDialog statsDialog = new LectureStatsDialog(mWorkspace.ExtraContent.CurrentFolder().Name());
+            LectureStatsDialog statsDialog = new LectureStatsDialog(mWorkspace.ExtraContent.CurrentFolder().Name);
             mLessonInfo.ReportActivity(null, () =>
             {
                 // Progress counts only the entries carrying the current tag filter, with the name
@@ -465,10 +465,10 @@ namespace App.Pages
                 return;
             }
             y.Sort();
-            mHeaderBar.Menu.Menu().Items.Clear();
+            mHeaderBar.Menu.Menu.Items.Clear();
             // The all-tags item clears the filter but calls BuildLectureBox directly, so unlike
             // FilterByLectureName it does not reselect a visible entry.
-            mHeaderBar.Menu.AddItem(StringTable.GetAllTagsText(),null,() => { mLectureNameFilter = StringTable.GetString3();  mHeaderBar.TitleLabel().Text = StringTable.GetAllTagsText(); BuildLectureBox(); }, Keys.None);
+            mHeaderBar.Menu.AddItem(StringTable.GetAllTagsText(),null,() => { mLectureNameFilter = StringTable.GetString3();  mHeaderBar.TitleLabel.Text = StringTable.GetAllTagsText(); BuildLectureBox(); }, Keys.None);
             mHeaderBar.TitleLabel.Text = StringTable.GetAllTagsText();
             foreach(string parent in y)
             {
@@ -636,6 +636,14 @@ namespace App.Pages
             string originalPath = mWorkspace.ExtraContent.PathOfWorkspace();
             KeyStore.Lock(mPath, originalPath);
             GC.Collect();
+        }
+
+        /// <summary>
+        /// Drops the removed entry from the viewer that shows it.
+        /// </summary>
+        public void ReleaseEntry(LectureEntry entry)
+        {
+            mNoteBoard.ReleaseCurrentView();
         }
 
         public LectureEntry CurrentLecture()

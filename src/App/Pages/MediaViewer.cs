@@ -67,7 +67,7 @@ namespace App.Pages
                     _pollTimer.Enabled = false;
                     return;
                 }
-                host.GetProgressStore().GetProgress(null)
+                host.GetLectureSet().GetActivityState(null)
                     .SetVideoTime(_wmp.Ctlcontrols.currentPosition);
                 MaybeIncrementReadProgressAndNotifyUi();
             }
@@ -87,13 +87,13 @@ namespace App.Pages
             {
                 return;
             }
-            StudyProgress componentInfo = host.GetProgressStore().GetProgress(null);
+            StudyProgress componentInfo = host.GetLectureSet().GetActivityState(null);
             componentInfo.SetWatchTime(componentInfo.GetWatchTime() + 10);
             componentInfo.GetVideoTime();
             // Clamped to 100 because watch time keeps growing on replays past the media duration.
             int newProgressPct = Math.Min(100, (int)(100 * componentInfo.GetWatchTime() / _currentMediaDurationSeconds));
-            host.GetProgressStore().SaveProgress(componentInfo, null);
-            host.UpdateProgressBar(newProgressPct);
+            host.GetLectureSet().SetActivityState(componentInfo, null);
+            host.RefreshItem(newProgressPct);
         }
 
         private void PushPositionToInfo(double seconds)
@@ -104,9 +104,9 @@ namespace App.Pages
                 {
                     return;
                 }
-                StudyProgress componentInfo = host.GetProgressStore().GetProgress(null);
+                StudyProgress componentInfo = host.GetLectureSet().GetActivityState(null);
                 componentInfo.SetVideoTime(seconds);
-                host.GetProgressStore().SaveProgress(componentInfo, null);
+                host.GetLectureSet().SetActivityState(componentInfo, null);
             }
             catch
             {
@@ -129,7 +129,7 @@ namespace App.Pages
                 // An implausibly large duration is replaced by the value stored with the entry.
                 if (_currentMediaDurationSeconds > 1000000.0)
                 {
-                    _currentMediaDurationSeconds = host.GetCurrentEntry().File.Duration;
+                    _currentMediaDurationSeconds = host.CurrentLecture().File.Duration;
                 }
                 _pollTimer.Enabled = true;
             }
@@ -216,7 +216,7 @@ namespace App.Pages
                     _wmp.settings.autoStart = false;
                     _wmp.settings.enableErrorDialogs = false;
                     _wmp.URL = mediaPath;
-                    StudyProgress fi = host.GetProgressStore().GetProgress(null);
+                    StudyProgress fi = host.GetLectureSet().GetActivityState(null);
                     // A resume position is restored only when more than one second remains.
                     // Example: for a 300 s file saved at 299.5 s, playback starts from the
                     // beginning.

@@ -94,19 +94,19 @@ namespace App.Pages
             {
                 return;
             }
-            _ = host.GetCurrentEntry().FlatName;
+            _ = host.CurrentLecture().FlatName;
             // Renderer.Page is zero-based, while stored page numbers are one-based.
             int pageTheUserIsOnNow = pdfViewerControl.Renderer.Page + 1;
             if (currentlyReadingPageNumber == pageTheUserIsOnNow)
             {
                 return;
             }
-            StudyProgress componentInfo = host.GetProgressStore().GetProgress(null);
+            StudyProgress componentInfo = host.GetLectureSet().GetActivityState(null);
             currentlyReadingPageNumber = pageTheUserIsOnNow;
             componentInfo.SetPageNumber(currentlyReadingPageNumber);
             componentInfo.SetPageViewCount(Math.Max(componentInfo.GetPageViewCount(), currentlyReadingPageNumber));
-            host.GetProgressStore().SaveProgress(componentInfo, null);
-            host.UpdateProgressBar(currentlyReadingPageNumber * 100 / pdfViewerControl.Document.PageCount);
+            host.GetLectureSet().SetActivityState(componentInfo, null);
+            host.RefreshItem(currentlyReadingPageNumber * 100 / pdfViewerControl.Document.PageCount);
         }
 
         public override void Reset()
@@ -324,7 +324,7 @@ namespace App.Pages
                 currentlyReadingPageNumber = -1;
                 Stream documentStreamOffUiThread = await Task.Run(() => fileEntry.OpenStream(true));
                 pdfViewerControl.Document = PdfDocument.Load(documentStreamOffUiThread);
-                StudyProgress fileInfo = host.GetProgressStore().GetProgress(null);
+                StudyProgress fileInfo = host.GetLectureSet().GetActivityState(null);
                 // A stored page of 0 means the file was never opened, so page 1 is recorded as
                 // seen at once.
                 if (fileInfo.GetPageNumber() == 0)
@@ -332,8 +332,8 @@ namespace App.Pages
                     fileInfo.SetPageNumber(1);
                     currentlyReadingPageNumber = 1;
                     fileInfo.SetPageViewCount(Math.Max(fileInfo.GetPageViewCount(), currentlyReadingPageNumber));
-                    host.GetProgressStore().SaveProgress(fileInfo, null);
-                    host.UpdateProgressBar(currentlyReadingPageNumber * 100 / pdfViewerControl.Document.PageCount);
+                    host.GetLectureSet().SetActivityState(fileInfo, null);
+                    host.RefreshItem(currentlyReadingPageNumber * 100 / pdfViewerControl.Document.PageCount);
                 }
                 else
                 {

@@ -90,7 +90,7 @@ namespace App.Pages
         private void OnDocInfoItemRemoved(LectureEntry docInfoItem)
         {
             detailsPanel.RemoveRow(docInfoItem);
-            if (host.GetCurrentEntry() == docInfoItem)
+            if (host.CurrentLecture() == docInfoItem)
             {
                 host.ReleaseEntry(docInfoItem);
             }

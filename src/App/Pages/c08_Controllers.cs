@@ -94,7 +94,7 @@ namespace App.Pages
                 return;
             }
             this.material = material;
-            this.host.__nabfbd10daf8965c8860b3582(100);
+            this.host.RefreshItem(100);
         }
 
         private void OnDownloadClicked(object sender, EventArgs e)
@@ -161,7 +161,7 @@ namespace App.Pages
                 // Resumes at the saved page, capped at the number of labels. A saved last page or
                 // a non-positive page restarts at 1. With 10 labels, saved 10 gives 1 and saved 4
                 // gives 4.
-                int page = Math.Min(this.host.__n5b09f1760f9afd982528ff0e().kpt().GetPageNumber(), material.Labels.Count);
+                int page = Math.Min(this.host.GetLectureSet().GetActivityState().GetPageNumber(), material.Labels.Count);
                 if (page == material.Labels.Count || page <= 0)
                 {
                     page = 1;
@@ -191,16 +191,16 @@ namespace App.Pages
 
         private void UpdateProgress()
         {
-            LectureEntry material = this.host.__nabfbd10daf8965c8860b3582();
-            StudyProgress progress = this.host.__n5b09f1760f9afd982528ff0e().kpt();
+            LectureEntry material = this.host.CurrentLecture();
+            StudyProgress progress = this.host.GetLectureSet().GetActivityState();
             int page = this.carousel.SelectedIndex + 1;
             progress.SetPageNumber(page);
             progress.SetPageViewCount(progress.GetPageViewCount() + 1);
             // Percent counts views, not position, so going back also counts. With 20 labels, 7
             // views give 35, and results above 100 are capped when reported.
             int percent = 100 * progress.GetPageViewCount() / material.Labels.Count;
-            this.host.__n5b09f1760f9afd982528ff0e().kpr(progress);
-            this.host.__nabfbd10daf8965c8860b3582(Math.Min(100, percent));
+            this.host.GetLectureSet().SetActivityState(progress);
+            this.host.RefreshItem(Math.Min(100, percent));
         }
 
         private void PlaySwipeSound()
@@ -283,7 +283,7 @@ namespace App.Pages
                 // setting DocumentText afterwards stays on the control's thread.
                 string html = await Task.Run(() => material.Content());
                 target.DocumentText = html;
-                this.host.__nabfbd10daf8965c8860b3582(100);
+                this.host.RefreshItem(100);
             }
         }
     }
@@ -344,7 +344,7 @@ namespace App.Pages
                 {
 
                 }
-                this.host.__nabfbd10daf8965c8860b3582(100);
+                this.host.RefreshItem(100);
             }
         }
     }

@@ -32,9 +32,9 @@ namespace Practice.Views
         public override Control GetItem(int index)
         {
             RoundedPanel panel = new RoundedPanel{Width=ItemWidth,Height=ItemHeight};
-            panel.CornerRadius(Spacing);
-            panel.FillColor(Theme.BeigeColor);
-            panel.BorderWidth(0);
+            panel.CornerRadius = Spacing;
+            panel.FillColor = Theme.BeigeColor;
+            panel.BorderWidth = 0;
 
             //icon
             ExamEntry entry = _entries[index];

@@ -111,7 +111,7 @@ namespace App.Charts.Axes
             // Data space grows upward while canvas space grows downward, hence the negative Y
             // scale; for example with scale (2, 3) and origin (10, 100), the data point (1, 1)
             // maps to (12, 97).
-            SKMatrix transformer = SKMatrix.CreateScaleTranslation(graphDividedFragment.Scale.X, -graphDividedFragment.Scale.Y, graphDividedFragment.Origin.X, graphDividedFragment.Origin.Y);
+            SKMatrix transformer = SKMatrix.CreateScaleTranslation(graphDividedFragment.Scale().X, -graphDividedFragment.Scale().Y, graphDividedFragment.Origin().X, graphDividedFragment.Origin().Y);
             // Transform changes the stored path itself, so every Draw call applies the mapping
             // again on top of the previous one.
             this.Path.Transform(transformer);

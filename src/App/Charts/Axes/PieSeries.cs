@@ -61,10 +61,10 @@ namespace App.Charts.Axes
             var outlinePaint = CreateOutlinePaint();
             var count = Values.Count;
             float total = Values.Sum();
-            var midX = plotArea.Bounds.MidX;
-            var midY = plotArea.Bounds.MidY;
+            var midX = plotArea.Bounds().MidX;
+            var midY = plotArea.Bounds().MidY;
             float startAngle = 0f;
-            float diameter = Math.Min(plotArea.Bounds.Width, plotArea.Bounds.Height);
+            float diameter = Math.Min(plotArea.Bounds().Width, plotArea.Bounds().Height);
             var pieRect = new SKRect(midX - (diameter / 2f), midY - (diameter / 2f), midX + (diameter / 2f), midY + (diameter / 2f));
             var labelPaint = plotArea.GetSecondaryTextPaint();
             var originalColor = labelPaint.Color;
@@ -109,15 +109,15 @@ namespace App.Charts.Axes
         }
         public override SKPoint GetMaxPoint(AxisScale scale)
         {
-            return new SKPoint(scale.Maximum, scale.Maximum);
+            return new SKPoint(scale.Maximum(), scale.Maximum());
         }
         public override SKPoint GetMinPoint(AxisScale scale)
         {
-            return new SKPoint(scale.Minimum, scale.Minimum);
+            return new SKPoint(scale.Minimum(), scale.Minimum());
         }
         public override SKRect GetBounds5(AxisScale scale)
         {
-            return new SKRect(scale.Minimum, scale.Minimum, scale.Maximum, scale.Maximum);
+            return new SKRect(scale.Minimum(), scale.Minimum(), scale.Maximum(), scale.Maximum());
         }
     }
 }

@@ -107,7 +107,7 @@ namespace App.Charts.Bars
                 return;
             var barPaint = fillPaint;
             barPaint.Color = FillColor;
-            float w = BarWidth * plot.Scale.X;
+            float w = BarWidth * plot.Scale().X;
             var borderPen = CreateBorderPaint();
             var count = Values.Count;
             for (int i = 0; i < count; i++)
@@ -116,12 +116,12 @@ namespace App.Charts.Bars
                 // spans from 1.6 to 2.4 in data units.
                 float x = Positions[i] - BarWidth / 2F;
                 float y = Values[i];
-                float x1 = (x * plot.Scale.X) + plot.Origin.X;
+                float x1 = (x * plot.Scale().X) + plot.Origin().X;
                 // Screen Y grows downward, so values are subtracted from the origin. Each bar runs
                 // from the value to the baseline, which means negative values give a rectangle
                 // with its top below its bottom.
-                float y1 = (plot.Origin.Y) - (y * plot.Scale.Y);
-                SKRect rect = new SKRect(x1, y1, w + x1, plot.Origin.Y);
+                float y1 = (plot.Origin().Y) - (y * plot.Scale().Y);
+                SKRect rect = new SKRect(x1, y1, w + x1, plot.Origin().Y);
                 g.DrawRect(rect, barPaint);
                 if (borderPen != null)
                     g.DrawRect(rect, borderPen);

@@ -45,11 +45,11 @@ namespace App.Charts.Functions
             // Order is left, top, right, bottom; starts inverted with huge magnitudes so the first
             // crossing cell replaces every entry.
             var bounds = new float[4] { 8.5070587E+37f, 8.5070587E+37f, -8.5070587E+37f, -8.5070587E+37f };
-            var min = scale.Minimum;
-            var max = scale.Maximum;
+            var min = scale.Minimum();
+            var max = scale.Maximum();
             // Searches a square-ish band: x over the axis range, y from -extent to +extent. With a
             // scale of -2..3, extent is 15 and y runs -15..15.
-            var extent = 5f * Math.Max(Math.Abs(scale.Maximum), Math.Abs(scale.Minimum));
+            var extent = 5f * Math.Max(Math.Abs(scale.Maximum()), Math.Abs(scale.Minimum()));
             var bottom = -extent;
             // Wide searches use the full quadtree with a shallower split; narrower ones use two
             // diagonal staggered walks, which sample far fewer cells at depth 8.
@@ -82,17 +82,17 @@ namespace App.Charts.Functions
             var linePaint = CreateLinePaint();
             // Maximum depth grows with the pixel area, one level per factor of 4, with a floor of
             // 5: a 400x300 area gives log4(120000) ≈ 8.4, so 8. MaxDepth then caps it.
-            currentMaxDepth = Math.Max(5, Convert.ToInt32(Math.Round(Math.Log(plotArea.Bounds.Width * plotArea.Bounds.Height) / Math.Log(4.0))));
+            currentMaxDepth = Math.Max(5, Convert.ToInt32(Math.Round(Math.Log(plotArea.Bounds().Width * plotArea.Bounds().Height) / Math.Log(4.0))));
             currentMaxDepth = Math.Min(MaxDepth, currentMaxDepth);
             // Minimum depth stays at most two thirds of the maximum, so uniform subdivision never
             // reaches the leaf depth on its own. For a maximum of 8 it is at most 5.
             currentMinDepth = Math.Min((currentMaxDepth * 2) / 3, MinDepth);
             var xRange = horizontalAxis.GetRange();
             var yRange = valueAxis.GetRange();
-            var xMin = xRange.Minimum;
-            var xMax = xRange.Maximum;
-            var yMin = yRange.Minimum;
-            var yMax = yRange.Maximum;
+            var xMin = xRange.Minimum();
+            var xMax = xRange.Maximum();
+            var yMin = yRange.Minimum();
+            var yMax = yRange.Maximum();
             var segments = new List<SKPoint[]>();
             SubdivideCell(xMin, yMin, xMax - xMin, yMax - yMin, 0, segments, plotArea);
             var linePath = new SKPath();
@@ -103,7 +103,7 @@ namespace App.Charts.Functions
             }
 
             // Shading is drawn before the lines so the contour stroke stays on top of the fill.
-            if (!ShadeDirection.Equals(GraphShadeDirection.None))
+            if (!ShadeDirection().Equals(GraphShadeDirection.None))
             {
                 DrawShading(canvas, segments, plotArea);
             }
@@ -133,7 +133,7 @@ namespace App.Charts.Functions
                 }
             }
 
-            var color = lineColor.WithAlpha((byte)ShadeAlpha);
+            var color = lineColor.WithAlpha((byte)ShadeAlpha());
             var shadePaint = new SKPaint
             {
                 Color = color,
@@ -142,17 +142,17 @@ namespace App.Charts.Functions
             };
             // Which side counts as inside flips with IsInteractive, so each direction maps to a
             // different branch depending on the surface.
-            if ((ShadeDirection.Equals(GraphShadeDirection.LessThan) && plotArea.IsInteractive) || (ShadeDirection.Equals(GraphShadeDirection.GreaterThan) && !plotArea.IsInteractive))
+            if ((ShadeDirection().Equals(GraphShadeDirection.LessThan) && plotArea.IsInteractive()) || (ShadeDirection().Equals(GraphShadeDirection.GreaterThan) && !plotArea.IsInteractive()))
             {
                 shadePath.FillType = SKPathFillType.Winding;
                 canvas.DrawPath(shadePath, shadePaint);
             }
-            else if ((ShadeDirection.Equals(GraphShadeDirection.GreaterThan) && plotArea.IsInteractive) || (ShadeDirection.Equals(GraphShadeDirection.LessThan) && !plotArea.IsInteractive))
+            else if ((ShadeDirection().Equals(GraphShadeDirection.GreaterThan) && plotArea.IsInteractive()) || (ShadeDirection().Equals(GraphShadeDirection.LessThan) && !plotArea.IsInteractive()))
             {
                 // Even-odd filling of the plot rectangle plus the contour path shades everything
                 // outside the contour loops.
                 var areaPath = new SKPath();
-                areaPath.AddRect(plotArea.Bounds);
+                areaPath.AddRect(plotArea.Bounds());
                 areaPath.AddPath(shadePath);
                 areaPath.FillType = SKPathFillType.EvenOdd;
                 canvas.DrawPath(areaPath, shadePaint);
@@ -475,9 +475,9 @@ namespace App.Charts.Functions
         }
         private SKPoint ToScreen(PlotArea plotArea, float x, float y)
         {
-            var screenX = x * plotArea.Scale.X + plotArea.Origin.X;
+            var screenX = x * plotArea.Scale().X + plotArea.Origin().X;
             // Screen y grows downward, so the data y is subtracted from the origin.
-            var screenY = plotArea.Origin.Y - y * plotArea.Scale.Y;
+            var screenY = plotArea.Origin().Y - y * plotArea.Scale().Y;
             return new SKPoint(screenX, screenY);
         }
         protected void DrawMarkers(float x, float y, SKCanvas canvas, PlotArea plotArea)
@@ -494,7 +494,7 @@ namespace App.Charts.Functions
             var rect = new SKRect(cX, cY, markerSize + markerBorderWidth + cX, markerSize + markerBorderWidth + cY);
             // Markers are drawn only when the whole marker, border included, lies inside the plot
             // area.
-            if (plotArea.Bounds.Contains(rect))
+            if (plotArea.Bounds().Contains(rect))
             {
                 canvas.DrawCircle(x, y, (markerSize + markerBorderWidth) / 2f, markerBorder);
                 canvas.DrawCircle(x, y, markerSize / 2f, markerFill);

@@ -39,8 +39,8 @@ namespace App.Charts.Functions
         {
             if (Function == null)
                 return new List<List<SKPoint>>();
-            float minX = range.Minimum;
-            float maxX = range.Maximum;
+            float minX = range.Minimum();
+            float maxX = range.Maximum();
             // At least 3 steps are always taken. A range of -2 to 8 with step 0.1 gives 100 steps,
             // or 101 samples including both ends.
             int len = (int)Math.Max(3, Math.Ceiling((maxX - minX) / Step));

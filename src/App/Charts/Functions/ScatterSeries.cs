@@ -12,7 +12,7 @@ namespace App.Charts.Functions
     /// </summary>
     internal class ScatterSeries : ShadedLineSeries
     {
-        private List<SKPoint> points = new List<SKPoint>();
+        protected List<SKPoint> points = new List<SKPoint>();
 
         /// <summary>
         /// Exposes the live list; ClearPoints swaps in a new list, so a reference taken earlier

@@ -86,27 +86,27 @@ namespace App.Charts.Functions
             // still drawn; for example with width 2 and a range from 0 to 10, a threshold of -1.5
             // is drawn and -3 is skipped.
             float noise = -lineWidth;
-            if (this.Threshold - graphOperationParameter.Minimum < noise || graphOperationParameter.Maximum - this.Threshold < noise)
+            if (this.Threshold - graphOperationParameter.Minimum() < noise || graphOperationParameter.Maximum() - this.Threshold < noise)
             {
                 return;
             }
             AiChat.AxisScale graphOperationParameterToBeOperated = graphDividedFragmentToBeOperated.GetRange();
             // Without a selector the line spans the whole value axis range.
-            float[] yValues = new float[2] { graphOperationParameterToBeOperated.Minimum, graphOperationParameterToBeOperated.Maximum };
+            float[] yValues = new float[2] { graphOperationParameterToBeOperated.Minimum(), graphOperationParameterToBeOperated.Maximum() };
             if (this.PointSelector != null)
             {
                 // The selector receives the value axis minimum and maximum and must return at
                 // least two values, because markers, shading and the line read indexes 0 and 1.
-                yValues = this.PointSelector(graphOperationParameterToBeOperated.Minimum, graphOperationParameterToBeOperated.Maximum);
+                yValues = this.PointSelector(graphOperationParameterToBeOperated.Minimum(), graphOperationParameterToBeOperated.Maximum());
             }
-            float x_mapped = this.Threshold * graphDividedFragment.Scale.X + graphDividedFragment.Origin.X;
+            float x_mapped = this.Threshold * graphDividedFragment.Scale().X + graphDividedFragment.Origin().X;
             for (int i = 0, iMax = yValues.Length; i < iMax; i++)
             {
                 // Y values are mapped to canvas space in place, with Y flipped like every other
                 // series.
-                yValues[i] = graphDividedFragment.Origin.Y - yValues[i] * graphDividedFragment.Scale.Y;
+                yValues[i] = graphDividedFragment.Origin().Y - yValues[i] * graphDividedFragment.Scale().Y;
             }
-            if (this.ShowMarkers)
+            if (this.ShowMarkers())
             {
                 SKPaint markerFillEditor = fillPaint;
                 SKPaint markerBorderEditor = hoverPaint;
@@ -118,7 +118,7 @@ namespace App.Charts.Functions
                     float left = x_mapped - (markerSize + markerBorderWidth) / 2f;
                     float top = y_mapped - (markerSize + markerBorderWidth) / 2f;
                     SKRect markerRect = new SKRect(left, top, markerSize + markerBorderWidth + left, markerSize + markerBorderWidth + top);
-                    if (graphDividedFragment.Bounds.Contains(markerRect))
+                    if (graphDividedFragment.Bounds().Contains(markerRect))
                     {
                         // The outer circle with the border paint is drawn first and the smaller
                         // fill circle on top, which leaves a ring of width markerBorderWidth / 2.
@@ -127,12 +127,12 @@ namespace App.Charts.Functions
                     }
                 }
             }
-            if (!this.ShadeDirection.Equals(GraphShadeDirection.None))
+            if (!this.ShadeDirection().Equals(GraphShadeDirection.None))
             {
                 // The shading is drawn before the line so the line stays on top of it.
                 this.DrawShade(canvas, new SKPoint(x_mapped, yValues[0]), new SKPoint(x_mapped, yValues[1]), this.lineColor, graphDividedFragment);
             }
-            if (this.ShowLine)
+            if (this.ShowLine())
             {
                 SKPaint markerEditor = this.CreateLinePaint();
                 canvas.DrawLine(new SKPoint(x_mapped, yValues[0]), new SKPoint(x_mapped, yValues[1]), markerEditor);
@@ -146,24 +146,24 @@ namespace App.Charts.Functions
         /// <param name="graphDividedFragment">The plot area in which this object is drawn.</param>
         protected void DrawShade(SKCanvas canvas, SKPoint startPoint, SKPoint endPoint, SKColor restColor, AiChat.PlotArea graphDividedFragment)
         {
-            SKRect planeRect = graphDividedFragment.Bounds;
+            SKRect planeRect = graphDividedFragment.Bounds();
             // The ShadeAlpha value is cast to a byte, so a value outside 0 to 255 wraps around
             // instead of being clamped.
-            SKColor shadeColor = restColor.WithAlpha((byte)(this.ShadeAlpha));
+            SKColor shadeColor = restColor.WithAlpha((byte)(this.ShadeAlpha()));
             var shadeEditor = new SKPaint() { Color = shadeColor, Style = SKPaintStyle.Fill, IsAntialias = true };
             var path = new SKPath();
             path.MoveTo(startPoint);
             path.LineTo(endPoint);
             // The IsInteractive flag swaps which side LessThan and GreaterThan shade, left or
             // right of the line.
-            if (this.ShadeDirection.Equals(GraphShadeDirection.LessThan) && graphDividedFragment.IsInteractive || this.ShadeDirection.Equals(GraphShadeDirection.GreaterThan) && !graphDividedFragment.IsInteractive)
+            if (this.ShadeDirection().Equals(GraphShadeDirection.LessThan) && graphDividedFragment.IsInteractive() || this.ShadeDirection().Equals(GraphShadeDirection.GreaterThan) && !graphDividedFragment.IsInteractive())
             {
                 // The path runs from the line ends to the top and bottom corners of the plot side;
                 // it assumes the start point is the lower end, otherwise the edges cross.
                 path.LineTo(planeRect.Left, planeRect.Top);
                 path.LineTo(planeRect.Left, planeRect.Bottom);
             }
-            else if (this.ShadeDirection.Equals(GraphShadeDirection.GreaterThan) && graphDividedFragment.IsInteractive || this.ShadeDirection.Equals(GraphShadeDirection.LessThan) && !graphDividedFragment.IsInteractive)
+            else if (this.ShadeDirection().Equals(GraphShadeDirection.GreaterThan) && graphDividedFragment.IsInteractive() || this.ShadeDirection().Equals(GraphShadeDirection.LessThan) && !graphDividedFragment.IsInteractive())
             {
                 path.LineTo(planeRect.Right, planeRect.Top);
                 path.LineTo(planeRect.Right, planeRect.Bottom);

@@ -57,9 +57,9 @@ namespace App.Charts.Lines
                 foreach (SKPoint pt in line)
                 {
                     float x = pt.X, y = pt.Y;
-                    float x1 = (x * plot.Scale.X) + plot.Origin.X;
-                    float y1 = (plot.Origin.Y) - (y * plot.Scale.Y);
-                    float y2 = plot.Origin.Y;
+                    float x1 = (x * plot.Scale().X) + plot.Origin().X;
+                    float y1 = (plot.Origin().Y) - (y * plot.Scale().Y);
+                    float y2 = plot.Origin().Y;
                     g.DrawLine(x1, y2, x1, y1, linePaint);
                     if (showMarkers)
                     {

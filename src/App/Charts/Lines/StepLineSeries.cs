@@ -77,7 +77,7 @@ namespace App.Charts.Lines
             // Horizontal step parts are drawn by default.
             this.connectSteps = true;
             this.strokeCap = SKStrokeCap.Round;
-            this.hic = new List<SKPoint>();
+            this.points = new List<SKPoint>();
         }
         /// <summary>Initializes a new instance of the <see cref="StepLineSeries" /> class with the specified points.</summary>
         /// <param name="points">The points that make up this graph.</param>
@@ -87,7 +87,7 @@ namespace App.Charts.Lines
             this.stepLineColor = SKColor.Empty;
             this.connectSteps = true;
             this.strokeCap = SKStrokeCap.Round;
-            this.hic = points;
+            this.points = points;
         }
         /// <summary>Initializes a new instance of the <see cref="StepLineSeries" /> class with the specified numeral series.</summary>
         /// <param name="numeralSeriesX">The numeral series for X.</param>
@@ -161,8 +161,8 @@ namespace App.Charts.Lines
                 {
                     float x = p.X;
                     float y = p.Y;
-                    float x_mapped = x * graphDividedFragment.Scale.X + graphDividedFragment.Origin.X;
-                    float y_mapped = graphDividedFragment.Origin.Y - y * graphDividedFragment.Scale.Y;
+                    float x_mapped = x * graphDividedFragment.Scale().X + graphDividedFragment.Origin().X;
+                    float y_mapped = graphDividedFragment.Origin().Y - y * graphDividedFragment.Scale().Y;
                     SKPoint point = new SKPoint(x_mapped, y_mapped);
                     if (count > 0)
                     {

@@ -1,0 +1,12 @@
+using App.Editors;
+
+namespace App.Pages
+{
+    internal partial class LectureWindow
+    {
+        private RightImageMenuItemControl mTitleMenu;
+        private RightImageMenuItemControl mNotesMenu;
+        private RightImageMenuItemControl mLectureMenu;
+        private EventSlot mHomeButton;
+    }
+}

@@ -1,0 +1,6 @@
+namespace ZenteVia.Properties
+{
+    internal class Resources
+    {
+    }
+}
