@@ -91,8 +91,8 @@ namespace Chat {
 		// ctor passed host view used to generate Transaction gui
 		public CheckoutForm(TopBar x) {
 			HostView = x;
-			x.Title().Text = StringTable.voi();
-			InitializeHost(x.ContentControl());
+			x.Title.Text = StringTable.voi();
+			InitializeHost(x.ContentControl);
 		}
 
 		// ctor passed Panel object used as control space
@@ -380,7 +380,7 @@ namespace Chat {
 			};
 			pan1.Controls.Add(paymentContent);
 			// force open on tab 1 -> load panel 1 items on paymentContent panel
-			if (paymentTabs.TabCount() > 0) {
+			if (paymentTabs.TabCount > 0) {
 				paymentTabs.SelectTab(0);
 			}
 
@@ -797,7 +797,7 @@ namespace Chat {
 			// The terms tab is always added last, so TabCount() - 2 is the tab just before it.
 			// With every tab enabled that is the buy credits tab. With only the two fixed tabs it
 			// is the product key tab.
-			mainTabs.SelectTab(mainTabs.TabCount() - 2);
+			mainTabs.SelectTab(mainTabs.TabCount - 2);
 		}
 
 		// handlers of the activation key tab
@@ -854,7 +854,7 @@ namespace Chat {
 			internal void OnKeyHelpClosed(object x, EventArgs y) {
 				// Same rule as OnWhereKeysClosed: this selects the tab just before the always-last
 				// terms tab.
-				Parent.mainTabs.SelectTab(Parent.mainTabs.TabCount() - 2);
+				Parent.mainTabs.SelectTab(Parent.mainTabs.TabCount - 2);
 			}
 		}
 

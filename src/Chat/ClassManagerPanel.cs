@@ -171,7 +171,7 @@ namespace Chat
             {
                 foreach (LectureEntry entry in folder.Entries)
                 {
-                    if (entry.Identifier.Equals(info.EntryIdentifier))
+                    if (entry.Identifier().Equals(info.EntryIdentifier))
                     {
                         entry.Register();
                         break;

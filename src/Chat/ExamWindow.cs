@@ -77,7 +77,7 @@ namespace Chat
         {
             // Study mode and an attempt for which IsActive is already true always get the logout
             // item, whatever the caller's options say; this writes to the shared options object.
-            if (Attempt.IsStudyMode() || Attempt.IsActive())
+            if (Attempt.IsStudyMode() || Attempt.IsActive)
             {
                 Options.AllowLogout = true;
             }
@@ -139,11 +139,11 @@ namespace Chat
 
             // QuickView picks the question view; any value other than grid or tree falls back to
             // the category picker.
-            if (Options.QuickView.Equals(StringTable.QuickViewGrid()))
+            if (Options.QuickView().Equals(StringTable.QuickViewGrid()))
             {
                 QuestionView = new AnswerGridPanel(questionCounts, Attempt.TopicKeys);
             }
-            else if (Options.QuickView.Equals(StringTable.QuickViewTree()))
+            else if (Options.QuickView().Equals(StringTable.QuickViewTree()))
             {
                 QuestionView = new CategoryTreePanel(Attempt.TopicMap, UiResources.ArrowRightIcon, UiResources.ArrowDownIcon, UiResources.AttemptedIcon, UiResources.SubmitIcon, UiResources.CancelIcon);
             }
@@ -154,11 +154,11 @@ namespace Chat
 
             // The order the controls are added sets their left-to-right order when BottomPanel is
             // arranged horizontally below.
-            BottomPanel.Controls.Add(QuestionView.ContentPanel);
+            BottomPanel.Controls.Add(QuestionView.ContentPanel());
             BottomPanel.Controls.Add(Sidebar.GetContainer());
             QuestionView.ItemFilter += SetAnswerAt;
 
-            if (Options.IncludeUserColumn)
+            if (Options.IncludeUserColumn())
             {
                 Preview = new UserCardPanel();
                 Preview.SetContent(Attempt.Category, Thumbnail);
@@ -170,7 +170,7 @@ namespace Chat
             Toolbar.LogOutItem.Handler = (sender, args) => Close(false);
             // A calculator setting of none hides the item even when the listener flag showed it,
             // because this runs afterwards.
-            if (Options.Calculator.Equals(StringTable.CalculatorNone()))
+            if (Options.Calculator().Equals(StringTable.CalculatorNone()))
             {
                 Toolbar.CalculatorItem.Visible = false;
             }
@@ -182,7 +182,7 @@ namespace Chat
             ControlLayoutHelpers.ArrangeChildrenVertically(MainForm, false);
             MainForm.Resize += (sender, args) => LayoutControls();
 
-            if (Options.FullScreen)
+            if (Options.FullScreen())
             {
                 MainForm.FormBorderStyle = FormBorderStyle.None;
             }
@@ -212,19 +212,19 @@ namespace Chat
 
             // NextButton holds the Previous label and goes back, and PreviousButton holds the Next
             // label and goes forward; the enable checks below depend on this pairing.
-            NextButton = ControlFactory.CreateClickableLabel(StringTable.PreviousLabel(), buttonWidth, buttonHeight, 10, 10, Theme.LinkColor, ImageCatalog.PreviousArrowImage);
+            NextButton = ControlFactory.CreateClickableLabel(StringTable.PreviousLabel(), buttonWidth, buttonHeight, 10, 10, Theme.LinkColor, ImageCatalog.PreviousArrowImage());
             NextButton.TextAlign = ContentAlignment.MiddleCenter;
             NextButton.SetAutoFit(false);
             NextButton.ImageAlign = ContentAlignment.MiddleLeft;
             NextButton.Click += (sender, args) => GoPrevious();
 
-            PreviousButton = ControlFactory.CreateClickableLabel(StringTable.NextLabel(), buttonWidth, buttonHeight, 20, 10, Theme.LinkColor, ImageCatalog.ArrowRightImage);
+            PreviousButton = ControlFactory.CreateClickableLabel(StringTable.NextLabel(), buttonWidth, buttonHeight, 20, 10, Theme.LinkColor, ImageCatalog.ArrowRightImage());
             PreviousButton.TextAlign = ContentAlignment.MiddleCenter;
             PreviousButton.SetAutoFit(false);
             PreviousButton.ImageAlign = ContentAlignment.MiddleRight;
             PreviousButton.Click += (sender, args) => GoNext();
 
-            SubmitButton = ControlFactory.CreateClickableLabel(StringTable.SubmitLabel(), buttonWidth, buttonHeight, 20, 10, Theme.ButtonColor, ImageCatalog.SubmitImage);
+            SubmitButton = ControlFactory.CreateClickableLabel(StringTable.SubmitLabel(), buttonWidth, buttonHeight, 20, 10, Theme.ButtonColor, ImageCatalog.SubmitImage());
             if (Attempt.IsStudyMode())
             {
                 SubmitButton.Text = StringTable.ShowAnswersLabel();
@@ -264,12 +264,12 @@ namespace Chat
             // For example, at width 1200 the question view gets 300, the card 204 and the sidebar
             // 696. With no user column the card slot is a fixed 50 pixels.
             int gridWidth = SidebarPercent * width / 100;
-            int cardWidth = Options.IncludeUserColumn ? UserCardPercent * width / 100 : 50;
+            int cardWidth = Options.IncludeUserColumn() ? UserCardPercent * width / 100 : 50;
             int lookupWidth = width - gridWidth - cardWidth;
 
             QuestionView.SetSize(new Size(gridWidth, BottomPanel.Height));
             Sidebar.LayoutBounds(new Size(lookupWidth, BottomPanel.Height), new Point(gridWidth, 0));
-            if (Options.IncludeUserColumn)
+            if (Options.IncludeUserColumn())
             {
                 Preview.Layout(new Size(cardWidth, BottomPanel.Height), new Point(gridWidth + lookupWidth, 0));
             }
@@ -302,7 +302,7 @@ namespace Chat
             // Every display counts as an attempt on the question. This includes redraws after
             // answering and after toggling study answers.
             question.IncrementAttempts();
-            Sidebar.SubmitQuery(question, Attempt.GetCurrentLabel(), !Attempt.IsActive(), Attempt.Randomized);
+            Sidebar.SubmitQuery(question, Attempt.GetCurrentLabel(), !Attempt.IsActive, Attempt.Randomized);
             // NextButton is the back button, so it is disabled on the first item. PreviousButton
             // is the forward button, so it is disabled at the end of the run.
             NextButton.Enabled = !Attempt.IsAtFirstItem();
@@ -357,7 +357,7 @@ namespace Chat
             QuestionView.AddRow(topic.SubjectName, topic.CurrentIndex + 1, topic.CurrentQuestion, !Attempt.IsStudyMode() && Attempt.Randomized);
             if (Attempt.Randomized)
             {
-                Sidebar.SubmitQuery(topic.CurrentQuestion, Attempt.GetCurrentLabel(), !Attempt.IsActive(), Attempt.Randomized);
+                Sidebar.SubmitQuery(topic.CurrentQuestion, Attempt.GetCurrentLabel(), !Attempt.IsActive, Attempt.Randomized);
             }
         }
 
@@ -426,7 +426,7 @@ namespace Chat
 
             // MinTimeToSubmit is used as a percentage of all questions. For example, 40 of 50
             // questions gives 20 required answers, and the integer division rounds down.
-            if (!Attempt.IsActive() && Options.MinTimeToSubmit > 0)
+            if (!Attempt.IsActive && Options.MinTimeToSubmit > 0)
             {
                 int required = Options.MinTimeToSubmit * Attempt.TotalCount / 100;
                 if (Attempt.AnsweredCount < required)
@@ -439,7 +439,7 @@ namespace Chat
             }
 
             // Once an attempt is scored, submitting again only reopens the report.
-            if (Attempt.IsScored())
+            if (Attempt.IsScored)
             {
                 ShowReview();
                 return;
@@ -508,7 +508,7 @@ namespace Chat
 
             // Completion work runs only once. Start then makes IsActive true, so a second call
             // skips it.
-            if (!Attempt.IsActive())
+            if (!Attempt.IsActive)
             {
                 MarkAttemptComplete();
             }
@@ -533,26 +533,26 @@ namespace Chat
         protected void UpdateSubmitButton()
         {
             string text = StringTable.SubmitLabel();
-            Image image = ImageCatalog.SubmitImage;
+            Image image = ImageCatalog.SubmitImage();
             if (Attempt.IsStudyMode())
             {
                 if (Attempt.Randomized)
                 {
                     text = StringTable.HideAnswersLabel();
-                    image = ImageCatalog.HideImage;
+                    image = ImageCatalog.HideImage();
                 }
                 else
                 {
                     text = StringTable.ShowAnswersLabel();
-                    image = ImageCatalog.ShowImage;
+                    image = ImageCatalog.ShowImage();
                 }
             }
-            else if (Attempt.IsActive())
+            else if (Attempt.IsActive)
             {
-                if (Attempt.IsScored())
+                if (Attempt.IsScored)
                 {
                     text = StringTable.ViewReportLabel();
-                    image = ImageCatalog.ReportImage;
+                    image = ImageCatalog.ReportImage();
                 }
                 else
                 {
@@ -594,7 +594,7 @@ namespace Chat
                 return true;
             }
             // Navigation keys still work after completion, but answer keys are ignored.
-            if (Attempt.IsActive())
+            if (Attempt.IsActive)
             {
                 return false;
             }
@@ -630,7 +630,7 @@ namespace Chat
             {
                 RefreshAllAnswers();
             }
-            if (!Attempt.IsStudyMode() && !Attempt.IsActive())
+            if (!Attempt.IsStudyMode() && !Attempt.IsActive)
             {
                 CountdownTimer.Start();
             }
@@ -638,7 +638,7 @@ namespace Chat
             ShowCurrentTopic();
             MainForm.Show();
             // An attempt that is already active opens straight to its completed state and report.
-            if (Attempt.IsActive())
+            if (Attempt.IsActive)
             {
                 FinishAttempt();
             }
@@ -714,19 +714,19 @@ namespace Chat
                 result = Attempt.CreateProgressStats();
                 if (Options.IsDefaultMarkType())
                 {
-                    result.ApplyUniformTarget(Options.ObtainableMark, Options.NegativeMark);
+                    result.ApplyUniformTarget(Options.ObtainableMark(), Options.NegativeMark());
                     return;
                 }
                 if (Options.IsScientificMarkType())
                 {
-                    result.ApplyTargetScores(Options.ObtainableMark, Options.NegativeMark);
+                    result.ApplyTargetScores(Options.ObtainableMark(), Options.NegativeMark());
                 }
             }
         }
 
         public void ShowReview()
         {
-            if (Attempt.IsScored())
+            if (Attempt.IsScored)
             {
                 EnsureResult();
                 string thumbnail = StringTable.GetString3();

@@ -80,7 +80,7 @@ namespace Chat
 				// this callback makes it visible again.
 				formToHide.Visible = true;
 			});
-			snipTool.Overlay().Icon = AppState.AppIcon;
+			snipTool.Overlay.Icon = AppState.AppIcon;
 			formToHide.Visible = false;
 			snipTool.ShowAsync(false);
 		}
@@ -88,7 +88,7 @@ namespace Chat
 		private void CaptureRegion()
 		{
 			ScreenSelector snipTool = new ScreenSelector(OnBitmapCaptured, null);
-			snipTool.Overlay().Icon = AppState.AppIcon;
+			snipTool.Overlay.Icon = AppState.AppIcon;
 			snipTool.ShowAsync(true);
 		}
 
@@ -107,7 +107,7 @@ namespace Chat
 				DrawingTool.CloseDialog();
 			};
 			DrawingTool.Show(Form.ActiveForm, true);
-			DrawingTool.PreviewPanel().Visible = true;
+			DrawingTool.PreviewPanel.Visible = true;
 		}
 
 		public void LoadImageFile(string tempImageFilePath, string fileName)

@@ -72,14 +72,14 @@ namespace Chat
         /// </summary>
         public bool IsFirstItem()
         {
-            return this.GetItems().IndexOf(chapter.CurrentEntry) == 0;
+            return this.GetItems().IndexOf(chapter.CurrentEntry()) == 0;
         }
 
         public bool IsLastItem()
         {
             // On an empty list, Count - 1 is -1, which matches IndexOf's "not found" result, so
             // this reports true.
-            return this.GetItems().IndexOf(chapter.CurrentEntry) == this.GetItems().Count - 1;
+            return this.GetItems().IndexOf(chapter.CurrentEntry()) == this.GetItems().Count - 1;
         }
 
         /// <summary>
@@ -89,7 +89,7 @@ namespace Chat
         /// </summary>
         public string BuildThreadKey(string additional = "")
         {
-            return Hasher.Hash(username + chapter.CurrentEntry.Identifier + additional).Substring(0, 20);
+            return Hasher.Hash(username + chapter.CurrentEntry().Identifier + additional).Substring(0, 20);
         }
 
         public void FetchChatMessages(Action<List<ChatMessage>> callback, string threadCode = "")
@@ -124,9 +124,9 @@ namespace Chat
                 {
                     ThreadCode = threadCode,
                     Username = username,
-                    MaterialCode = chapter.CurrentEntry.Identifier,
+                    MaterialCode = chapter.CurrentEntry().Identifier,
                     Data = JsonConvert.SerializeObject(message.ToDictionary()),
-                    Role = message.Role,
+                    Role = message.Role(),
                     EntryDate = FormatHelper.NowInUnixSeconds()
                 };
                 list.Add(tutorChatTable);
@@ -151,7 +151,7 @@ namespace Chat
         {
             if (materialQuery == null)
             {
-                materialQuery = chapter.CurrentEntry;
+                materialQuery = chapter.CurrentEntry();
             }
             bool firstAttempt = false;
             bool bestAttempt = false;
@@ -166,7 +166,7 @@ namespace Chat
                 {
                     existing.FirstResult = s2;
                     existing.FirstDate = FormatHelper.NowInUnixSeconds();
-                    existing.FirstScore = test.ScoreWhole;
+                    existing.FirstScore = test.ScoreWhole();
                     // ItemCount is stored in the "time spent" columns, in both the first-attempt
                     // and the best-attempt fields.
                     existing.FirstTimeSpent = test.ItemCount;
@@ -174,11 +174,11 @@ namespace Chat
                 // Checked after the first-attempt block, so a first attempt can also become the
                 // best. BestAttemptNumber takes the already incremented count, so a first attempt
                 // is numbered 1.
-                if (existing.IsBestResult(test.ScoreWhole, test.ItemCount))
+                if (existing.IsBestResult(test.ScoreWhole(), test.ItemCount))
                 {
                     existing.BestResult = s2;
                     existing.BestDate = FormatHelper.NowInUnixSeconds();
-                    existing.BestScore = test.ScoreWhole;
+                    existing.BestScore = test.ScoreWhole();
                     existing.BestTimeSpent = test.ItemCount;
                     existing.BestAttemptNumber = existing.AttemptCount;
                     bestAttempt = true;
@@ -194,7 +194,7 @@ namespace Chat
         {
             if (materialQuery == null)
             {
-                materialQuery = chapter.CurrentEntry;
+                materialQuery = chapter.CurrentEntry();
             }
             // The write runs on a pool thread and nothing waits on it. A load issued straight
             // after this may still find the old entry.
@@ -204,7 +204,7 @@ namespace Chat
                 Dictionary<string, object> data = state.ExportState(true);
                 // BuildStateKey hashes only the learner and the identifier, with no suffix, so a
                 // learner has one saved practice state per entry.
-                string k2 = BuildStateKey(username, materialQuery.Identifier);
+                string k2 = BuildStateKey(username, materialQuery.Identifier());
                 store.WriteEntry(new CacheEntry(k2, data, 0));
             });
         }
@@ -213,12 +213,12 @@ namespace Chat
         {
             if (materialQuery == null)
             {
-                materialQuery = chapter.CurrentEntry;
+                materialQuery = chapter.CurrentEntry();
             }
             PracticeSession session = await Task.Run<PracticeSession>(() =>
             {
                 FileStore store = AppServices.CreateOptions();
-                string k2 = BuildStateKey(username, materialQuery.Identifier);
+                string k2 = BuildStateKey(username, materialQuery.Identifier());
                 // A missing entry gives null, and so does one whose value does not convert to a
                 // dictionary. Callers must handle a null session.
                 if (!store.Exists(k2))
@@ -238,7 +238,7 @@ namespace Chat
 
         public void RecordView(LectureEntry materialQuery, Action endFunction = null)
         {
-            LectureEntry aix = chapter.CurrentEntry;
+            LectureEntry aix = chapter.CurrentEntry();
             // The counted row is always the current entry's. The row for materialQuery only gets
             // time added and is saved as well when it is a different entry.
             ZenteVia.LectureActivityTable activity = ActivityTables[aix];
@@ -313,7 +313,7 @@ namespace Chat
         public void PauseTimer()
         {
             isActive = false;
-            LectureEntry aix = chapter.CurrentEntry;
+            LectureEntry aix = chapter.CurrentEntry();
             this.UpdateTimeSpent(aix);
             this.UpdateActiveTimeSpent(aix);
             ActivityRepository.SaveActivities(ActivityTables[aix], null);
@@ -323,7 +323,7 @@ namespace Chat
         {
             if (materialQuery == null)
             {
-                materialQuery = chapter.CurrentEntry;
+                materialQuery = chapter.CurrentEntry();
             }
             // Completion is capped at 100 and never goes down. Returns true only when the stored
             // level actually rose, which tells the caller whether a save is worthwhile. Nothing is
@@ -340,7 +340,7 @@ namespace Chat
 
         public void FinishActivity()
         {
-            LectureEntry aix = chapter.CurrentEntry;
+            LectureEntry aix = chapter.CurrentEntry();
             this.UpdateTimeSpent(aix);
             if (isActive)
             {
@@ -353,7 +353,7 @@ namespace Chat
         {
             if (materialQuery == null)
             {
-                materialQuery = chapter.CurrentEntry;
+                materialQuery = chapter.CurrentEntry();
             }
             ActivityRepository.SaveActivities(ActivityTables[materialQuery], endFunction);
         }
@@ -362,7 +362,7 @@ namespace Chat
         {
             if (materialQuery == null)
             {
-                materialQuery = chapter.CurrentEntry;
+                materialQuery = chapter.CurrentEntry();
             }
             return new StudyProgress(ActivityTables[materialQuery].StateData);
         }
@@ -371,7 +371,7 @@ namespace Chat
         {
             if (materialQuery == null)
             {
-                materialQuery = chapter.CurrentEntry;
+                materialQuery = chapter.CurrentEntry();
             }
             // Only updates the in-memory row. It is persisted by a later ReportActivity,
             // FinishActivity, PauseTimer or RecordView.
@@ -395,7 +395,7 @@ namespace Chat
             List<string> codes = new List<string>();
             foreach (LectureEntry materialQuery in materialQueries)
             {
-                codes.Add(materialQuery.Identifier);
+                codes.Add(materialQuery.Identifier());
             }
             AsyncInvoker.RunThenAsync<PageMetrics>(delegate
             {

@@ -189,7 +189,7 @@ namespace Chat
 				}
 				currentPage = thumbnailGallery;
 			}
-			else if (entry.File().IsPDF())
+			else if (entry.File.IsPDF())
 			{
 				if (pdfViewer == null)
 				{
@@ -197,7 +197,7 @@ namespace Chat
 				}
 				currentPage = pdfViewer;
 			}
-			else if (entry.File().IsMedia())
+			else if (entry.File.IsMedia())
 			{
 				if (mediaViewer == null)
 				{
@@ -213,7 +213,7 @@ namespace Chat
 				}
 				currentPage = swipePage;
 			}
-			else if (entry.File().IsImage())
+			else if (entry.File.IsImage())
 			{
 				if (imagePage == null)
 				{
@@ -221,7 +221,7 @@ namespace Chat
 				}
 				currentPage = imagePage;
 			}
-			else if (entry.File().IsHTML())
+			else if (entry.File.IsHTML())
 			{
 				if (htmlPage == null)
 				{
@@ -229,7 +229,7 @@ namespace Chat
 				}
 				currentPage = htmlPage;
 			}
-			else if (entry.File().IsRichText())
+			else if (entry.File.IsRichText())
 			{
 				if (textViewer == null)
 				{
@@ -237,7 +237,7 @@ namespace Chat
 				}
 				currentPage = textViewer;
 			}
-			else if (entry.File().IsText())
+			else if (entry.File.IsText())
 			{
 				if (documentView == null)
 				{
@@ -286,7 +286,7 @@ namespace Chat
 		private void StartTest()
 		{
 			LectureEntry entry = lectureWindow.AppContext().Learner.CurrentEntry();
-			LectureTestAttribute test = entry.Test();
+			LectureTestAttribute test = entry.Test;
 			ExamSection section = null;
 			if (test.IsObjective && lectureWindow.AppContext().HasObjectiveSection())
 			{
@@ -366,7 +366,7 @@ namespace Chat
 		/// </summary>
 		private string GetThreadKey()
 		{
-			string text = examWindow.CurrentAttempt().GetCurrentTopic().CurrentQuestion().Path.ToLower();
+			string text = examWindow.CurrentAttempt.GetCurrentTopic().CurrentQuestion().Path.ToLower();
 			return lectureWindow.LectureSetAccessor().BuildThreadKey(text);
 		}
 
@@ -377,8 +377,8 @@ namespace Chat
 				chatPanel.Dismiss();
 				return;
 			}
-			UpdateChatContext(session.GetCurrentTopic().CurrentQuestion());
-			chatPanel.ShowAt(examWindow.Window());
+			UpdateChatContext(session.GetCurrentTopic().CurrentQuestion);
+			chatPanel.ShowAt(examWindow.Window);
 		}
 
 		private void CreateChatPanel()
@@ -399,11 +399,11 @@ namespace Chat
 			// An exam-mode attempt that is not yet passed and any other unmatched state get the
 			// first message; only completed or active attempts that fall outside that case get the
 			// secondary one.
-			if (examWindow.CurrentAttempt().IsExamMode() && !examWindow.CurrentAttempt().IsPassed())
+			if (examWindow.CurrentAttempt.IsExamMode() && !examWindow.CurrentAttempt.IsPassed())
 			{
 				newInstruction = ReportBuilder.BuildFormattedMessage(entry, question, lectureWindow.DisplayName());
 			}
-			else if (examWindow.CurrentAttempt().IsCompleted() || examWindow.CurrentAttempt().IsActive())
+			else if (examWindow.CurrentAttempt.IsCompleted() || examWindow.CurrentAttempt.IsActive())
 			{
 				newInstruction = ReportBuilder.BuildSecondaryMessage(entry, question, lectureWindow.DisplayName());
 			}
@@ -429,17 +429,17 @@ namespace Chat
 		private void OnResultReady(ExamWindow window, SessionResult result)
 		{
 			// Study-mode attempts are never recorded.
-			if (!window.CurrentAttempt().IsStudyMode())
+			if (!window.CurrentAttempt.IsStudyMode())
 			{
 				lectureWindow.LectureSetAccessor().RecordTestResult(result, null, delegate(bool t, bool s)
 				{
-					PracticeSession attempt = window.CurrentAttempt();
+					PracticeSession attempt = window.CurrentAttempt;
 					// The score notification goes out only when saving succeeded and the attempt
 					// either is not in exam mode or passed.
 					if ((attempt.IsExamMode() && attempt.IsPassed() || !attempt.IsExamMode()) && s)
 					{
 						string text = lectureWindow.CurrentCourse().Entry().ResourceKey();
-						string msg = string.Format(StringTable.CongratulationsYouScored(), lectureWindow.LectureTitle(), result.ScoreWhole(), text, FormatHelper.ToShortDuration(result.ItemCount().ToString()));
+						string msg = string.Format(StringTable.CongratulationsYouScored(), lectureWindow.LectureTitle(), result.ScoreWhole(), text, FormatHelper.ToShortDuration(result.ItemCount.ToString()));
 						string title = StringTable.QuizResult();
 						Dictionary<string, string> data = new Dictionary<string, string>
 						{
@@ -453,14 +453,14 @@ namespace Chat
 					}
 					// Study mode or a theory test refreshes the item even without a notification;
 					// after a notification this can make a second refresh.
-					if (attempt.IsStudyMode() || !lectureWindow.CurrentLecture().Test().IsObjective)
+					if (attempt.IsStudyMode() || !lectureWindow.CurrentLecture().Test.IsObjective)
 					{
 						lectureWindow.RefreshItem(100);
 					}
 					// The session state is saved only when the result was recorded.
 					if (s)
 					{
-						lectureWindow.LectureSetAccessor().SaveSessionState(window.CurrentAttempt(), lectureWindow.CurrentLecture());
+						lectureWindow.LectureSetAccessor().SaveSessionState(window.CurrentAttempt, lectureWindow.CurrentLecture());
 					}
 				});
 			}
@@ -468,7 +468,7 @@ namespace Chat
 
 		private void OnTestFinished()
 		{
-			LectureTestAttribute test = lectureWindow.CurrentLecture().Test();
+			LectureTestAttribute test = lectureWindow.CurrentLecture().Test;
 			if (test.IsStudyMode() || !test.IsObjective)
 			{
 				lectureWindow.RefreshItem(100);

@@ -177,7 +177,7 @@ namespace Chat
                     var graph = new AiChat.GraphBuilder();
                     graph.SetLabelFont(Admissions.FontSet.FontFamilyName, 16, 18);
                     graph.ParseRangeSpec(group.Value);
-                    var entries = graph.Entries();
+                    var entries = graph.Entries;
                     // A range spec that yields no entries gives the same fallback text as a
                     // failure.
                     if (entries.Count == 0)

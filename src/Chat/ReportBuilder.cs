@@ -11,19 +11,19 @@ namespace Chat
         public static string BuildMessage(Admissions.LectureEntry x, string y)
         {
             string category = App.StringTable.GetString3();
-            if (!string.IsNullOrEmpty(x.Category()))
+            if (!string.IsNullOrEmpty(x.Category))
             {
-                category = App.StringTable.GetString2170() + x.Category() + App.StringTable.GetString2171();
+                category = App.StringTable.GetString2170() + x.Category + App.StringTable.GetString2171();
             }
             string checksum = App.StringTable.GetString3();
-            if (!string.IsNullOrEmpty(x.Checksum()))
+            if (!string.IsNullOrEmpty(x.Checksum))
             {
-                checksum = App.StringTable.GetString2172() + x.Checksum() + App.StringTable.GetString2173();
+                checksum = App.StringTable.GetString2172() + x.Checksum + App.StringTable.GetString2173();
             }
 
             // Each page gets the graph, chart and map scripts but never the drawing script.
             string scripts = AppendScripts(App.StringTable.GetString3());
-            return App.StringTable.GetString2174() + App.Navigation.AppState.DefaultTitle + App.StringTable.GetString2175() + y + App.StringTable.GetString2176() + x.Folder().Name() + App.StringTable.GetString2177() + x.FlatName() + App.StringTable.GetString864() + category + App.StringTable.GetString49() + checksum + App.StringTable.GetString49() + scripts + App.StringTable.GetString2178() + App.StringTable.GetString507() + BuildCatalogScript() + App.StringTable.GetString507() + BuildNameListScript();
+            return App.StringTable.GetString2174() + App.Navigation.AppState.DefaultTitle + App.StringTable.GetString2175() + y + App.StringTable.GetString2176() + x.Folder.Name() + App.StringTable.GetString2177() + x.FlatName() + App.StringTable.GetString864() + category + App.StringTable.GetString49() + checksum + App.StringTable.GetString49() + scripts + App.StringTable.GetString2178() + App.StringTable.GetString507() + BuildCatalogScript() + App.StringTable.GetString507() + BuildNameListScript();
         }
         /// <summary>
         /// Question pages use a different category prefix from BuildMessage and place the checksum
@@ -32,34 +32,34 @@ namespace Chat
         public static string BuildFormattedMessage(Admissions.LectureEntry x, App.Navigation.Question y, string z)
         {
             string category = App.StringTable.GetString3();
-            if (!string.IsNullOrEmpty(x.Category()))
+            if (!string.IsNullOrEmpty(x.Category))
             {
-                category = App.StringTable.GetString2179() + x.Category() + App.StringTable.GetString2171();
+                category = App.StringTable.GetString2179() + x.Category + App.StringTable.GetString2171();
             }
             string checksum = App.StringTable.GetString3();
-            if (!string.IsNullOrEmpty(x.Checksum()))
+            if (!string.IsNullOrEmpty(x.Checksum))
             {
-                checksum = App.StringTable.GetString2172() + x.Checksum() + App.StringTable.GetString2173();
+                checksum = App.StringTable.GetString2172() + x.Checksum + App.StringTable.GetString2173();
             }
             string scripts = AppendScripts(App.StringTable.GetString3());
-            return App.StringTable.GetString2174() + App.Navigation.AppState.DefaultTitle + App.StringTable.GetString2175() + z + App.StringTable.GetString2180() + y.ToDisplayText(App.StringTable.GetString507()) + App.StringTable.GetString2181() + x.Folder().Name() + App.StringTable.GetString2177() + x.FlatName() + App.StringTable.GetString864() + category + App.StringTable.GetString49() + scripts + App.StringTable.GetString2182() + checksum + App.StringTable.GetString2183();
+            return App.StringTable.GetString2174() + App.Navigation.AppState.DefaultTitle + App.StringTable.GetString2175() + z + App.StringTable.GetString2180() + y.ToDisplayText(App.StringTable.GetString507()) + App.StringTable.GetString2181() + x.Folder.Name() + App.StringTable.GetString2177() + x.FlatName() + App.StringTable.GetString864() + category + App.StringTable.GetString49() + scripts + App.StringTable.GetString2182() + checksum + App.StringTable.GetString2183();
         }
         public static string BuildSecondaryMessage(Admissions.LectureEntry x, App.Navigation.Question y, string z)
         {
             string category = App.StringTable.GetString3();
-            if (!string.IsNullOrEmpty(x.Category()))
+            if (!string.IsNullOrEmpty(x.Category))
             {
-                category = App.StringTable.GetString2179() + x.Category() + App.StringTable.GetString2171();
+                category = App.StringTable.GetString2179() + x.Category + App.StringTable.GetString2171();
             }
             string checksum = App.StringTable.GetString3();
-            if (!string.IsNullOrEmpty(x.Checksum()))
+            if (!string.IsNullOrEmpty(x.Checksum))
             {
                 // Differs from BuildFormattedMessage only in the checksum prefix and the strings
                 // around the folder and checksum.
-                checksum = App.StringTable.GetString2184() + x.Checksum() + App.StringTable.GetString2173();
+                checksum = App.StringTable.GetString2184() + x.Checksum + App.StringTable.GetString2173();
             }
             string scripts = AppendScripts(App.StringTable.GetString3());
-            return App.StringTable.GetString2174() + App.Navigation.AppState.DefaultTitle + App.StringTable.GetString2175() + z + App.StringTable.GetString2180() + y.ToDisplayText(App.StringTable.GetString507()) + App.StringTable.GetString2185() + x.Folder().Name() + App.StringTable.GetString2177() + x.FlatName() + App.StringTable.GetString864() + category + App.StringTable.GetString49() + scripts + App.StringTable.GetString2186() + checksum + App.StringTable.GetString2187();
+            return App.StringTable.GetString2174() + App.Navigation.AppState.DefaultTitle + App.StringTable.GetString2175() + z + App.StringTable.GetString2180() + y.ToDisplayText(App.StringTable.GetString507()) + App.StringTable.GetString2185() + x.Folder.Name() + App.StringTable.GetString2177() + x.FlatName() + App.StringTable.GetString864() + category + App.StringTable.GetString49() + scripts + App.StringTable.GetString2186() + checksum + App.StringTable.GetString2187();
         }
         public static string BuildUrl(string x, string y, string z)
         {

@@ -31,7 +31,7 @@ namespace Chat
             System.Collections.Generic.List<string> itemIds = this.result.ItemIds; learner = string.Format(learner, this.result.LearnerName, string.Join(App.StringTable.ItemSeparator(), itemIds), this.result.GetStartDateText()); string results = App.StringTable.ReportResultsTemplate();
             // times and values are indexed by item position, so both arrays must hold at least
             // itemIds.Count entries or the loop throws IndexOutOfRangeException.
-            string rows = App.StringTable.GetString3(); double[] times = this.report.ThirdValues; double[] values = this.report.FirstValues;
+            string rows = App.StringTable.GetString3(); double[] times = this.report.ThirdValues(); double[] values = this.report.FirstValues();
             // Durations go through ToShortDuration as text, using the double's default ToString
             // form. An empty item list leaves rows empty and still yields a results block.
             for (int i = 0; i < itemIds.Count; i++) { string itemId = itemIds[i]; double time = times[i]; double value = values[i]; rows += string.Format(App.StringTable.ReportResultRowTemplate(), itemId, value, App.Controls.FormatHelper.ToShortDuration(time.ToString())); }
@@ -98,7 +98,7 @@ namespace Chat
         {
             // The statistics styles use FooterSize, not HeaderSize.
             System.Collections.Generic.List<string> itemIds = this.result.ItemIds; string cellStyle = string.Format(App.StringTable.StatisticsCellStyle(), this.FooterSize, this.Title); string headerStyle = string.Format(App.StringTable.StatisticsHeaderStyle(), this.FooterSize, this.Title); var values = this.report.Values;
-            string[] labels = this.report.Labels; string[] summaries = this.report.Summaries; string table = App.StringTable.GetString3(); string headerRow = string.Format(App.StringTable.StatisticsHeaderStart(), headerStyle); string[] columns = labels;
+            string[] labels = this.report.Labels(); string[] summaries = this.report.Summaries(); string table = App.StringTable.GetString3(); string headerRow = string.Format(App.StringTable.StatisticsHeaderStart(), headerStyle); string[] columns = labels;
             for (int i = 0; i < columns.Length; i++) { string column = columns[i]; headerRow += string.Format(App.StringTable.StatisticsHeaderCell(), column, headerStyle); } headerRow = string.Format(App.StringTable.StatisticsRowTemplate(), headerRow); table = headerRow;
             for (int j = 0; j < itemIds.Count; j++)
             {

@@ -40,9 +40,9 @@ namespace Chat {
 
         public ResultsPanel(TopBar bar) {
             this.topBar = bar;
-            this.contentWidth = bar.ContentControl().Width;
-            this.contentHeight = bar.ContentControl().Height;
-            bar.Title().Text = StringTable.vdx();
+            this.contentWidth = bar.ContentControl.Width;
+            this.contentHeight = bar.ContentControl.Height;
+            bar.Title.Text = StringTable.vdx();
             this.BuildLayout();
             bar.Closed += this.OnClosed;
         }
@@ -56,10 +56,10 @@ namespace Chat {
             this.filterButton = ControlFactory.CreateClickableLabel(StringTable.GetString3(), buttonSize, buttonSize, margin, gap, Theme.SelectionColor, ZenteVia.Properties.Resources.arrow_down1);
             this.filterButton.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             this.filterButton.dkt(false);
-            this.topBar.ContentControl().Controls.Add(this.filterButton);
+            this.topBar.ContentControl.Controls.Add(this.filterButton);
             this.filterLabel = ControlFactory.CreateLabel(StringTable.vdy(), margin, margin, 0, 0, null);
             this.filterLabel.AutoSize = true;
-            this.topBar.ContentControl().Controls.Add(this.filterLabel);
+            this.topBar.ContentControl.Controls.Add(this.filterLabel);
             // The label is placed after it is added to the container, so that its auto-sized
             // height is known.
             this.filterLabel.Left = this.filterButton.Right + 4;
@@ -75,14 +75,14 @@ namespace Chat {
             // The right-hand buttons are placed from the right edge leftward: export against the
             // margin, then sort, then report, each 4 pixels apart.
             this.exportButton.Left = this.contentWidth - this.exportButton.Width - margin;
-            this.topBar.ContentControl().Controls.Add(this.exportButton);
+            this.topBar.ContentControl.Controls.Add(this.exportButton);
             this.sortButton.Left = this.exportButton.Left - this.sortButton.Width - 4;
-            this.topBar.ContentControl().Controls.Add(this.sortButton);
+            this.topBar.ContentControl.Controls.Add(this.sortButton);
             this.reportButton = ControlFactory.CreateClickableLabel(StringTable.upk(), 120, 32, 0, gap, Theme.LinkColor, ZenteVia.Properties.Resources.report);
             this.reportButton.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             this.reportButton.dkt(false);
             this.reportButton.Left = this.sortButton.Left - this.reportButton.Width - 4;
-            this.topBar.ContentControl().Controls.Add(this.reportButton);
+            this.topBar.ContentControl.Controls.Add(this.reportButton);
             this.filterMenu = new ContextMenuBuilder();
             this.filterMenu.AddItem(StringTable.veb(), ZenteVia.Properties.Resources.group, this.LoadRecentResults);
             this.filterMenu.AddItem(StringTable.vec(), ZenteVia.Properties.Resources.user, this.FilterByClass);
@@ -127,13 +127,13 @@ namespace Chat {
             this.resultsGrid = new AnswerGrid.ResultsPanel(new List<ResultSummary>(), this.hasTheoryBank);
             this.pageNavigator.dbw(this.resultsGrid);
             this.resultsGrid.NotifyChanged();
-            this.topBar.ContentControl().Controls.Add(this.pageNavigator);
+            this.topBar.ContentControl.Controls.Add(this.pageNavigator);
             this.emptyLabel = ControlFactory.CreateLabel(StringTable.vev(), 0, 0, 0, 0, FontSet.LargeFont);
             // The empty-state label is centred in the content area and stays hidden until a query
             // returns no rows.
             this.emptyLabel.Left = (this.contentWidth - this.emptyLabel.Width) / 2;
             this.emptyLabel.Top = (this.contentHeight - this.emptyLabel.Height) / 2;
-            this.topBar.ContentControl().Controls.Add(this.emptyLabel);
+            this.topBar.ContentControl.Controls.Add(this.emptyLabel);
             this.emptyLabel.Visible = false;
         }
         private void SetFilterText(String text) {

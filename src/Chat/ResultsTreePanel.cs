@@ -47,8 +47,8 @@ namespace Chat
         public ResultsTreePanel(TopBar host)
         {
             Host = host;
-            host.Title().Text = AppState.SupportPhone + Resources.QP_VOCAB_BROWSER;
-            Initialize(host.ContentControl() as Panel);
+            host.Title.Text = AppState.SupportPhone + Resources.QP_VOCAB_BROWSER;
+            Initialize(host.ContentControl as Panel);
         }
 
         public ResultsTreePanel(Panel panel)
@@ -251,7 +251,7 @@ namespace Chat
             QuizSet quizSet = package.TheoryBank.pmm(language);
             quizSet.SetActiveTopic(word);
             nodeQuestions.Clear();
-            var questions = new ExamRecord(quizSet, false, true, true, false).Questions();
+            var questions = new ExamRecord(quizSet, false, true, true, false).Questions;
             var nodes = new Dictionary<string, TreeNode>();
 
             TreeNode first = null;

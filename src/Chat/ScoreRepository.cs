@@ -211,7 +211,7 @@ namespace Chat
         public static ZenteVia.ScoreTable ImportTestResult(Admissions.SessionResult meta, string tag, Action<ZenteVia.ScoreTable> FinishWithFinal = null)
         {
             // 初始化
-            var subjects = meta.ItemIds().ToArray();
+            var subjects = meta.ItemIds.ToArray();
 
             // Score, total and count lists are read by the same index as the item ids and must be
             // at least as long, or the loop throws.
@@ -238,9 +238,9 @@ namespace Chat
             // goes through the same best-result rule.
             var final = new ZenteVia.ScoreTable();
             final.Subject = StringTable.usk();
-            final.Score = meta.CurrentScore();
+            final.Score = meta.CurrentScore;
             final.Percent = meta.ScorePercent();
-            final.Time = meta.ItemCount();
+            final.Time = meta.ItemCount;
             final.Tag = tag;
             tables.Add(final);
             

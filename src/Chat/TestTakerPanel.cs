@@ -119,12 +119,12 @@ namespace Chat
         /// </summary>
         public static string BuildReportHtml(PracticeSession x)
         {
-            var tbl_qstn_content = Resources.QV_MAIN_TABLE + x.Category() + Resources.QW_MAIN_TABLE;
-            foreach (var keyy in x.TopicMap().Keys)
+            var tbl_qstn_content = Resources.QV_MAIN_TABLE + x.Category + Resources.QW_MAIN_TABLE;
+            foreach (var keyy in x.TopicMap.Keys)
             {
                 tbl_qstn_content += BuildSectionHtml(x, keyy);
             }
-            return Resources.QX_MAIN_TABLE + BuildHeaderHtml() + Resources.QY_MAIN_TABLE + x.Category() + Resources.QZ_MAIN_TABLE + tbl_qstn_content + Resources.QW_HTML_DOC_TAGS;
+            return Resources.QX_MAIN_TABLE + BuildHeaderHtml() + Resources.QY_MAIN_TABLE + x.Category + Resources.QZ_MAIN_TABLE + tbl_qstn_content + Resources.QW_HTML_DOC_TAGS;
         }
 
 
@@ -135,7 +135,7 @@ namespace Chat
         /// </summary>
         public static string BuildSectionHtml(PracticeSession x, string y, string z = "", bool ai = false)
         {
-            var exp = x.TopicMap()[y];
+            var exp = x.TopicMap[y];
             // Recalculate runs first so the counts and marks printed below are up to date.
             exp.Recalculate();
             
@@ -166,7 +166,7 @@ namespace Chat
             {
                 heading = string.Format(Resources.ImX_QUESTION_DIV_STARTER, 
                     BuildHeaderHtml(), GetFooterSize(), GetTitle(), 
-                    AppState.BuildBaseUrl(), x.Category(), heading);
+                    AppState.BuildBaseUrl(), x.Category, heading);
             }
 
             return heading;

@@ -855,7 +855,7 @@ namespace Chat
             Title = record.SubjectName;
             Questions = new List<Question>();
             int accepted = 0;
-            foreach (Question question in record.Questions())
+            foreach (Question question in record.Questions)
             {
                 if (question.IsShortEnough(200, 40))
                 {

@@ -40,7 +40,7 @@ namespace Chat
         /// </summary>
         public ScoreReport(Admissions.SessionResult x)
         {
-            string[] ids = x.ItemIds().ToArray();
+            string[] ids = x.ItemIds.ToArray();
             foreach (var label in Labels())
             {
                 // Every series row is the same ids array instance, so changing one row's entry
@@ -57,9 +57,9 @@ namespace Chat
             // ids, so column i is only the i-th item if both collections list items in the same
             // order. More results than ids throws IndexOutOfRangeException, and fewer leave
             // trailing zeros.
-            foreach (var key in x.ItemResults().Keys)
+            foreach (var key in x.ItemResults.Keys)
             {
-                Admissions.ItemResult result = x.ItemResults()[key];
+                Admissions.ItemResult result = x.ItemResults[key];
                 // The indexes 0 to 3 assume Labels has at least four entries. A shorter array set
                 // through Labels(string[]) before construction cannot happen here, but the
                 // accessors below will throw if Labels or Values is later replaced with fewer
@@ -71,10 +71,10 @@ namespace Chat
                 index++;
             }
 
-            Summaries()[0] = string.Format(App.StringTable.PairFormat(), x.CurrentScore(), x.CurrentTarget());
-            Summaries()[1] = string.Format(App.StringTable.PairFormat(), x.MissCount(), x.SkipCount());
+            Summaries()[0] = string.Format(App.StringTable.PairFormat(), x.CurrentScore, x.CurrentTarget);
+            Summaries()[1] = string.Format(App.StringTable.PairFormat(), x.MissCount, x.SkipCount);
             // ToString on an int never returns null, so the fallback string is never used.
-            Summaries()[2] = App.StringTable.ItemCountPrefix() + App.Controls.FormatHelper.ToShortDuration(x.ItemCount().ToString() ?? App.StringTable.GetString3());
+            Summaries()[2] = App.StringTable.ItemCountPrefix() + App.Controls.FormatHelper.ToShortDuration(x.ItemCount.ToString() ?? App.StringTable.GetString3());
             Summaries()[3] = string.Format(App.StringTable.RateFormat(), x.ScorePerHour());
         }
 

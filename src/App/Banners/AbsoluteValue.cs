@@ -3,8 +3,8 @@ using System.Collections.Generic;
 namespace App.Controls.Solver
 {
 	/// <summary>
-	/// Function node for sine. Evaluate treats the argument as degrees when DegRadConversion is
-	/// Deg, otherwise as radians.
+	/// Function node for sine. Evaluate treats the argument as degrees when the angle unit is
+	/// DEGREE, otherwise as radians.
 	/// </summary>
 	class Sine : Operation
 	{
@@ -45,7 +45,7 @@ namespace App.Controls.Solver
 
 		/// <summary>
 		/// Chain rule: d/dvar sin(u) = u' * cos(u). When the argument does not contain var, the
-		/// result is whatever Strings.sfh() yields.
+		/// result is 0.
 		/// </summary>
 		public override Expression2 ResolveVariable(string var, ref List<string> parameters)
 		{
@@ -77,7 +77,7 @@ namespace App.Controls.Solver
 			}
 			else
 			{
-				ret = new Expression2(inner.ToFactorString() + Strings.sfa() + derivative.ToString(), null);
+				ret = inner.ReplaceTermWith((Expression2)derivative.ToString(), -1, false);
 			}
 
 			return ret;
@@ -142,10 +142,10 @@ namespace App.Controls.Solver
 			Expression2 inner = Left.Clone();
 			// Builds 1/sqrt(1 - u^2), the derivative of arcsin(u), before the chain-rule factor is
 			// applied.
-			Expression2 derivative = new Expression2(Strings.sfk(), null);
-			derivative = derivative.Subtract(Left.Clone().Pow(2.0));
+			Expression2 derivative = (Expression2)1D;
+			derivative = derivative.SubtractExpression(Left.Clone().Pow(2.0));
 			derivative = new Reducer(derivative).ToString();
-			derivative = derivative.Reciprocal();
+			derivative = ((Expression2)1D).DivideBy(derivative);
 			if (inner.ToString() == var)
 			{
 				inner.GetRenderedTerms(var);
@@ -163,7 +163,7 @@ namespace App.Controls.Solver
 			}
 			else
 			{
-				ret = new Expression2(inner.ToFactorString() + Strings.sfa() + derivative.ToString(), null);
+				ret = inner.ReplaceTermWith((Expression2)derivative.ToString(), -1, false);
 			}
 
 			return ret;
@@ -227,13 +227,13 @@ namespace App.Controls.Solver
 			Sine derivative = new Sine(inner.Clone());
 			// The inner expression is negated before differentiation, so the chain-rule factor
 			// carries the minus sign of d/du cos(u) = -sin(u).
-			inner = inner.Negate();
+			inner = inner.NegateSelf();
 			if (inner.ToString() == var)
 			{
 				inner.GetRenderedTerms(var);
 				// For a bare variable, sfz() is prepended to sin(u) in the recorded parameter so
 				// that it keeps the negative sign.
-				parameters.Add(Strings.sfz() + derivative.ToString());
+				parameters.Add(((Expression2)derivative.ToString()).NegateSelf().ToString());
 			}
 			else
 			{
@@ -245,11 +245,11 @@ namespace App.Controls.Solver
 			{
 				// A unit factor leaves only sin(u), so the sign is applied here by negation.
 				ret = new Expression2(derivative.ToString(), null);
-				ret = ret.Negate();
+				ret = ret.NegateSelf();
 			}
 			else
 			{
-				ret = new Expression2(inner.ToFactorString() + Strings.sfa() + derivative.ToString(), null);
+				ret = inner.ReplaceTermWith((Expression2)derivative.ToString(), -1, false);
 			}
 
 			return ret;
@@ -308,12 +308,12 @@ namespace App.Controls.Solver
 			}
 
 			Expression2 inner = Left.Clone();
-			Expression2 derivative = new Expression2(Strings.sfk(), null);
-			derivative = derivative.Subtract(Left.Clone().Pow(2.0));
+			Expression2 derivative = (Expression2)1D;
+			derivative = derivative.SubtractExpression(Left.Clone().Pow(2.0));
 			derivative = new Reducer(derivative).ToString();
-			derivative = derivative.Reciprocal();
+			derivative = ((Expression2)1D).DivideBy(derivative);
 			// The derivative of arccos(u) is -1/sqrt(1 - u^2), the arcsin form negated.
-			derivative = derivative.Negate();
+			derivative = derivative.NegateSelf();
 			if (inner.ToString() == var)
 			{
 				inner.GetRenderedTerms(var);
@@ -331,7 +331,7 @@ namespace App.Controls.Solver
 			}
 			else
 			{
-				ret = new Expression2(inner.ToFactorString() + Strings.sfa() + derivative.ToString(), null);
+				ret = inner.ReplaceTermWith((Expression2)derivative.ToString(), -1, false);
 			}
 
 			return ret;
@@ -392,7 +392,7 @@ namespace App.Controls.Solver
 			Expression2 inner = Left.Clone();
 			Expression2 derivative = (new Cosine(inner.Clone())).ToString();
 			// Builds 1/cos(u)^2, the derivative of tan(u).
-			derivative = derivative.Pow(2.0).Reciprocal();
+			derivative = ((Expression2)1D).DivideBy(derivative.Pow(2.0));
 			if (inner.ToString() == var)
 			{
 				inner.GetRenderedTerms(var);
@@ -410,7 +410,7 @@ namespace App.Controls.Solver
 			}
 			else
 			{
-				ret = new Expression2(inner.ToFactorString() + Strings.sfa() + derivative.ToString(), null);
+				ret = inner.ReplaceTermWith((Expression2)derivative.ToString(), -1, false);
 			}
 
 			return ret;
@@ -469,10 +469,10 @@ namespace App.Controls.Solver
 			}
 
 			Expression2 inner = Left.Clone();
-			Expression2 derivative = new Expression2(Strings.sfk(), null);
+			Expression2 derivative = (Expression2)1D;
 			// Builds 1/(1 + u^2), the derivative of arctan(u).
-			derivative = derivative.Add(Left.Clone().Pow(2.0));
-			derivative = derivative.Reciprocal();
+			derivative = derivative.AddExpression(Left.Clone().Pow(2.0));
+			derivative = ((Expression2)1D).DivideBy(derivative);
 			if (inner.ToString() == var)
 			{
 				inner.GetRenderedTerms(var);
@@ -490,7 +490,7 @@ namespace App.Controls.Solver
 			}
 			else
 			{
-				ret = new Expression2(inner.ToFactorString() + Strings.sfa() + derivative.ToString(), null);
+				ret = inner.ReplaceTermWith((Expression2)derivative.ToString(), -1, false);
 			}
 
 			return ret;
@@ -560,9 +560,7 @@ namespace App.Controls.Solver
 			}
 			else
 			{
-				// This branch uses ToString rather than ToFactorString, unlike the other
-				// functions.
-				ret = new Expression2(inner.ToString() + Strings.sfa() + ToString(), null);
+				ret = inner.ReplaceTermWith((Expression2)ToString(), -1, false);
 			}
 
 			return ret;
@@ -652,7 +650,7 @@ namespace App.Controls.Solver
 					}
 					else
 					{
-						exponent = value;
+						exponent = (Expression2)(double)value;
 					}
 
 					arg.Factors2()[0] = exponent;
@@ -766,7 +764,7 @@ namespace App.Controls.Solver
 					}
 					else
 					{
-						exponent = value;
+						exponent = (Expression2)(double)value;
 					}
 
 					arg.Factors2()[0] = exponent;
@@ -812,8 +810,8 @@ namespace App.Controls.Solver
 
 		static Logarithm()
 		{
-			// Stores e as an Expression2 through an implicit conversion from double.
-			NaturalBase = System.Math.Exp(1.0);
+			// Stores e as an Expression2 through the conversion from double.
+			NaturalBase = (Expression2)System.Math.Exp(1.0);
 		}
 
 		public Logarithm(Expression2 arg, Expression2 argBase = null) : base(arg, Expression2.LogMarker)
@@ -888,16 +886,16 @@ namespace App.Controls.Solver
 
 			if (!IsUnary)
 			{
-				baseLog = new Logarithm(Right.Clone()).ToString();
-				parameters = TermExpander.ExpandSingle(param, Strings.tff() + Left + Strings.sfa() + baseLog.ToString() + Strings.sle(), typeof(Expression3), false, false);
-				// The divisor is u times ln(b). The extra Add arguments select how the factor is
-				// joined; their meaning is defined in Expression2.
-				derivative = inner.Divide(Left.Clone().Add(baseLog, -1, true));
+				baseLog = (Expression2)new Logarithm(Right.Clone()).ToString();
+				parameters = TermExpander.ExpandSingle(param, ((Expression2)1D).DivideBy(Left.Clone().ReplaceTermWith(baseLog, -1, false)).ToString(), typeof(Expression3), false, false);
+				// The divisor is u times ln(b): ReplaceTermWith multiplies each term of u by the
+				// factor.
+				derivative = inner.DivideBy(Left.Clone().ReplaceTermWith(baseLog, -1, true));
 			}
 			else
 			{
-				parameters = TermExpander.ExpandSingle(param, Strings.tff() + Left + Strings.sle(), typeof(Expression3), false, false);
-				derivative = inner.Divide(Left.Clone());
+				parameters = TermExpander.ExpandSingle(param, ((Expression2)1D).DivideBy(Left.Clone()).ToString(), typeof(Expression3), false, false);
+				derivative = inner.DivideBy(Left.Clone());
 			}
 
 			return derivative;
@@ -915,7 +913,7 @@ namespace App.Controls.Solver
 			}
 			else
 			{
-				result = Right.Clone().RaiseTo(C.Clone());
+				result = Right.Clone().Pow(C.Clone());
 			}
 
 			return new Equation(Left + var + result.ToString());
@@ -964,7 +962,7 @@ namespace App.Controls.Solver
 			Expression2 inner = Left.Clone();
 			Expression2 derivative = Left.Clone();
 			// d|u|/du = u/|u|, which is undefined where u = 0.
-			derivative = derivative.Divide(Copy().ToString());
+			derivative = derivative.DivideBy((Expression2)Copy().ToString());
 			if (inner.ToString() == var)
 			{
 				inner.GetRenderedTerms(var);
@@ -982,7 +980,7 @@ namespace App.Controls.Solver
 			}
 			else
 			{
-				ret = new Expression2(inner.ToFactorString() + Strings.sfa() + derivative.ToString(), null);
+				ret = inner.ReplaceTermWith((Expression2)derivative.ToString(), -1, false);
 			}
 
 			return ret;

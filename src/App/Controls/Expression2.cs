@@ -1323,6 +1323,15 @@ namespace App.Controls
             return result;
         }
 
+        /// <summary>
+        /// The power is written after the bracketed expression with the power markup, the form
+        /// CollectByPower uses, and the text is parsed again.
+        /// </summary>
+        public Expression2 Pow(object power)
+        {
+            return new Expression2(StringTable.GetString350() + ToString() + StringTable.GetString164() + MarkupBuilder.ReplaceWithValue(power, MarkupBuilder.CellSpacerMarkup), null);
+        }
+
         public Expression2 DivideByNumber(double divisor)
         {
             return DivideBy((Expression2)divisor);

@@ -151,14 +151,14 @@ namespace App.Navigation
             var h = modal.AddDropDown(StringTable.CountryLabel(), AppState.GetCountryNames().ToList(), 0.5f, StringTable.GetString3(), false, StringTable.GetString3(), null);
             if (UserRepository.GetCurrentUser().IsCountrySet())
             {
-                h.Selector().Text = UserRepository.GetCurrentUser().Country;
+                h.Selector.Text = UserRepository.GetCurrentUser().Country;
             }
 
             // This handler uses stateControl, which is only assigned later in BuildStateField, so
             // the constructor must keep building the country field before the state field. The
             // stored country is loaded above, before the handler is attached, so that load cannot
             // reach stateControl while it is still null.
-            h.Selector().SelectedIndexChanged += (d, e) =>
+            h.Selector.SelectedIndexChanged += (d, e) =>
             {
                 string z = h.Selector().Text.Trim();
                 UserRepository.GetCurrentUser().Country = z;
@@ -179,7 +179,7 @@ namespace App.Navigation
 
             // State
             var h = modal.AddDropDown(StringTable.StateLabel(), StringHelpers.SplitConfiguredList().ToList(), 0.5f, StringTable.GetString3(), false, StringTable.GetString3(), null);
-            h.Selector().SelectedIndexChanged += (d, e) =>
+            h.Selector.SelectedIndexChanged += (d, e) =>
             {
                 string z = h.Selector().Text.Trim();
                 UserRepository.GetCurrentUser().State = z;
@@ -190,7 +190,7 @@ namespace App.Navigation
             {
                 // The change handler is attached before this load, so restoring the state may
                 // write the selector text back to State.
-                h.Selector().Text = UserRepository.GetCurrentUser().State;
+                h.Selector.Text = UserRepository.GetCurrentUser().State;
             }
         }
 

@@ -1,0 +1,7 @@
+using Dialogs;
+
+namespace AiChat {
+   internal partial class BrowserWindow {
+      private ListItemControl themeToggle;
+   }
+}
