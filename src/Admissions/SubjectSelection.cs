@@ -35,11 +35,11 @@
         Language = selectedLanguage;
         var values = JsonConvert.DeserializeObject<Dictionary<string, object>>(json);
         RequiredCount = Convert.ToInt32(values[StringTable.wbn()]);
-        Subjects = ListConverter.emc<string>(values, StringTable.wbo());
-        var combinationTexts = ListConverter.emc<string>(values, StringTable.wbp());
+        Subjects = ListConverter.ToTypedList<string>(values[StringTable.wbo()]);
+        var combinationTexts = ListConverter.ToTypedList<string>(values[StringTable.wbp()]);
         Combinations = new List<ajr>();
         foreach(var text in combinationTexts) Combinations.Add(new ajr(text));
-        Pairings = ListConverter.emc<List<string>>(values, StringTable.wbq());
+        Pairings = ListConverter.ToTypedList<List<string>>(values[StringTable.wbq()]);
       }
       /// <summary>
       /// Builds a selection from XML; the subject list is comma separated, so a subject name

@@ -155,7 +155,7 @@ namespace AiChat
             // step of 2.5 becomes 3.
             axis.Step((float)Math.Ceiling(axis.Step()));
 
-            graph.Plot().XAxis().SetScale(axis);
+            graph.Plot.StartHandle().SetRange(axis);
             graph.AddXLabel(StringTable.GetTestNumberLabel());
             graph.AddYLabel(StringTable.GetScoreLabel());
 
@@ -233,8 +233,8 @@ namespace AiChat
                 maxIndex = Math.Max(maxIndex, (int)indices.Max());
             }
 
-            graph.Plot().Legend()
-                .Visible(true);
+            graph.Plot.Legend()
+                .IsVisible(true);
 
             graph.ScaleVertically(1.2f, float.MaxValue, 6f);
 
@@ -244,7 +244,7 @@ namespace AiChat
             axis.Minimum(1f);
             axis.Step((float)Math.Ceiling(axis.Step()));
 
-            graph.Plot().XAxis().SetScale(axis);
+            graph.Plot.StartHandle().SetRange(axis);
             graph.AddXLabel(StringTable.GetTestNumberLabel());
             graph.AddYLabel(StringTable.GetScoreLabel());
 

@@ -20,6 +20,7 @@ using AiChat;
 using Admissions;
 using App.Navigation;
 using App.Editors;
+using IconButton = Dialogs.IconButton;
 
 namespace Chat
 {

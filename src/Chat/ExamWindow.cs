@@ -10,6 +10,7 @@ using App.Editors;
 using App.Navigation;
 using Dialogs;
 using NiceViews;
+using Question = App.Navigation.Question;
 
 namespace Chat
 {
@@ -102,11 +103,11 @@ namespace Chat
             Toolbar = new NavigationMenu();
             // Toolbar items are shown according to listener flags whose names differ from the
             // items; each item's visibility follows the flag on the same line.
-            Toolbar.CalculatorItem.Visible = Listener.ShowProgress;
-            Toolbar.BookmarkItem.Visible = Listener.AllowNavigation;
-            Toolbar.ReportErrorItem.Visible = Listener.AllowReview;
-            Toolbar.DictionaryItem.Visible = Listener.AllowPause;
-            Toolbar.BotItem.Visible = Listener.ShowTimer;
+            Toolbar.CalculatorItem.Visible = Listener.ShowProgress();
+            Toolbar.BookmarkItem.Visible = Listener.AllowNavigation();
+            Toolbar.ReportErrorItem.Visible = Listener.AllowReview();
+            Toolbar.DictionaryItem.Visible = Listener.AllowPause();
+            Toolbar.BotItem.Visible = Listener.ShowTimer();
             Toolbar.BookmarkItem.Handler += (sender, args) => Listener.ItemSkipped?.Invoke(Attempt.GetCurrentTopic().CurrentQuestion);
             Toolbar.ReportErrorItem.Handler += (sender, args) => Listener.ItemReviewed?.Invoke(Attempt.GetCurrentTopic().CurrentQuestion);
             Toolbar.DictionaryItem.Handler += (sender, args) => Listener.Resumed?.Invoke(Attempt);
@@ -166,7 +167,7 @@ namespace Chat
             }
 
             Toolbar.Refresh(Attempt);
-            Toolbar.LogOutItem.Visible = Options.AllowLogout;
+            Toolbar.LogOutItem.Visible = Options.AllowLogout();
             Toolbar.LogOutItem.Handler = (sender, args) => Close(false);
             // A calculator setting of none hides the item even when the listener flag showed it,
             // because this runs afterwards.

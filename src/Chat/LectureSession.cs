@@ -124,7 +124,7 @@ namespace Chat
                 {
                     ThreadCode = threadCode,
                     Username = username,
-                    MaterialCode = chapter.CurrentEntry().Identifier,
+                    MaterialCode = chapter.CurrentEntry().Identifier(),
                     Data = JsonConvert.SerializeObject(message.ToDictionary()),
                     Role = message.Role(),
                     EntryDate = FormatHelper.NowInUnixSeconds()

@@ -10,6 +10,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using ZenteVia;
+using Question = App.Navigation.Question;
 
 namespace Chat
 {
@@ -328,27 +329,25 @@ namespace Chat
 			}, test.Duration, test.Mode, entry.FlatName());
 			session.PassPercent = test.PassMark;
 			session.Category = lectureWindow.DisplayName();
-			TestOptions paperDisplayer = new TestOptions
-			{
-				Mode = test.Mode,
-				ObtainableMark = test.ObtainableMark,
-				AllowLogout = true,
-				FullScreen = false,
-				IncludeUserColumn = false
-			};
+			TestOptions paperDisplayer = new TestOptions();
+			paperDisplayer.Mode(test.Mode);
+			paperDisplayer.ObtainableMark(test.ObtainableMark);
+			paperDisplayer.AllowLogout(true);
+			paperDisplayer.FullScreen(false);
+			paperDisplayer.IncludeUserColumn(false);
 			TestHooks hooks = new TestHooks
 			{
-				ShowTimer = test.EnableChatBot,
-				ShowProgress = true,
-				AllowReview = true,
-				AllowNavigation = false,
-				AllowPause = false,
 				ItemReviewed = ShowAnswerFeedback,
 				ItemAnswered = OnItemAnswered,
 				Started = OnResultReady,
 				Completed = OnCompleted,
 				Paused = ToggleChat
 			};
+			hooks.ShowTimer(test.EnableChatBot);
+			hooks.ShowProgress(true);
+			hooks.AllowReview(true);
+			hooks.AllowNavigation(false);
+			hooks.AllowPause(false);
 			examWindow = new ExamWindow(session, UserProfile.LoadProfilePhoto(false), paperDisplayer, hooks);
 			// The chat panel exists only when the test enables the chat bot; ToggleChat and the
 			// chat callbacks assume it was created.
@@ -366,7 +365,7 @@ namespace Chat
 		/// </summary>
 		private string GetThreadKey()
 		{
-			string text = examWindow.CurrentAttempt.GetCurrentTopic().CurrentQuestion().Path.ToLower();
+			string text = examWindow.CurrentAttempt.GetCurrentTopic().CurrentQuestion.Path.ToLower();
 			return lectureWindow.LectureSetAccessor().BuildThreadKey(text);
 		}
 
@@ -403,7 +402,7 @@ namespace Chat
 			{
 				newInstruction = ReportBuilder.BuildFormattedMessage(entry, question, lectureWindow.DisplayName());
 			}
-			else if (examWindow.CurrentAttempt.IsCompleted() || examWindow.CurrentAttempt.IsActive())
+			else if (examWindow.CurrentAttempt.IsCompleted || examWindow.CurrentAttempt.IsActive)
 			{
 				newInstruction = ReportBuilder.BuildSecondaryMessage(entry, question, lectureWindow.DisplayName());
 			}

@@ -23,7 +23,7 @@ namespace Chat
 
             // Each page gets the graph, chart and map scripts but never the drawing script.
             string scripts = AppendScripts(App.StringTable.GetString3());
-            return App.StringTable.GetString2174() + App.Navigation.AppState.DefaultTitle + App.StringTable.GetString2175() + y + App.StringTable.GetString2176() + x.Folder.Name() + App.StringTable.GetString2177() + x.FlatName() + App.StringTable.GetString864() + category + App.StringTable.GetString49() + checksum + App.StringTable.GetString49() + scripts + App.StringTable.GetString2178() + App.StringTable.GetString507() + BuildCatalogScript() + App.StringTable.GetString507() + BuildNameListScript();
+            return App.StringTable.GetString2174() + App.Navigation.AppState.DefaultTitle + App.StringTable.GetString2175() + y + App.StringTable.GetString2176() + x.Folder.Name + App.StringTable.GetString2177() + x.FlatName() + App.StringTable.GetString864() + category + App.StringTable.GetString49() + checksum + App.StringTable.GetString49() + scripts + App.StringTable.GetString2178() + App.StringTable.GetString507() + BuildCatalogScript() + App.StringTable.GetString507() + BuildNameListScript();
         }
         /// <summary>
         /// Question pages use a different category prefix from BuildMessage and place the checksum
@@ -42,7 +42,7 @@ namespace Chat
                 checksum = App.StringTable.GetString2172() + x.Checksum + App.StringTable.GetString2173();
             }
             string scripts = AppendScripts(App.StringTable.GetString3());
-            return App.StringTable.GetString2174() + App.Navigation.AppState.DefaultTitle + App.StringTable.GetString2175() + z + App.StringTable.GetString2180() + y.ToDisplayText(App.StringTable.GetString507()) + App.StringTable.GetString2181() + x.Folder.Name() + App.StringTable.GetString2177() + x.FlatName() + App.StringTable.GetString864() + category + App.StringTable.GetString49() + scripts + App.StringTable.GetString2182() + checksum + App.StringTable.GetString2183();
+            return App.StringTable.GetString2174() + App.Navigation.AppState.DefaultTitle + App.StringTable.GetString2175() + z + App.StringTable.GetString2180() + y.ToDisplayText(App.StringTable.GetString507()) + App.StringTable.GetString2181() + x.Folder.Name + App.StringTable.GetString2177() + x.FlatName() + App.StringTable.GetString864() + category + App.StringTable.GetString49() + scripts + App.StringTable.GetString2182() + checksum + App.StringTable.GetString2183();
         }
         public static string BuildSecondaryMessage(Admissions.LectureEntry x, App.Navigation.Question y, string z)
         {
@@ -59,7 +59,7 @@ namespace Chat
                 checksum = App.StringTable.GetString2184() + x.Checksum + App.StringTable.GetString2173();
             }
             string scripts = AppendScripts(App.StringTable.GetString3());
-            return App.StringTable.GetString2174() + App.Navigation.AppState.DefaultTitle + App.StringTable.GetString2175() + z + App.StringTable.GetString2180() + y.ToDisplayText(App.StringTable.GetString507()) + App.StringTable.GetString2185() + x.Folder.Name() + App.StringTable.GetString2177() + x.FlatName() + App.StringTable.GetString864() + category + App.StringTable.GetString49() + scripts + App.StringTable.GetString2186() + checksum + App.StringTable.GetString2187();
+            return App.StringTable.GetString2174() + App.Navigation.AppState.DefaultTitle + App.StringTable.GetString2175() + z + App.StringTable.GetString2180() + y.ToDisplayText(App.StringTable.GetString507()) + App.StringTable.GetString2185() + x.Folder.Name + App.StringTable.GetString2177() + x.FlatName() + App.StringTable.GetString864() + category + App.StringTable.GetString49() + scripts + App.StringTable.GetString2186() + checksum + App.StringTable.GetString2187();
         }
         public static string BuildUrl(string x, string y, string z)
         {

@@ -13,6 +13,7 @@ using Dialogs;
 using Lib;
 using NiceViews;
 using ZenteVia;
+using IconButton = Dialogs.IconButton;
 
 namespace Chat {
     class ResultsPanel {

@@ -12,6 +12,7 @@ using System.Drawing;
 
 using ZenteVia;
 using Newtonsoft.Json;
+using Question = App.Navigation.Question;
 
 namespace Chat
 {

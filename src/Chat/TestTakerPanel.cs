@@ -6,6 +6,7 @@ using App.Controls;
 using Admissions;
 using App.Navigation;
 using ZenteVia.Properties;
+using Question = App.Navigation.Question;
 
 namespace Chat
 {
@@ -141,21 +142,21 @@ namespace Chat
             
             
             var heading = Resources.QQ_HEADING + exp.SubjectName + z + Resources.QZ_HEADING;
-            int max = exp.QuestionTotal();
+            int max = exp.QuestionTotal;
             for (int i = 0; i < max; i++)
             {
-                heading += BuildItemHtml(exp.Questions()[i], i + 1, max);
+                heading += BuildItemHtml(exp.Questions[i], i + 1, max);
             }
 
             // Total marks are passed to the short duration formatter as the time shown.
-            var time = exp.TotalMarks().ToString();
+            var time = exp.TotalMarks.ToString();
 
             var str = FormatHelper.ToShortDuration(time);
             var time_header = Resources.QS_TIME;
             var time_header2 = Resources.QU_LINE;
             var display_time = string.Format(Resources.QT_DISPLAY_TIME, 
-                time_header, time_header2, time_header2,exp.CorrectCount(), 
-                time_header2, time_header2,exp.ScoredCount(), 
+                time_header, time_header2, time_header2,exp.CorrectCount, 
+                time_header2, time_header2,exp.ScoredCount, 
                 time_header2, time_header2, str
                 );
 

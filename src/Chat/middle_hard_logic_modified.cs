@@ -10,6 +10,7 @@ using System.Drawing;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using Question = App.Navigation.Question;
 
 namespace Chat
 {

@@ -59,7 +59,7 @@ namespace Dialogs
                 margin,
                 margin,
                 Theme.HoverColor,
-                ImageCatalog.EraserImage());
+                ImageCatalog.EraserImage);
             dialog.Controls.Add(drawButton);
             drawButton.Click += OnDrawToggleClick;
 
@@ -70,7 +70,7 @@ namespace Dialogs
                 drawButton.Right + (2 * margin),
                 margin,
                 Theme.HoverColor,
-                ImageCatalog.UndoImage());
+                ImageCatalog.UndoImage);
             dialog.Controls.Add(undoButton);
             undoButton.Click += OnUndoClick;
 
@@ -81,7 +81,7 @@ namespace Dialogs
                 margin + undoButton.Right,
                 margin,
                 Theme.HoverColor,
-                ImageCatalog.ClearImage());
+                ImageCatalog.ClearImage);
             dialog.Controls.Add(clearButton);
             clearButton.Click += OnClearClick;
 
@@ -154,8 +154,8 @@ namespace Dialogs
 
             Color backColor = light ? LightThemeColor : DarkThemeColor;
             dialog.BackColor = backColor;
-            sketchPanel.FillColor = light ? DisplayModes.fpj : DisplayModes.fpi;
-            sketchPanel.StrokeColor = light ? DisplayModes.fpi : DisplayModes.fpj;
+            sketchPanel.FillColor = light ? DisplayModes.DefaultAccentColor : DisplayModes.DefaultFillColor;
+            sketchPanel.StrokeColor = light ? DisplayModes.DefaultFillColor : DisplayModes.DefaultAccentColor;
             sketchPanel.Redraw(true);
         }
 
@@ -189,7 +189,7 @@ namespace Dialogs
         {
             // The icon is chosen from the state before the toggle, so it reflects the mode that
             // the next click would switch to.
-            drawButton.Image = ImageExtensions.ApplyColorOverlay(sketchPanel.IsErasing ? ImageCatalog.EraserImage() : ImageCatalog.DrawImage(), drawButton.ForeColor);
+            drawButton.Image = ImageExtensions.ApplyColorOverlay(sketchPanel.IsErasing ? ImageCatalog.EraserImage : ImageCatalog.DrawImage, drawButton.ForeColor);
             sketchPanel.IsErasing = !sketchPanel.IsErasing;
             sketchPanel.Redraw(true);
         }

@@ -50,7 +50,7 @@ namespace Dialogs
 				Height = height,
 				Cursor = Cursors.Hand
 			};
-			this.panel.BorderWidth = 3;
+			this.panel.StrokeWidth = 3;
 			this.panel.FillColor = panelColor ?? this.defaultPanelColor;
 			// The caption is a lower half-disc. It sits width/2 down, and its pie bounds are
 			// shifted up by the same amount so the 180-degree pie is drawn from the full-size

@@ -834,10 +834,10 @@ namespace Dialogs
             button.Text = text;
             button.Font = buttonFont;
             button.ForeColor = PickContrastColor(color);
-            button.SetBaseColor(color);
+            button.FillColor = color;
             button.Width = buttonWidth;
             button.Height = buttonHeight;
-            button.SetCornerRadius(buttonHeight / 2);
+            button.CornerRadius = buttonHeight / 2;
             button.FlatStyle = FlatStyle.Flat;
             button.Margin = new Padding(0, spacing, spacing, spacing);
             button.Cursor = Cursors.Hand;

@@ -9,14 +9,14 @@ namespace Dialogs
             // Both seeds derive from the string itself, so the same input always shuffles the same
             // way.
             string Key = Reverse(data);
-            App.Controls.PermutationKey Result = new App.Controls.PermutationKey(Convert.ToUInt32(ComputeChecksum(data)), Convert.ToUInt32(ComputeChecksum(Key)));
+            CustomRNG Result = new CustomRNG(Convert.ToUInt32(ComputeChecksum(data)), Convert.ToUInt32(ComputeChecksum(Key)));
             int len = data.Length;
             string[] datarr = ToCharStrings(data);
             // Swaps each position with a chosen one in sequence; the result is a permutation of
             // the original characters.
             for (int i = 0; i < len; i++)
             {
-                int newpos = Result.avg(i, len);
+                int newpos = Result.Next(i, len);
                 if (i != newpos)
                 {
                     string temp = datarr[i];
@@ -41,13 +41,13 @@ namespace Dialogs
         public static string ToggleCharacters(this String data)
         {
             string Key = Reverse(data);
-            App.Controls.PermutationKey Result = new App.Controls.PermutationKey(Convert.ToUInt32(ComputeChecksum(data)), Convert.ToUInt32(ComputeChecksum(Key)));
+            CustomRNG Result = new CustomRNG(Convert.ToUInt32(ComputeChecksum(data)), Convert.ToUInt32(ComputeChecksum(Key)));
             int len = data.Length;
             String newdata = App.StringTable.GetString3();
             for (int i = 0; i < len; i++)
             {
                 // Each character is kept or replaced depending on a draw over the range 0 to 2.
-                int pos = Result.avg(0, 2);
+                int pos = Result.Next(0, 2);
                 string data_letter = data[i].ToString();
                 if (pos == 0)
                 {

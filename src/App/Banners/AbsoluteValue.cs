@@ -144,7 +144,7 @@ namespace App.Controls.Solver
 			// applied.
 			Expression2 derivative = (Expression2)1D;
 			derivative = derivative.SubtractExpression(Left.Clone().Pow(2.0));
-			derivative = new Reducer(derivative).ToString();
+			derivative = (Expression2)new Reducer(derivative).ToString();
 			derivative = ((Expression2)1D).DivideBy(derivative);
 			if (inner.ToString() == var)
 			{
@@ -231,8 +231,8 @@ namespace App.Controls.Solver
 			if (inner.ToString() == var)
 			{
 				inner.GetRenderedTerms(var);
-				// For a bare variable, sfz() is prepended to sin(u) in the recorded parameter so
-				// that it keeps the negative sign.
+				// For a bare variable, sin(u) is negated in the recorded parameter so that it
+				// keeps the negative sign.
 				parameters.Add(((Expression2)derivative.ToString()).NegateSelf().ToString());
 			}
 			else
@@ -310,7 +310,7 @@ namespace App.Controls.Solver
 			Expression2 inner = Left.Clone();
 			Expression2 derivative = (Expression2)1D;
 			derivative = derivative.SubtractExpression(Left.Clone().Pow(2.0));
-			derivative = new Reducer(derivative).ToString();
+			derivative = (Expression2)new Reducer(derivative).ToString();
 			derivative = ((Expression2)1D).DivideBy(derivative);
 			// The derivative of arccos(u) is -1/sqrt(1 - u^2), the arcsin form negated.
 			derivative = derivative.NegateSelf();
@@ -390,7 +390,7 @@ namespace App.Controls.Solver
 			}
 
 			Expression2 inner = Left.Clone();
-			Expression2 derivative = (new Cosine(inner.Clone())).ToString();
+			Expression2 derivative = (Expression2)(new Cosine(inner.Clone())).ToString();
 			// Builds 1/cos(u)^2, the derivative of tan(u).
 			derivative = ((Expression2)1D).DivideBy(derivative.Pow(2.0));
 			if (inner.ToString() == var)
@@ -925,15 +925,15 @@ namespace App.Controls.Solver
 	/// </summary>
 	class Absolute : Operation
 	{
-		public Absolute(Expression2 arg) : base(arg, Expression2.AbsoluteValueValueFunction)
+		public Absolute(Expression2 arg) : base(arg, Expression2.AbsMarker)
 		{
 		}
 
-		public Absolute(double doubleArg) : base((Expression2)doubleArg, Expression2.AbsoluteValueValueFunction)
+		public Absolute(double doubleArg) : base((Expression2)doubleArg, Expression2.AbsMarker)
 		{
 		}
 
-		public Absolute(string strArg) : base((Expression2)strArg, Expression2.AbsoluteValueValueFunction)
+		public Absolute(string strArg) : base((Expression2)strArg, Expression2.AbsMarker)
 		{
 		}
 

@@ -696,7 +696,7 @@ namespace App.Controls
             if (expression.ItemCount() == 1)
             {
                 formulaCalc = new Solver.Reducer(answerAfterAdd);
-                ComplexNumber answerAfterRoot = formulaCalc.ceb();
+                ComplexNumber answerAfterRoot = formulaCalc.Reduce();
 
                 AddStepLine(ref steps, x1, MarkupBuilder.StepBodyCloseMarkup + formulaCalc.ToString(), StringTable.GetString22());
                 AddStepLine(ref steps, x1, MarkupBuilder.StepBodyCloseMarkup + answerAfterRoot, StringTable.GetString22());
@@ -767,7 +767,7 @@ namespace App.Controls
             halfUn2.RunRule(null, null);
 
             formulaCalc = new Solver.Reducer(answerAfterAdd);
-            ComplexNumber answerAfterRoot2 = formulaCalc.ceb();
+            ComplexNumber answerAfterRoot2 = formulaCalc.Reduce();
 
             steps.Add(MarkupBuilder.ReplaceWithValue(StringTable.GetString355(), MarkupBuilder.FractionCloseMarkup));
             AddStepLine(ref steps, x1 + halfUn2.ToString(),

@@ -178,7 +178,7 @@ namespace App.Controls
       divisor.SortTerms(null);
       // The division layout row is added before the validity check, so even a rejected division
       // returns this one step.
-      steps.Add(divisor?.ToString() + StringTable.GetString49() + MarkupBuilder.ReplaceWithValue(MarkupBuilder.ReplaceWithValue(StringTable.GetString49() + dividend?.ToString(), MarkupBuilder.cmd), MarkupBuilder.DataRowMarkup));
+      steps.Add(divisor?.ToString() + StringTable.GetString49() + MarkupBuilder.ReplaceWithValue(MarkupBuilder.ReplaceWithValue(StringTable.GetString49() + dividend?.ToString(), MarkupBuilder.DivisionLineMarkup), MarkupBuilder.DataRowMarkup));
       if (!dividend.HasValidDegree() || !divisor.HasValidDegree() || divisorDegree > dividendDegree)
       {
        return result;
@@ -214,7 +214,7 @@ namespace App.Controls
        steps.Add(MarkupBuilder.WorkingsCloseMarkup + MarkupBuilder.ReplaceWithValue(MarkupBuilder.AppendPadding(StringTable.GetString29(), 3) + product.ToString(), MarkupBuilder.DataHeaderCloseMarkup));
        remainder = remainder.SubtractExpression(product);
        remainder.Render(null, null);
-       steps.Add(MarkupBuilder.ReplaceWithValue(remainder.ToString(), MarkupBuilder.cmd));
+       steps.Add(MarkupBuilder.ReplaceWithValue(remainder.ToString(), MarkupBuilder.DivisionLineMarkup));
        if (remainder.MaxItemDegree() < divisorDegree)
        {
         running = false;

@@ -106,13 +106,13 @@ namespace App.Controls
 
                         // A variable on the right side becomes the X axis. The left side's
                         // variable becomes Y only when the right side also has one.
-                        List<string> powerStrings = equation.RightSide.bvt();
+                        List<string> powerStrings = equation.RightSide.GetVariableNames();
                         if (powerStrings.Count > 0)
                         {
                             var2axisX = powerStrings[0];
                         }
 
-                        List<string> variableStrings = equation.LeftSide.bvt();
+                        List<string> variableStrings = equation.LeftSide.GetVariableNames();
                         if (variableStrings.Count > 0 && powerStrings.Count > 0)
                         {
                             var2axisY = variableStrings[0];

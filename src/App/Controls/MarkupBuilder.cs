@@ -104,6 +104,13 @@ namespace App.Controls
         static string lastColumnStyle = LastColumnStyleText();
         static string lastRowStyle = LastRowStyleText();
         public static string FinalMarkup = FinalMarkupText();
+        /// <summary>
+        /// The templates for the rule under a long-division row and for the statistics
+        /// placeholder are not in this source. They are blank: only the first placeholder, so the
+        /// value shows as it is.
+        /// </summary>
+        public static string DivisionLineMarkup = FirstPlaceholder();
+        public static string PlaceholderMarkup = FirstPlaceholder();
         #endregion
 
         #region Properties

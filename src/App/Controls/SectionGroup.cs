@@ -100,16 +100,15 @@ class SectionGroup
 
             ld = new LabeledDivider
             {
-                Radius = 0,
-                LineColor = SeparatorColor,
                 Height = SeparatorHeight,
-                TextGap = SeparatorHeight,
                 Margin = new Padding(0),
                 Padding = new Padding(0),
                 Top = 0,
                 Left = 0,
                 Width = 10
             };
+            ld.LineColor(SeparatorColor);
+            ld.TextGap(SeparatorHeight);
             destn.Controls.Add(ld);
         }
     }

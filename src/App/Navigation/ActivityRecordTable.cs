@@ -55,11 +55,11 @@ namespace App.Navigation
             int remaining = UsedSlots();
             int difference = Math.Abs(remaining - target);
             ResumeInfo record = new ResumeInfo();
-            record.MaterialCode = Item.Identifier;
+            record.MaterialCode = Item.Identifier();
             // StartFraction must be read before Fraction is moved below.
             record.StartFraction = Fraction;
             record.Name = Item.Folder.GetName();
-            record.Title = Item.FlatName;
+            record.Title = Item.FlatName();
             // The whole remainder is taken when it is within 2 of the target, smaller than the
             // target, or off by less than both available and 30. Test material is never split.
             if (difference <= 2 || remaining < target || ((difference < available && difference < 30) || Item.IsTestKind()))

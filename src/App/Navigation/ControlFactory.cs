@@ -465,13 +465,13 @@ internal class ControlFactory
 	{
 		// The constructor always receives 26, but iconSize is applied later through IconSize.
 		EventSlot item = new EventSlot(text, image, 26);
-		item.SetNormalBack(Theme.SecondaryColor);
-		item.SetHoverBack(Theme.BackgroundColor);
-		item.SetNormalFore(Color.WhiteSmoke);
-		item.SetHoverFore(Color.White);
-		item.SetCaptionFont(FontSet.MediumBoldFont);
-		item.SetAlignment(alignment);
-		item.SetTipText(key);
+		item.NormalBackColor(Theme.SecondaryColor);
+		item.SelectedBackColor(Theme.BackgroundColor);
+		item.NormalForeColor(Color.WhiteSmoke);
+		item.SelectedForeColor(Color.White);
+		item.ItemFont(FontSet.MediumBoldFont);
+		item.Alignment(alignment);
+		item.ItemKey(key);
 		item.ItemHeight(itemHeight);
 		item.IconSize = iconSize;
 		item.ApplyStyle();
@@ -481,13 +481,13 @@ internal class ControlFactory
 	public static RightImageMenuItemControl CreateRightImageMenuItem(string text, Image image, ItemAlignment alignment, string key = "", int iconSize = 26, int itemHeight = 36)
 	{
 		RightImageMenuItemControl item = new RightImageMenuItemControl(text, image, 26);
-		item.SetNormalBack(Theme.BackgroundColor);
-		item.SetHoverBack(Theme.SecondaryColor);
-		item.SetNormalFore(Color.WhiteSmoke);
-		item.SetHoverFore(Color.White);
-		item.SetCaptionFont(FontSet.MediumBoldFont);
-		item.SetAlignment(alignment);
-		item.SetTipText(key);
+		item.NormalBackColor(Theme.BackgroundColor);
+		item.SelectedBackColor(Theme.SecondaryColor);
+		item.NormalForeColor(Color.WhiteSmoke);
+		item.SelectedForeColor(Color.White);
+		item.ItemFont(FontSet.MediumBoldFont);
+		item.Alignment(alignment);
+		item.ItemKey(key);
 		item.ItemHeight(itemHeight);
 		item.IconSize = iconSize;
 		item.ApplyStyle();
@@ -693,13 +693,13 @@ internal class ControlFactory
 	public static ListItemControl CreateListItem(string text, ItemAlignment alignment, string key = "", int itemHeight = 26)
 	{
 		ListItemControl item = new ListItemControl(text, itemHeight);
-		item.SetNormalBack(Theme.BackgroundColor);
-		item.SetHoverBack(Theme.SecondaryColor);
-		item.SetNormalFore(Color.WhiteSmoke);
-		item.SetHoverFore(Color.White);
-		item.SetCaptionFont(FontSet.MediumBoldFont);
-		item.SetAlignment(alignment);
-		item.SetTipText(key);
+		item.NormalBackColor(Theme.BackgroundColor);
+		item.SelectedBackColor(Theme.SecondaryColor);
+		item.NormalForeColor(Color.WhiteSmoke);
+		item.SelectedForeColor(Color.White);
+		item.ItemFont(FontSet.MediumBoldFont);
+		item.Alignment(alignment);
+		item.ItemKey(key);
 		item.ApplyStyle();
 		return item;
 	}

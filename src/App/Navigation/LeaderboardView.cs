@@ -12,6 +12,7 @@ using Lib;
 using Practice.Views;
 using ZenteVia;
 using ZenteVia.Properties;
+using ReportBuilder = Admissions.ReportBuilder;
 
 // ReSharper disable InconsistentNaming
 
@@ -108,12 +109,12 @@ namespace App.Navigation
             //Search
             searchBox = new SearchBox();
             searchBox.SetClearVisible(false);
-            searchBox.Surface.Width = 260;
-            searchBox.Surface.Height = bar.Height;
-            searchBox.Surface.Left = subjectBox.Right + spacing;
-            bar.Controls.Add(searchBox.Surface);
+            searchBox.Surface().Width = 260;
+            searchBox.Surface().Height = bar.Height;
+            searchBox.Surface().Left = subjectBox.Right + spacing;
+            bar.Controls.Add(searchBox.Surface());
 
-            analyticsButton = ControlFactory.CreateClickableLabel(StringTable.AnalyticsCaption(), 120, size, searchBox.Surface.Right + spacing, 0, Theme.LinkColor, Resources.analytics);
+            analyticsButton = ControlFactory.CreateClickableLabel(StringTable.AnalyticsCaption(), 120, size, searchBox.Surface().Right + spacing, 0, Theme.LinkColor, Resources.analytics);
             bar.Controls.Add(analyticsButton);
             analyticsMenu = new ContextMenuBuilder();
             analyticsMenu.AddItem(StringTable.ChartReportCaption(), Resources.analytics, OpenChartReport, Keys.None);
@@ -205,18 +206,18 @@ namespace App.Navigation
 
         private void FetchRankings()
         {
-            string animId = SidebarManager.Instance.AddItem(StringTable.LoadingCaption(), Resources.ic_leaderboard, ItemAlignment.Center, null);
+            string animId = SidebarManager.Instance().AddItem(StringTable.LoadingCaption(), Resources.ic_leaderboard, ItemAlignment.Center, null);
             ApiClient client = new ApiClient();
             client.PostPair(selectedCategory, selectedSubject, response =>
            {
-               SidebarManager.Instance.RemoveItem(animId);
+               SidebarManager.Instance().RemoveItem(animId);
                // Loading state and controls are restored before checking success, so a failed
                // request still lets the user retry.
                isLoading = false;
                refreshButton.Enabled = true;
                subjectBox.Enabled = true;
                categoryBox.Enabled = true;
-               if (!response.IsSuccess) { ControlFactory.ShowMessageDialog(response.GetMessage(), StringTable.LeaderboardTitle(), StringTable.GetString3(), null, Host.RootControl.FindForm()); return; }
+               if (!response.IsSuccess()) { ControlFactory.ShowMessageDialog(response.GetMessage(), StringTable.LeaderboardTitle(), StringTable.GetString3(), null, Host.RootControl.FindForm()); return; }
                var rows = response.GetList<Dictionary<string, object>>(StringTable.RankingsKey());
 
                List<ScoreEntry> loaded = new List<ScoreEntry>();
@@ -257,11 +258,11 @@ namespace App.Navigation
 
         private void SyncPendingRecords()
         {
-            string animId = SidebarManager.Instance.AddItem(StringTable.LoadingCaption(), Resources.ic_leaderboard, ItemAlignment.Center, null);
+            string animId = SidebarManager.Instance().AddItem(StringTable.LoadingCaption(), Resources.ic_leaderboard, ItemAlignment.Center, null);
             ApiClient client = new ApiClient();
             // isSynced is set whatever the upload result, so a failed upload is not retried in
             // this view and rankings are still fetched.
-            client.UploadPendingRecords(response => { SidebarManager.Instance.RemoveItem(animId); isSynced = true; FetchRankings(); });
+            client.UploadPendingRecords(response => { SidebarManager.Instance().RemoveItem(animId); isSynced = true; FetchRankings(); });
         }
 
 

@@ -13,6 +13,9 @@ using Dialogs;
 using AiChat;
 using Chat;
 using Admissions;
+using IconButton = Dialogs.IconButton;
+using ResultsPanel = Chat.ResultsPanel;
+using UpdateChecker = Admissions.UpdateChecker;
 namespace App.Navigation
 {
     #region MainForm (form)
@@ -92,10 +95,10 @@ namespace App.Navigation
         {
             InitializeComponent();
             topbar = new NavigationMenu();
-            this.Controls.Add(topbar.GetPanel().ect());
+            this.Controls.Add(topbar.GetPanel().GetRootControl());
             // The navigation bar sits directly under the menu strip. SM_and_sizing repeats this on
             // every resize.
-            topbar.GetPanel().ect().Top = PnlMS.Bottom;
+            topbar.GetPanel().GetRootControl().Top = PnlMS.Bottom;
             ItemBase userItem = topbar.GetUserItem();
             // Delegates are combined with +, so any handler the item already has still runs,
             // followed by this form's handler.
@@ -161,8 +164,8 @@ namespace App.Navigation
             SidebarManager irak = SidebarManager.Instance();
             // The sidebar panel is added last and brought to the front so it stays above PHolder
             // and the top bar.
-            this.Controls.Add(irak.GetPanel().ect());
-            irak.GetPanel().ect().BringToFront();
+            this.Controls.Add(irak.GetPanel().GetRootControl());
+            irak.GetPanel().GetRootControl().BringToFront();
         }
         /// <summary>
         /// Built once, when the class is first used. Later changes to AppState are not reflected in
@@ -253,17 +256,17 @@ namespace App.Navigation
                 int CMHieht = ClientSize.Height;
                 int PHolderWidth = PHolder.Width;
                 int PHolderHeight = PHolder.Height;
-                topbar.GetPanel().ect().Top = PnlMS.Bottom;
+                topbar.GetPanel().GetRootControl().Top = PnlMS.Bottom;
 
-                topbar.GetPanel().ect().Left = 0;
-                topbar.GetPanel().ect().Width = CMwidth;
+                topbar.GetPanel().GetRootControl().Left = 0;
+                topbar.GetPanel().GetRootControl().Width = CMwidth;
 
                 // PHolder is centred horizontally, and vertically in the space below the top bar.
                 // For example, with a 984x711 client area, a 950x500 holder and the top bar bottom
                 // at 80: Left = (984-950)/2 = 17 and Top = (711-500-80)/2 + 80 = 145.
                 PHolder.Left = (CMwidth - PHolderWidth) / 2;
-                PHolder.Top = ((CMHieht - PHolderHeight - topbar.GetPanel().ect().Bottom) / 2) + topbar.GetPanel().ect().Bottom;
-                System.Windows.Forms.Control irak = SidebarManager.Instance().GetPanel().ect();
+                PHolder.Top = ((CMHieht - PHolderHeight - topbar.GetPanel().GetRootControl().Bottom) / 2) + topbar.GetPanel().GetRootControl().Bottom;
+                System.Windows.Forms.Control irak = SidebarManager.Instance().GetPanel().GetRootControl();
                 irak.Width = CMwidth;
                 // The sidebar is pinned to the bottom edge and always spans the full client width.
                 irak.Top = CMHieht - irak.Height;

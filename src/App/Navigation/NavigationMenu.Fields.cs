@@ -1,4 +1,4 @@
-using App.Editors;
+using Dialogs;
 
 namespace App.Navigation
 {

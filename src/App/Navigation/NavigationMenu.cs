@@ -57,7 +57,7 @@ namespace App.Navigation
             mItems.Add(StringTable.GetLeaderboardItemKey(), arank);
             // The dictionary item is only keyed when the feature is on, so GetItem throws for it
             // otherwise.
-            if (AppState.IsDictionaryEnabled)
+            if (AppState.HasImageFile)
             {
                 mItems.Add(StringTable.GetDictionaryItemKey(), awordsearch);
             }
@@ -87,7 +87,7 @@ namespace App.Navigation
             aouAdapter.AddItem(awords);
             aouAdapter.AddItem(auser);
             aouAdapter.AddItem(aalert);
-            if (AppState.IsDictionaryEnabled)
+            if (AppState.HasImageFile)
             {
                 aouAdapter.AddItem(awordsearch);
             }

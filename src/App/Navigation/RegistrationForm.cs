@@ -160,7 +160,7 @@ namespace App.Navigation
             // reach stateControl while it is still null.
             h.Selector.SelectedIndexChanged += (d, e) =>
             {
-                string z = h.Selector().Text.Trim();
+                string z = h.Selector.Text.Trim();
                 UserRepository.GetCurrentUser().Country = z;
                 if (UserRepository.GetCurrentUser().IsUserNigerian())
                 {
@@ -181,7 +181,7 @@ namespace App.Navigation
             var h = modal.AddDropDown(StringTable.StateLabel(), StringHelpers.SplitConfiguredList().ToList(), 0.5f, StringTable.GetString3(), false, StringTable.GetString3(), null);
             h.Selector.SelectedIndexChanged += (d, e) =>
             {
-                string z = h.Selector().Text.Trim();
+                string z = h.Selector.Text.Trim();
                 UserRepository.GetCurrentUser().State = z;
             };
             stateControl = h;

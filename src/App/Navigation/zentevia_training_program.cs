@@ -287,10 +287,10 @@ internal class CalendarForm {
   form = new System.Windows.Forms.Form (  ) { Width = 600 , Height = 500 , Icon = Admissions.ImageCatalog . BrandIcon , Text = string . Concat ( title , StringTable . xgw (  ) ) , WindowState = System.Windows.Forms.FormWindowState.Maximized , BackColor = System.Drawing.Color.White , MinimumSize = new System.Drawing.Size ( 900 , 600 ) } ;
   System.Drawing.Color toolbarColor = Theme . SecondaryColor ;
   toolbar = new Dialogs.ItemLayoutPanel ( toolbarColor , 36 , 8 ) ;
-  App.Editors.EventSlot newButton = ControlFactory . CreateImageMenuItem ( StringTable . xgx (  ) , ZenteVia.Properties.Resources.create_new , Lib.ItemAlignment.Left , StringTable . xgy (  ) , 26 , 36 ) ;
+  Dialogs.EventSlot newButton = ControlFactory . CreateImageMenuItem ( StringTable . xgx (  ) , ZenteVia.Properties.Resources.create_new , Lib.ItemAlignment.Left , StringTable . xgy (  ) , 26 , 36 ) ;
   toolbar . AddItem ( ( Dialogs.ItemBase ) newButton ) ;
   newButton . SetClickHandler ( new System.EventHandler ( OnNewScheduleClick ) ) ;
-  App.Editors.EventSlot reportButton = ControlFactory . CreateImageMenuItem ( StringTable . xgz (  ) , ZenteVia.Properties.Resources.table , Lib.ItemAlignment.Left , StringTable . xha (  ) , 26 , 36 ) ;
+  Dialogs.EventSlot reportButton = ControlFactory . CreateImageMenuItem ( StringTable . xgz (  ) , ZenteVia.Properties.Resources.table , Lib.ItemAlignment.Left , StringTable . xha (  ) , 26 , 36 ) ;
   toolbar . AddItem ( ( Dialogs.ItemBase ) reportButton ) ;
   reportButton . SetClickHandler ( new System.EventHandler ( OnReportClick ) ) ;
   form . Controls . Add ( toolbar . GetRootControl (  ) ) ;
@@ -321,8 +321,8 @@ internal class CalendarForm {
   monthLabel = ControlFactory . CreateLabel ( StringTable . xhb (  ) , 0 , 0 , 0 , 0 , Admissions.FontSet . LargeBoldFont ) ;
   monthLabel . AutoSize = true ;
   header . Controls . Add ( monthLabel ) ;
-  previousButton = ControlFactory . CreateClickableLabel ( StringTable . GetString3 (  ) , buttonSize , buttonSize , 0 , 0 , Theme . ProgressBaseColor , Admissions.ImageCatalog . PreviousArrowImage ) ;
-  nextButton = ControlFactory . CreateClickableLabel ( StringTable . GetString3 (  ) , buttonSize , buttonSize , 0 , 0 , Theme . ProgressBaseColor , Admissions.ImageCatalog . ArrowRightImage ) ;
+  previousButton = ControlFactory . CreateClickableLabel ( StringTable . GetString3 (  ) , buttonSize , buttonSize , 0 , 0 , Theme . ProgressBaseColor , Admissions.ImageCatalog . PreviousArrowImage (  ) ) ;
+  nextButton = ControlFactory . CreateClickableLabel ( StringTable . GetString3 (  ) , buttonSize , buttonSize , 0 , 0 , Theme . ProgressBaseColor , Admissions.ImageCatalog . ArrowRightImage (  ) ) ;
   nextButton . Left = width - nextButton . Width ;
   header . Controls . Add ( nextButton ) ;
   previousButton . Left = nextButton . Left - previousButton . Width - 10 ;

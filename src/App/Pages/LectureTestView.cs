@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using IconButton = Dialogs.IconButton;
 
 namespace App.Pages
 {
@@ -367,7 +368,7 @@ namespace App.Pages
             {
                 ResultsDialog viewer = new ResultsDialog(result, ImageExtensions.ToBase64DataUri(AppState.LogoImage.Clone() as Image));
                 ModalDialog dialog = ControlFactory.CreateModal(NiceViews.ModalSize.LARGE, NiceViews.ModalSize.LARGE);
-                dialog.AddSizedControl(viewer.ContentPanel(), 1f, 1f, false, StringTable.GetString3());
+                dialog.AddSizedControl(viewer.ContentPanel, 1f, 1f, false, StringTable.GetString3());
                 dialog.SetTitle(title + StringTable.GetResultTitleSuffix());
                 dialog.AddCancelButton(StringTable.GetString10());
                 dialog.ShowDialog();

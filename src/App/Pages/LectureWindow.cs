@@ -11,6 +11,9 @@ using App.Controls;
 using AiChat;
 using Chat;
 using System.IO;
+using IconButton = Dialogs.IconButton;
+using ReportBuilder = Chat.ReportBuilder;
+using SearchBox = App.Navigation.SearchBox;
 
 namespace App.Pages
 {

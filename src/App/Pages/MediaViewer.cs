@@ -205,7 +205,7 @@ namespace App.Pages
         {
             // Only a file present at its preferred path is opened; otherwise the player is left as
             // it was.
-            if (File.Exists(fileEntry.PreferredPath))
+            if (File.Exists(fileEntry.PreferredPath()))
             {
                 string mediaPath = await Task.Run(() => fileEntry.ResolveCachePath(true));
                 // The short wait gives the player time to settle after a reset, before a new URL

@@ -94,7 +94,7 @@ namespace App.Pages
             {
                 return;
             }
-            _ = host.CurrentLecture().FlatName;
+            _ = host.CurrentLecture().FlatName();
             // Renderer.Page is zero-based, while stored page numbers are one-based.
             int pageTheUserIsOnNow = pdfViewerControl.Renderer.Page + 1;
             if (currentlyReadingPageNumber == pageTheUserIsOnNow)
@@ -317,7 +317,7 @@ namespace App.Pages
 
         private async Task OpenFileAsync(LectureEntry fileEntry)
         {
-            if (File.Exists(fileEntry.PreferredPath))
+            if (File.Exists(fileEntry.PreferredPath()))
             {
                 // Progress tracking stays off until the document is loaded and its saved page is
                 // known.

@@ -49,13 +49,13 @@ namespace App.Pages
         private async System.Threading.Tasks.Task OpenFileAsync(LectureEntry fileEntry)
         {
             // This checks LocalFilePath, unlike the other viewers, which check PreferredPath.
-            if (!System.IO.File.Exists(fileEntry.LocalFilePath))
+            if (!System.IO.File.Exists(fileEntry.LocalFilePath()))
             {
                 return;
             }
             // Content is read on a worker thread, then assigned back on the UI thread after the
             // await.
-            string fileContentsOffUiThread = await System.Threading.Tasks.Task.Run(() => fileEntry.Content);
+            string fileContentsOffUiThread = await System.Threading.Tasks.Task.Run(() => fileEntry.Content());
             mainFileTextBoxUi.Text = fileContentsOffUiThread;
         }
     }

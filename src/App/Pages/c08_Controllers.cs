@@ -12,6 +12,7 @@ using App.Navigation;
 using Chat;
 using Dialogs;
 using App;
+using IconButton = Dialogs.IconButton;
 
 namespace App.Pages
 {

@@ -13,6 +13,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using ZenteVia;
 using ZenteVia.Properties;
+using UpdateChecker = Admissions.UpdateChecker;
 using Color = System.Drawing.Color;
 using Image = System.Drawing.Image;
 

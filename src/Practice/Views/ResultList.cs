@@ -10,6 +10,7 @@ using App.Navigation;
 using Admissions;
 
 using Lib;
+using Question = App.Navigation.Question;
 using pi = ZenteVia.Properties.Resources;
 
 namespace Practice.Views

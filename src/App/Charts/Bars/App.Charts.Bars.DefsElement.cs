@@ -13,12 +13,12 @@ namespace App.Charts.Bars
             IsRenderable = false;
         }
 
-        public override SKPath GetPath()
+        public override SKPath CreatePath()
         {
             return new SKPath();
         }
 
-        public override void Draw(SKCanvas canvas, SKPaint paint)
+        public override void DrawContent(SKCanvas canvas, SKPaint paint)
         {
             // Draw still forwards to every child, and a null child throws here.
             foreach (SvgElement child in Children)

@@ -59,12 +59,12 @@ namespace App.Charts.Bars
             return color;
         }
 
-        public override SKPath GetPath()
+        public override SKPath CreatePath()
         {
             return new SKPath();
         }
 
-        public override void Draw(SKCanvas canvas, SKPaint paint)
+        public override void DrawContent(SKCanvas canvas, SKPaint paint)
         {
 
         }

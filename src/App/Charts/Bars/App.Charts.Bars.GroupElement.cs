@@ -38,7 +38,7 @@ namespace App.Charts.Bars
             }
         }
 
-        public override SKPath GetPath()
+        public override SKPath CreatePath()
         {
             SKPath path = new SKPath();
             foreach (SvgElement child in Children)
@@ -75,7 +75,7 @@ namespace App.Charts.Bars
             return path;
         }
 
-        public override void Draw(SKCanvas canvas, SKPaint paint)
+        public override void DrawContent(SKCanvas canvas, SKPaint paint)
         {
             List<SvgElement> ordered = new List<SvgElement>(Children);
 

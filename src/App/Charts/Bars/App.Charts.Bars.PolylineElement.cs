@@ -38,7 +38,7 @@ namespace App.Charts.Bars
         /// <summary>
         /// 渲染为矢量路径
         /// </summary>
-        public override SKPath GetPath()
+        public override SKPath CreatePath()
         {
             SKPath path = new SKPath();
             SKPoint[] points = GetPoints();
@@ -60,7 +60,7 @@ namespace App.Charts.Bars
             // move.
             return path;
         }
-        public override void Draw(SKCanvas canvas, SKPaint paint)
+        public override void DrawContent(SKCanvas canvas, SKPaint paint)
         {
             DrawShape(canvas, paint);
         }

@@ -22,7 +22,7 @@ namespace App.Charts.Bars
             return new SKRect(Properties.exh, Properties.exi, Properties.exa + Properties.exh, Properties.exb + Properties.exi);
         }
 
-        public override SKPath GetPath()
+        public override SKPath CreatePath()
         {
             SKPath path = new SKPath();
 
@@ -33,7 +33,7 @@ namespace App.Charts.Bars
             return path;
         }
 
-        public override void Draw(SKCanvas canvas, SKPaint paint)
+        public override void DrawContent(SKCanvas canvas, SKPaint paint)
         {
             DrawShape(canvas, paint);
         }

@@ -201,7 +201,7 @@ namespace App.Charts.Bars
         /// <summary>
         /// 渲染为矢量路径
         /// </summary>
-        public override SKPath GetPath()
+        public override SKPath CreatePath()
         {
             SKPath path = new SKPath();
             float currentX = 0;//x
@@ -543,7 +543,7 @@ namespace App.Charts.Bars
             return Math.Sign(firstX * secondY - firstY * secondX) * Math.Acos(Math.Max(-1, Math.Min(1, dot / (firstLength * secondLength))));
         }
 
-        public override void Draw(SKCanvas canvas, SKPaint paint)
+        public override void DrawContent(SKCanvas canvas, SKPaint paint)
         {
             DrawShape(canvas, paint);
         }

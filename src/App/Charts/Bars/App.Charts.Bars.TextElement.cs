@@ -67,7 +67,7 @@ namespace App.Charts.Bars
             return origin;
         }
 
-        public override SKPath GetPath()
+        public override SKPath CreatePath()
         {
             SKPath path = new SKPath();
             // Without children the text's own glyph outline is the path, placed at the text
@@ -93,7 +93,7 @@ namespace App.Charts.Bars
             return path;
         }
 
-        public override void Draw(SKCanvas canvas, SKPaint paint)
+        public override void DrawContent(SKCanvas canvas, SKPaint paint)
         {
             if (Children.Count > 0)
             {

@@ -63,7 +63,7 @@ namespace App.Charts.Bars
             return origin;
         }
 
-        public override SKPath GetPath()
+        public override SKPath CreatePath()
         {
             SKPath path = new SKPath();
 
@@ -79,7 +79,7 @@ namespace App.Charts.Bars
             return path;
         }
 
-        public override void Draw(SKCanvas canvas, SKPaint paint)
+        public override void DrawContent(SKCanvas canvas, SKPaint paint)
         {
             DrawShape(canvas, paint);
         }

@@ -24,7 +24,7 @@ namespace App.Charts.Bars
         /// <summary>
         /// 相当于获取引用的元素属性加上自己的属性
         /// </summary>
-        public override ElementStyle GetReferencedStyle()
+        public override ElementStyle GetProperties()
         {
             // The referenced style is copied and this element's values are applied over it. The
             // reference is cleared on the result so the combined style does not point back.
@@ -34,7 +34,7 @@ namespace App.Charts.Bars
             return style;
         }
 
-        public override SKPath GetPath()
+        public override SKPath CreatePath()
         {
             if (resolving)
             {
@@ -61,7 +61,7 @@ namespace App.Charts.Bars
             }
         }
 
-        public override void Draw(SKCanvas canvas, SKPaint paint)
+        public override void DrawContent(SKCanvas canvas, SKPaint paint)
         {
             if (resolving)
             {
