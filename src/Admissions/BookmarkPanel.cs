@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using System.Drawing;
+using Question = App.Navigation.Question;
 
 namespace Admissions
 {
@@ -33,8 +34,8 @@ namespace Admissions
         public BookmarkPanel(TopBar topBar)
         {
             Host = topBar;
-            topBar.Title().Text = StringTable.GetString1644();
-            Attach(topBar.ContentControl());
+            topBar.Title.Text = StringTable.GetString1644();
+            Attach(topBar.ContentControl);
 
         }
 

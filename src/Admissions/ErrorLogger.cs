@@ -7,6 +7,7 @@ using App;
 using Chat;
 using App.Navigation;
 using ZenteVia.Properties;
+using DeviceInfo = Chat.DeviceInfo;
 
 namespace Admissions
 {

@@ -26,7 +26,7 @@ namespace Admissions
             // The slide object is shared by both directions; OpenEntry and GoBack set the
             // direction before each use.
             _slide = new SlideTransition(1, AnimationBase.SlidePath.Horizontal, false);
-            topBar.Title().Text = App.StringTable.TitlePrefix() + AppState.SupportPhone+ App.StringTable.ListTitleSuffix();
+            topBar.Title.Text = App.StringTable.TitlePrefix() + AppState.SupportPhone+ App.StringTable.ListTitleSuffix();
             LoadEntries();
             // Refreshes the per-package counts whenever the top bar raises Closed.
             topBar.Closed += (sender, args) => { RefreshCounts(); };
@@ -37,7 +37,7 @@ namespace Admissions
         /// </summary>
         private void LoadEntries()
         {
-            _topBar.ContentControl().BackColor = Theme.WhiteColor;
+            _topBar.ContentControl.BackColor = Theme.WhiteColor;
 
             _entries.Clear();
             // Each section can contribute up to two entries, one for the objective bank and one
@@ -57,17 +57,17 @@ namespace Admissions
             // only slid in on selection.
             if (_entries.Count > 1)
             {
-                _listHost = new QuestionListHost(_entries, OpenEntry, _topBar.ContentControl().Width, _topBar.ContentControl().Height);
-                _setupPanel = new ExamSetupPanel(_topBar.ContentControl().Width, _topBar.ContentControl().Height);
+                _listHost = new QuestionListHost(_entries, OpenEntry, _topBar.ContentControl.Width, _topBar.ContentControl.Height);
+                _setupPanel = new ExamSetupPanel(_topBar.ContentControl.Width, _topBar.ContentControl.Height);
 
-                _topBar.ContentControl().Controls.Add(_listHost.View());
+                _topBar.ContentControl.Controls.Add(_listHost.View());
                 // Returning here skips the single-entry path below, which needs at least one entry
                 // at _entries[0].
                 return;
             }
-            _topBar.Title().Text = App.StringTable.TitlePrefix() + AppState.SupportPhone + App.StringTable.SetupTitleSuffix();
-            _setupPanel = new ExamSetupPanel(_topBar.ContentControl().Width, _topBar.ContentControl().Height);
-            _topBar.ContentControl().Controls.Add(_setupPanel.Root());
+            _topBar.Title.Text = App.StringTable.TitlePrefix() + AppState.SupportPhone + App.StringTable.SetupTitleSuffix();
+            _setupPanel = new ExamSetupPanel(_topBar.ContentControl.Width, _topBar.ContentControl.Height);
+            _topBar.ContentControl.Controls.Add(_setupPanel.Root());
 
             // Reached only with zero or one entries; with zero, this index throws.
             _setupPanel.LoadExam(_entries[0].GetSection());
@@ -81,8 +81,8 @@ namespace Admissions
             _setupPanel.LoadExam(section);
 
             _slide.SetDirection(1);
-            var transition = new ControlTransition(_topBar.ContentControl(), _setupPanel.Root(), _slide,
-            (sender, args) => { _topBar.LeftIcon.Visible = true; _topBar.Title().Text = App.StringTable.TitlePrefix()+entry.GetTitle() + App.StringTable.SetupTitleSuffix(); }, null);
+            var transition = new ControlTransition(_topBar.ContentControl, _setupPanel.Root(), _slide,
+            (sender, args) => { _topBar.LeftIcon.Visible = true; _topBar.Title.Text = App.StringTable.TitlePrefix()+entry.GetTitle() + App.StringTable.SetupTitleSuffix(); }, null);
             transition.Start();
         }
         private void GoBack()
@@ -90,11 +90,11 @@ namespace Admissions
             _slide.SetDirection(-1);
 
             _topBar.LeftIcon.Visible = false;
-            _topBar.Title().Text = App.StringTable.TitlePrefix() + AppState.SupportPhone + App.StringTable.ListTitleSuffix();
+            _topBar.Title.Text = App.StringTable.TitlePrefix() + AppState.SupportPhone + App.StringTable.ListTitleSuffix();
 
             // Only reachable from the back icon, which is shown only in the list case, so
             // _listHost is set here.
-            var transition = new ControlTransition(_topBar.ContentControl(), _listHost.View(), _slide, null, null);
+            var transition = new ControlTransition(_topBar.ContentControl, _listHost.View(), _slide, null, null);
 
             transition.Start();
         }

@@ -13,6 +13,8 @@ using System.Drawing;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using Question = App.Navigation.Question;
+using IconButton = Dialogs.IconButton;
 
 namespace Admissions
 {
@@ -109,11 +111,11 @@ namespace Admissions
 
             //exam mode
             _modeField = FieldFactory.CreateComboField(StringTable.ModeCaption(), 296, 80, 4);
-            _modeField.Selector().Items.AddRange(ModeNames);
-            _modeField.Selector().Text = ModeNames[0];
+            _modeField.Selector.Items.AddRange(ModeNames);
+            _modeField.Selector.Text = ModeNames[0];
             _modeField.Left = Spacing; _modeField.Top = note.Bottom;
             _root.Controls.Add(_modeField);
-            _modeField.Selector().SelectedIndexChanged += (sender, args) => { UpdateModeHint(); };
+            _modeField.Selector.SelectedIndexChanged += (sender, args) => { UpdateModeHint(); };
 
             //time field
             _timeField = FieldFactory.CreateDatePickerField(StringTable.TimeCaption(), 296, 80, 4);
@@ -184,11 +186,11 @@ namespace Admissions
             // The dialog requires at least one group, and ShowSubjects rebuilds the detail panels
             // from the chosen names.
             var chooser = new ChoiceDialog(StringTable.GroupsDialogTitle(), _section.GroupNames.ToList(), ShowSubjects, null);
-            chooser.MinSelection(1);
-            chooser.UnitLabel(StringTable.GroupsUnit());
-            chooser.SelectedItems(_section.GetEnabledNames());
-            chooser.ShowSelectAll(true);
-            chooser.ItemWeight(0.5f);
+            chooser.MinSelection = 1;
+            chooser.UnitLabel = StringTable.GroupsUnit();
+            chooser.SelectedItems = _section.GetEnabledNames();
+            chooser.ShowSelectAll = true;
+            chooser.ItemWeight = 0.5f;
             chooser.Show(ModalSize.MEDIUM,ModalSize.LARGE);
         }
         public void ShowSubjects(List<string> names)
@@ -200,7 +202,7 @@ namespace Admissions
             foreach (var name in names)
             {
                 var details = new DetailsPanel(_section.FindGroup(name));
-                _groupFlow.Controls.Add(details.Panel());
+                _groupFlow.Controls.Add(details.Panel);
                 _details.Add(details);
             }
         }
@@ -211,7 +213,7 @@ namespace Admissions
 
             // Section defaults override whatever the previous section left in the controls.
             _timePicker.Text = section.Config.ExamTimeLabel;
-            _modeField.Selector().Text = section.Config.ExamModeLabel;
+            _modeField.Selector.Text = section.Config.ExamModeLabel;
             _shuffleQuestions.Checked = section.Config.DefaultShuffleQuestions;
             _shuffleOptions.Checked = section.Config.DefaultShuffleOptions;
 
@@ -286,22 +288,22 @@ namespace Admissions
                 // applies to everyone.
                 return new PracticeSession(scripts, time, mode, shuffle && AppState.IsRegistered, shuffleOptions, false, _section.Config.ContentName);
             });
-            session.Category(subject);
+            session.Category = subject;
             // Re-enabled before the checks below so that any early return leaves the button usable
             // again.
             _startButton.Enabled = true;
 
             //guard
-            if (session.TopicKeys().Count == 0)
+            if (session.TopicKeys.Count == 0)
             {
                 ControlFactory.ShowMessageDialog(StringTable.NoTopicsMessage(), StringTable.StartErrorTitle(), StringTable.GetString3(), null, null);
                 return;
             }
             // Every selected topic must have questions; the first empty one stops the start and is
             // named in the message.
-            foreach (var i in session.TopicKeys())
+            foreach (var i in session.TopicKeys)
             {
-                var j = session.TopicMap()[i];
+                var j = session.TopicMap[i];
                 if (j.HasQuestions() == false)
                 {
                     ControlFactory.ShowMessageDialog(StringTable.EmptyTopicPrefix() + j.SubjectName + StringTable.EmptyTopicSuffix(), StringTable.StartErrorTitle(), StringTable.GetString3(), null, null);
@@ -310,12 +312,12 @@ namespace Admissions
             }
 
             TestOptions options = new TestOptions();
-            options.Mode(session.Mode());
+            options.Mode(session.Mode);
             options.FullScreen(true);
             options.AllowLogout(true);
             options.IncludeUserColumn(false);
 
-            if (_section.IsEditable())
+            if (_section.IsEditable)
             {
                 options.QuickView(StringTable.QuickViewText());
             }
@@ -411,7 +413,7 @@ namespace Admissions
         private void ToggleChat(PracticeSession session)
         {
             // Outside Study mode, chat is offered only while the session is active.
-            if (!session.IsActive() && !session.IsStudyMode())
+            if (!session.IsActive && !session.IsStudyMode())
             {
                 ControlFactory.ShowMessageDialog(StringTable.ChatUnavailableMessage(), StringTable.ChatUnavailableTitle(), StringTable.GetString3(), null, null);
                 return;
@@ -425,14 +427,14 @@ namespace Admissions
             }
 
             //check start
-            AskAboutQuestion(session.GetCurrentTopic().CurrentQuestion());
+            AskAboutQuestion(session.GetCurrentTopic().CurrentQuestion);
             _chat.ShowAt(Form.ActiveForm);
         }
         private void AskAboutQuestion(Question question)
         {
             string text = question.ToDisplayText(StringTable.QuestionDisplayFormat());
             string subject = question.GetSubject();
-            string url = ReportBuilder.BuildUrl(UserRepository.GetCurrentUser().Name, text, subject);
+            string url = Chat.ReportBuilder.BuildUrl(UserRepository.GetCurrentUser().Name, text, subject);
             // The lower-cased question path is the key for both the conversation and its stored
             // chat records.
             string path = question.Path.ToLower();
@@ -443,10 +445,10 @@ namespace Admissions
         private void SaveResult(ExamWindow window, SessionResult result)
         {
             // Read-only sections are saved as the objective exam type and editable ones as theory.
-            string examType = _section.IsReadOnly() ? ContentPackage.ExamType.Objective.ToString() : ContentPackage.ExamType.Theory.ToString();
+            string examType = _section.IsReadOnly ? ContentPackage.ExamType.Objective.ToString() : ContentPackage.ExamType.Theory.ToString();
             // Saving is chained: the result is stored first, then the score is imported, then
             // pending records are uploaded.
-            ResultRepository.AddResultFromSummary(result, examType, window.CurrentAttempt().Mode(), (saved) =>
+            ResultRepository.AddResultFromSummary(result, examType, window.CurrentAttempt.Mode, (saved) =>
             {
                 ScoreRepository.ImportTestResult(result, StringTable.AppContentName(), (score) =>
                 {
@@ -490,7 +492,7 @@ namespace Admissions
 
         private void OpenSearch(PracticeSession session)
         {
-            if (session.IsActive() || session.IsStudyMode())
+            if (session.IsActive || session.IsStudyMode())
             {
                 new SearchPanel();
                 return;

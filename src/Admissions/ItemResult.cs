@@ -103,14 +103,14 @@ namespace Admissions
         {
             SubjectName = record.SubjectName;
             DisplayName = record.DisplayName;
-            questionTotal = record.QuestionTotal();
-            answeredCount = record.AnsweredCount();
-            correctCount = record.CorrectCount();
-            scoredCount = record.ScoredCount();
-            totalScore = record.TotalScore();
-            totalTime = record.TotalTime();
-            totalMarks = record.TotalMarks();
-            isFlat = record.IsFlat();
+            questionTotal = record.QuestionTotal;
+            answeredCount = record.AnsweredCount;
+            correctCount = record.CorrectCount;
+            scoredCount = record.ScoredCount;
+            totalScore = record.TotalScore;
+            totalTime = record.TotalTime;
+            totalMarks = record.TotalMarks;
+            isFlat = record.IsFlat;
 
             groupTotals = new Dictionary<string, AnswerStat>();
             Dictionary<string, double[]> totals = record.GetGroupTotals();
@@ -144,7 +144,7 @@ namespace Admissions
             totalTime = Convert.ToDouble(data[StringTable.vxp()]);
             answeredCount = Convert.ToInt32(data[StringTable.vxq()]);
 
-            Dictionary<string, double[]> totals = PracticeSession.ojo<Dictionary<string, double[]>>(data, StringTable.vxr());
+            Dictionary<string, double[]> totals = PracticeSession.ReadValue<Dictionary<string, double[]>>(data, StringTable.vxr());
 
             groupTotals = new Dictionary<string, AnswerStat>();
             foreach (string group in totals.Keys)
@@ -154,12 +154,12 @@ namespace Admissions
 
             if (data.ContainsKey(StringTable.vxs()))
             {
-                statsByKey = PracticeSession.ojo<Dictionary<int, Dictionary<string, object>>>(data, StringTable.vxs());
+                statsByKey = PracticeSession.ReadValue<Dictionary<int, Dictionary<string, object>>>(data, StringTable.vxs());
             }
 
             if (data.ContainsKey(StringTable.vxt()))
             {
-                questions = PracticeSession.ojp<Dictionary<string, object>>(data, StringTable.vxt()).Select(i => new QuestionRecord(i)).ToList();
+                questions = PracticeSession.ReadList<Dictionary<string, object>>(data, StringTable.vxt()).Select(i => new QuestionRecord(i)).ToList();
             }
 
             ResetScaled();
@@ -286,7 +286,7 @@ namespace Admissions
             int count = questions.Count;
             for (int i = 0; i < count; i++)
             {
-                record.Questions()[i].pjt(questions[i].ToDictionary(), true);
+                record.Questions[i].pjt(questions[i].ToDictionary(), true);
             }
 
             return record;

@@ -25,8 +25,8 @@ namespace Admissions
         private bool isLoading;
         public NotificationPanel(TopBar topBar) {
             Host = topBar;
-            topBar.Title().Text = StringTable.vxe();
-            Initialize(topBar.ContentControl() as Panel);
+            topBar.Title.Text = StringTable.vxe();
+            Initialize(topBar.ContentControl as Panel);
             topBar.RightActivated += (sender, args) => {
                 NotificationStore.idi(StringTable.vxe());
             };

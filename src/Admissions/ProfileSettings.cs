@@ -16,6 +16,7 @@
   using NiceViews;
   using ZenteVia;
   using ZenteVia.Properties;
+  using IconButton = Dialogs.IconButton;
 
   namespace Admissions {
     /// <summary>
@@ -138,8 +139,8 @@
         if(string.IsNullOrEmpty(ClassroomUsername) && classroomNames.Count > 0) ClassroomUsername = classroomNames[0];
         ModalDialog dialog = ControlFactory.CreateModal(ModalSize.MEDIUM, ModalSize.MEDIUM);
         dialog.czc(title);
-        ComboBox practiceCombo = dialog.AddDropDown(StringTable.wcv(), practiceNames, 0.5f, PracticeUsername, false, StringTable.GetString3(), null).ctx();
-        ComboBox classroomCombo = dialog.AddDropDown(StringTable.wcw(), classroomNames, 0.5f, ClassroomUsername, false, StringTable.GetString3(), null).ctx();
+        ComboBox practiceCombo = dialog.AddDropDown(StringTable.wcv(), practiceNames, 0.5f, PracticeUsername, false, StringTable.GetString3(), null).Selector;
+        ComboBox classroomCombo = dialog.AddDropDown(StringTable.wcw(), classroomNames, 0.5f, ClassroomUsername, false, StringTable.GetString3(), null).Selector;
         dialog.AddControl(ControlFactory.CreateTextBox(StringTable.wcx(), 100, 0, 0), 1f, false, StringTable.GetString3());
         IconButton addButton = ControlFactory.CreateClickableLabel(StringTable.ubb(), 100, 32, 0, 0, Theme.LinkColor, ImageCatalog.PlusImage);
         dialog.AddControl(addButton, 0f, true, StringTable.GetString3());

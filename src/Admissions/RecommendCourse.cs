@@ -308,10 +308,10 @@ namespace Admissions
                     },
                     null
                 );
-                p.UnitLabel(StringTable.SubjectUnitLabel());
-                p.SelectedItems(choices.GetSubjects());
-                p.ShowSelectAll(true);
-                p.MinSelection(3);
+                p.UnitLabel = StringTable.SubjectUnitLabel();
+                p.SelectedItems = choices.GetSubjects();
+                p.ShowSelectAll = true;
+                p.MinSelection = 3;
                 p.Show(ModalSize.MEDIUM, ModalSize.LARGE);
             };
         }
@@ -337,10 +337,10 @@ namespace Admissions
                         this.AddList(c_for, a);
                     },
                     null);
-                p.UnitLabel(StringTable.FacultyUnitLabel());
-                p.SelectedItems(choices.GetFaculties());
-                p.ShowSelectAll(true);
-                p.MinSelection(1);
+                p.UnitLabel = StringTable.FacultyUnitLabel();
+                p.SelectedItems = choices.GetFaculties();
+                p.ShowSelectAll = true;
+                p.MinSelection = 1;
                 p.Show(ModalSize.MEDIUM, ModalSize.MEDIUM);
             };
         }
@@ -364,10 +364,10 @@ namespace Admissions
                         this.AddList(c_sit, a);
                     },
                     null);
-                p.UnitLabel(StringTable.DepartmentKindUnitLabel());
-                p.SelectedItems(choices.DepartmentKinds);
-                p.ShowSelectAll(true);
-                p.MinSelection(1);
+                p.UnitLabel = StringTable.DepartmentKindUnitLabel();
+                p.SelectedItems = choices.DepartmentKinds;
+                p.ShowSelectAll = true;
+                p.MinSelection = 1;
                 p.Show(ModalSize.MEDIUM, ModalSize.MEDIUM);
             };
         }
@@ -388,10 +388,10 @@ namespace Admissions
                         this.AddList(c_src, a);
                     },
                     null);
-                p.UnitLabel(StringTable.LocationUnitLabel());
-                p.SelectedItems(choices.GetLocations());
-                p.ShowSelectAll(true);
-                p.MinSelection(1);
+                p.UnitLabel = StringTable.LocationUnitLabel();
+                p.SelectedItems = choices.GetLocations();
+                p.ShowSelectAll = true;
+                p.MinSelection = 1;
                 p.Show(ModalSize.MEDIUM, ModalSize.LARGE);
             };
         }
@@ -422,11 +422,11 @@ namespace Admissions
                         }
                     },
                     null);
-                p.UnitLabel(StringTable.LocationLabel());
+                p.UnitLabel = StringTable.LocationLabel();
                 // Pre-selects the current home location; when none is set, the list holds the
                 // empty string.
-                p.SelectedItems(new List<string>() { choices.GetHomeLocation() });
-                p.MaxSelection(1);
+                p.SelectedItems = new List<string>() { choices.GetHomeLocation() };
+                p.MaxSelection = 1;
                 p.Show(ModalSize.MEDIUM, ModalSize.LARGE);
             };
         }
@@ -455,11 +455,11 @@ namespace Admissions
                         this.AddList(c_new, a);
                     },
                     null);
-                p.UnitLabel(StringTable.CutoffUnitLabel());
+                p.UnitLabel = StringTable.CutoffUnitLabel();
                 // Assumes the stored cutoff is still 1..5; a value of 0 would index -1 and throw.
-                p.SelectedItems(new List<string>() { AdmissionTexts.CutoffOptions[choices.GetCutoff() - 1] });
-                p.ExactSelection(1);
-                p.ItemWeight(1f);
+                p.SelectedItems = new List<string>() { AdmissionTexts.CutoffOptions[choices.GetCutoff() - 1] };
+                p.ExactSelection = 1;
+                p.ItemWeight = 1f;
                 p.Show(ModalSize.MEDIUM, ModalSize.MEDIUM);
             };
         }
@@ -629,7 +629,7 @@ namespace Admissions
             // Direction 1 slides forward to the results view; bt2 uses -1 to slide back to the
             // search panel with the same transition object.
             coordinate.SetDirection(1);
-            ControlTransition dh = new ControlTransition(gth.ContentControl(),
+            ControlTransition dh = new ControlTransition(gth.ContentControl,
                 another.GetView(), coordinate,
                 th1, null);
             dh.Start();
@@ -638,7 +638,7 @@ namespace Admissions
         private void bt2()
         {
             coordinate.SetDirection(-1);
-            ControlTransition dh = new ControlTransition(gth.ContentControl(),
+            ControlTransition dh = new ControlTransition(gth.ContentControl,
                 some.ContentPanel, coordinate, th2, null);
             dh.Start();
         }
@@ -654,7 +654,7 @@ namespace Admissions
                 Construct();
             }
             to1animate.SetDirection(1);
-            ControlTransition dh = new ControlTransition(gth.ContentControl(),
+            ControlTransition dh = new ControlTransition(gth.ContentControl,
                 some.ContentPanel,
                 to1animate, th3, null);
             dh.Start();
@@ -668,17 +668,17 @@ namespace Admissions
         void th1(object _, EventArgs __)
         {
             accumulate?.Invoke(bt2);
-            gth.Title().Text = StringTable.ResultsTitle();
+            gth.Title.Text = StringTable.ResultsTitle();
         }
         void th2(object _, EventArgs __)
         {
-            gth.Title().Text = StringTable.SearchTitle();
+            gth.Title.Text = StringTable.SearchTitle();
             number?.Invoke();
         }
         void th3(object _, EventArgs __)
         {
             gth.LeftIcon.Visible = true;
-            gth.Title().Text = StringTable.SearchTitle();
+            gth.Title.Text = StringTable.SearchTitle();
         }
     }
 }

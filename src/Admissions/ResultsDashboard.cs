@@ -14,6 +14,7 @@ using Dialogs;
 using NiceViews;
 using ZenteVia;
 using ZenteVia.Properties;
+using IconButton = Dialogs.IconButton;
 using static App.StringTable;
 
 namespace Admissions
@@ -457,7 +458,7 @@ namespace Admissions
             List<string> classes = AppState.LoadNameList();
 
             // The first class is preselected, so an empty class list throws here.
-            ComboBox classBox = dialog.AddDropDown(ClassText(), classes, 1f, classes[0], false, GetString3(), null).GetComboBox();
+            ComboBox classBox = dialog.AddDropDown(ClassText(), classes, 1f, classes[0], false, GetString3(), null).Selector;
 
             dialog.AddHeading(SelectClassText());
 
@@ -494,7 +495,7 @@ namespace Admissions
             examTypes.Add(ContentPackage.ExamType.Objective.ToString());
             examTypes.Add(ContentPackage.ExamType.Theory.ToString());
 
-            ComboBox examTypeBox = dialog.AddDropDown(ExamTypeText(), examTypes, 1f, examTypes[0], false, GetString3(), null).GetComboBox();
+            ComboBox examTypeBox = dialog.AddDropDown(ExamTypeText(), examTypes, 1f, examTypes[0], false, GetString3(), null).Selector;
 
             dialog.AddHeading(heading);
 
@@ -522,7 +523,7 @@ namespace Admissions
             // The leading empty entry lets the custom filter match any class.
             classes.Insert(0, GetString3());
 
-            ComboBox classBox = dialog.AddDropDown(ClassText(), classes, 1f, classes[0], false, GetString3(), null).GetComboBox();
+            ComboBox classBox = dialog.AddDropDown(ClassText(), classes, 1f, classes[0], false, GetString3(), null).Selector;
             List<string> examTypes = new List<string>();
             examTypes.Add(GetString3());
             examTypes.Add(ContentPackage.ExamType.Objective.ToString());
@@ -532,7 +533,7 @@ namespace Admissions
 
             if (hasTheoryBank)
             {
-                examTypeBox = dialog.AddDropDown(ExamTypeText(), examTypes, 1f, examTypes[0], false, GetString3(), null).GetComboBox();
+                examTypeBox = dialog.AddDropDown(ExamTypeText(), examTypes, 1f, examTypes[0], false, GetString3(), null).Selector;
             }
 
             DateTimePicker fromPicker = ControlFactory.CreateDefaultDatePicker();
@@ -815,7 +816,7 @@ namespace Admissions
             ModalDialog dialog = ControlFactory.CreateModal(ModalSize.SMALL, ModalSize.SMALL);
 
             dialog.AddHeading(title);
-            ComboBox subjectBox = dialog.AddDropDown(SubjectText(), subjects, 1f, subjects[0], false, GetString3(), null).GetComboBox();
+            ComboBox subjectBox = dialog.AddDropDown(SubjectText(), subjects, 1f, subjects[0], false, GetString3(), null).Selector;
 
             dialog.AddCancelButton(GetString130());
             dialog.ShowCloseButton(false);

@@ -14,6 +14,8 @@ using System.Linq;
 using System.Windows.Forms;
 using ZenteVia;
 using ZenteVia.Properties;
+using IconButton = Dialogs.IconButton;
+using SearchBox = App.Navigation.SearchBox;
 namespace Admissions
 {
 	internal class ResultsPanel

@@ -525,8 +525,8 @@ namespace Admissions
 			this.Host = x;
 			this.title = AppState.ApplyPlaceholders(StringTable.vsc());
 
-			x.Title().Text = this.title;
-			this.Attach(x.ContentControl());
+			x.Title.Text = this.title;
+			this.Attach(x.ContentControl);
 			x.Closed = (o, ae) => this.OnClosed();
 			x.RightActivated = (o, ae) => this.PauseTimers();
 		}
@@ -661,7 +661,7 @@ namespace Admissions
 							  {
 								  // Title and timers are changed when the slide begins. The
 								  // results content is filled in by the completion handler.
-								  this.Host.Title().Text = this.title + string.Format(StringTable.xrx(), StringTable.vse(), StringTable.xry(), x);
+								  this.Host.Title.Text = this.title + string.Format(StringTable.xrx(), StringTable.vse(), StringTable.xry(), x);
 								  this.Host.LeftIcon.Visible = true;
 								  // Both screens stop polling while they are hidden behind the
 								  // results view and resume in SlideBack.
@@ -682,7 +682,7 @@ namespace Admissions
 							  this.backSlide,
 							  (o, ae) =>
 							  {
-								  this.Host.Title().Text = this.title;
+								  this.Host.Title.Text = this.title;
 								  this.timeline.SetTimerEnabled(true);
 								  this.roundView.SetTimerEnabled(true);
 							  },

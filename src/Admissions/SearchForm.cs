@@ -14,6 +14,8 @@ using tx = ZenteVia.Properties.Resources;
 using def = App.Navigation.ContentPackage.ExamType;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Question = App.Navigation.Question;
+using SearchBox = Dialogs.SearchBox;
 
 namespace Admissions
 {

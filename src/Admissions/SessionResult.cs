@@ -176,7 +176,7 @@ namespace Admissions
             SnapshotBaseline();
             foreach (ItemResult item in _items.Values)
             {
-                item.Reset();
+                item.ResetScaled();
             }
         }
 
@@ -430,12 +430,12 @@ namespace Admissions
             {
                 // add percentage of pos to total
                 ItemResult item = items[itemId];
-                double pos = item.GetScore();
-                int replays = item.GetAnswerCount();
+                double pos = item.ScaledScore;
+                int replays = item.AnsweredCount;
                 title += StringTable.ReportRowStart() + itemId + StringTable.ReportCellSeparator() + pos.ToString() + StringTable.ReportCellSeparator() + replays.ToString() + StringTable.ReportRowEnd();
 
                 // add the score of this result to total percent
-                totalPercentile += (100 * pos) / item.GetTotal();
+                totalPercentile += (100 * pos) / item.ScaledTime;
             }
 
             // add total of the result
@@ -479,12 +479,12 @@ namespace Admissions
                 ItemResult item = itemMap[itemId];
                 // The three factor lists are filled in item order, so index i in each list refers
                 // to _itemOrder[i].
-                pos.Add(item.GetScore());
-                posPercentiles.Add(item.GetAnswerCount());
-                replays.Add(item.GetHitCount());
+                pos.Add(item.ScaledScore);
+                posPercentiles.Add(item.AnsweredCount);
+                replays.Add(item.CorrectCount);
 
                 // item
-                Dictionary<string, AnswerStat> choices = item.GetAnswers();
+                Dictionary<string, AnswerStat> choices = item.GroupTotals;
                 List<string> choiceIds = new List<string>();
                 List<double> choicedPos = new List<double>();
                 List<double> allTimes = new List<double>();
@@ -539,7 +539,7 @@ namespace Admissions
             {
                 // Iterates the map rather than _itemOrder, so the returned order is the
                 // dictionary's, not the exam order.
-                if (_items[itemId].GetAnswers().Count > 0)
+                if (_items[itemId].GroupTotals.Count > 0)
                 {
                     result.Add(itemId);
                 }
@@ -592,7 +592,7 @@ namespace Admissions
             {
                 // Each item follows the same flag, keeping aggregate and item scores consistent in
                 // storage.
-                items[id] = _items[id].ToStorageDictionary(markPositive);
+                items[id] = _items[id].ToDictionary(markPositive);
             }
 
             result[StringTable.KeyItems()] = items;
@@ -612,7 +612,7 @@ namespace Admissions
 
             foreach (ItemResult item in _items.Values)
             {
-                count += item.ValueAt(correct);
+                count += item.GetDeduction(correct);
             }
 
             return count;
@@ -630,8 +630,8 @@ namespace Admissions
             {
                 // Every item receives the baseline total target, not the current one, so repeated
                 // calls do not compound.
-                item.ApplyTarget(pCorr, _correctPercentile, itemPossible);
-                _score += item.GetScore();
+                item.ScaleTo(pCorr, _correctPercentile, itemPossible);
+                _score += item.ScaledScore;
             }
 
             // The new target replaces the aggregate target as a whole, unlike ApplyUniformTarget
@@ -649,8 +649,8 @@ namespace Admissions
             _score = 0;
             foreach (ItemResult item in _items.Values)
             {
-                item.ApplyTarget(pCorr, correctPercent);
-                _score += item.GetScore();
+                item.ScaleToTime(pCorr, correctPercent);
+                _score += item.ScaledScore;
             }
 
             // Each item carries the same target, so the aggregate is that target times the item
@@ -668,7 +668,7 @@ namespace Admissions
             foreach (string item in _itemOrder)
             {
                 // Scores are truncated toward zero by the cast, so 7.9 lists as 7.
-                counts.Add((int)_items[item].GetScore());
+                counts.Add((int)_items[item].ScaledScore);
             }
 
             return counts;
@@ -683,7 +683,7 @@ namespace Admissions
             List<int> pos = new List<int>();
             foreach (string item in _itemOrder)
             {
-                pos.Add((int)_items[item].GetTotal());
+                pos.Add((int)_items[item].ScaledTime);
             }
 
             return pos;
@@ -698,7 +698,7 @@ namespace Admissions
             List<int> subsets = new List<int>();
             foreach (string item in _itemOrder)
             {
-                subsets.Add(_items[item].GetAnswerCount());
+                subsets.Add(_items[item].AnsweredCount);
             }
 
             return subsets;
@@ -715,7 +715,7 @@ namespace Admissions
             List<string> percents = new List<string>();
             foreach (string item in _itemOrder)
             {
-                percents.Add(item + split + _items[item].GetScore().ToString());
+                percents.Add(item + split + _items[item].ScaledScore.ToString());
             }
 
             return percents;
@@ -732,7 +732,7 @@ namespace Admissions
             List<string> percents = new List<string>();
             foreach (string item in _itemOrder)
             {
-                percents.Add(item + split + _items[item].GetTotal().ToString());
+                percents.Add(item + split + _items[item].ScaledTime.ToString());
             }
 
             return percents;
@@ -747,7 +747,7 @@ namespace Admissions
             List<string> percents = new List<string>();
             foreach (string item in _itemOrder)
             {
-                percents.Add(_items[item].GetScore().ToString() + StringTable.GetString5() + _items[item].GetTotal().ToString());
+                percents.Add(_items[item].ScaledScore.ToString() + StringTable.GetString5() + _items[item].ScaledTime.ToString());
             }
 
             return percents;
@@ -764,7 +764,7 @@ namespace Admissions
             List<string> percents = new List<string>();
             foreach (string item in _itemOrder)
             {
-                percents.Add(item + split + _items[item].GetScore().ToString() + StringTable.GetString5() + _items[item].GetTotal().ToString());
+                percents.Add(item + split + _items[item].ScaledScore.ToString() + StringTable.GetString5() + _items[item].ScaledTime.ToString());
             }
 
             return percents;
@@ -779,7 +779,7 @@ namespace Admissions
             List<int> replays = new List<int>();
             foreach (string itemId in _itemOrder)
             {
-                replays.Add(_items[itemId].GetHitCount());
+                replays.Add(_items[itemId].CorrectCount);
             }
 
             return replays;
@@ -794,7 +794,7 @@ namespace Admissions
             List<string> summaries = new List<string>();
             foreach (string itemId in _itemOrder)
             {
-                summaries.Add(_items[itemId].GetHitCount().ToString() + StringTable.GetString5() + _items[itemId].GetMissCount().ToString());
+                summaries.Add(_items[itemId].CorrectCount.ToString() + StringTable.GetString5() + _items[itemId].ScoredCount.ToString());
             }
 
             return summaries;
@@ -809,7 +809,7 @@ namespace Admissions
             List<int> times = new List<int>();
             foreach (string itemId in _itemOrder)
             {
-                times.Add(_items[itemId].GetSkipCount());
+                times.Add(_items[itemId].QuestionTotal);
             }
 
             return times;
@@ -824,7 +824,7 @@ namespace Admissions
             List<int> attempts = new List<int>();
             foreach (string itemId in _itemOrder)
             {
-                attempts.Add(_items[itemId].GetMissCount());
+                attempts.Add(_items[itemId].ScoredCount);
             }
 
             return attempts;
@@ -839,7 +839,7 @@ namespace Admissions
             List<int> corrects = new List<int>();
             foreach (string itemId in _itemOrder)
             {
-                corrects.Add(_items[itemId].GetRepeatCount());
+                corrects.Add(_items[itemId].TotalMarks);
             }
 
             return corrects;
@@ -856,9 +856,9 @@ namespace Admissions
             foreach (string itemId in _itemOrder)
             {
                 Dictionary<string, double[]> choices = new Dictionary<string, double[]>();
-                foreach (string choiceId in _items[itemId].GetAnswers().Keys)
+                foreach (string choiceId in _items[itemId].GroupTotals.Keys)
                 {
-                    choices[choiceId] = _items[itemId].GetAnswers()[choiceId].ToArray();
+                    choices[choiceId] = _items[itemId].GroupTotals[choiceId].ToArray();
                 }
 
                 items[itemId] = choices;
@@ -881,15 +881,15 @@ namespace Admissions
                 ItemResult item = _items[ItemIds[i]];
                 Dictionary<string, object> m = new Dictionary<string, object>();
                 m[StringTable.KeyName()] = ItemIds[i];
-                m[StringTable.KeyScore()] = item.GetScore();
+                m[StringTable.KeyScore()] = item.ScaledScore;
                 // A zero item total gives NaN or Infinity rather than throwing.
-                m[StringTable.KeyRate()] = (item.GetScore() / item.GetTotal());
-                m[StringTable.KeyPercent()] = (((double)100) * (item.GetScore() / item.GetTotal()));
-                m[StringTable.KeyResponses()] = item.GetAnswerCount();
+                m[StringTable.KeyRate()] = (item.ScaledScore / item.ScaledTime);
+                m[StringTable.KeyPercent()] = (((double)100) * (item.ScaledScore / item.ScaledTime));
+                m[StringTable.KeyResponses()] = item.AnsweredCount;
 
                 // Keyed by the item's own id, which may differ from the order list id used for the
                 // name field.
-                result[item.ItemId] = m;
+                result[item.SubjectName] = m;
             }
 
             Dictionary<string, object> test = new Dictionary<string, object>();
@@ -919,18 +919,18 @@ namespace Admissions
 
                 ItemResult item = _items[itemId];
                 // Items without answers, or whose first answer key is empty, produce no line.
-                if (item.GetAnswers().Count == 0 || string.IsNullOrEmpty(item.GetAnswers().Keys.ToList()[0]))
+                if (item.GroupTotals.Count == 0 || string.IsNullOrEmpty(item.GroupTotals.Keys.ToList()[0]))
                 {
                     continue;
                 }
 
                 string entry = itemId + StringTable.AnswerLineStart();
-                foreach (string choiceId in item.GetAnswers().Keys)
+                foreach (string choiceId in item.GroupTotals.Keys)
                 {
-                    AnswerStat choice = item.GetAnswers()[choiceId];
+                    AnswerStat choice = item.GroupTotals[choiceId];
                     entry += string.Format(StringTable.AnswerLineFormat(),
                             choiceId,
-                            choice.GetScore(), choice.GetTime());
+                            choice.Score, choice.Time);
                 }
 
                 // Trim drops the whitespace the line format leaves at either end.
@@ -947,7 +947,7 @@ namespace Admissions
         public bool HasFirstItemChoices()
         {
             // These first-item checks index position zero, so an empty item order throws.
-            return _items[_itemOrder[0]].GetQuestions().Count > 0;
+            return _items[_itemOrder[0]].Questions.Count > 0;
         }
 
         /// <summary>
@@ -956,7 +956,7 @@ namespace Admissions
         /// <returns></returns>
         public bool FirstItemFlagged()
         {
-            return _items[_itemOrder[0]].IsFlagged();
+            return _items[_itemOrder[0]].IsFlat;
         }
 
         /// <summary>
@@ -965,7 +965,7 @@ namespace Admissions
         /// <returns></returns>
         public bool FirstItemMarked()
         {
-            return _items[_itemOrder[0]].IsMarked();
+            return _items[_itemOrder[0]].IsNested;
         }
 
         /// <summary>

@@ -14,6 +14,7 @@ using App.Navigation;
 using NiceViews;
 using Newtonsoft.Json;
 using ZenteVia.Properties;
+using IconButton = Dialogs.IconButton;
 
 namespace Admissions
 {

@@ -3,6 +3,7 @@ using App.Controls;
 using App.Navigation;
 using System;
 using System.Collections.Generic;
+using Question = App.Navigation.Question;
 
 namespace Admissions
 {
@@ -175,7 +176,7 @@ namespace Admissions
             foreach (QuizSet quizSet in quizSets)
             {
                 ExamRecord record = new ExamRecord(quizSet, firstOption, secondOption, thirdOption, false);
-                if (record.HasQuestions)
+                if (record.HasQuestions())
                 {
                     // Topics are keyed by subject name. A repeated name adds a second entry to
                     // topicKeys but replaces the earlier record in the map.

@@ -7,8 +7,8 @@ namespace AiChat
 {
     /// <summary>
     /// One notepad entry: the text recognised from its sketch pad, parsed as it arrives
-    /// (PendingChanges), and the text last committed for recalculation (CommittedChanges), which
-    /// takes the variable values known to the whole notepad.
+    /// (PendingChanges), and the values of the text last committed for recalculation
+    /// (CommittedChanges), worked out from the variable values known to the whole notepad.
     /// </summary>
     internal class AnimatedText
     {
@@ -22,7 +22,7 @@ namespace AiChat
 
         public ChangeTracker PendingChanges { get; private set; }
 
-        public ChangeTracker CommittedChanges { get; private set; }
+        public ChangeValues CommittedChanges { get; private set; }
 
         public AnimatedText(TextLayout layout, SketchPanel canvas, Action<AnimatedText> changed)
         {
@@ -30,7 +30,7 @@ namespace AiChat
             this.canvas = canvas;
             this.changed = changed;
             PendingChanges = new ChangeTracker(Text);
-            CommittedChanges = PendingChanges;
+            CommittedChanges = new ChangeValues(PendingChanges);
         }
 
         /// <summary>
@@ -50,7 +50,7 @@ namespace AiChat
 
         public void CommitCurrentText()
         {
-            CommittedChanges = PendingChanges;
+            CommittedChanges = new ChangeValues(PendingChanges);
         }
 
         public void SetChangeValues(Dictionary<string, double> values)

@@ -6,6 +6,7 @@ using App.Controls;
 using App.Navigation;
 using Admissions;
 using Chat;
+using Question = App.Navigation.Question;
 
 namespace AnswerGrid
 {

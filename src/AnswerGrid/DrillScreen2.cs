@@ -10,6 +10,7 @@ using App.Navigation;
 using Chat;
 using Dialogs;
 using App;
+using ControlAnimator = App.Controls.ControlAnimator;
 
 namespace AnswerGrid
 {

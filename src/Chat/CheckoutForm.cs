@@ -412,12 +412,12 @@ namespace Chat {
 			DualBar priceBar = new DualBar() { // message box
 				Font = FontSet.MediumBoldFont
 			};
-			priceBar.ddp(StringTable.vcq());
-			priceBar.ddq(AppState.FormatLocalPrice());
-			priceBar.ddp(Theme.BackgroundColor);
-			priceBar.ddr(Theme.BackgroundShade);
-			priceBar.ddq(Color.WhiteSmoke);
-			priceBar.dds(Color.Black);
+			priceBar.LeftText = StringTable.vcq();
+			priceBar.RightText = AppState.FormatLocalPrice();
+			priceBar.LeftColor = Theme.BackgroundColor;
+			priceBar.LeftBorderColor = Theme.BackgroundShade;
+			priceBar.RightColor = Color.WhiteSmoke;
+			priceBar.RightBorderColor = Color.Black;
 			priceBar.Width = lef;
 			priceBar.Height = 30;
 			priceBar.Margin = pad4_10_0;
@@ -518,12 +518,12 @@ namespace Chat {
 			DualBar priceBar = new DualBar() { // message box
 				Font = FontSet.MediumBoldFont
 			};
-			priceBar.ddp(StringTable.vcq());
-			priceBar.ddq(AppState.FormatLocalPrice());
-			priceBar.ddp(Theme.BackgroundColor);
-			priceBar.ddr(Theme.BackgroundShade);
-			priceBar.ddq(Color.WhiteSmoke);
-			priceBar.dds(Color.Black);
+			priceBar.LeftText = StringTable.vcq();
+			priceBar.RightText = AppState.FormatLocalPrice();
+			priceBar.LeftColor = Theme.BackgroundColor;
+			priceBar.LeftBorderColor = Theme.BackgroundShade;
+			priceBar.RightColor = Color.WhiteSmoke;
+			priceBar.RightBorderColor = Color.Black;
 			priceBar.Width = inputWidth;
 			priceBar.Height = 30;
 			priceBar.Margin = pad4_10_0;
@@ -625,12 +625,12 @@ namespace Chat {
 			DualBar priceBar = new DualBar() { // message box
 				Font = FontSet.MediumBoldFont
 			};
-			priceBar.ddp(StringTable.vcq());
-			priceBar.ddq(AppState.FormatLocalPrice());
-			priceBar.ddp(Theme.BackgroundColor);
-			priceBar.ddr(Theme.BackgroundShade);
-			priceBar.ddq(Color.WhiteSmoke);
-			priceBar.dds(Color.Black);
+			priceBar.LeftText = StringTable.vcq();
+			priceBar.RightText = AppState.FormatLocalPrice();
+			priceBar.LeftColor = Theme.BackgroundColor;
+			priceBar.LeftBorderColor = Theme.BackgroundShade;
+			priceBar.RightColor = Color.WhiteSmoke;
+			priceBar.RightBorderColor = Color.Black;
 			priceBar.Width = inputWidth;
 			priceBar.Height = 30;
 			priceBar.Margin = pad4_10_0;

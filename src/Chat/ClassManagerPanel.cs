@@ -192,7 +192,7 @@ namespace Chat
         {
             ModalDialog popUp = ControlFactory.CreateModal(NiceViews.ModalSize.SMALL, NiceViews.ModalSize.SMALL);
             TextInputPanel institute = popUp.AddTextField(StringTable.GetClassNameText(), 1f, StringTable.GetString3(), false, StringTable.GetString3(), PromptFactory.BuildUserPrompt(chapters.Keys.ToArray(), StringTable.GetClassNameText(), 50));
-            popUp.SetTitle(StringTable.GetAddClassText());
+            popUp.Title = StringTable.GetAddClassText();
             popUp.AddCancelButton(StringTable.GetString130());
             popUp.SetCloseable(false);
             popUp.PrependActionButton(StringTable.GetConfirmText(), null, (object _, EventArgs __) =>

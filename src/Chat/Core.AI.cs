@@ -120,26 +120,26 @@ internal class ChatPanel {
 
 		settingsButton = ControlFactory.CreateClickableLabel(StringTable.GetString3(), iconSize, iconSize, 0, 0,
 			System.Drawing.Color.WhiteSmoke, ZenteVia.Properties.Resources.settings);
-		settingsButton.SetIconPadding(iconPadding);
+		settingsButton.ImagePadding = iconPadding;
 		toolTip.SetToolTip(settingsButton, StringTable.GetString2328());
 
 		speechButton = ControlFactory.CreateClickableLabel(StringTable.GetString3(), iconSize, iconSize, 0, 0,
 			System.Drawing.Color.WhiteSmoke, ZenteVia.Properties.Resources.speech_icon);
-		speechButton.SetIconPadding(iconPadding);
+		speechButton.ImagePadding = iconPadding;
 		speechButton.Click += SpeechButton_Click;
 		toolTip.SetToolTip(speechButton, StringTable.GetString2329());
 
 		clearButton = ControlFactory.CreateClickableLabel(StringTable.GetString3(), iconSize, iconSize, 0, 0,
 			System.Drawing.Color.WhiteSmoke,
 			ZenteVia.Properties.Resources.delete_trash);
-		clearButton.SetIconPadding(iconPadding);
+		clearButton.ImagePadding = iconPadding;
 		clearButton.Click += ClearButton_Click;
 		toolTip.SetToolTip(clearButton, StringTable.GetString2330());
 
 		closeButton = ControlFactory.CreateClickableLabel(StringTable.GetString3(), iconSize, iconSize, 0, 0,
 			System.Drawing.Color.WhiteSmoke,
 			ZenteVia.Properties.Resources.close);
-		closeButton.SetIconPadding(iconPadding);
+		closeButton.ImagePadding = iconPadding;
 		closeButton.Click += CloseButton_Click;
 		toolTip.SetToolTip(closeButton, StringTable.GetString10());
 

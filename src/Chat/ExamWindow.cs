@@ -215,13 +215,13 @@ namespace Chat
             // label and goes forward; the enable checks below depend on this pairing.
             NextButton = ControlFactory.CreateClickableLabel(StringTable.PreviousLabel(), buttonWidth, buttonHeight, 10, 10, Theme.LinkColor, ImageCatalog.PreviousArrowImage());
             NextButton.TextAlign = ContentAlignment.MiddleCenter;
-            NextButton.SetAutoFit(false);
+            NextButton.AutoSize = false;
             NextButton.ImageAlign = ContentAlignment.MiddleLeft;
             NextButton.Click += (sender, args) => GoPrevious();
 
             PreviousButton = ControlFactory.CreateClickableLabel(StringTable.NextLabel(), buttonWidth, buttonHeight, 20, 10, Theme.LinkColor, ImageCatalog.ArrowRightImage());
             PreviousButton.TextAlign = ContentAlignment.MiddleCenter;
-            PreviousButton.SetAutoFit(false);
+            PreviousButton.AutoSize = false;
             PreviousButton.ImageAlign = ContentAlignment.MiddleRight;
             PreviousButton.Click += (sender, args) => GoNext();
 
@@ -231,7 +231,7 @@ namespace Chat
                 SubmitButton.Text = StringTable.ShowAnswersLabel();
             }
             SubmitButton.TextAlign = ContentAlignment.MiddleCenter;
-            SubmitButton.SetAutoFit(false);
+            SubmitButton.AutoSize = false;
             SubmitButton.ImageAlign = ContentAlignment.MiddleLeft;
             SubmitButton.Click += (sender, args) => ConfirmFinish();
 
@@ -448,7 +448,7 @@ namespace Chat
 
             ModalDialog dialog = ControlFactory.CreateModal(ModalSize.SMALL, ModalSize.SMALL);
             dialog.AddLabel(StringTable.ConfirmSubmitMessage(), false, ContentAlignment.MiddleCenter, 1f, 1f, false, StringTable.GetString3(), null);
-            dialog.SetTitle(StringTable.SubmitLabel());
+            dialog.Title = StringTable.SubmitLabel();
             dialog.CustomHeight = false;
             dialog.AccentColor = false;
             dialog.AddCancelButton(StringTable.GetString130());
@@ -744,7 +744,7 @@ namespace Chat
                 ModalDialog dialog = ControlFactory.CreateModal(ModalSize.LARGE, ModalSize.FULL);
                 dialog.AccentColor = false;
                 dialog.AddSizedControl(results.ContentPanel, 1f, 1f, false, StringTable.GetString3());
-                dialog.SetTitle(Attempt.Title);
+                dialog.Title = Attempt.Title;
                 dialog.AddCancelButton(StringTable.GetString10());
                 dialog.ShowDialog(MainForm);
             }

@@ -57,7 +57,7 @@ namespace Chat
                 this.points = value;
                 // The points tile is refreshed on every assignment, so callers should set Points
                 // rather than the backing field.
-                this.pointsTile.SetValue(this.points.ToString(StringTable.GetPointsFormat()));
+                this.pointsTile.RightText = this.points.ToString(StringTable.GetPointsFormat());
             }
         }
 
@@ -94,10 +94,10 @@ namespace Chat
         {
             DualBar tile;
             tile = new DualBar();
-            tile.SetCaption(caption);
-            tile.SetValue(value);
-            tile.SetCaptionColor(Theme.SecondaryColor);
-            tile.SetValueColor(ControlPaint.Light(Theme.BackgroundColor, 0.8f));
+            tile.LeftText = caption;
+            tile.RightText = value;
+            tile.LeftColor = Theme.SecondaryColor;
+            tile.RightColor = ControlPaint.Light(Theme.BackgroundColor, 0.8f);
             tile.Font = FontSet.MediumFont;
             tile.Width = width;
             tile.Height = 24;
@@ -165,10 +165,10 @@ namespace Chat
             bar.Height = barHeight;
             bar.Font = new Font(font.FontFamily, 20f, FontStyle.Bold);
             bar.EndCap = 0;
-            bar.SetAnimated(false);
-            bar.SetTrackColor(Theme.DarkGrayShade);
-            bar.SetBarColor(Theme.PanelBaseColor);
-            bar.SetShape(ProgressBar2.ProgressBarShape.RING);
+            bar.ShowNeedle = false;
+            bar.TrackColor = Theme.DarkGrayShade;
+            bar.ProgressColor = Theme.PanelBaseColor;
+            bar.Shape = ProgressBar2.ProgressBarShape.RING;
             bar.Minimum = 0;
             bar.Maximum = 100;
             bar.ForeColor = Color.White;
@@ -197,17 +197,17 @@ namespace Chat
             int innerWidth = width - 2 * spacing;
             this.questionPanel = new TrapezoidPanel();
             TrapezoidPanel question = this.questionPanel;
-            question.SetBevel(30);
+            question.EdgeAngle = 30;
             question.Width = innerWidth;
             question.Height = 100;
             question.Margin = new Padding(spacing, spacing, spacing, 0);
-            question.SetLeftSlant(40);
-            question.SetRightSlant(40);
+            question.LeftEdge = 40;
+            question.RightEdge = 40;
             question.Font = FontSet.MediumBoldFont;
             question.ForeColor = Color.White;
-            question.SetFillColor(Theme.LinkColor);
-            question.SetHoverEnabled(false);
-            question.SetBorderColor(Theme.PanelBaseColor);
+            question.BaseColor = Theme.LinkColor;
+            question.HoverEnabled = false;
+            question.BorderColor = Theme.PanelBaseColor;
             question.Text = StringTable.GetString3();
             this.questionFlow.Controls.Add(this.questionPanel);
             this.answerPanels = new List<TrapezoidPanel>();
@@ -220,30 +220,30 @@ namespace Chat
             for (int i = 0; i < 4; i++)
             {
                 TrapezoidPanel answer = new TrapezoidPanel();
-                answer.SetBevel(30);
+                answer.EdgeAngle = 30;
                 answer.Width = innerWidth / 2;
                 answer.Height = 60;
-                answer.SetLeftSlant(40 + slantOffset);
-                answer.SetRightSlant(5);
+                answer.LeftEdge = 40 + slantOffset;
+                answer.RightEdge = 5;
                 answer.Font = FontSet.MediumBoldFont;
                 answer.ForeColor = Color.White;
                 answer.Cursor = Cursors.Hand;
-                answer.SetBorderColor(Theme.PanelBaseColor);
-                answer.SetFillColor(Theme.LinkColor);
+                answer.BorderColor = Theme.PanelBaseColor;
+                answer.BaseColor = Theme.LinkColor;
                 answer.Text = StringTable.GetString3();
                 // The index is 0-based, while the deck's correct-answer number compared in
                 // OnAnswerClick is 1-based.
                 answer.SetIndex(i);
                 if (i % 2 == 0)
                 {
-                    answer.SetLeftSlant(40 + slantOffset);
-                    answer.SetRightSlant(5);
+                    answer.LeftEdge = 40 + slantOffset;
+                    answer.RightEdge = 5;
                     answer.Margin = new Padding(spacing, spacing, 0, 0);
                 }
                 else
                 {
-                    answer.SetLeftSlant(5);
-                    answer.SetRightSlant(40 + slantOffset);
+                    answer.LeftEdge = 5;
+                    answer.RightEdge = 40 + slantOffset;
                     answer.Margin = new Padding(0, spacing, spacing, 0);
                 }
                 answer.Click += this.OnAnswerClick;
@@ -297,7 +297,7 @@ namespace Chat
             if (answer.GetIndex() + 1 == this.deck.CurrentLevel())
             {
                 this.audio.PlayCorrect();
-                answer.SetFillColor(Theme.HoverColor);
+                answer.BaseColor = Theme.HoverColor;
                 answer.Invalidate();
                 this.Points = this.points + this.pointsPerAnswer;
                 this.correctCount++;
@@ -305,10 +305,10 @@ namespace Chat
             else
             {
                 this.audio.PlayWrong();
-                answer.SetFillColor(Theme.LinkColor);
+                answer.BaseColor = Theme.LinkColor;
                 answer.Invalidate();
             }
-            this.correctTile.SetValue(this.correctCount.ToString() + StringTable.GetString5() + this.round.ToString());
+            this.correctTile.RightText = this.correctCount.ToString() + StringTable.GetString5() + this.round.ToString();
             // Every answer, right or wrong, moves straight on to the next question.
             this.OnNextClick(null, null);
         }
@@ -334,7 +334,7 @@ namespace Chat
             this.round = 1;
             this.correctCount = 0;
             this.Points = 0;
-            this.correctTile.SetValue(StringTable.GetString344() + this.round.ToString());
+            this.correctTile.RightText = StringTable.GetString344() + this.round.ToString();
             this.timer.Start();
             this.ShowQuestion();
         }
@@ -354,14 +354,14 @@ namespace Chat
                 {
                     this.answerPanels[i].Visible = false;
                 }
-                this.answerPanels[i].SetFillColor(Theme.LinkColor);
-                this.answerPanels[i].SetHoverEnabled(true);
+                this.answerPanels[i].BaseColor = Theme.LinkColor;
+                this.answerPanels[i].HoverEnabled = true;
             }
             this.correctCount = 0;
             this.Points = 0;
             this.round = 1;
-            this.correctTile.SetValue(this.correctCount.ToString() + StringTable.GetString5() + this.round.ToString());
-            this.roundTile.SetValue((this.round.ToString() ?? StringTable.GetString3()));
+            this.correctTile.RightText = this.correctCount.ToString() + StringTable.GetString5() + this.round.ToString();
+            this.roundTile.RightText = (this.round.ToString() ?? StringTable.GetString3());
             // The second Points assignment repeats the earlier one and changes nothing.
             this.Points = 0;
             this.audio.StopPlayback();
@@ -376,7 +376,7 @@ namespace Chat
                 current.Enabled = !locked;
                 if (!locked)
                 {
-                    current.SetFillColor(Theme.LinkColor);
+                    current.BaseColor = Theme.LinkColor;
                 }
             }
         }
@@ -414,7 +414,7 @@ namespace Chat
             // matches the question just shown.
             this.deck.Advance();
             this.round++;
-            this.correctTile.SetValue(this.correctCount.ToString() + StringTable.GetString5() + this.round.ToString());
+            this.correctTile.RightText = this.correctCount.ToString() + StringTable.GetString5() + this.round.ToString();
             this.ShowQuestion();
         }
 
@@ -427,7 +427,7 @@ namespace Chat
             // Unlocking also resets each answer's fill, clearing the highlight left from the
             // previous answer.
             this.SetAnswersLocked(false);
-            this.roundTile.SetValue((this.round.ToString() ?? StringTable.GetString3()));
+            this.roundTile.RightText = (this.round.ToString() ?? StringTable.GetString3());
             this.questionPanel.Text = this.deck.CurrentQuestionText();
             string[] answers = this.deck.CurrentAnswers();
             this.answerNumbers.Clear();

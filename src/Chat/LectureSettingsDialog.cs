@@ -96,7 +96,7 @@ namespace Chat
 
          RefreshView();
 
-         dialog.SetTitle(StringTable.SettingsTitle());
+         dialog.Title = StringTable.SettingsTitle();
          dialog.AddCancelButton(StringTable.GetString10());
          dialog.ShowDialog();
       }
@@ -123,7 +123,7 @@ namespace Chat
          var dialog = ControlFactory.CreateModal(NiceViews.ModalSize.SMALL, NiceViews.ModalSize.SMALL);
          var emailInput = dialog.AddTextField(StringTable.EmailFieldLabel(), 1f, settings.GetEmail(), false, StringTable.GetString3(),
             FieldValidator.CreateEmailField(StringTable.EmailFieldLabel(), false));
-         dialog.SetTitle(dialogTitle);
+         dialog.Title = dialogTitle;
          dialog.AddCancelButton(StringTable.GetString130());
          dialog.SetClosable(false);
          dialog.PrependActionButton(StringTable.LoginButtonText(), null, OnSaveClicked,
@@ -171,7 +171,7 @@ namespace Chat
          var dialog = ControlFactory.CreateModal(NiceViews.ModalSize.SMALL, NiceViews.ModalSize.MEDIUM);
          dialog.AddLabel(StringTable.CodeSentMessage(), true, System.Drawing.ContentAlignment.TopLeft, 0f, 1f);
          var codeInput = dialog.AddTextField(StringTable.CodeFieldLabel(), 1f, StringTable.GetString3());
-         dialog.SetTitle(dialogTitle);
+         dialog.Title = dialogTitle;
          dialog.PrependActionButton(StringTable.LoginButtonText(), null, OnConfirmClicked,
             StringTable.GetString3(), StringTable.GetString3());
          dialog.ShowDialog();
@@ -203,7 +203,7 @@ namespace Chat
          var dialog = ControlFactory.CreateModal(NiceViews.ModalSize.SMALL, NiceViews.ModalSize.SMALL);
          dialog.AddLabel(StringTable.FreeTokensMessage(), false, ContentAlignment.MiddleCenter, 1f, 1f);
          string dialogTitle = StringTable.FreeTokensButtonText();
-         dialog.SetTitle(dialogTitle);
+         dialog.Title = dialogTitle;
          dialog.AddCancelButton(StringTable.GetString130());
          dialog.PrependActionButton(StringTable.GetTokensButtonText(), null, OnGetTokensClicked,
             StringTable.GetString3(), StringTable.GetString3());
@@ -248,7 +248,7 @@ namespace Chat
          amountInput.GetTextBox().TextChanged += OnAmountChanged;
          amountInput.GetTextBox().Text = StringTable.DefaultAmount();
 
-         dialog.SetTitle(dialogTitle);
+         dialog.Title = dialogTitle;
          dialog.AddCancelButton(StringTable.GetString130());
          dialog.PrependActionButton(StringTable.BuyTokensButtonText(), null, OnPurchaseClicked,
             StringTable.GetString3(), StringTable.GetString3());

@@ -37,7 +37,7 @@ namespace Chat
          AddMetric3Card(widthFactor);
 
          string title = titlePrefix + StringTable.StatsTitleSuffix();
-         dialog.SetTitle(title);
+         dialog.Title = title;
          dialog.AddCancelButton(StringTable.GetString10());
          dialog.PrependActionButton(StringTable.SaveImageText(), null,
             OnSaveImageClicked, StringTable.GetString3(), StringTable.GetString3());
@@ -153,12 +153,12 @@ namespace Chat
          ProgressBar2 progressBar = new ProgressBar2() { Width = ringSize, Height = ringSize,
             Top = padding, Font = FontSet.MediumBoldFont };
          progressBar.EndCap = 0;
-         progressBar.SetShowPercentage(false);
+         progressBar.ShowNeedle = false;
          progressBar.ForeColor = Theme.DefaultTextColor;
-         progressBar.SetTrackColor(Theme.DarkGrayShade);
-         progressBar.SetBarColor(Theme.SecondaryColor);
-         progressBar.SetShape(ProgressBar2.ProgressBarShape.RING);
-         progressBar.SetLineWidth(10);
+         progressBar.TrackColor = Theme.DarkGrayShade;
+         progressBar.ProgressColor = Theme.SecondaryColor;
+         progressBar.Shape = ProgressBar2.ProgressBarShape.RING;
+         progressBar.ArcSize = 10;
          progressBar.Minimum = 0;
          progressBar.Maximum = 100;
          progressBar.Value = (int)(progress * 100f);

@@ -118,11 +118,11 @@ namespace Chat
 			int height = 32;
 			previousButton = ControlFactory.CreateClickableLabel(StringTable.PreviousLecture(), num, height, 0, 0, Theme.LinkColor, ZenteVia.Properties.Resources.previous_arrow);
 			previousButton.TextAlign = ContentAlignment.MiddleLeft;
-			previousButton.SetImageFirst(true);
+			previousButton.TextImageRelation = TextImageRelation.ImageBeforeText;
 			previousButton.ImageAlign = ContentAlignment.MiddleLeft;
 			nextButton = ControlFactory.CreateClickableLabel(StringTable.NextLecture(), num, height, 0, 0, Theme.HoverColor, ZenteVia.Properties.Resources.next_arrow);
 			nextButton.TextAlign = ContentAlignment.MiddleCenter;
-			nextButton.SetImageFirst(false);
+			nextButton.TextImageRelation = TextImageRelation.TextBeforeImage;
 			nextButton.ImageAlign = ContentAlignment.MiddleRight;
 			navigationPanel.Controls.Add(previousButton);
 			navigationPanel.Controls.Add(nextButton);

@@ -92,7 +92,7 @@ namespace Chat
                 ModalDialog dialog = ControlFactory.CreateModal(ModalSize.LARGE, ModalSize.FULL);
                 dialog.AccentColor = false;
                 dialog.AddSizedControl(results.ContentPanel, 1f, 1f, false, StringTable.GetString3());
-                dialog.SetTitle(StringTable.ViewReportLabel());
+                dialog.Title = StringTable.ViewReportLabel();
                 dialog.AddCancelButton(StringTable.GetString10());
                 dialog.ShowDialog();
             }
@@ -124,7 +124,7 @@ namespace Chat
                 summary.ApplyUniformTarget(100, 0d);
                 // The session is rebuilt off the UI thread, and ShowAttemptReport receives the
                 // rebuilt session or null.
-                AsyncInvoker.RunAsync<PracticeSession>(() => summary.ToSessionData(), ShowAttemptReport);
+                AsyncInvoker.RunThenAsync<PracticeSession>(() => summary.ToSessionData(), ShowAttemptReport);
             }
             catch
             {
@@ -156,7 +156,7 @@ namespace Chat
             dialog.AddSizedControl(reportViewer, 1f, 0f, false, StringTable.GetString3());
             reportViewer.DocumentText = html;
 
-            dialog.SetTitle(title);
+            dialog.Title = title;
             dialog.AddCancelButton(StringTable.GetString10());
             dialog.PrependActionButton(StringTable.GetString51(), null, (sender, args) => reportViewer.ShowPrintDialog(), StringTable.GetString3(), StringTable.GetString3());
             sectionSelector.Selector.SelectedIndexChanged += (sender, args) =>

@@ -56,7 +56,7 @@ namespace Chat {
             Int32 buttonSize = 32;
             this.filterButton = ControlFactory.CreateClickableLabel(StringTable.GetString3(), buttonSize, buttonSize, margin, gap, Theme.SelectionColor, ZenteVia.Properties.Resources.arrow_down1);
             this.filterButton.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
-            this.filterButton.dkt(false);
+            this.filterButton.ReserveImageSpace = false;
             this.topBar.ContentControl.Controls.Add(this.filterButton);
             this.filterLabel = ControlFactory.CreateLabel(StringTable.vdy(), margin, margin, 0, 0, null);
             this.filterLabel.AutoSize = true;
@@ -69,10 +69,10 @@ namespace Chat {
             this.filterLabel.Top = (this.filterButton.Height - this.filterLabel.Height) / 2 + this.filterButton.Top;
             this.sortButton = ControlFactory.CreateClickableLabel(StringTable.vdz(), 120, 32, 0, gap, Theme.SelectionColor, ZenteVia.Properties.Resources.sort2);
             this.sortButton.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
-            this.sortButton.dkt(false);
+            this.sortButton.ReserveImageSpace = false;
             this.exportButton = ControlFactory.CreateClickableLabel(StringTable.vea(), 120, 32, 0, gap, Theme.LinkColor, ZenteVia.Properties.Resources.export);
             this.exportButton.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
-            this.exportButton.dkt(false);
+            this.exportButton.ReserveImageSpace = false;
             // The right-hand buttons are placed from the right edge leftward: export against the
             // margin, then sort, then report, each 4 pixels apart.
             this.exportButton.Left = this.contentWidth - this.exportButton.Width - margin;
@@ -81,7 +81,7 @@ namespace Chat {
             this.topBar.ContentControl.Controls.Add(this.sortButton);
             this.reportButton = ControlFactory.CreateClickableLabel(StringTable.upk(), 120, 32, 0, gap, Theme.LinkColor, ZenteVia.Properties.Resources.report);
             this.reportButton.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
-            this.reportButton.dkt(false);
+            this.reportButton.ReserveImageSpace = false;
             this.reportButton.Left = this.sortButton.Left - this.reportButton.Width - 4;
             this.topBar.ContentControl.Controls.Add(this.reportButton);
             this.filterMenu = new ContextMenuBuilder();
@@ -121,12 +121,12 @@ namespace Chat {
             // The navigator fills the space under the filter row, from the button's bottom plus
             // the gap down to the content height.
             this.pageNavigator = new PageNavigator { Width = this.contentWidth, Top = this.filterButton.Bottom + gap, Height = this.contentHeight - this.filterButton.Bottom - gap };
-            this.pageNavigator.dbw(FlowDirection.LeftToRight);
-            this.pageNavigator.dbw(20);
+            this.pageNavigator.Direction = FlowDirection.LeftToRight;
+            this.pageNavigator.PageSize = 20;
             // The grid starts with an empty list. Rows arrive through ShowResults once a query
             // returns.
             this.resultsGrid = new AnswerGrid.ResultsPanel(new List<ResultSummary>(), this.hasTheoryBank);
-            this.pageNavigator.dbw(this.resultsGrid);
+            this.pageNavigator.DataSource = this.resultsGrid;
             this.resultsGrid.NotifyChanged();
             this.topBar.ContentControl.Controls.Add(this.pageNavigator);
             this.emptyLabel = ControlFactory.CreateLabel(StringTable.vev(), 0, 0, 0, 0, FontSet.LargeFont);
@@ -152,10 +152,10 @@ namespace Chat {
             List<String> names = AppState.LoadNameList();
             var dialog = ControlFactory.CreateModal(ModalSize.SMALL, ModalSize.SMALL);
             // The class drop-down preselects names[0], the first entry of the loaded name list.
-            var classBox = dialog.AddDropDown(StringTable.vex(), names, 1f, names[0]).ctx();
-            dialog.czc(StringTable.vey());
+            var classBox = dialog.AddDropDown(StringTable.vex(), names, 1f, names[0]).Selector;
+            dialog.Title = StringTable.vey();
             dialog.AddCancelButton(StringTable.GetString130());
-            dialog.czg(false);
+            dialog.AnimateOnClose = false;
             dialog.PrependActionButton(StringTable.vez(), null, (sender, args) => {
                 // The text is read before Dismiss, while the dialog is still open.
                 var className = classBox.Text;
@@ -169,8 +169,8 @@ namespace Chat {
         }
         private void FilterByDate() {
             var dialog = ControlFactory.CreateDateRangeDialog(StringTable.uxk(), new Action<String, Int32, Int32, Int64, Int64>(this.OnDateRangeChosen));
-            dialog.czg(false);
-            dialog.czc(StringTable.ved());
+            dialog.AnimateOnClose = false;
+            dialog.Title = StringTable.ved();
             dialog.ShowDialog();
         }
         private void FilterByExamType() {
@@ -179,10 +179,10 @@ namespace Chat {
             var dialog = ControlFactory.CreateModal(ModalSize.SMALL, ModalSize.SMALL);
             // Both exam-type choices are the enum names as text, and that text is passed through
             // to the query unchanged.
-            var examBox = dialog.AddDropDown(StringTable.utv(), examTypes, 1f, examTypes[0]).ctx();
-            dialog.czc(title);
+            var examBox = dialog.AddDropDown(StringTable.utv(), examTypes, 1f, examTypes[0]).Selector;
+            dialog.Title = title;
             dialog.AddCancelButton(StringTable.GetString130());
-            dialog.czg(false);
+            dialog.AnimateOnClose = false;
             dialog.PrependActionButton(StringTable.vez(), null, (sender, args) => {
                 var examType = examBox.Text;
                 this.SetFilterText(StringTable.xpc() + examType);
@@ -201,11 +201,11 @@ namespace Chat {
             // The dialog is given a taller size only when the extra exam-type drop-down is added
             // below.
             var dialog = ControlFactory.CreateModal(ModalSize.MEDIUM, this.hasTheoryBank ? ModalSize.XMEDIUM : ModalSize.XSMALL);
-            var classBox = dialog.AddDropDown(StringTable.vex(), names, 1f, names[0]).ctx();
+            var classBox = dialog.AddDropDown(StringTable.vex(), names, 1f, names[0]).Selector;
             List<String> examTypes = new List<String> { StringTable.GetString3(), ContentPackage.ExamType.Objective.ToString(), ContentPackage.ExamType.Theory.ToString() };
             ComboBox examBox = null;
             if (this.hasTheoryBank) {
-                examBox = dialog.AddDropDown(StringTable.utv(), examTypes, 1f, examTypes[0]).ctx();
+                examBox = dialog.AddDropDown(StringTable.utv(), examTypes, 1f, examTypes[0]).Selector;
             }
             var fromPicker = ControlFactory.CreateDefaultDatePicker();
             var toPicker = ControlFactory.CreateDefaultDatePicker();
@@ -213,9 +213,9 @@ namespace Chat {
             dialog.AddControl(fromPicker, 0.7f, false);
             dialog.AddLabel(StringTable.vfb(), false, System.Drawing.ContentAlignment.TopLeft, 0f, 0.3f);
             dialog.AddControl(toPicker, 0.7f, false);
-            dialog.czc(StringTable.vef());
+            dialog.Title = StringTable.vef();
             dialog.AddCancelButton(StringTable.GetString130());
-            dialog.czg(false);
+            dialog.AnimateOnClose = false;
             dialog.PrependActionButton(StringTable.vez(), null, (sender, args) => {
                 var className = classBox.Text;
                 DateTime date = fromPicker.Value;
@@ -374,7 +374,7 @@ namespace Chat {
             var dialog = ControlFactory.CreateModal(ModalSize.LARGE, ModalSize.LARGE);
             dialog.AddSizedControl(grid, 1f, 1f);
             dialog.AddCancelButton(StringTable.GetString10());
-            dialog.czc(StringTable.xpn());
+            dialog.Title = StringTable.xpn();
             dialog.ShowDialog();
         }
         /// <summary>
@@ -399,10 +399,10 @@ namespace Chat {
             // preselected subject.
             subjects.Sort();
             var dialog = ControlFactory.CreateModal(ModalSize.SMALL, ModalSize.SMALL);
-            dialog.czc(title);
-            var subjectBox = dialog.AddDropDown(StringTable.vfe(), subjects, 1f, subjects[0]).ctx();
+            dialog.Title = title;
+            var subjectBox = dialog.AddDropDown(StringTable.vfe(), subjects, 1f, subjects[0]).Selector;
             dialog.AddCancelButton(StringTable.GetString130());
-            dialog.czg(false);
+            dialog.AnimateOnClose = false;
             dialog.PrependActionButton(StringTable.urr(), null, (sender, args) => {
                 var subject = subjectBox.Text;
                 dialog.Dismiss();
@@ -475,7 +475,7 @@ namespace Chat {
                 var dialog = ControlFactory.CreateModal(ModalSize.LARGE, ModalSize.LARGE);
                 dialog.AddSizedControl(grid, 1f, 1f);
                 dialog.AddCancelButton(StringTable.GetString10());
-                dialog.czc(subject + StringTable.xvn());
+                dialog.Title = subject + StringTable.xvn();
                 dialog.ShowDialog();
             });
         }

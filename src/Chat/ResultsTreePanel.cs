@@ -87,24 +87,24 @@ namespace Chat
             languageCombo.Items.AddRange((object[])package.GetFileNames().ToArray());
             languageCombo.Sorted = true;
             var languageToggle = new SplitToggleControl(languageCombo) { Text = Resources.QQ_SELECT_LANGUAGE, Font = FontSet.MediumFont };
-            languageToggle.cob(Theme.SecondaryColor);
+            languageToggle.AccentColor(Theme.SecondaryColor);
             languageToggle.Width = 300;
             languageToggle.Height = 32;
             languageToggle.ForeColor = Color.White;
-            languageToggle.cod(10);
+            languageToggle.CornerRadius(10);
             languageToggle.Left = 20;
-            languageToggle.coc(25);
+            languageToggle.SplitPercent(25);
 
 
             wordCombo = ControlFactory.CreateComboBox(150, 0, 0, FontSet.MediumFont); 
             var wordToggle = new SplitToggleControl(wordCombo) { Text = Resources.QT_SELECT_WORD, Font = FontSet.MediumFont };
-            wordToggle.cob(Theme.SecondaryColor);
+            wordToggle.AccentColor(Theme.SecondaryColor);
             wordToggle.Width = 200;
             wordToggle.Height = 32;
             wordToggle.ForeColor = Color.White;
-            wordToggle.cod(10);
+            wordToggle.CornerRadius(10);
             wordToggle.Left = 20;
-            wordToggle.coc(40);
+            wordToggle.SplitPercent(40);
 
             // Handlers are attached only after the combos are filled, so filling them does not
             // fire OnLanguageChanged early.
@@ -215,7 +215,7 @@ namespace Chat
             string cur = languageCombo.Text;
             if (cur.Length == 0)
                 return;
-            QuizSet quizSet = package.TheoryBank.pmm(cur);
+            QuizSet quizSet = package.TheoryBank.FindGroup(cur);
             var previous = wordCombo.Text;
             wordCombo.Items.Clear();
             wordCombo.Items.AddRange((object[])quizSet.TopicIds);
@@ -249,7 +249,7 @@ namespace Chat
         /// </summary>
         private void LoadQuestions(string language, string word)
         {
-            QuizSet quizSet = package.TheoryBank.pmm(language);
+            QuizSet quizSet = package.TheoryBank.FindGroup(language);
             quizSet.SetActiveTopic(word);
             nodeQuestions.Clear();
             var questions = new ExamRecord(quizSet, false, true, true, false).Questions;

@@ -114,7 +114,7 @@ namespace Chat
 		/// </summary>
 		public static void CheckForSession(string interactionKey, Action<ResumeInfo> acknowledgement)
 		{
-			AsyncInvoker.RunInBackground<bool>(delegate
+			AsyncInvoker.RunThenAsync<bool>(delegate
 			{
 				if (HasSession(interactionKey))
 				{

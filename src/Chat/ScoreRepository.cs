@@ -171,7 +171,7 @@ namespace Chat
         /// <returns></returns>
         public static void LoadScore(string tag, string subject, Action<ZenteVia.ScoreTable> finish)
         {
-            AsyncInvoker.dxz(() =>
+            AsyncInvoker.RunThenAsync(() =>
             {
                 // Creates and saves a zeroed row when none exists, so finish always receives a
                 // row.
@@ -186,7 +186,7 @@ namespace Chat
         /// <returns></returns>
         public static void LoadScoresBySubject(string tag, Action<Dictionary<string, ZenteVia.ScoreTable>> finish)
         {
-            AsyncInvoker.dxz(() =>
+            AsyncInvoker.RunThenAsync(() =>
             {
                 Dictionary<string, ZenteVia.ScoreTable> result = new Dictionary<string, ZenteVia.ScoreTable>();
                 using (var db = new ZenteViaContext())

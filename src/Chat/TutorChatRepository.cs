@@ -22,7 +22,7 @@ namespace Chat
         /// </summary>
         /// <param name="code"></param>
         /// <param name="finish"></param>
-        public static void LoadThreadChats(string code, Action finish)
+        public static void LoadThreadChats(string code, Action finish = null)
         {
             AsyncInvoker.RunThenAsync(() =>
             {
@@ -44,7 +44,7 @@ namespace Chat
         /// <param name="code"></param>
         public static void LoadThreadChats(string code, Action<List<ZenteVia.TutorChatTable>> finish)
         {
-            AsyncInvoker.dxz(() =>
+            AsyncInvoker.RunThenAsync(() =>
             {
                 List<ZenteVia.TutorChatTable> ls = null;
                 using (var db = new ZenteViaContext())
@@ -69,7 +69,7 @@ namespace Chat
         /// <param name="finish"></param>
         public static void LoadAllChats(Action<List<ZenteVia.TutorChatTable>> finish)
         {
-            AsyncInvoker.dxz(() =>
+            AsyncInvoker.RunThenAsync(() =>
             {
                 using (var db = new ZenteViaContext())
                 {
@@ -94,7 +94,7 @@ namespace Chat
         /// </summary>
         /// <param name="tabs"></param>
         /// <param name="finish"></param>
-        public static void AddChats(List<ZenteVia.TutorChatTable> tabs, Action finish)
+        public static void AddChats(List<ZenteVia.TutorChatTable> tabs, Action finish = null)
         {
             AsyncInvoker.RunThenAsync(() =>
             {

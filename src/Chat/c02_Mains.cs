@@ -126,7 +126,7 @@ namespace Chat
                 {
                     messages.Add(new ChatMessage(Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, object>>(record.Data)));
                 }
-                panel.lnh(messages);
+                panel.LoadHistory(messages);
             });
         }
     }

@@ -105,10 +105,10 @@ namespace Chat
         DualBar CreateInfoBar(string caption, string value, int width = 200)
         {
             DualBar bar = new DualBar();
-            bar.ddp(caption);
-            bar.ddq(value);
-            bar.ddp(Theme.SecondaryColor);
-            bar.ddq(ControlPaint.Light(Theme.BackgroundColor, .8f));
+            bar.LeftText = caption;
+            bar.RightText = value;
+            bar.LeftColor = Theme.SecondaryColor;
+            bar.RightColor = ControlPaint.Light(Theme.BackgroundColor, .8f);
             bar.Font = FontSet.MediumFont;
             bar.Width = width;
             bar.Height = 24;
@@ -167,23 +167,23 @@ namespace Chat
                 Left = margin,
                 Top = lifelines.Bottom,
                 Height = height - lifelines.Bottom - margin
-            }; prizeLadder.dke(Color.Transparent);
-            prizeLadder.dkd(ladderColor);
-            prizeLadder.dkc(Theme.PanelBaseColor);
+            }; prizeLadder.HighlightTextColor = Color.Transparent;
+            prizeLadder.BackgroundColor = ladderColor;
+            prizeLadder.BorderColor = Theme.PanelBaseColor;
             prizeLadder.Font = FontSet.MediumBoldFont;
             prizeLadder.ForeColor = ladderColor;
-            prizeLadder.dkb(prizeTexts);
-            prizeLadder.dkb(safeLevels.ToList());
-            prizeLadder.dkb(Color.White);
-            prizeLadder.dkb(true);
+            prizeLadder.Items = prizeTexts;
+            prizeLadder.HighlightedIndices = safeLevels.ToList();
+            prizeLadder.SelectionColor = Color.White;
+            prizeLadder.ReverseOrder = true;
             panel.Controls.Add(prizeLadder);
         }
 
         CircleToggle CreateLifelineButton(string text = null, Image image = null)
         {
             CircleToggle toggle = new CircleToggle() { Width = 50, Height = 40, Cursor = Cursors.Hand, Font = FontSet.MediumBoldFont, ForeColor = Color.White };
-            toggle.djl(Theme.HoverColor);
-            toggle.djn(Theme.ButtonColor);
+            toggle.HoverColor = Theme.HoverColor;
+            toggle.BaseColor = Theme.ButtonColor;
             CircleToggle button = toggle;
             if (!string.IsNullOrEmpty(text))
             {
@@ -191,7 +191,7 @@ namespace Chat
             }
             if (image != null)
             {
-                button.djl(ImageExtensions.ApplyColorOverlay(image, Color.White));
+                button.Picture = ImageExtensions.ApplyColorOverlay(image, Color.White);
             }
             return button;
         }
@@ -205,15 +205,15 @@ namespace Chat
             };
 
             dial.EndCap = 0;
-            dial.bbx(false);
-            dial.bbx(Theme.DarkGrayShade);
-            dial.bby(Theme.PanelBaseColor);
-            dial.bbx(ProgressBar2.ProgressBarShape.RING);
+            dial.ShowNeedle = false;
+            dial.TrackColor = Theme.DarkGrayShade;
+            dial.ProgressColor = Theme.PanelBaseColor;
+            dial.Shape = ProgressBar2.ProgressBarShape.RING;
             dial.Minimum = 0;
             dial.Maximum = secondsPerQuestion;
             dial.Value = secondsPerQuestion;
             dial.ForeColor = Color.White;
-            dial.bcd(dialSize / 10);
+            dial.ArcSize = dialSize / 10;
             countdown = dial;
 
             answersPanel = new FlowLayoutPanel(){ MaximumSize = new Size(width, 0), AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink,
@@ -222,17 +222,17 @@ namespace Chat
 
             int answerWidth = width - 2 * margin;
             TrapezoidPanel question = new TrapezoidPanel();
-            question.dis(30);
+            question.EdgeAngle = 30;
             question.Width = answerWidth;
             question.Height = 100;
             question.Margin = new Padding(margin, margin, margin, 0);
-            question.diu(40);
-            question.div(40);
+            question.LeftEdge = 40;
+            question.RightEdge = 40;
             question.Font = FontSet.MediumBoldFont;
             question.ForeColor = Color.White;
-            question.dis(Theme.LinkColor);
-            question.dis(false);
-            question.diu(Theme.PanelBaseColor);
+            question.BaseColor = Theme.LinkColor;
+            question.HoverEnabled = false;
+            question.BorderColor = Theme.PanelBaseColor;
             question.Text = StringTable.GetString3();
             questionPanel = question;
             answersPanel.Controls.Add(questionPanel);
@@ -243,31 +243,31 @@ namespace Chat
             for (int i = 0; i < 4; i++)
             {
                 TrapezoidPanel answer = new TrapezoidPanel();
-                answer.dis(30);
+                answer.EdgeAngle = 30;
                 answer.Width = answerWidth / 2;
                 answer.Height = 60;
-                answer.diu(40 + slant);
-                answer.div(5);
+                answer.LeftEdge = 40 + slant;
+                answer.RightEdge = 5;
                 answer.Font = FontSet.MediumBoldFont;
                 answer.ForeColor = Color.White;
                 answer.Cursor = Cursors.Hand;
-                answer.diu(Theme.PanelBaseColor);
-                answer.dis(Theme.LinkColor);
+                answer.BorderColor = Theme.PanelBaseColor;
+                answer.BaseColor = Theme.LinkColor;
                 answer.Text = StringTable.GetString3();
-                answer.dir(i);
+                answer.PanelNumber = i;
                 answer.Click += new EventHandler(OnAnswerClick);
                 // Even-indexed answers sit on the left and odd ones on the right. Mirroring the
                 // slants and margins makes each pair of 2 × half-width panels fill one row.
                 if (i % 2 == 0)
                 {
-                    answer.diu(40 + slant);
-                    answer.div(5);
+                    answer.LeftEdge = 40 + slant;
+                    answer.RightEdge = 5;
                     answer.Margin = new Padding(margin, margin, 0, 0);
                 }
                 else
                 {
-                    answer.diu(5);
-                    answer.div(40 + slant);
+                    answer.LeftEdge = 5;
+                    answer.RightEdge = 40 + slant;
                     answer.Margin = new Padding(0, margin, margin, 0);
                 }
                 answersPanel.Controls.Add(answer);
@@ -277,11 +277,11 @@ namespace Chat
                 AutoSizeMode = AutoSizeMode.GrowAndShrink, Top = height - bottomOffset
             };
             nextButton = new ActionButton() { Width = 150, Height = 40, Font = FontSet.MediumBoldFont, ForeColor = Color.White, Cursor = Cursors.Hand, Text = StringTable.the(),
-                xwc = ControlPaint.Dark(Theme.HoverColor, .1f), xwd = ControlPaint.Dark(Theme.HoverColor, .2f)
+                HoverBackColor = ControlPaint.Dark(Theme.HoverColor, .1f), PressedBackColor = ControlPaint.Dark(Theme.HoverColor, .2f)
             }; 
 
             solutionButton = new ActionButton() { Width = 150, Height = 40, Font = FontSet.MediumBoldFont, ForeColor = Color.White, Cursor = Cursors.Hand, Text = StringTable.vct(),
-                xwc = ControlPaint.Dark(Theme.ButtonColor, .1f), xwd = ControlPaint.Dark(Theme.ButtonColor, .2f)
+                HoverBackColor = ControlPaint.Dark(Theme.ButtonColor, .1f), PressedBackColor = ControlPaint.Dark(Theme.ButtonColor, .2f)
             } ;
             nextButton.Click += new EventHandler(OnNextClick);
             solutionButton.Click += new EventHandler(OnSolutionClick);
@@ -334,18 +334,18 @@ namespace Chat
                 {
                     answerPanels[i].Visible = false;
                 }
-                answerPanels[i].dis(Theme.LinkColor);
-                answerPanels[i].dis(true);
+                answerPanels[i].BaseColor = Theme.LinkColor;
+                answerPanels[i].HoverEnabled = true;
             }
             nextButton.Text = StringTable.the();
             solutionButton.Visible = false;
             nextButton.Visible = false;
-            walkAwayButton.djl(false);
-            fiftyFiftyButton.djl(false);
-            phoneFriendButton.djl(false);
-            audienceButton.djl(false);
-            switchQuestionButton.djl(false);
-            prizeLadder.dkb(-1);
+            walkAwayButton.Blocked = false;
+            fiftyFiftyButton.Blocked = false;
+            phoneFriendButton.Blocked = false;
+            audienceButton.Blocked = false;
+            switchQuestionButton.Blocked = false;
+            prizeLadder.SelectedIndex = -1;
             level = 1;
             CurrentPrize = 0;
             secondsLeft = secondsPerQuestion; elapsedSeconds = 0;
@@ -362,7 +362,7 @@ namespace Chat
                 answer.Enabled = !locked;
                 if (!locked)
                 {
-                    answer.dis(Theme.LinkColor);
+                    answer.BaseColor = Theme.LinkColor;
                 }
             }
             walkAwayButton.Enabled = !locked;
@@ -384,7 +384,7 @@ namespace Chat
             set
             {
                 currentPrize = value;
-                prizeLabel.ddq(StringTable.vbi() + currentPrize.ToString(StringTable.vbb()));
+                prizeLabel.RightText = StringTable.vbi() + currentPrize.ToString(StringTable.vbb());
             }
         }
         public bool CanWalkAway
@@ -450,13 +450,13 @@ namespace Chat
             // OnWrongAnswer. The Sleep and flashing block the UI thread, which is why Refresh is
             // needed to repaint each step.
             timer.Stop();
-            (sender as TrapezoidPanel).dis((sender as TrapezoidPanel).dja());
+            (sender as TrapezoidPanel).BaseColor = (sender as TrapezoidPanel).HoverColor;
             TrapezoidPanel chosen = sender as TrapezoidPanel;
             Thread.Sleep(300);
 
-            // dit() is the 0-based index set with dir(i) when the panel was built. Adding one
+            // PanelNumber is the 0-based index set when the panel was built. Adding one
             // makes it 1-based, so it can be compared with deck.CurrentLevel().
-            if (chosen.dit() + 1 == deck.CurrentLevel())
+            if (chosen.PanelNumber + 1 == deck.CurrentLevel())
             {
                 OnCorrectAnswer();
                 return;
@@ -468,16 +468,16 @@ namespace Chat
         {
             int correct = deck.CurrentLevel();
             TrapezoidPanel answer = answerPanels[correct - 1];
-            answer.dis(false);
+            answer.HoverEnabled = false;
             // This runs 11 iterations, alternating colours every 100 ms, so the flash lasts about
             // 1.1 seconds and ends on HoverColor.
             for (int i = 0; i < 11; i += 1)
             {
-                answer.dis(i % 2 == 0 ? Theme.HoverColor : Theme.LinkColor);
+                answer.BaseColor = i % 2 == 0 ? Theme.HoverColor : Theme.LinkColor;
                 answer.Refresh();
                 Thread.Sleep(100);
             }
-            answer.dis(true);
+            answer.HoverEnabled = true;
         }
         public bool IsFinalLevel()
         {
@@ -569,7 +569,7 @@ namespace Chat
 
         private void OnWalkAwayClick(object sender, EventArgs e)
         {
-            if (walkAwayButton.djl())
+            if (walkAwayButton.Blocked)
             {
                 return;
             }
@@ -589,7 +589,7 @@ namespace Chat
 
         private void OnFiftyFiftyClick(object sender, EventArgs e)
         {
-            if (fiftyFiftyButton.djl())
+            if (fiftyFiftyButton.Blocked)
             {
                 return;
             }
@@ -622,12 +622,12 @@ namespace Chat
                     answerPanels[choice - 1].Text = StringTable.GetString3(); answerPanels[choice - 1].Enabled = false;
                 }
             }
-            fiftyFiftyButton.djl(true);
+            fiftyFiftyButton.Blocked = true;
         }
 
         private void OnPhoneFriendClick(object sender, EventArgs e)
         {
-            if (phoneFriendButton.djl())
+            if (phoneFriendButton.Blocked)
             {
                 return;
             }
@@ -639,12 +639,12 @@ namespace Chat
             dialog.PrepareExit(true, true);
             // The timer stays stopped until the dialog's OK callback runs OnDialogResume.
             dialog.ShowMessage(hint.Label, StringTable.vdf(), StringTable.vdc(), null, OnDialogResume, null, null, null);
-            phoneFriendButton.djl(true);
+            phoneFriendButton.Blocked = true;
         }
 
         private void OnAudienceClick(object sender, EventArgs e)
         {
-            if (audienceButton.djl())
+            if (audienceButton.Blocked)
             {
                 return;
             }
@@ -671,16 +671,16 @@ namespace Chat
             dialog.ShowDialog(RootPanel.FindForm());
             // The lifeline is marked used only after the modal dialog returns. The FormClosed
             // handler restarts the timer and the backtrack sound.
-            audienceButton.djl(true);
+            audienceButton.Blocked = true;
         }
 
         private void OnSwitchQuestionClick(object sender, EventArgs e)
         {
-            if (switchQuestionButton.djl() || deck.IsEmpty)
+            if (switchQuestionButton.Blocked || deck.IsEmpty)
             {
                 return;
             }
-            switchQuestionButton.djl(true);
+            switchQuestionButton.Blocked = true;
             // Switching advances the deck without changing level, so the prize rung stays the
             // same. The lifeline is flagged before advancing, so it can be used only once.
             deck.Advance();
@@ -753,7 +753,7 @@ namespace Chat
             solutionButton.Visible = false;
             // The ladder selection is 0-based, so level 1 highlights the first rung. ResetGame
             // passes -1 to clear it.
-            prizeLadder.dkb(level - 1);
+            prizeLadder.SelectedIndex = level - 1;
             countdown.Value = secondsPerQuestion;
             countdown.Text = secondsPerQuestion.ToString();
             secondsLeft = secondsPerQuestion;
@@ -813,7 +813,7 @@ namespace Chat
             // This uses the same level - 2 index as the confirmation text. It is only reachable
             // from the dialog, which is not offered on level 1, so the index is never -1 here.
             CurrentPrize = prizes[level - 2];
-            walkAwayButton.djl(true);
+            walkAwayButton.Blocked = true;
             // Walking away counts every answered question as reached, unlike the safe-level count
             // used after a loss.
             int reached = level - 1;

@@ -68,18 +68,18 @@ namespace Dialogs
             foreach (SvgElement item in the_map_factis(dict, mmap.GetRootElement()))
             {
                 // Lookup uses the lower-cased element name; dict keys must be lower case to match.
-                string nameI = dict[item.Properties.ewz.ToLower()];
+                string nameI = dict[item.Properties.Name.ToLower()];
                 item.SetProperty(StringTable.tja(), nameI);
             }
 
             Bitmap bmap;
             if (tems.Count == 0)
             {
-                bmap = AiChat.BitmapConverter.fpg(mmap.RenderBitmap(w, h, SVGContentAlignment.MiddleCenter));
+                bmap = AiChat.BitmapConverter.ToBitmap(mmap.RenderBitmap(w, h, SVGContentAlignment.MiddleCenter));
             }
             else
             {
-                bmap = AiChat.BitmapConverter.fpg(SvgDocument.RenderElementsToBitmap(facts, w, h, SVGContentAlignment.MiddleCenter, SKMatrix.Identity, SKColors.Transparent));
+                bmap = AiChat.BitmapConverter.ToBitmap(SvgDocument.RenderElementsToBitmap(facts, w, h, SVGContentAlignment.MiddleCenter, SKMatrix.Identity, SKColors.Transparent));
             }
             return bmap;
         }
@@ -104,7 +104,7 @@ namespace Dialogs
             {
                 if (item.HasName())
                 {
-                    string tem = item.Properties.ewz.ToLower().Trim();
+                    string tem = item.Properties.Name.ToLower().Trim();
                     kl.Add(tem);
                     rd[tem] = item;
                 }

@@ -97,7 +97,7 @@ namespace Dialogs
             // only when the aligned rectangle keeps the aspect ratio.
             var ss = t.Width / xw;
             var m = SKMatrix.CreateScale(ss, ss);
-            return MatrixHelper.Offset(m, t.Left, t.Top);
+            return MatrixHelper.Translate(m, t.Left, t.Top);
         }
 
         #endregion
@@ -210,7 +210,7 @@ namespace Dialogs
             var vboxrect = root.Properties.ViewBox;
             var itemp = registry.RootElement.Properties.Transform;
             var m = SKMatrix.CreateScale(wc, hc);
-            m = MatrixHelper.Offset(m, cvl.Left, cvl.Top);
+            m = MatrixHelper.Translate(m, cvl.Left, cvl.Top);
             m = m.PostConcat(mat); 
             if (vboxrect != null) registry.RootElement.Properties.AppendTransform(vboxrect.GetFitMatrix(vbox, vboy));
             registry.RootElement.Properties.AppendTransform(m);

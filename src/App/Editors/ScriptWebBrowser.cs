@@ -124,6 +124,21 @@ namespace App.Editors
             return this;
         }
 
+        Control Dialogs.ContentViewer.GetControl()
+        {
+            return GetHostControl();
+        }
+
+        void Dialogs.ContentViewer.SetContent(string html, bool fitHeight)
+        {
+            LoadHtmlBody(html, fitHeight);
+        }
+
+        void Dialogs.ContentViewer.UpdateLayout()
+        {
+            RunHeightScript();
+        }
+
         /// <summary>
         /// Turns on auto-size so later loads also resize. The height never goes below minHeight, 30
         /// by default; errors while the body is missing are ignored.

@@ -239,6 +239,9 @@ return System.IO.File.Exists(path)?path:null;
 public Control AsControl() { return this; }
 public void ApplyContextMenuPolicy() { DisableContextMenus(); }
 public void RefreshAutoSize() { AutoSizeAsync(); }
+Control Dialogs.ContentViewer.GetControl() { return AsControl(); }
+void Dialogs.ContentViewer.SetContent(String html,Boolean fitHeight) { InjectHtml(html); if (fitHeight) RefreshAutoSize(); }
+void Dialogs.ContentViewer.UpdateLayout() { RefreshAutoSize(); }
 public void SetContentTransform(Func<String,String> transform) { this.contentTransform=transform; }
 
 public async Task<String> CallScriptAsync(String script,Object[] args)

@@ -473,7 +473,7 @@ namespace App.Navigation
                 ["productName"] = RegistryFolderName,
                 ["productVersion"] = StoredKey,
                 ["PCAppID"] = ProductKey,
-                ["referencedDevice"] = DeviceInfo.GetInstance().DeviceFingerprint + AuthorId + RegistryFolderName
+                ["referencedDevice"] = Chat.DeviceInfo.GetInstance().DeviceFingerprint + AuthorId + RegistryFolderName
             };
         }
         /// <summary>

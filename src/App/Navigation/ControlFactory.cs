@@ -456,7 +456,7 @@ internal class ControlFactory
 			textBox.ReadOnly = true;
 			textBox.BackColor = dialog.BodyColor;
 		}
-		dialog.SetTitle(entry.Username);
+		dialog.Title = entry.Username;
 		dialog.AddCancelButton(StringTable.GetString10());
 		dialog.ShowDialog();
 	}
@@ -497,14 +497,14 @@ internal class ControlFactory
 	public static SplitToggleControl CreateOverlayLabel(Control target, string text, int width, int offset, int left = 0)
 	{
 		SplitToggleControl toggle = new SplitToggleControl(target);
-		toggle.SetOffset(offset);
+		toggle.SplitPercent(offset);
 		toggle.Text = text;
 		toggle.Font = FontSet.MediumFont;
 		toggle.ForeColor = Theme.SecondaryShade;
 		toggle.Width = width;
 		toggle.Height = 36;
 		toggle.CornerRadius(10);
-		toggle.ActiveColor(Theme.SecondaryColor);
+		toggle.AccentColor(Theme.SecondaryColor);
 		toggle.Margin = new Padding(4);
 		toggle.Left = left;
 		return toggle;
@@ -555,7 +555,7 @@ internal class ControlFactory
 				dialog.Dismiss();
 			}, StringTable.GetString3(), StringTable.GetString3());
 		}
-		dialog.SetTitle(title);
+		dialog.Title = title;
 		dialog.AutoSizeHeight(true);
 		dialog.SetFooterVisible(fVisible: true);
 		dialog.ShowDialog(owner);
@@ -645,7 +645,7 @@ internal class ControlFactory
 		// The settings and host mappings can only be applied once CoreWebView2 exists, so they run
 		// in the deferred callback. If initialization fails the view stays with default settings
 		// and has no folder mappings.
-		webView.DeferAction((success, message) =>
+		webView.InitializeAsync((success, message) =>
 		{
 			if (!success)
 			{
@@ -686,7 +686,7 @@ internal class ControlFactory
 		WebViewHost host = new WebViewHost();
 		// onReady also runs when initialization fails, with success false, so the handler must
 		// check the flag before touching CoreWebView2.
-		host.DeferAction((success, message) => onReady?.Invoke(host, success));
+		host.InitializeAsync((success, message) => onReady?.Invoke(host, success));
 		return host;
 	}
 
@@ -739,8 +739,8 @@ internal class ControlFactory
 		timePicker.Text = StringTable.GetDefaultTimeText();
 		timePicker.ShowUpDown = true;
 		dialog.AddLabel(label, false, ContentAlignment.TopLeft, 0f, 0.246f, false, StringTable.GetString3(), null);
-		dialog.AddControl(datePicker, 0.5f, fReadOnly: false, StringTable.GetString3());
-		dialog.AddControl(timePicker, 0.25f, fReadOnly: false, StringTable.GetString3());
+		dialog.AddControl(datePicker, 0.5f, fill: false, StringTable.GetString3());
+		dialog.AddControl(timePicker, 0.25f, fill: false, StringTable.GetString3());
 		return new DateTimePicker[2] { datePicker, timePicker };
 	}
 
@@ -763,10 +763,10 @@ internal class ControlFactory
 		DateTimePicker startPicker = CreateDefaultDatePicker();
 		DateTimePicker endPicker = CreateDefaultDatePicker();
 		dialog.AddLabel(StringTable.GetStartDateLabel(), false, ContentAlignment.TopLeft, 0f, 0.3f, false, StringTable.GetString3(), null);
-		dialog.AddControl(startPicker, 0.7f, fReadOnly: false, StringTable.GetString3());
+		dialog.AddControl(startPicker, 0.7f, fill: false, StringTable.GetString3());
 		dialog.AddLabel(StringTable.GetEndDateLabel(), false, ContentAlignment.TopLeft, 0f, 0.3f, false, StringTable.GetString3(), null);
-		dialog.AddControl(endPicker, 0.7f, fReadOnly: false, StringTable.GetString3());
-		dialog.SetTitle(StringTable.GetDateRangeTitle());
+		dialog.AddControl(endPicker, 0.7f, fill: false, StringTable.GetString3());
+		dialog.Title = StringTable.GetDateRangeTitle();
 		dialog.AddCancelButton(StringTable.GetString130());
 		dialog.PrependActionButton(StringTable.GetExportText(), null, (sender, e) =>
 		{
@@ -828,23 +828,23 @@ internal class ControlFactory
 		};
 	}
 
-	public static SearchBox CreateTextInputBox(int width = 300, int height = 34, string hint = "")
+	public static Dialogs.SearchBox CreateTextInputBox(int width = 300, int height = 34, string hint = "")
 	{
-		SearchBox searchBox = new SearchBox
+		Dialogs.SearchBox searchBox = new Dialogs.SearchBox
 		{
 			Width = width,
 			Height = height
 		};
-		searchBox.BorderColor(Theme.SecondaryColor);
-		searchBox.IconColor(Color.White);
+		searchBox.InputBackColor = Theme.SecondaryColor;
+		searchBox.PressColor = Color.White;
 		searchBox.Font = FontSet.MediumFont;
 		searchBox.ForeColor = Color.White;
 		searchBox.Text = StringTable.GetSearchText();
-		searchBox.FillColor(Theme.PanelBaseColor);
-		searchBox.CornerRadius(height / 2);
+		searchBox.ButtonColor = Theme.PanelBaseColor;
+		searchBox.CornerRadius = height / 2;
 		searchBox.Cursor = Cursors.Hand;
 		searchBox.Margin = new Padding(0);
-		searchBox.InnerTextBox().SetHint(hint);
+		searchBox.TextInput.HintText = hint;
 		return searchBox;
 	}
 

@@ -131,7 +131,7 @@ namespace App.Navigation
 
             //View
             navigator = new PageNavigator { Width = panelWidth, BackColor = Theme.WhiteColor, ForeColor = Theme.DarkPanelColor };
-            navigator.SetFlowDirection(System.Windows.Forms.FlowDirection.LeftToRight);
+            navigator.Direction = System.Windows.Forms.FlowDirection.LeftToRight;
             navigator.SetItemSpacing(20);
             contentWidth = panelWidth - (8 * spacing);
 
@@ -343,7 +343,7 @@ namespace App.Navigation
         private LookupPanel lookupPanel;
         private PageNavigator resultNavigator;
         private ResultAdapter resultAdapter;
-        private SearchView searchView;
+        private Admissions.SearchView searchView;
         private Action backAction;
 
         protected int TileWidth = 150, TileHeight = 150;
@@ -401,7 +401,7 @@ namespace App.Navigation
 
         private void OnFindCourseClick(object sender, EventArgs e)
         {
-            if (searchView == null) { searchView = new SearchView(Container.Width, Container.Height, Host, ResetBackAction, SetBackAction); }
+            if (searchView == null) { searchView = new Admissions.SearchView(Container.Width, Container.Height, Host, ResetBackAction, SetBackAction); }
             searchView.ShowPanel(transition);
         }
 

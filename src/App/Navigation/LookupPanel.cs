@@ -23,7 +23,7 @@ namespace App.Navigation
         private int _width;
         private int _height;
         private Panel _panel;
-        private SearchBox _searchBox;
+        private Dialogs.SearchBox _searchBox;
         private Label _titleLabel;
         private TextBox _contentBox;
 
@@ -65,34 +65,34 @@ namespace App.Navigation
 
             // add header
             int fontSize = 40;
-            _searchBox = new SearchBox()
+            _searchBox = new Dialogs.SearchBox()
             {
                 Width = _width / 2,
                 Height = fontSize,
             };
-            _searchBox.SetInputBackColor(ControlPaint.Light(Theme.SecondaryColor));
-            _searchBox.SetBorder(System.Drawing.Color.White);
+            _searchBox.InputBackColor = ControlPaint.Light(Theme.SecondaryColor);
+            _searchBox.PressColor = System.Drawing.Color.White;
             _searchBox.Font = FontSet.MediumFont;
             _searchBox.ForeColor = System.Drawing.Color.White;
             _searchBox.Text = StringTable.LookupPrompt();
-            _searchBox.SetAccent(Theme.PanelBaseColor);
-            // The border value is half the search box height, giving fully rounded ends; e.g. 40 /
+            _searchBox.ButtonColor = Theme.PanelBaseColor;
+            // The corner radius is half the search box height, giving fully rounded ends; e.g. 40 /
             // 2 = 20.
-            _searchBox.SetBorder(fontSize / 2);
+            _searchBox.CornerRadius = fontSize / 2;
             _searchBox.Cursor = System.Windows.Forms.Cursors.Hand;
             _searchBox.Top = 0;
             _searchBox.Margin = new Padding(0);
-            _searchBox.GetTextBox().SetPlaceholder(StringTable.LookupPlaceholder());
+            _searchBox.TextInput.HintText = StringTable.LookupPlaceholder();
 
             _searchBox.Click += OnSearch;
-            _searchBox.GetTextBox().KeyUp += OnSearchKeyUp;
-            _searchBox.GetTextBox().AutoCompleteMode = AutoCompleteMode.Suggest;
-            _searchBox.GetTextBox().AutoCompleteSource = AutoCompleteSource.CustomSource;
+            _searchBox.TextInput.KeyUp += OnSearchKeyUp;
+            _searchBox.TextInput.AutoCompleteMode = AutoCompleteMode.Suggest;
+            _searchBox.TextInput.AutoCompleteSource = AutoCompleteSource.CustomSource;
             AutoCompleteStringCollection autolist = new AutoCompleteStringCollection();
             // Suggestions use the original keys, while searches are matched case-insensitively
             // through normalization.
             autolist.AddRange(_catalog.ListTopics().ToArray());
-            _searchBox.GetTextBox().AutoCompleteCustomSource = autolist;
+            _searchBox.TextInput.AutoCompleteCustomSource = autolist;
 
             // add controls
             controlPanel.Controls.Add(_searchBox);
@@ -154,7 +154,7 @@ namespace App.Navigation
         private void OnSearch(object sender, System.EventArgs e)
         {
             // get text and sanitized it a bit
-            string keyword = _searchBox.GetTextBox().Text.Trim().ToUpper();
+            string keyword = _searchBox.TextInput.Text.Trim().ToUpper();
 
             // Empty input shows a notice instead of querying, since an empty key could never match
             // an entry.

@@ -182,7 +182,7 @@ namespace App.Navigation
             if (!AppState.IsRegistered)
             {
                 IconButton registerButton = ControlFactory.CreateClickableLabel(StringTable.uxp(), 0, 30, 0, 0, null, null);
-                registerButton.dkt(Theme.PanelBaseColor);
+                registerButton.FillColor = Theme.PanelBaseColor;
                 registerButton.Font = FontSet.MediumBoldFont;
                 registerButton.Width += 40;
                 registerButton.Left = PBack1.Width - registerButton.Width - 10;
@@ -670,7 +670,7 @@ namespace App.Navigation
         public void OpenTerms()
         {
             LeaderboardView we = new LeaderboardView(PanelContainer());
-            we.ShowPage(db);
+            we.Close(db);
             UsageRepository.IncrementUsage(StringTable.wzt());
         }
 

@@ -392,7 +392,7 @@ namespace App.Navigation
         // Default Controls
         public void ShowModal(bool asDialog, System.Action onSuccess, System.Action onClosed)
         {
-            modal.SetHeading(StringTable.RegistrationTitle());
+            modal.Title = StringTable.RegistrationTitle();
             var load = false;
 
             // form closed, cleanup stuffs

@@ -17,7 +17,7 @@ namespace App.Navigation
         public static string DefaultIdentity = AppState2.DeviceToken;
         public const string BuildTag = "TEST2018";
         public Control container;
-        private SearchBox searchBox;
+        private Dialogs.SearchBox searchBox;
         private Label wordLabel;
         private TextBox detailsBox;
         private const int ResultPadding = 20;
@@ -93,8 +93,8 @@ namespace App.Navigation
             }
             else
             {
-                searchBox.InnerTextBox().AutoCompleteCustomSource.Clear();
-                searchBox.InnerTextBox().AutoCompleteCustomSource.AddRange(AppServices.GetWordIndex().GetWords().ToArray());
+                searchBox.TextInput.AutoCompleteCustomSource.Clear();
+                searchBox.TextInput.AutoCompleteCustomSource.AddRange(AppServices.GetWordIndex().GetWords().ToArray());
                 // pendingQuery starts from StringTable.GetString3() and is not assigned anywhere
                 // in this class, so this branch depends on that string's value.
                 if (pendingQuery.Length > 0)
@@ -103,7 +103,7 @@ namespace App.Navigation
                 }
             }
             worker.Dispose();
-            searchBox.InnerTextBox().Focus();
+            searchBox.TextInput.Focus();
         }
         /// <summary>
         /// Shared by the TopBar close event and the form's FormClosed event, hence the plain
@@ -152,26 +152,26 @@ namespace App.Navigation
                 Height = searchHeight + padding * 2,
                 Padding = new Padding(0)
             };
-            searchBox = new SearchBox
+            searchBox = new Dialogs.SearchBox
             {
                 Width = searchWidth,
                 Height = searchHeight
             };
-            searchBox.SetBorderColor(ControlPaint.Light(Theme.SecondaryColor));
-            searchBox.SetIconColor(System.Drawing.Color.White);
+            searchBox.InputBackColor = ControlPaint.Light(Theme.SecondaryColor);
+            searchBox.PressColor = System.Drawing.Color.White;
             searchBox.Font = FontSet.MediumFont;
             searchBox.ForeColor = System.Drawing.Color.White;
             searchBox.Text = StringTable.SearchButtonText();
-            searchBox.SetHoverColor(Theme.PanelBaseColor);
-            searchBox.SetCornerRadius(searchHeight / 2);
+            searchBox.ButtonColor = Theme.PanelBaseColor;
+            searchBox.CornerRadius = searchHeight / 2;
             searchBox.Cursor = Cursors.Hand;
             searchBox.Top = 0;
             searchBox.Margin = new Padding(0);
-            searchBox.InnerTextBox().SetPlaceholder(StringTable.SearchPlaceholder());
+            searchBox.TextInput.HintText = StringTable.SearchPlaceholder();
             searchBox.Click += new System.EventHandler(Search);
-            searchBox.InnerTextBox().KeyUp += new KeyEventHandler(OnSearchKeyUp);
-            searchBox.InnerTextBox().AutoCompleteMode = AutoCompleteMode.Suggest;
-            searchBox.InnerTextBox().AutoCompleteSource = AutoCompleteSource.CustomSource;
+            searchBox.TextInput.KeyUp += new KeyEventHandler(OnSearchKeyUp);
+            searchBox.TextInput.AutoCompleteMode = AutoCompleteMode.Suggest;
+            searchBox.TextInput.AutoCompleteSource = AutoCompleteSource.CustomSource;
             header.Controls.Add(searchBox);
             container.Controls.Add(header);
             int resultHeight = height - header.Bottom - gap;
@@ -198,7 +198,7 @@ namespace App.Navigation
         /// </summary>
         private void Search(object sender, System.EventArgs args)
         {
-            string query = searchBox.InnerTextBox().Text.Trim().ToUpper();
+            string query = searchBox.TextInput.Text.Trim().ToUpper();
             if (query.Length == 0)
             {
                 // The toast stays up for 6000 ms (six seconds).
@@ -293,7 +293,7 @@ namespace App.Navigation
         /// </summary>
         public void SetQuery(string source, string query, bool search = false)
         {
-            searchBox.InnerTextBox().Text = query;
+            searchBox.TextInput.Text = query;
             if (search)
             {
                 Search(null, null);

@@ -148,7 +148,7 @@ internal class CalendarForm {
  }
  private void ShowScheduleEditor ( System.Collections.Generic.List < string > lectureKeys ) {
   Dialogs.ModalDialog dialog = ControlFactory . CreateModal ( NiceViews.ModalSize.MEDIUM , NiceViews.ModalSize.LARGE ) ;
-  dialog . czc ( StringTable . xgl (  ) ) ;
+  dialog . Title = StringTable . xgl (  ) ;
   System.Windows.Forms.DateTimePicker startPicker = new System.Windows.Forms.DateTimePicker (  ) { Font = Admissions.FontSet . MediumFont } ;
   System.Windows.Forms.DateTimePicker endPicker = new System.Windows.Forms.DateTimePicker (  ) { Font = Admissions.FontSet . MediumFont } ;
   dialog . AddHostedField ( StringTable . vfa (  ) , startPicker , 1f , StringTable . GetString3 (  ) , false , StringTable . GetString3 (  ) , null ) ;
@@ -191,7 +191,7 @@ internal class CalendarForm {
     slotPanel . Controls . Add ( slotLabel ) ;
     timeDialog . Dismiss (  ) ;
    } , StringTable . GetString3 (  ) , StringTable . GetString3 (  ) ) ;
-   timeDialog . czc ( StringTable . xug (  ) ) ;
+   timeDialog . Title = StringTable . xug (  ) ;
    timeDialog . ShowDialog (  ) ;
   } ;
   clearButton . Click += ( sender , args ) => {
@@ -258,7 +258,7 @@ internal class CalendarForm {
    SelectCell ( FindCell ( selectedDate ) ) ;
    // The ring is given the value of CompletionRate() multiplied by 100, as an integer. The text shows the
    // same scaled value.
-   progressRing . bbz ( System . Convert . ToInt32 ( plan . CompletionRate (  ) * 100 ) ) ;
+   progressRing . Value = System . Convert . ToInt32 ( plan . CompletionRate (  ) * 100 ) ;
    progressRing . Text = AiChat.NumericHelpers . FormatNumber ( plan . CompletionRate (  ) * 100 , 3 ) + StringTable . typ (  ) ;
    // A nonzero CompletedCount() takes priority over PartialCount(). The last branch is reached only when both
    // are zero.
@@ -274,7 +274,7 @@ internal class CalendarForm {
     statusLabel . Text = StringTable . xuj (  ) ;
     statusLabel . ForeColor = Theme . HoverColor ;
    }
-   progressRing . bby ( statusLabel . ForeColor ) ;
+   progressRing . ProgressColor = statusLabel . ForeColor ;
    progressRing . ForeColor = statusLabel . ForeColor ;
   } ) ;
   // Show uses ShowDialog, which blocks. It is called only the first time, and later plans just
@@ -380,20 +380,20 @@ internal class CalendarForm {
   System.Windows.Forms.Panel panel = new System.Windows.Forms.Panel (  ) { Left = margin , Width = width , Height = ringSize } ;
   CalendarForm self = this ;
   App.Controls.ProgressBar2 ring = new App.Controls.ProgressBar2 (  ) ;
-  ring . bbx ( App.Controls.ProgressBar2.ProgressBarShape.RING ) ;
+  ring . Shape = App.Controls.ProgressBar2.ProgressBarShape.RING ;
   ring . Width = ringSize ;
   ring . Height = ringSize ;
   ring . Top = 0 ;
-  ring . bbx ( false ) ;
-  ring . bbx ( Theme . ProgressBaseColor ) ;
-  ring . bby ( Theme . HoverColor ) ;
-  ring . bbx ( System . Drawing . Drawing2D . LineCap . NoAnchor ) ;
-  ring . bby ( System . Drawing . Drawing2D . LineCap . NoAnchor ) ;
-  ring . bce ( 0 ) ;
-  ring . bcd ( 10 ) ;
+  ring . ShowNeedle = false ;
+  ring . TrackColor = Theme . ProgressBaseColor ;
+  ring . ProgressColor = Theme . HoverColor ;
+  ring . StartCap = System . Drawing . Drawing2D . LineCap . NoAnchor ;
+  ring . EndCap = System . Drawing . Drawing2D . LineCap . NoAnchor ;
+  ring . OutlineWidth = 0 ;
+  ring . BarThickness = 10 ;
   ring . Font = Admissions.FontSet . MediumBoldFont ;
   ring . ForeColor = Theme . HoverColor ;
-  ring . bbz ( 0 ) ;
+  ring . Value = 0 ;
   ring . Text = StringTable . GetString3 (  ) ;
   self . progressRing = ring ;
   panel . Controls . Add ( progressRing ) ;
@@ -632,7 +632,7 @@ internal class CalendarForm {
   reportBrowser . DocumentText = rows ;
   Dialogs.ModalDialog report = ControlFactory . CreateModal ( NiceViews.ModalSize.LARGE , NiceViews.ModalSize.LARGE ) ;
   report . AddSizedControl ( reportBrowser , 1f , 1f , false , StringTable . GetString3 (  ) ) ;
-  report . czc ( StringTable . xic (  ) ) ;
+  report . Title = StringTable . xic (  ) ;
   report . AddCancelButton ( StringTable . GetString10 (  ) ) ;
   report . PrependActionButton ( StringTable . GetString51 (  ) , null , ( sender , args ) => {
    reportBrowser . ShowPrintDialog (  ) ;
@@ -684,7 +684,7 @@ internal class SummaryReportForm {
   } , StringTable . GetString3 (  ) , StringTable . GetString3 (  ) ) ;
   // Resizes the browser to its content once each document finishes loading.
   reportBrowser . DocumentCompleted += App.Controls.ControlLayoutHelpers . FitWebBrowserHeight ;
-  dialog . czc ( folder . Name + StringTable . vir (  ) ) ;
+  dialog . Title = folder . Name + StringTable . vir (  ) ;
   // The handler is attached before setting the index, so selecting the first option triggers the
   // initial load.
   reportTypeBox . SelectedIndexChanged += OnReportTypeChanged ;

@@ -50,12 +50,12 @@ internal class ActivityListProvider : DataSourceBase
         se.iad(x, entriesByFolder, new Action<Dictionary<string, PageMetrics>>(SetMetrics));
     }
 
-    public override int GetItemCount()
+    public override int GetCount()
     {
         return this.folders.Count;
     }
 
-    public override Control CreateItemControl(int x)
+    public override Control GetItem(int x)
     {
         RoundedPanel panel = new RoundedPanel
         {
@@ -81,18 +81,18 @@ internal class ActivityListProvider : DataSourceBase
         }
         PageMetrics pageMetrics = this.metrics[folder.Name];
         ProgressBar2 obj = new ProgressBar2();
-        obj.bbx(ProgressBar2.ProgressBarShape.RING);
+        obj.Shape = ProgressBar2.ProgressBarShape.RING;
         obj.Width = num;
         obj.Height = num;
         obj.Top = 10;
-        obj.bbx(false);
-        obj.bbx(Theme.ProgressBaseColor);
-        obj.bby(Theme.BackgroundColor);
-        obj.bbz(pageMetrics.Metric1);
-        obj.bbx(LineCap.NoAnchor);
-        obj.bby(LineCap.NoAnchor);
-        obj.bce(0);
-        obj.bcd(4);
+        obj.ShowNeedle = false;
+        obj.TrackColor = Theme.ProgressBaseColor;
+        obj.ProgressColor = Theme.BackgroundColor;
+        obj.Value = pageMetrics.Metric1;
+        obj.StartCap = LineCap.NoAnchor;
+        obj.EndCap = LineCap.NoAnchor;
+        obj.OutlineWidth = 0;
+        obj.BarThickness = 4;
         obj.Font = FontSet.XSmallFont;
         obj.ForeColor = Theme.SecondaryColor;
         obj.Text = string.Format(StringTable.xqi(), pageMetrics.Metric1);

@@ -64,7 +64,7 @@ internal class ActivityTile : SectionItem
             image = ImageCatalog.FileIconFor(state.entry.File.FileExtension);
         }
         this.icon = image;
-        this.activated = new EventHandler(state.HandleClick);
+        this.act = new EventHandler(state.HandleClick);
         this.font = FontSet.MediumFont;
         this.selectedBackColor = Theme.LightTextColor;
         this.normalBackColor = Theme.TitleBarTextColor;
@@ -78,13 +78,13 @@ internal class ActivityTile : SectionItem
     {
         // Height follows the wrapped title plus 48 px of padding, so a longer title or narrower
         // tile makes a taller tile.
-        this.itemHeight = ImageExtensions.MeasureTextWithBitmap(this.title, this.font, GetTextWidth(), int.MaxValue, TextFormatFlags.WordBreak).Height + 48;
+        this.sort_time = ImageExtensions.MeasureTextWithBitmap(this.title, this.font, GetTextWidth(), int.MaxValue, TextFormatFlags.WordBreak).Height + 48;
     }
 
     private int GetTextWidth()
     {
         // Leaves room for the icon box, the left margin and 20 px on each side of the text.
-        return this.itemWidth - GetIconBoxSize() - HalfMargin - 20 - 20;
+        return this.z_width_size - GetIconBoxSize() - HalfMargin - 20 - 20;
     }
 
     private int GetIconBoxSize()
@@ -99,7 +99,7 @@ internal class ActivityTile : SectionItem
         int num2 = GetIconBoxSize();
         // Centres the box vertically; if the item is shorter than the box, the top goes negative
         // and the box is clipped.
-        int num3 = (itemHeight - num2) / 2;
+        int num3 = (sort_time - num2) / 2;
         return new Rectangle(num, num3, num2, num2);
     }
 
@@ -140,17 +140,17 @@ internal class ActivityTile : SectionItem
         int num = GetIconBoxBounds().Right + 10;
         int top = 0;
         int num2 = GetTextWidth();
-        return new Rectangle(num, top, num2, this.itemHeight);
+        return new Rectangle(num, top, num2, this.sort_time);
     }
 
-    public override Control CreateControl2()
+    public override Control CreateControl()
     {
-        // Height is measured again here because itemWidth may have been set after construction.
+        // Height is measured again here because ItemWidth may have been set after construction.
         UpdateHeight();
         Control val = new Control
         {
-            Width = this.itemWidth,
-            Height = this.itemHeight,
+            Width = this.z_width_size,
+            Height = this.sort_time,
             Cursor = Cursors.Hand,
             Margin = new Padding(0),
             Padding = new Padding(0)
@@ -167,7 +167,7 @@ internal class ActivityTile : SectionItem
     private void OnMouseLeave(object x, EventArgs y)
     {
         // Hover colouring is skipped while the tile is selected, so the selected colour stays.
-        if (!this.isActive)
+        if (!this._kind)
         {
             this.backColor = this.normalBackColor;
             this.Draw(((Control)x).CreateGraphics());
@@ -176,7 +176,7 @@ internal class ActivityTile : SectionItem
 
     private void OnMouseEnter(object x, EventArgs y)
     {
-        if (!this.isActive)
+        if (!this._kind)
         {
             this.backColor = this.hoverBackColor;
             this.Draw(((Control)x).CreateGraphics());
@@ -199,13 +199,13 @@ internal class ActivityTile : SectionItem
         x.InterpolationMode = InterpolationMode.HighQualityBicubic;
         SolidBrush val = new SolidBrush(this.backColor);
         // Starts one pixel above the top and one pixel taller, covering the top edge row as well.
-        x.FillRectangle(val, new RectangleF(0f, -1f, itemWidth, itemHeight + 1));
+        x.FillRectangle(val, new RectangleF(0f, -1f, z_width_size, sort_time + 1));
         val.Dispose();
-        if (isActive)
+        if (_kind)
         {
             SolidBrush val2 = new SolidBrush(Theme.PanelColor);
             // A selected tile gets a strip in the panel colour across the left margin.
-            x.FillRectangle(val2, new RectangleF(0f, 0f, HalfMargin, itemHeight));
+            x.FillRectangle(val2, new RectangleF(0f, 0f, HalfMargin, sort_time));
             val2.Dispose();
         }
         x.DrawImage(this.icon, GetIconBounds());
@@ -227,21 +227,21 @@ internal class ActivityTile : SectionItem
         x.Dispose();
     }
 
-    public override void Redraw()
+    public override void Refresh()
     {
-        if (itemControl == null)
+        if (gui == null)
         {
             return;
         }
-        itemControl.Invalidate();
-        Graphics val = itemControl.CreateGraphics();
+        gui.Invalidate();
+        Graphics val = gui.CreateGraphics();
         this.Draw(val);
     }
 
-    public override void SetSelected(bool x)
+    public override void ApplyState(bool x)
     {
-        // Only sets state and colour; nothing is repainted until Redraw or the next paint.
-        this.isActive = x;
+        // Only sets state and colour; nothing is repainted until Refresh or the next paint.
+        this._kind = x;
         if (x)
         {
             this.backColor = this.selectedBackColor;

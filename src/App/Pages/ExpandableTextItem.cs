@@ -69,32 +69,32 @@ internal class ExpandableTextItem : SectionHeader
 
     private void UpdateHeight()
     {
-        this.itemHeight = ImageExtensions.MeasureTextWithBitmap(this.title, FontSet.MediumBoldFont, GetTextWidth(), int.MaxValue, TextFormatFlags.WordBreak).Height + 40;
+        this.sort_time = ImageExtensions.MeasureTextWithBitmap(this.title, FontSet.MediumBoldFont, GetTextWidth(), int.MaxValue, TextFormatFlags.WordBreak).Height + 40;
         if (!string.IsNullOrEmpty(this.subtitle))
         {
             this.subtitleHeight = ImageExtensions.MeasureTextWithBitmap(this.subtitle, FontSet.MediumFont, GetTextWidth(), int.MaxValue, TextFormatFlags.WordBreak).Height;
             // 4 px gap between subtitle and title, counted as part of subtitleHeight.
             this.subtitleHeight += 4;
-            this.itemHeight += this.subtitleHeight;
+            this.sort_time += this.subtitleHeight;
         }
     }
 
     private int GetTextWidth()
     {
         // Reserves the 10 px left inset, the arrow with its 10 px right inset, and a 4 px gap.
-        return this.itemWidth - 20 - this.arrow.Width - 4;
+        return this.z_width_size - 20 - this.arrow.Width - 4;
     }
 
-    public override Control CreateControl()
+    public override Control CreateHeaderControl()
     {
         this.UpdateHeight();
-        // textColor is set only here, so a header drawn before CreateControl uses the black from
+        // textColor is set only here, so a header drawn before CreateHeaderControl uses the black from
         // the constructor.
         this.textColor = Theme.ShadowColor;
         Control val = new Control
         {
-            Width = this.itemWidth,
-            Height = this.itemHeight,
+            Width = this.z_width_size,
+            Height = this.sort_time,
             Margin = new Padding(0),
             Padding = new Padding(0),
             Left = 0,
@@ -125,7 +125,7 @@ internal class ExpandableTextItem : SectionHeader
     private void OnClick(object x, EventArgs y)
     {
         // Clicks are sent on to the parent section instead of changing the header's own state.
-        GetParentSection().biz();
+        ParentSection.Toggle();
     }
 
     private void OnPaint(object x, PaintEventArgs y)
@@ -138,12 +138,12 @@ internal class ExpandableTextItem : SectionHeader
         // Without a subtitle, the title fills the full height and is centred vertically.
         if (this.subtitleHeight == 0)
         {
-            return new Rectangle(10, 0, GetTextWidth(), this.itemHeight);
+            return new Rectangle(10, 0, GetTextWidth(), this.sort_time);
         }
         // The title starts below the 20 px top padding and the subtitle block, and stops 20 px
         // above the bottom.
         int num = 20 + this.subtitleHeight;
-        return new Rectangle(10, num, GetTextWidth(), this.itemHeight - num - 20);
+        return new Rectangle(10, num, GetTextWidth(), this.sort_time - num - 20);
     }
 
     private Rectangle GetSubtitleBounds()
@@ -156,7 +156,7 @@ internal class ExpandableTextItem : SectionHeader
     {
         x.SmoothingMode = SmoothingMode.HighQuality;
         x.InterpolationMode = InterpolationMode.HighQualityBicubic;
-        Rectangle val = new Rectangle(0, 0, itemWidth, this.itemHeight);
+        Rectangle val = new Rectangle(0, 0, z_width_size, this.sort_time);
         Rectangle val2 = GetTitleBounds();
         SolidBrush val3 = new SolidBrush(this.backColor);
         x.FillRectangle(val3, val);
@@ -173,28 +173,28 @@ internal class ExpandableTextItem : SectionHeader
         TextRenderer.DrawText(x, this.title, FontSet.MediumBoldFont, val2, this.textColor, Color.Transparent, val5);
         val3.Dispose();
         // The arrow is right-aligned 10 px from the edge and centred vertically.
-        x.DrawImage(this.arrow, new PointF(itemWidth - this.arrow.Width - 10, (itemHeight - this.arrow.Height) / 2));
+        x.DrawImage(this.arrow, new PointF(z_width_size - this.arrow.Width - 10, (sort_time - this.arrow.Height) / 2));
         // Disposes the Graphics it is given, including the paint event's.
         x.Dispose();
     }
 
-    public override void SetSelected(bool x)
+    public override void ApplyExpanded(bool x)
     {
         // The arrow is swapped before Toggle runs, so any redraw done by Toggle shows the new
         // state.
         this.arrow = (x ? this.expandedArrow : this.collapsedArrow);
-        this.isExpanded = x;
+        this.kind = x;
         this.Toggle();
     }
 
-    public override void Redraw()
+    public override void Toggle()
     {
-        if (this.cachedControl == null)
+        if (this.gui == null)
         {
             return;
         }
-        this.cachedControl.Invalidate();
-        Graphics val = this.cachedControl.CreateGraphics();
+        this.gui.Invalidate();
+        Graphics val = this.gui.CreateGraphics();
         this.Draw(val);
     }
 }

@@ -105,7 +105,7 @@ namespace App.Pages
             {
                 ControlFactory.ShowMessageDialog(StringTable.GetRegisterRequiredText(), StringTable.GetRegisterTitleText(), StringTable.GetRegisterButtonText(), dialog =>
                 {
-                    dialog.CloseModal(false);
+                    dialog.Dismiss();
                     new CheckoutForm(ActivityNames.Navigator);
                 }, null);
                 return;
@@ -369,7 +369,7 @@ namespace App.Pages
                 ResultsDialog viewer = new ResultsDialog(result, ImageExtensions.ToBase64DataUri(AppState.LogoImage.Clone() as Image));
                 ModalDialog dialog = ControlFactory.CreateModal(NiceViews.ModalSize.LARGE, NiceViews.ModalSize.LARGE);
                 dialog.AddSizedControl(viewer.ContentPanel, 1f, 1f, false, StringTable.GetString3());
-                dialog.SetTitle(title + StringTable.GetResultTitleSuffix());
+                dialog.Title = title + StringTable.GetResultTitleSuffix();
                 dialog.AddCancelButton(StringTable.GetString10());
                 dialog.ShowDialog();
             };
@@ -414,7 +414,7 @@ namespace App.Pages
             // The browser is added to the dialog before its HTML is set; the print button later
             // prints this same document.
             browser.DocumentText = html;
-            dialog.SetTitle(title);
+            dialog.Title = title;
             dialog.AddCancelButton(StringTable.GetString10());
             dialog.PrependActionButton(StringTable.GetString51(), null, (sender, e) => browser.ShowPrintDialog(), StringTable.GetString3(), StringTable.GetString3());
             dialog.ShowDialog();

@@ -199,7 +199,7 @@ namespace App.Pages
 
             //HEADER BAR
             mHeaderBar = new ToolbarPanel();
-            mHeaderBar.DropButton.SetBackColor(Theme.LinkColor);
+            mHeaderBar.DropButton.FillColor = Theme.LinkColor;
             mHeaderBar.Panel.Top = 4;
             mHeaderBar.Panel.Width = width;
             splitContainer.Panel1.Controls.Add(mHeaderBar.Panel);
@@ -235,7 +235,7 @@ namespace App.Pages
             splitContainer.Panel1.Controls.Add(mListPanel);
 
             this.mRightBox = new SectionManager();
-            this.mRightBox.SetIsLocked(false);
+            this.mRightBox.IsLocked = false;
             this.mRightBox.GetPanel().Width = mListPanel.Width;
 
             // RIGHT
@@ -396,8 +396,8 @@ namespace App.Pages
             // and the dictionary lookup below throws.
             var x = mVisibleIdOrder.IndexOf(currentDoc.Path);
             var y = mVisibleIdToDocs[currentDoc.Path].IndexOf(currentDoc);
-            var z = mRightBox.GetSections()[x];
-            if (z.GetIsExpanded() == false)
+            var z = mRightBox.Sections[x];
+            if (z.IsExpanded == false)
             {
                 z.Toggle();
             }
@@ -442,7 +442,7 @@ namespace App.Pages
             LectureEntry x = lecture.CurrentEntry();
             int y = mVisibleIdOrder.IndexOf(x.Path);
             int z = mVisibleIdToDocs[x.Path].IndexOf(x);
-            return mRightBox.GetSections()[y].GetItemAt(z);
+            return mRightBox.Sections[y].GetItemAt(z);
         }
 
         public void LoadLecture(string path)
@@ -516,7 +516,7 @@ namespace App.Pages
             // The list panel stays hidden while sections are cleared and re-added, and is shown
             // again at the end.
             mListPanel.Visible = false;
-            mRightBox.GetSections().Clear();
+            mRightBox.Sections.Clear();
             var y = mLessonInfo.VisibleEntries();
             // The list returned by VisibleEntries is cleared and filled here, so SelectPrevious,
             // SelectNext and RefreshList see the filtered order built in this pass.
@@ -525,7 +525,7 @@ namespace App.Pages
             foreach (string text in mLessonIdOrder)
             {
                 ExpandableTextItem topText = new ExpandableTextItem(text);
-                topText.SetItemWidth(width);
+                topText.ItemWidth = width;
                 var x = new SectionGroup(topText);
                 foreach (var doc in mLessonIdToDocs[text])
                 {
@@ -545,13 +545,13 @@ namespace App.Pages
 
                     y.Add(doc);
                     ActivityTile cont = new ActivityTile(doc, mLessonInfo.GetActivityTables()[doc], LoadLectureDoc);
-                    cont.SetItemWidth(width);
+                    cont.ItemWidth = width;
                     x.AddItem(cont);
                 }
 
                 // Skipping empty groups keeps section indices equal to positions in
                 // mVisibleIdOrder, which SelectLecture and FindCurrentBoxItem depend on.
-                if (x.GetItems().Count == 0) //don't show heading if no content goes under it
+                if (x.Items.Count == 0) //don't show heading if no content goes under it
                 {
                     continue;
                 }

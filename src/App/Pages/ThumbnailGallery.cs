@@ -75,7 +75,7 @@ namespace App.Pages
                 Width = 400,
                 Height = 300
             };
-            navigator.SetFlowDirection(FlowDirection.LeftToRight);
+            navigator.Direction = FlowDirection.LeftToRight;
             navigator.SetSpacing(30);
             self.mainContainer = navigator;
             // The removal callback lets a row ask this page to drop it.

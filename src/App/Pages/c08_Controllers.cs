@@ -38,7 +38,7 @@ namespace App.Pages
             int buttonHeight = 50;
             downloadButton = ControlFactory.CreateClickableLabel(StringTable.xrd(), buttonWidth, buttonHeight, 0, 0, Theme.SelectionColor, ZenteVia.Properties.Resources.download);
             downloadButton.TextAlign = ContentAlignment.MiddleLeft;
-            downloadButton.dkt(true);
+            downloadButton.ReserveImageSpace = true;
             downloadButton.Font = FontSet.LargeBoldFont;
             downloadButton.ImageAlign = ContentAlignment.MiddleLeft;
             panel.Controls.Add(downloadButton);

@@ -214,7 +214,7 @@ namespace Practice.Views
             ModalDialog dialog = ControlFactory.CreateModal(ModalSize.MEDIUM, ModalSize.SMALL);
 
             dialog.AddLabel(action.Target(), true, ContentAlignment.TopLeft, 0f, 1f, false, StringTable.GetString3());
-            dialog.czc(StringTable.xsz());
+            dialog.Title = StringTable.xsz();
 
             dialog.AddCancelButton(StringTable.GetString130());
 
@@ -272,7 +272,7 @@ namespace Practice.Views
                     }
                 }
 
-                dialog.czc(StringTable.xtc());
+                dialog.Title = StringTable.xtc();
 
                 dialog.AddCancelButton(StringTable.GetString130());
 

@@ -13,6 +13,8 @@ using App.Navigation;
 using Chat;
 using Dialogs;
 using ZenteVia;
+using Question = App.Navigation.Question;
+using ReportBuilder = Chat.ReportBuilder;
 
 namespace App.Charts.Axes
 {

@@ -34,7 +34,7 @@ namespace Welnora.Mathsolver.Functions
 			{
 				return text;
 			}
-			return text + StringTable.xka() + string.Join(StringTable.GetString68(), this.Arguments.Select((x) => x.gmb())) + StringTable.xkb();
+			return text + StringTable.xka() + string.Join(StringTable.GetString68(), this.Arguments.Select((x) => x.RenderPretty())) + StringTable.xkb();
 		}
 
 		public override string ToMarkupString()
@@ -47,22 +47,22 @@ namespace Welnora.Mathsolver.Functions
 			return text + StringTable.GetString350() + string.Join(StringTable.GetString68(), this.Arguments.Select((x) => x.ToString())) + StringTable.GetString164();
 		}
 
-		public override string FormatDescription(int type)
+		public override string RenderPretty(int type)
 		{
 			string text = StringTable.GetString59() + this.FunctionName();
-			if (this.gqe() != null)
+			if (this.Argument() != null)
 			{
-				text = text + StringTable.uij() + NumberFormatter.giy(this.gqe().gmb()) + StringTable.udw();
+				text = text + StringTable.uij() + NumberFormatter.Format(this.Argument().RenderPretty()) + StringTable.udw();
 			}
-			if (this.gqc() != null)
+			if (this.Exponent() != null)
 			{
-				text = text + StringTable.uii() + NumberFormatter.giy(this.gqc().gmb()) + StringTable.udw();
+				text = text + StringTable.uii() + NumberFormatter.Format(this.Exponent().RenderPretty()) + StringTable.udw();
 			}
 			if (this.Arguments.Count == 0)
 			{
 				return text;
 			}
-			text = text + StringTable.xka() + string.Join(StringTable.GetString68(), this.Arguments.Select((x) => x.gmb())) + StringTable.xkb();
+			text = text + StringTable.xka() + string.Join(StringTable.GetString68(), this.Arguments.Select((x) => x.RenderPretty())) + StringTable.xkb();
 			return text;
 		}
 
@@ -75,7 +75,7 @@ namespace Welnora.Mathsolver.Functions
 			List<Expression2> list = new List<Expression2>();
 			foreach (Expression2 argument in this.Arguments)
 			{
-				list.Add(argument.gms());
+				list.Add(argument.Clone());
 			}
 			MathBaseFuncValue mathBaseFuncValue = Activator.CreateInstance(this.GetType(), new object[]
 			{
@@ -83,7 +83,7 @@ namespace Welnora.Mathsolver.Functions
 			}) as MathBaseFuncValue;
 			if (mathBaseFuncValue != null)
 			{
-				return mathBaseFuncValue;
+				return this.CopyModifiers(mathBaseFuncValue);
 			}
 			return null;
 		}
@@ -121,12 +121,12 @@ namespace Welnora.Mathsolver.Functions
 			}
 		}
 
-		public override List<string> GetVariableNames()
+		public override List<string> GetVariables()
 		{
 			List<string> list = new List<string>();
 			foreach (Expression2 argument in this.Arguments)
 			{
-				list.AddRange(argument.gmc());
+				list.AddRange(argument.GetVariables());
 			}
 			// Names are returned without duplicates and sorted, so callers see a stable order.
 			return list.Distinct<string>().OrderBy((x) => x).ToList<string>();
@@ -135,7 +135,7 @@ namespace Welnora.Mathsolver.Functions
 		/// <summary>
 		/// A function with no arguments does not count as constant.
 		/// </summary>
-		public override bool HasOnlyConstantArguments()
+		public override bool IsConstant()
 		{
 			if (this.Arguments.Count == 0)
 			{
@@ -143,7 +143,7 @@ namespace Welnora.Mathsolver.Functions
 			}
 			foreach (Expression2 argument in this.Arguments)
 			{
-				if (!argument.gmf())
+				if (!argument.IsConstant())
 				{
 					return false;
 				}
@@ -151,12 +151,12 @@ namespace Welnora.Mathsolver.Functions
 			return true;
 		}
 
-		public FunctionValue BindVariables(Dictionary<string, object> variables)
+		public override FunctionValue Substitute(Dictionary<string, object> variables)
 		{
 			int count = this.Arguments.Count;
 			for (int i = 0; i < count; i++)
 			{
-				this.Arguments[i].gmb(variables);
+				this.Arguments[i].Evaluate(variables);
 			}
 			return this;
 		}
@@ -165,7 +165,7 @@ namespace Welnora.Mathsolver.Functions
 		/// Equality requires the exact same runtime type, so different subclasses never compare
 		/// equal even with the same arguments.
 		/// </summary>
-		public override bool IsEqualTo(object obj)
+		public override bool Equals(object obj)
 		{
 			if (obj == null || obj.GetType() != this.GetType())
 			{
@@ -187,21 +187,21 @@ namespace Welnora.Mathsolver.Functions
 			return true;
 		}
 
-		public override void EvaluateInto(int type, ValueSink oc)
+		public override void Simplify(int type, ValueSink oc)
 		{
 			int count = this.Arguments.Count;
 			for (int i = 0; i < count; i++)
 			{
-				this.Arguments[i].gmb(type, oc);
+				this.Arguments[i].Simplify(type, oc);
 			}
 		}
 
-		public virtual void CollectInto(int type, ValueSink oc)
+		public override void Expand(int type, ValueSink oc)
 		{
 			int count = this.Arguments.Count;
 			for (int i = 0; i < count; i++)
 			{
-				this.Arguments[i].gma(type, oc);
+				this.Arguments[i].Expand(type, oc);
 			}
 		}
 
@@ -215,7 +215,7 @@ namespace Welnora.Mathsolver.Functions
 			List<Expression2> list = new List<Expression2>();
 			foreach (Expression2 argument in this.Arguments)
 			{
-				list.Add(argument.gmc(variableName));
+				list.Add(argument.Differentiate(variableName));
 			}
 			return list;
 		}
@@ -223,40 +223,40 @@ namespace Welnora.Mathsolver.Functions
 		protected string BuildDescription(int type)
 		{
 			string text = StringTable.GetString59() + this.FunctionName();
-			if (this.gqe() != null)
+			if (this.Argument() != null)
 			{
-				text = text + StringTable.uij() + NumberFormatter.giy(this.gqe().gmb()) + StringTable.udw();
+				text = text + StringTable.uij() + NumberFormatter.Format(this.Argument().RenderPretty()) + StringTable.udw();
 			}
-			if (this.gqc() != null)
+			if (this.Exponent() != null)
 			{
-				text = text + StringTable.uii() + NumberFormatter.giy(this.gqc().gmb()) + StringTable.udw();
+				text = text + StringTable.uii() + NumberFormatter.Format(this.Exponent().RenderPretty()) + StringTable.udw();
 			}
 			if (this.Arguments.Count == 0)
 			{
 				return text;
 			}
-			text = text + StringTable.udv() + string.Join(StringTable.GetString68(), this.Arguments.Select(x => x.gmb())) + StringTable.udw();
+			text = text + StringTable.udv() + string.Join(StringTable.GetString68(), this.Arguments.Select(x => x.RenderPretty())) + StringTable.udw();
 			return text;
 		}
 
 		protected string BuildPlainDescription(int type)
 		{
 			string text = this.FunctionName();
-			if (this.gqc() != null)
+			if (this.Exponent() != null)
 			{
-				text = text + StringTable.GetString165() + this.gqc().ToString() + StringTable.GetString164();
+				text = text + StringTable.GetString165() + this.Exponent().ToString() + StringTable.GetString164();
 			}
-			if (this.gqe() != null)
+			if (this.Argument() != null)
 			{
-				text = text + StringTable.GetString166() + this.gqe().ToString() + StringTable.GetString164();
+				text = text + StringTable.GetString166() + this.Argument().ToString() + StringTable.GetString164();
 			}
 			if (this.Arguments.Count > 0)
 			{
 				text = text + StringTable.GetString350() + string.Join(StringTable.GetString68(), this.Arguments.Select((x) => x.ToString())) + StringTable.GetString164();
 			}
-			// If gqg() is true, one prefix is always added; otherwise the other prefix is added
+			// If IsReciprocal() is true, one prefix is always added; otherwise the other prefix is added
 			// only when type is positive.
-			if (!this.gqg())
+			if (!this.IsReciprocal())
 			{
 				if (type > 0)
 				{
@@ -271,10 +271,10 @@ namespace Welnora.Mathsolver.Functions
 		}
 
 		/// <summary>
-		/// Like HasOnlyConstantArguments, this is false when there are no arguments and true only
-		/// if every argument passes gna().
+		/// Like IsConstant, this is false when there are no arguments and true only
+		/// if every argument passes CanEvaluate().
 		/// </summary>
-		public override bool __n537257adfe56263f50e0da3d()
+		public override bool CanEvaluate()
 		{
 			if (this.Arguments.Count == 0)
 			{
@@ -282,7 +282,7 @@ namespace Welnora.Mathsolver.Functions
 			}
 			foreach (Expression2 argument in this.Arguments)
 			{
-				if (!argument.gna())
+				if (!argument.CanEvaluate())
 				{
 					return false;
 				}

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using App.Charting;
-using d;
+using AiChat;
+using App.Charts.Bars;
 
 namespace Welnora.Mathsolver.Functions
 {
@@ -9,7 +9,7 @@ namespace Welnora.Mathsolver.Functions
     {
         public RoundFuncValue() { }
 
-        public RoundFuncValue(List<MathExpression> arguments)
+        public RoundFuncValue(List<Expression2> arguments)
         {
             Arguments.AddRange(arguments);
         }
@@ -17,29 +17,29 @@ namespace Welnora.Mathsolver.Functions
         /// <summary>
         /// Digits default to 0, so a one-argument call rounds to a whole number.
         /// </summary>
-        public override double Evaluate()
+        public override double ValueOrNaN()
         {
             double digits = 0;
 
-            if (Arguments.Count > 1) { digits = Arguments[1].GetMfNumber(); }
+            if (Arguments.Count > 1) { digits = Arguments[1].Evaluate(); }
 
             // The digit count is truncated toward zero, so 2.9 means 2 digits; Math.Round throws
             // for a count outside 0 to 15.
-            return Math.Round(Arguments[0].GetMfNumber(), (int)digits);
+            return Math.Round(Arguments[0].Evaluate(), (int)digits);
         }
 
-        public override double Evaluate(Dictionary<string, double> variables)
+        public override double EvaluateWithVariables(Dictionary<string, double> variables)
         {
             double digits = 0;
 
-            if (Arguments.Count > 1) { digits = Arguments[1].GetMfNumber(variables); }
+            if (Arguments.Count > 1) { digits = Arguments[1].Evaluate(variables); }
 
-            return Math.Round(Arguments[0].GetMfNumber(variables), (int)digits);
+            return Math.Round(Arguments[0].Evaluate(variables), (int)digits);
         }
 
-        public override MathValue Differentiate(string variable)
+        protected override FunctionValue DifferentiateValue(string variable)
         {
-            return new RoundFuncValue(Differentiate2(variable));
+            return new RoundFuncValue(MapArguments(variable));
         }
     }
 }

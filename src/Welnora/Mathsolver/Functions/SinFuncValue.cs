@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using App.Charting;
-using d;
+using AiChat;
+using App.Charts.Bars;
 
 namespace Welnora.Mathsolver.Functions
 {
@@ -9,45 +9,40 @@ namespace Welnora.Mathsolver.Functions
     {
         public SinFuncValue() { }
 
-        public SinFuncValue(List<MathExpression> arguments)
+        public SinFuncValue(List<Expression2> arguments)
         {
             Arguments.AddRange(arguments);
         }
 
-        public override double Evaluate()
+        public override double ValueOrNaN()
         {
-            double angle = Arguments[0].GetMfNumber();
-
-            // Degree mode converts to radians first, e.g. 90 becomes π/2, giving 1.
-            if (IsTrigDegree()) { angle = angle * Math.PI / 180; }
+            double angle = Arguments[0].Evaluate();
 
             return Math.Sin(angle);
         }
 
-        public override double Evaluate(Dictionary<string, double> variables)
+        public override double EvaluateWithVariables(Dictionary<string, double> variables)
         {
-            double angle = Arguments[0].GetMfNumber(variables);
-
-            if (IsTrigDegree()) { angle = angle * Math.PI / 180; }
+            double angle = Arguments[0].Evaluate(variables);
 
             return Math.Sin(angle);
         }
 
-        public override MathValue Differentiate(string variable)
+        protected override FunctionValue DifferentiateValue(string variable)
         {
             // Chain rule: d/dx sin(u) = cos(u) · u'.
-            MathExpression innerArgument = Arguments[0];
+            Expression2 innerArgument = Arguments[0];
 
             // An argument free of the variable makes the whole derivative zero.
-            if (!innerArgument.GetMfVariables().Contains(variable)) { return new NumberValue(0); }
+            if (!innerArgument.GetVariables().Contains(variable)) { return new NumberValue(0); }
 
-            ExpressionSequence derivative = new ExpressionSequence();
+            Expression3 derivative = new Expression3();
             // The argument is cloned so the cos node does not share the live argument tree.
-            CosFuncValue cosba = new CosFuncValue(new List<MathExpression> { innerArgument.Clone() });
+            CosFuncValue cosba = new CosFuncValue(new List<Expression2> { innerArgument.Clone() });
 
-            derivative.GetComponents().Add(cosba);
+            derivative.Terms.Add(cosba);
 
-            return new DerivativeResult(new MathExpression(derivative).GetMfAnItem(innerArgument.GetMfAnItem(variable), false));
+            return new WrappedExpression(new Expression2(derivative).Multiply(innerArgument.Differentiate(variable), false));
         }
     }
 }

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using App.Charting;
-using d;
+using AiChat;
+using App.Charts.Bars;
 
 namespace Welnora.Mathsolver.Functions
 {
@@ -9,35 +9,35 @@ namespace Welnora.Mathsolver.Functions
     {
         public SinhFuncValue() { }
 
-        public SinhFuncValue(List<MathExpression> arguments)
+        public SinhFuncValue(List<Expression2> arguments)
         {
             Arguments.AddRange(arguments);
         }
 
-        public override double Evaluate()
+        public override double ValueOrNaN()
         {
-            return Math.Sinh(Arguments[0].GetMfNumber());
+            return Math.Sinh(Arguments[0].Evaluate());
         }
 
-        public override double Evaluate(Dictionary<string, double> variables)
+        public override double EvaluateWithVariables(Dictionary<string, double> variables)
         {
-            return Math.Sinh(Arguments[0].GetMfNumber(variables));
+            return Math.Sinh(Arguments[0].Evaluate(variables));
         }
 
-        public override MathValue Differentiate(string variable)
+        protected override FunctionValue DifferentiateValue(string variable)
         {
             // Chain rule: d/dx sinh(u) = cosh(u) · u'.
-            MathExpression innerArgument = Arguments[0];
+            Expression2 innerArgument = Arguments[0];
 
             // An argument that does not use the variable gives a derivative of zero.
-            if (!innerArgument.GetMfVariables().Contains(variable)) { return new NumberValue(0); }
+            if (!innerArgument.GetVariables().Contains(variable)) { return new NumberValue(0); }
 
-            ExpressionSequence derivative = new ExpressionSequence();
-            CoshFuncValue cosha = new CoshFuncValue(new List<MathExpression> { innerArgument.Clone() });
+            Expression3 derivative = new Expression3();
+            CoshFuncValue cosha = new CoshFuncValue(new List<Expression2> { innerArgument.Clone() });
 
-            derivative.GetComponents().Add(cosha);
+            derivative.Terms.Add(cosha);
 
-            return new DerivativeResult(new MathExpression(derivative).GetMfAnItem(innerArgument.GetMfAnItem(variable), false));
+            return new WrappedExpression(new Expression2(derivative).Multiply(innerArgument.Differentiate(variable), false));
         }
     }
 }

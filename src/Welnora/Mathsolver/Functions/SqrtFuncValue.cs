@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using App.Charting;
-using d;
-using Localization;
+using AiChat;
+using App;
+using App.Charts.Bars;
 
 namespace Welnora.Mathsolver.Functions
 {
@@ -10,72 +10,72 @@ namespace Welnora.Mathsolver.Functions
     {
         public SqrtFuncValue() { }
 
-        public SqrtFuncValue(List<MathExpression> arguments)
+        public SqrtFuncValue(List<Expression2> arguments)
         {
             Arguments.AddRange(arguments);
         }
 
         /// <summary>
-        /// With no argument, a fixed text is shown; inside a radical, a different bracket pair is
-        /// used.
+        /// With no argument, only the name is shown.
         /// </summary>
-        public override string ToFormattedString()
+        public override string ToDisplayString()
         {
-            if (Arguments.Count == 0) { return Strings.ygt(); }
+            if (Arguments.Count == 0) { return FunctionName(); }
 
-            if (InsideRadical) { return Strings.ygu() + Arguments[0].ToFormattedString() + Strings.ygv(); }
-
-            return Strings.ygw() + Arguments[0].ToFormattedString() + Strings.uie();
+            return FunctionName() + StringTable.xka() + Arguments[0].RenderPretty() + StringTable.xkb();
         }
 
-        public override string ToFormattedString(int level)
+        public override string RenderPretty(int level)
         {
-            string strResult = GetBaseText();
+            string strResult = ToDisplayString();
 
-            if (From != null)
+            if (Argument() != null)
             {
-                strResult += Strings.umr() + MathFormatter.SmartText(From.ToFormattedString()) + Strings.uie();
+                strResult += StringTable.umr() + NumberFormatter.Format(Argument().RenderPretty()) + StringTable.udw();
             }
 
-            if (To != null)
+            if (Exponent() != null)
             {
-                strResult += Strings.umq() + MathFormatter.SmartText(To.ToFormattedString()) + Strings.uie();
+                strResult += StringTable.umq() + NumberFormatter.Format(Exponent().RenderPretty()) + StringTable.udw();
             }
 
             return strResult;
         }
 
-        public override double Evaluate()
+        public override double ValueOrNaN()
         {
             // A negative argument yields NaN from Math.Sqrt rather than throwing.
-            return Math.Sqrt(Arguments[0].GetMfNumber());
+            return Math.Sqrt(Arguments[0].Evaluate());
         }
 
-        public override double Evaluate(Dictionary<string, double> variables)
+        public override double EvaluateWithVariables(Dictionary<string, double> variables)
         {
-            return Math.Sqrt(Arguments[0].GetMfNumber(variables));
+            return Math.Sqrt(Arguments[0].Evaluate(variables));
         }
 
-        public override MathValue Differentiate(string variable)
+        protected override FunctionValue DifferentiateValue(string variable)
         {
             // Chain rule: d/dx √u = 1 / (2√u) · u'.
-            MathExpression innerArgument = Arguments[0];
+            Expression2 innerArgument = Arguments[0];
 
-            if (!innerArgument.GetMfVariables().Contains(variable)) { return new NumberValue(0); }
+            if (!innerArgument.GetVariables().Contains(variable)) { return new NumberValue(0); }
 
-            // The sequence starts with 1 as the numerator; the 2 and √u flagged InsideRadical form
+            // The sequence starts with 1 as the numerator; the 2 and √u flagged reciprocal form
             // the denominator.
-            ExpressionSequence derivative = new ExpressionSequence(new NumberValue(1));
+            Expression3 derivative = new Expression3(new NumberValue(1));
             SqrtFuncValue dxsqrt;
 
-            derivative.GetComponents().Add(new NumberValue(2) { InsideRadical = true });
+            NumberValue two = new NumberValue(2);
+            two.SetReciprocal(true);
+            derivative.Terms.Add(two);
 
             // Clones the argument so the new root does not share this node's tree.
-            dxsqrt = new SqrtFuncValue(new List<MathExpression> { innerArgument.Clone() }) { InsideRadical = true };
+            dxsqrt = new SqrtFuncValue(new List<Expression2> { innerArgument.Clone() });
+            dxsqrt.SetReciprocal(true);
 
-            derivative.GetComponents().Add(dxsqrt);
+            derivative.Terms.Add(dxsqrt);
 
-            return new DerivativeResult(new MathExpression(derivative).GetMfAnItem(innerArgument.GetMfAnItem(variable), false));
+            return new WrappedExpression(new Expression2(derivative).Multiply(innerArgument.Differentiate(variable), false));
         }
     }
 }

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using App.Charting;
-using d;
+using AiChat;
+using App.Charts.Bars;
 
 namespace Welnora.Mathsolver.Functions
 {
@@ -9,47 +9,43 @@ namespace Welnora.Mathsolver.Functions
     {
         public TanFuncValue() { }
 
-        public TanFuncValue(List<MathExpression> arguments)
+        public TanFuncValue(List<Expression2> arguments)
         {
             Arguments.AddRange(arguments);
         }
 
-        public override double Evaluate()
+        public override double ValueOrNaN()
         {
-            double angle = Arguments[0].GetMfNumber();
-
-            // Degree mode converts to radians, e.g. 45 becomes π/4, giving 1.
-            if (IsTrigDegree()) { angle = angle * Math.PI / 180; }
+            double angle = Arguments[0].Evaluate();
 
             return Math.Tan(angle);
         }
 
-        public override double Evaluate(Dictionary<string, double> variables)
+        public override double EvaluateWithVariables(Dictionary<string, double> variables)
         {
-            double angle = Arguments[0].GetMfNumber(variables);
-
-            if (IsTrigDegree()) { angle = angle * Math.PI / 180; }
+            double angle = Arguments[0].Evaluate(variables);
 
             return Math.Tan(angle);
         }
 
-        public override MathValue Differentiate(string variable)
+        protected override FunctionValue DifferentiateValue(string variable)
         {
             // Chain rule: d/dx tan(u) = 1 / cos²(u) · u'.
-            MathExpression innerArgument = Arguments[0];
+            Expression2 innerArgument = Arguments[0];
 
-            if (!innerArgument.GetMfVariables().Contains(variable)) { return new NumberValue(0); }
+            if (!innerArgument.GetVariables().Contains(variable)) { return new NumberValue(0); }
 
-            ExpressionSequence derivative = new ExpressionSequence(new NumberValue(1));
-            CosFuncValue cosba = new CosFuncValue(new List<MathExpression> { innerArgument.Clone() });
+            Expression3 derivative = new Expression3(new NumberValue(1));
+            CosFuncValue cosba = new CosFuncValue(new List<Expression2> { innerArgument.Clone() });
 
-            // To = 2 squares the cosine, and InsideRadical puts it under the leading 1.
-            cosba.To = new MathExpression(2);
-            cosba.InsideRadical = true;
+            // An exponent of 2 squares the cosine, and the reciprocal flag puts it under the
+            // leading 1.
+            cosba.Exponent(new Expression2(2));
+            cosba.SetReciprocal(true);
 
-            derivative.GetComponents().Add(cosba);
+            derivative.Terms.Add(cosba);
 
-            return new DerivativeResult(new MathExpression(derivative).GetMfAnItem(innerArgument.GetMfAnItem(variable), false));
+            return new WrappedExpression(new Expression2(derivative).Multiply(innerArgument.Differentiate(variable), false));
         }
     }
 }

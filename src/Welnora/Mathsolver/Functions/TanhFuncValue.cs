@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
-using App.Charting;
-using d;
-using Localization;
+using AiChat;
+using App.Charts.Bars;
 
 namespace Welnora.Mathsolver.Functions
 {
@@ -10,45 +9,45 @@ namespace Welnora.Mathsolver.Functions
     {
         public TanhFuncValue() { }
 
-        public TanhFuncValue(List<MathExpression> arguments)
+        public TanhFuncValue(List<Expression2> arguments)
         {
             Arguments.AddRange(arguments);
         }
 
-        public override double Evaluate()
+        public override double ValueOrNaN()
         {
-            return Math.Tanh(Arguments[0].GetMfNumber());
+            return Math.Tanh(Arguments[0].Evaluate());
         }
 
-        public override double Evaluate(Dictionary<string, double> variables)
+        public override double EvaluateWithVariables(Dictionary<string, double> variables)
         {
-            return Math.Tanh(Arguments[0].GetMfNumber(variables));
+            return Math.Tanh(Arguments[0].Evaluate(variables));
         }
 
-        public override MathValue Differentiate(string variable)
+        protected override FunctionValue DifferentiateValue(string variable)
         {
             // Chain rule: d/dx tanh(u) = (1 − tanh²(u)) · u'.
-            MathExpression innerArgument = Arguments[0];
+            Expression2 innerArgument = Arguments[0];
 
-            if (!innerArgument.GetMfVariables().Contains(variable)) { return new NumberValue(0); }
+            if (!innerArgument.GetVariables().Contains(variable)) { return new NumberValue(0); }
 
-            ExpressionSequence power = new ExpressionSequence();
+            Expression3 power = new Expression3();
 
-            // Wraps the tanh² term in the sfz string, combining it with the leading 1 to form the
-            // factor before multiplying by u'.
-            power.WrappedInString = Strings.sfz();
+            // The tanh² term is subtracted from the leading 1 to form the factor before
+            // multiplying by u'.
+            power.SetNegative();
 
-            TanhFuncValue tanh = new TanhFuncValue(new List<MathExpression> { innerArgument.Clone() });
+            TanhFuncValue tanh = new TanhFuncValue(new List<Expression2> { innerArgument.Clone() });
 
-            // To = 2 raises this tanh copy to the square.
-            tanh.To = new MathExpression(2);
-            power.GetComponents().Add(tanh);
+            // An exponent of 2 raises this tanh copy to the square.
+            tanh.Exponent(new Expression2(2));
+            power.Terms.Add(tanh);
 
-            MathExpression derivative = new MathExpression(1);
+            Expression2 derivative = new Expression2(1);
 
             derivative.GetTerms().Add(power);
 
-            return new DerivativeResult(derivative.GetMfAnItem(innerArgument.GetMfAnItem(variable), false));
+            return new WrappedExpression(derivative.Multiply(innerArgument.Differentiate(variable), false));
         }
     }
 }

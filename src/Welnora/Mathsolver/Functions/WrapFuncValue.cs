@@ -34,14 +34,14 @@ namespace Welnora.Mathsolver.Functions
 		/// <summary>
 		/// Ignores param and wraps a copy of the first argument; with no arguments this throws.
 		/// </summary>
-		public override FunctionValue WrapFirstArgument(string param)
+		public FunctionValue WrapFirstArgument(string param)
 		{
-			return new WrappedExpression(this.Arguments[0].gms());
+			return new WrappedExpression(this.Arguments[0].Clone());
 		}
 
-		public override FunctionValue SubstituteVariable(string besideCharacter)
+		public FunctionValue SubstituteVariable(string besideCharacter)
 		{
-			return this.gqd(besideCharacter);
+			return this.WrapFirstArgument(besideCharacter);
 		}
 
 		public override string ToDisplayString()
@@ -51,10 +51,10 @@ namespace Welnora.Mathsolver.Functions
 			{
 				return text;
 			}
-			return text + StringTable.udv() + string.Join(StringTable.GetString68(), this.Arguments.Select((x) => x.gmb())) + StringTable.udw();
+			return text + StringTable.udv() + string.Join(StringTable.GetString68(), this.Arguments.Select((x) => x.RenderPretty())) + StringTable.udw();
 		}
 
-		public override string ToPlainString()
+		public override string ToMarkupString()
 		{
 			string text = this.FunctionName();
 			if (this.Arguments.Count == 0)
@@ -66,12 +66,12 @@ namespace Welnora.Mathsolver.Functions
 			return text + string.Join(StringTable.GetString68(), this.Arguments.Select((x) => x.ToString()));
 		}
 
-		public override string FormatDescription(int type)
+		public override string RenderPretty(int type)
 		{
 			return this.BuildDescription(type);
 		}
 
-		public override string ToInvariantString(int type)
+		public override string Render(int type)
 		{
 			return this.BuildPlainDescription(type);
 		}
