@@ -144,7 +144,7 @@ namespace Admissions
                 return;
             }
 
-            QuizSet quiz = package.GetBank(bookmark.ExamType).GetQuizSet(bookmark.Subject);
+            QuizSet quiz = package.GetBank(bookmark.ExamType).FindGroup(bookmark.Subject);
             quiz.SetActiveTopic(bookmark.Season);
             ExamRecord record = new ExamRecord(quiz, false, false, true);
             Question question = record.FindQuestion(bookmark.QuestionID);

@@ -90,7 +90,7 @@ namespace Admissions
             // c. Number Combo
             y = AddRow(StringTable.GetString2588(),  pi.number_hash, y, () =>
             {
-                numberCombo = AddComboBox(quizSet.QuestionCountArray.Select(x => x.ToString()).ToArray(), quizSet.DefaultCount.ToString(),(x) => { }, y);
+                numberCombo = AddComboBox(quizSet.QuestionCountArray().Select(x => x.ToString()).ToArray(), quizSet.DefaultCount.ToString(),(x) => { }, y);
             });
             y += margin / 2;
 
@@ -110,7 +110,7 @@ namespace Admissions
         /// </summary>
         private int AddRow(string text, Image icon, int top, Action onAdded = null, bool bold = false)
         {
-            PictureBox picture = new PictureBox() { Width = IconSize, Height = IconSize, SizeMode = PictureBoxSizeMode.Zoom, Top = top, Left = margin, Image = icon.ApplyColorOverlay(Theme.BackgroundColor), BackColor = Color.Transparent};
+            PictureBox picture = new PictureBox() { Width = IconSize, Height = IconSize, SizeMode = PictureBoxSizeMode.Zoom, Top = top, Left = margin, Image = ImageExtensions.ApplyColorOverlay(icon, Theme.BackgroundColor), BackColor = Color.Transparent};
             panel.Controls.Add(picture);
             Label  label    = ControlFactory.CreateLabel(text, top, 0, 0, 0, bold ? FontSet.MediumBoldFont : FontSet.MediumFont);
             // The bold title row gets a fixed width, from 296 - 16 - 30 - 2 = 248, with an
@@ -154,7 +154,7 @@ namespace Admissions
             editButton = ControlFactory.CreateClickableLabel(StringTable.GetString3(), size, size, 0, top, Theme.WhiteColor, null);
             editButton.Width = size;
             editButton.Height = size;
-            editButton.Image = pi.edit_pen.ApplyColorOverlay(Theme.BackgroundColor);
+            editButton.Image = ImageExtensions.ApplyColorOverlay(pi.edit_pen, Theme.BackgroundColor);
             editButton.Left = PanelWidth -editButton.Width - margin;
 
             topicsLabel = ControlFactory.CreateLabel(StringTable.GetString2302(), top, 0, comboWidth - size, size, null);
@@ -191,13 +191,13 @@ namespace Admissions
         {
             // Topic choices come from QuestionIdArray, and the dialog forces at least one
             // selection.
-            ChoiceDialog dialog = new ChoiceDialog(StringTable.GetString2589() + quizSet.Title + StringTable.GetString2590(), quizSet.QuestionIdArray.ToList(), OnTopicsChosen, null);
+            ChoiceDialog dialog = new ChoiceDialog(StringTable.GetString2589() + quizSet.Title + StringTable.GetString2590(), quizSet.QuestionIdArray().ToList(), OnTopicsChosen, null);
             string[] chosen = quizSet.GetChosenTopicArray();
             dialog.MinSelection = 1;           // Minimum Checked Item: 1
             dialog.ShowSelectAll = true;          // Check/Uncheck All
             // With no stored choice, every item starts checked.
             if (chosen == null)
-                dialog.SelectedItems = quizSet.QuestionIdArray.ToList();
+                dialog.SelectedItems = quizSet.QuestionIdArray().ToList();
             else
                 dialog.SelectedItems = chosen.ToList();            // Checked Items
             dialog.UnitLabel = StringTable.GetString1767();     // Unit label
@@ -212,7 +212,7 @@ namespace Admissions
                 quizSet.SetChosenTopics(topics);
 
             // Picking every item shows the "all" text rather than a count.
-            if (topics.Count == quizSet.QuestionIdArray.Length)
+            if (topics.Count == quizSet.QuestionIdArray().Length)
                 topicsLabel.Text = StringTable.GetString2302();
             else
                 topicsLabel.Text = string.Format(StringTable.GetString2591(), topics.Count);

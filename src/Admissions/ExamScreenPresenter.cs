@@ -70,19 +70,19 @@ namespace Admissions
             _topBar.ContentControl.Controls.Add(_setupPanel.Root());
 
             // Reached only with zero or one entries; with zero, this index throws.
-            _setupPanel.LoadExam(_entries[0].GetSection());
+            _setupPanel.LoadExam(_entries[0].Source);
         }
         private void OpenEntry(int index)
         {
             var entry = _entries[index];
-            var section = entry.GetSection();
+            var section = entry.Source;
 
             _topBar.LeftIcon.Visible = true;
             _setupPanel.LoadExam(section);
 
             _slide.SetDirection(1);
             var transition = new ControlTransition(_topBar.ContentControl, _setupPanel.Root(), _slide,
-            (sender, args) => { _topBar.LeftIcon.Visible = true; _topBar.Title.Text = App.StringTable.TitlePrefix()+entry.GetTitle() + App.StringTable.SetupTitleSuffix(); }, null);
+            (sender, args) => { _topBar.LeftIcon.Visible = true; _topBar.Title.Text = App.StringTable.TitlePrefix()+entry.Title + App.StringTable.SetupTitleSuffix(); }, null);
             transition.Start();
         }
         private void GoBack()

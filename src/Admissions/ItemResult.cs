@@ -286,7 +286,7 @@ namespace Admissions
             int count = questions.Count;
             for (int i = 0; i < count; i++)
             {
-                record.Questions[i].pjt(questions[i].ToDictionary(), true);
+                record.Questions[i].RestoreState(questions[i].ToDictionary(), true);
             }
 
             return record;

@@ -88,7 +88,7 @@ namespace Admissions
             Container.Controls.Add(pager);
             pager.Top = header.Bottom;
             mapper = new NotificationMapper();
-            pager.dbw(mapper);
+            pager.DataSource = mapper;
 
             ControlLayoutHelpers.StretchLastChildHeight(Container, null);
             NotificationStore.idi(StringTable.vxe(), OnNotificationsChanged);

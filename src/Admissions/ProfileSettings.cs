@@ -81,12 +81,12 @@
           var statistics = new Dictionary<string, Dictionary<string, List<string>>>();
           var breakdowns = new Dictionary<string, Dictionary<string, List<string>>>();
           foreach(var subject in subjects) {
-            statistics[subject] = ReportBuilder.BuildItemStatistics(results, subject);
-            breakdowns[subject] = ReportBuilder.BuildAnswerBreakdown(results, subject);
+            statistics[subject] = AiChat.ReportBuilder.BuildItemStatistics(results, subject);
+            breakdowns[subject] = AiChat.ReportBuilder.BuildAnswerBreakdown(results, subject);
           }
           uploadData[StringTable.wcj()] = subjects;
-          uploadData[StringTable.wck()] = ReportBuilder.BuildSummaryTable(results);
-          uploadData[StringTable.wcl()] = ReportBuilder.BuildScoreTable(results, true, StringTable.upy());
+          uploadData[StringTable.wck()] = AiChat.ReportBuilder.BuildSummaryTable(results);
+          uploadData[StringTable.wcl()] = AiChat.ReportBuilder.BuildScoreTable(results, true, StringTable.upy());
           uploadData[StringTable.wcm()] = statistics;
           uploadData[StringTable.wcn()] = breakdowns;
           uploadData[StringTable.wco()] = FormatHelper.NowInUnixSeconds();
@@ -237,7 +237,7 @@
         }
         string uploadMessage = StringTable.GetString3();
         if(!silent) {
-          uploadMessage = SidebarManager.Instance.AddItem(StringTable.wdc(), (System.Drawing.Image)Resources.upload, ItemAlignment.Center, null);
+          uploadMessage = SidebarManager.Instance().AddItem(StringTable.wdc(), (System.Drawing.Image)Resources.upload, ItemAlignment.Center, null);
         }
         // Data gathering runs in the background; the timestamp is recorded before the post, so a
         // failed automatic upload still waits a full twelve hours.
@@ -249,7 +249,7 @@
           client.PostQuery(JsonConvert.SerializeObject(uploadData), response => {
             // In silent mode no sidebar item was added, so nothing is removed and no result is
             // shown.
-            if(!silent) SidebarManager.Instance.RemoveItem(uploadMessage);
+            if(!silent) SidebarManager.Instance().RemoveItem(uploadMessage);
             if(!silent) {
               if(response.IsSuccess()) {
                 NoticeDialog.ShowNotice(title, response.GetMessage());

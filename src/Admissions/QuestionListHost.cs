@@ -30,13 +30,13 @@ namespace Admissions
         private void Build(int width, int height)
         {
             _navigator = new PageNavigator { Width = width, Height = height };
-            _navigator.SetFlowDirection(FlowDirection.LeftToRight);
-            _navigator.SetPageSize(20);
+            _navigator.Direction = FlowDirection.LeftToRight;
+            _navigator.PageSize = 20;
 
             _provider = new QuestionListProvider(_entries, _onSelect);
             // NotifyChanged runs after the source is attached so the navigator draws the first
             // page.
-            _navigator.DataSource(_provider); _provider.NotifyChanged();
+            _navigator.DataSource = _provider; _provider.NotifyChanged();
         }
         public void Reload()
         {
@@ -66,11 +66,11 @@ namespace Admissions
             //set counts
             foreach (var i in _entries)
             {
-                string ck = i.GetContentName() + App.StringTable.GetString29() + i.GetExamType();
+                string ck = i.Source.Config.ContentName + App.StringTable.GetString29() + (i.Source.IsReadOnly ? ContentPackage.ExamType.Objective : ContentPackage.ExamType.Theory);
                 // Entries with no results keep their previous count; it is never reset to zero
                 // here.
                 if (cts.ContainsKey(ck))
-                    i.SetResultCount(cts[ck]);
+                    i.Count = cts[ck];
             }
 
             //redraw

@@ -78,7 +78,7 @@ namespace Admissions
 
         private void InitializeComponents()
         {
-            hasTheoryBank = ExamCatalog.GetShared().FirstSection.HasTheoryBank;
+            hasTheoryBank = ExamCatalog.GetShared().FirstSection().HasTheoryBank();
 
             int spacing = 18;
             int yh = 8;
@@ -618,12 +618,12 @@ namespace Admissions
             List<double> values = list.Select(GetMetricValue).ToList();
 
             ScatterSeries attemptSeries = new ScatterSeries();
-            attemptSeries.LineColor = PaletteLookup.GetColor(0);
-            attemptSeries.MarkerColor = PaletteLookup.GetColor(0);
-            attemptSeries.MarkerBorderColor = PaletteLookup.GetColor(0);
+            attemptSeries.LineColor(PaletteLookup.GetColor(0));
+            attemptSeries.MarkerColor(PaletteLookup.GetColor(0));
+            attemptSeries.MarkerBorderColor(PaletteLookup.GetColor(0));
 
-            attemptSeries.ShadeDirection = GraphShadeDirection.LessThan;
-            attemptSeries.ShadeAlpha = 30;
+            attemptSeries.ShadeDirection(GraphShadeDirection.LessThan);
+            attemptSeries.ShadeAlpha(30);
 
             int count = values.Count;
             for (int i = 0; i < count; i++)
@@ -638,22 +638,22 @@ namespace Admissions
             // The range is padded 10% past the last attempt. Starting at 0.5 and rounding the step
             // up keeps the ticks on whole attempt numbers, for example a step of 2.5 becomes 3.
             AxisScale xScale = AxisScale.CreateNice(0.5f, values.Count * 1.1f, 10f, false); // Each x increments by a difference of 1
-            xScale.Label = AttemptAxisText();
-            xScale.Minimum = 0.5f;
-            xScale.Step = (float)Math.Ceiling(xScale.Step);
+            xScale.Label(AttemptAxisText());
+            xScale.Minimum(0.5f);
+            xScale.Step((float)Math.Ceiling(xScale.Step()));
 
             attemptChart.Chart.XAxis.Scale = xScale;
 
             // The y axis reaches 10% above the largest value, so the top point is not drawn on the
             // border.
             AxisScale yScale = AxisScale.CreateNice(0f, (float)values.Max() * 1.1f, 5f, false);
-            yScale.Label = selectedMetric ?? GetString3();
+            yScale.Label(selectedMetric ?? GetString3());
 
             attemptChart.Chart.YAxis.Scale = yScale;
 
             // The per-subject values are indexed by attempt, so each subject's points line up with
             // the attempt chart's x values.
-            Dictionary<string, List<KeyValuePair<int, double>>> subjectValues = ReportBuilder.CollectIndexedSubjectValues(results, IsScoreMetric);
+            Dictionary<string, List<KeyValuePair<int, double>>> subjectValues = AiChat.ReportBuilder.CollectIndexedSubjectValues(results, IsScoreMetric);
 
             int colorIndex = 0;
             int maxCount = results.Count;
@@ -668,8 +668,8 @@ namespace Admissions
                 subjectColors[subject] = SvgHelpers.ToDrawingColor(PaletteLookup.GetColor(colorIndex));
 
                 ScatterSeries series = new ScatterSeries();
-                series.MarkerColor = PaletteLookup.GetColor(colorIndex);
-                series.MarkerBorderColor = PaletteLookup.GetColor(colorIndex);
+                series.MarkerColor(PaletteLookup.GetColor(colorIndex));
+                series.MarkerBorderColor(PaletteLookup.GetColor(colorIndex));
 
                 var points = subjectValues[subject];
 
@@ -686,12 +686,12 @@ namespace Admissions
                 // the attempt axis.
                 maxCount = Math.Max(maxCount, points.Count);
 
-                series.LineColor = PaletteLookup.GetColor(colorIndex);
+                series.LineColor(PaletteLookup.GetColor(colorIndex));
 
-                series.ShadeDirection = GraphShadeDirection.LessThan;
-                series.ShadeAlpha = 20;
+                series.ShadeDirection(GraphShadeDirection.LessThan);
+                series.ShadeAlpha(20);
 
-                series.Text = subject;
+                series.Text(subject);
 
                 subjectChart.Chart.Series.Add(series);
 
@@ -699,14 +699,14 @@ namespace Admissions
             }
 
             xScale = AxisScale.CreateNice(0.5f, maxCount * 1.1f, 10f, false);
-            xScale.Label = AttemptAxisText();
-            xScale.Minimum = 0.5f;
-            xScale.Step = (float)Math.Ceiling(xScale.Step);
+            xScale.Label(AttemptAxisText());
+            xScale.Minimum(0.5f);
+            xScale.Step((float)Math.Ceiling(xScale.Step()));
 
             subjectChart.Chart.XAxis.Scale = xScale;
 
             yScale = AxisScale.CreateNice(0f, (float)maxValue * 1.1f, 5f, false);
-            yScale.Label = selectedMetric;
+            yScale.Label(selectedMetric);
 
             subjectChart.Chart.YAxis.Scale = yScale;
 
@@ -747,23 +747,23 @@ namespace Admissions
             List<string> entries = new List<string>();
 
             labels.Add(AttemptCountText());
-            entries.Add(stats.Count.ToString());
+            entries.Add(stats.Count().ToString());
 
             labels.Add(HighestText() + selectedMetric);
-            entries.Add(stats.Maximum.ToString(format));
+            entries.Add(stats.Maximum().ToString(format));
 
             labels.Add(LowestText() + selectedMetric);
-            entries.Add(stats.Minimum.ToString(format));
+            entries.Add(stats.Minimum().ToString(format));
 
             labels.Add(MeanText() + selectedMetric);
-            entries.Add(stats.Mean.ToString(format));
+            entries.Add(stats.Mean().ToString(format));
 
             labels.Add(MedianText() + selectedMetric);
-            entries.Add(stats.Median.ToString(format));
+            entries.Add(stats.Median().ToString(format));
 
             labels.Add(ModeText() + selectedMetric);
             // When several values tie for the mode, LastMode is the one shown.
-            entries.Add(stats.LastMode.ToString(format));
+            entries.Add(stats.LastMode().ToString(format));
 
             labels.Add(TotalTimeText());
             entries.Add(FormatHelper.ToLongDuration(totalTime));
@@ -781,7 +781,7 @@ namespace Admissions
             html += SectionStartText() + table + SectionEndText();
             html += ScoreTableHeadingText() + selectedMetric + ScoreTableHeadingSuffixText();
 
-            html += ReportBuilder.BuildScoreTableHtml(results, IsScoreMetric, selectedMetric);
+            html += AiChat.ReportBuilder.BuildScoreTableHtml(results, IsScoreMetric, selectedMetric);
 
             html += ReportEndText();
 
@@ -937,12 +937,12 @@ namespace Admissions
 
         private void ShowItemStatisticsForSubject(string subject)
         {
-            ReportBuilder.ShowItemStatisticsReport(results, subject);
+            AiChat.ReportBuilder.ShowItemStatisticsReport(results, subject);
         }
 
         private void ShowAnswerBreakdownForSubject(string subject)
         {
-            ReportBuilder.ShowAnswerBreakdownReport(results, subject);
+            AiChat.ReportBuilder.ShowAnswerBreakdownReport(results, subject);
         }
     }
 }

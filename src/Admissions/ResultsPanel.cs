@@ -110,8 +110,8 @@ namespace Admissions
 				Top = toolbar.Bottom,
 				Left = 0
 			};
-			navigator.dbw(FlowDirection.LeftToRight);
-			navigator.dbw(20);
+			navigator.Direction = FlowDirection.LeftToRight;
+			navigator.PageSize = 20;
 			pageNavigator = navigator;
 			ContentPanel.Controls.Add(pageNavigator);
 			itemList = new ExamItemList(true);
@@ -150,11 +150,11 @@ namespace Admissions
 			panel.Controls.Add(subjectComboBox);
 			searchBox = new SearchBox();
 			searchBox.SetClearVisible(false);
-			searchBox.Surface.Width = 340;
-			searchBox.Surface.Height = panel.Height;
-			searchBox.Surface.Left = subjectComboBox.Right + margin;
-			panel.Controls.Add(searchBox.Surface);
-			analyticsButton = ControlFactory.CreateClickableLabel(StringTable.upk(), 120, iconSize, searchBox.Surface.Right + margin, 0, Theme.LinkColor, Resources.analytics);
+			searchBox.Surface().Width = 340;
+			searchBox.Surface().Height = panel.Height;
+			searchBox.Surface().Left = subjectComboBox.Right + margin;
+			panel.Controls.Add(searchBox.Surface());
+			analyticsButton = ControlFactory.CreateClickableLabel(StringTable.upk(), 120, iconSize, searchBox.Surface().Right + margin, 0, Theme.LinkColor, Resources.analytics);
 			panel.Controls.Add(analyticsButton);
 			analyticsMenu = new ContextMenuBuilder();
 			analyticsMenu.AddItem(StringTable.vsm(), Resources.analytics, ShowChartReport, Keys.None);
@@ -280,11 +280,11 @@ namespace Admissions
 		{
 			// The sidebar item is removed in the response callback whether the post succeeds or
 			// fails.
-			string challengeKey = SidebarManager.Instance.AddItem(StringTable.vss(), Resources.compete, ItemAlignment.Center, null);
+			string challengeKey = SidebarManager.Instance().AddItem(StringTable.vss(), Resources.compete, ItemAlignment.Center, null);
 			ApiClient client = new ApiClient();
 			client.PostById(challengeId, delegate(ApiResponse response)
 			{
-				SidebarManager.Instance.RemoveItem(challengeKey);
+				SidebarManager.Instance().RemoveItem(challengeKey);
 				if (response.IsSuccess())
 				{
 					FetchResults(false);
@@ -455,17 +455,17 @@ namespace Admissions
 			List<string> list2 = new List<string>();
 			List<string> list3 = new List<string>();
 			list2.Add(StringTable.upl());
-			list3.Add(stats.Count.ToString());
+			list3.Add(stats.Count().ToString());
 			list2.Add(StringTable.upm());
-			list3.Add(stats.Maximum.ToString(StringTable.GetString11()));
+			list3.Add(stats.Maximum().ToString(StringTable.GetString11()));
 			list2.Add(StringTable.upn());
-			list3.Add(stats.Minimum.ToString(StringTable.GetString11()));
+			list3.Add(stats.Minimum().ToString(StringTable.GetString11()));
 			list2.Add(StringTable.upo());
-			list3.Add(stats.Mean.ToString(StringTable.GetString11()));
+			list3.Add(stats.Mean().ToString(StringTable.GetString11()));
 			list2.Add(StringTable.upp());
-			list3.Add(stats.Median.ToString(StringTable.GetString11()));
+			list3.Add(stats.Median().ToString(StringTable.GetString11()));
 			list2.Add(StringTable.upq());
-			list3.Add(stats.LastMode.ToString(StringTable.GetString11()));
+			list3.Add(stats.LastMode().ToString(StringTable.GetString11()));
 			Dictionary<string, List<string>> nuh = new Dictionary<string, List<string>>();
 			nuh[StringTable.tke()] = list2;
 			nuh[StringTable.ubw()] = list3;
@@ -519,7 +519,7 @@ namespace Admissions
 				list.Add(new KeyValuePair<string, SampleStatistics>(key, new SampleStatistics(nud2, 3)));
 			}
 			// Groups are ordered by their best score, highest first.
-			list.Sort((x, y) => y.Value.Maximum.CompareTo(x.Value.Maximum));
+			list.Sort((x, y) => y.Value.Maximum().CompareTo(x.Value.Maximum()));
 			List<string> list4 = new List<string>();
 			List<string> list5 = new List<string>();
 			List<string> list6 = new List<string>();
@@ -532,12 +532,12 @@ namespace Admissions
 			{
 				list4.Add(item2.Key);
 				list5.Add(dictionary[item2.Key]);
-				list6.Add(item2.Value.Count.ToString());
-				list7.Add(item2.Value.Maximum.ToString(StringTable.GetString11()));
-				list8.Add(item2.Value.Minimum.ToString(StringTable.GetString11()));
-				list9.Add(item2.Value.Mean.ToString(StringTable.GetString11()));
-				list10.Add(item2.Value.Median.ToString(StringTable.GetString11()));
-				list11.Add(item2.Value.LastMode.ToString(StringTable.GetString11()));
+				list6.Add(item2.Value.Count().ToString());
+				list7.Add(item2.Value.Maximum().ToString(StringTable.GetString11()));
+				list8.Add(item2.Value.Minimum().ToString(StringTable.GetString11()));
+				list9.Add(item2.Value.Mean().ToString(StringTable.GetString11()));
+				list10.Add(item2.Value.Median().ToString(StringTable.GetString11()));
+				list11.Add(item2.Value.LastMode().ToString(StringTable.GetString11()));
 			}
 			List<string> keys = new List<string>
 			{
@@ -628,7 +628,7 @@ namespace Admissions
 				dictionary[key] = list2[list2.Count - 1].GetDisplayName();
 				list.Add(new KeyValuePair<string, SampleStatistics>(key, new SampleStatistics(nud2, 3)));
 			}
-			list.Sort((x, y) => y.Value.Maximum.CompareTo(x.Value.Maximum));
+			list.Sort((x, y) => y.Value.Maximum().CompareTo(x.Value.Maximum()));
 			List<string> list3 = new List<string>();
 			List<string> list4 = new List<string>();
 			List<string> list5 = new List<string>();
@@ -641,12 +641,12 @@ namespace Admissions
 			{
 				list3.Add(item2.Key);
 				list4.Add(dictionary[item2.Key]);
-				list5.Add(item2.Value.Count.ToString());
-				list6.Add(item2.Value.Maximum.ToString(StringTable.GetString11()));
-				list7.Add(item2.Value.Minimum.ToString(StringTable.GetString11()));
-				list8.Add(item2.Value.Mean.ToString(StringTable.GetString11()));
-				list9.Add(item2.Value.Median.ToString(StringTable.GetString11()));
-				list10.Add(item2.Value.LastMode.ToString(StringTable.GetString11()));
+				list5.Add(item2.Value.Count().ToString());
+				list6.Add(item2.Value.Maximum().ToString(StringTable.GetString11()));
+				list7.Add(item2.Value.Minimum().ToString(StringTable.GetString11()));
+				list8.Add(item2.Value.Mean().ToString(StringTable.GetString11()));
+				list9.Add(item2.Value.Median().ToString(StringTable.GetString11()));
+				list10.Add(item2.Value.LastMode().ToString(StringTable.GetString11()));
 			}
 			List<string> keys = new List<string>
 			{

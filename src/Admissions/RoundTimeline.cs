@@ -137,7 +137,7 @@ namespace Admissions
 				Height = LabelHeight,
 			};
 			badge.dcm(1f);
-			badge.FillColor(x.GetStatusColor());
+			badge.FillColor = x.GetStatusColor();
 			badge.Text = x.GetStatusText();
 			badge.TextAlign = ContentAlignment.MiddleCenter;
 			badge.Font = FontSet.MediumFont;
@@ -213,7 +213,7 @@ namespace Admissions
 					if (!badge.Text.Equals(round.GetStatusText()))
 					{
 						badge.Text = round.GetStatusText();
-						badge.FillColor(round.GetStatusColor());
+						badge.FillColor = round.GetStatusColor();
 					}
 				}
 			}
@@ -488,7 +488,7 @@ namespace Admissions
 			// with 1000 seconds left, the session starts 2600 seconds in.
 			var elapsed = this.durationSeconds - this.GetRemainingSeconds();
 			PracticeSession session = new PracticeSession(records, this.durationSeconds, ContentPackage.EXAM_MODES.Mock.ToString(), section.Config.ContentName, elapsed);
-			session.Category(UserRepository.GetCurrentUser().Name);
+			session.Category = UserRepository.GetCurrentUser().Name;
 
 			return session;
 		}
@@ -619,9 +619,9 @@ namespace Admissions
 			this.Content.Controls.Add(this.timeline.Canvas());
 
 			this.roundView = new RoundView(this.detailWidth, (this.height - header.Bottom), this.config, this.ShowResults);
-			this.roundView.ContentPanel().Top = this.headerHeight;
-			this.roundView.ContentPanel().Left = (this.width - this.detailWidth);
-			this.Content.Controls.Add(this.roundView.ContentPanel());
+			this.roundView.ContentPanel.Top = this.headerHeight;
+			this.roundView.ContentPanel.Left = (this.width - this.detailWidth);
+			this.Content.Controls.Add(this.roundView.ContentPanel);
 		}
 
 		void ShowAbout()
@@ -655,7 +655,7 @@ namespace Admissions
 		void ShowResults(int x)
 		{
 			var transition = new ControlTransition(this.Container,
-							  this.results.ContentPanel(),
+							  this.results.ContentPanel,
 							  this.forwardSlide,
 							  (o, ae) =>
 							  {

@@ -237,7 +237,7 @@ namespace Admissions
         {
             // The callback receives the stored result; a null result is treated as a failure and
             // only an error message is shown.
-            ResultRepository.DeleteResult(round.GetTable().ResultId, (ResultTable result) =>
+            ResultRepository.FindResultById(round.GetTable().ResultId, (ResultTable result) =>
             {
                 if (result == null)
                 {
@@ -298,7 +298,7 @@ namespace Admissions
                 return;
             }
 
-            ResultRepository.DeleteResult(roundTable.ResultId, (ResultTable result) =>
+            ResultRepository.FindResultById(roundTable.ResultId, (ResultTable result) =>
             {
                 if (result == null)
                 {
@@ -345,7 +345,7 @@ namespace Admissions
                 return;
             }
 
-            ResultRepository.DeleteResult(roundTable.ResultId, delegate (ResultTable result)
+            ResultRepository.FindResultById(roundTable.ResultId, delegate (ResultTable result)
             {
                 // The stored result's Data is JSON that is turned back into a SessionResult so its
                 // summary map can be sent with the order.
@@ -541,12 +541,12 @@ namespace Admissions
                 {
                     SetBusy(true);
 
-                    var sidebarItem = SidebarManager.Instance.AddItem(StringTable.Competing(), ZenteVia.Properties.Resources.compete, ItemAlignment.Center, null);
+                    var sidebarItem = SidebarManager.Instance().AddItem(StringTable.Competing(), ZenteVia.Properties.Resources.compete, ItemAlignment.Center, null);
 
                     var apiClient = new ApiClient();
                     apiClient.UploadPendingRecords(delegate (ApiResponse result)
                     {
-                        SidebarManager.Instance.RemoveItem(sidebarItem);
+                        SidebarManager.Instance().RemoveItem(sidebarItem);
                         SetBusy(false);
 
                         if (result.IsSuccess())
@@ -567,7 +567,7 @@ namespace Admissions
             var roundTable = round.GetTable();
 
             SetBusy(true);
-            var sidebarItem = SidebarManager.Instance.AddItem(StringTable.Competing(), ZenteVia.Properties.Resources.compete, ItemAlignment.Center, null);
+            var sidebarItem = SidebarManager.Instance().AddItem(StringTable.Competing(), ZenteVia.Properties.Resources.compete, ItemAlignment.Center, null);
 
             var apiClient = new ApiClient();
             // The server must accept the chosen subjects before Started is set; on refusal the
@@ -576,7 +576,7 @@ namespace Admissions
             {
                 if (!result.IsSuccess())
                 {
-                    SidebarManager.Instance.RemoveItem(sidebarItem);
+                    SidebarManager.Instance().RemoveItem(sidebarItem);
                     SetBusy(false);
                     ControlFactory.ShowMessageDialog(result.GetMessage(), StringTable.Permit(), StringTable.GetString3(), null, null);
                     return;
@@ -612,7 +612,7 @@ namespace Admissions
                     // the panels.
                     hooks.Started = SaveExamResult;
 
-                    SidebarManager.Instance.RemoveItem(sidebarItem);
+                    SidebarManager.Instance().RemoveItem(sidebarItem);
 
                     var window = new ExamWindow(session, UserProfile.LoadProfilePhoto(false), options, hooks);
                     window.Start();

@@ -49,12 +49,12 @@ namespace Admissions
         }
         void BuildForm()
         {
-            hasTheory = ExamCatalog.GetShared().FirstSection.HasTheoryBank();
+            hasTheory = ExamCatalog.GetShared().FirstSection().HasTheoryBank();
 
             // Title
             int title = 16;
             int icon = 30;
-            PictureBox tit = new PictureBox() { Width = icon, Height = icon, SizeMode = PictureBoxSizeMode.Zoom, Image = tx.subject.ApplyColorOverlay(Theme.BackgroundColor), Left = title, Top = title };
+            PictureBox tit = new PictureBox() { Width = icon, Height = icon, SizeMode = PictureBoxSizeMode.Zoom, Image = ImageExtensions.ApplyColorOverlay(tx.subject, Theme.BackgroundColor), Left = title, Top = title };
             topBar.ContentControl.Controls.Add(tit);
 
             // Combo 1
@@ -65,7 +65,7 @@ namespace Admissions
             topBar.ContentControl.Controls.Add(subjectCombo);
 
             // Filter Icon
-            PictureBox flt = new PictureBox() { Width = icon, Height = icon, SizeMode = PictureBoxSizeMode.Zoom, Image = tx.filter.ApplyColorOverlay(Theme.BackgroundColor), Left = subjectCombo.Right + title, Top = title };
+            PictureBox flt = new PictureBox() { Width = icon, Height = icon, SizeMode = PictureBoxSizeMode.Zoom, Image = ImageExtensions.ApplyColorOverlay(tx.filter, Theme.BackgroundColor), Left = subjectCombo.Right + title, Top = title };
             topBar.ContentControl.Controls.Add(flt);
 
             // Combo 2
@@ -92,7 +92,7 @@ namespace Admissions
             navigator.ItemSpacing = 20;
             // The type column appears only with a theory bank, and the value column only with more
             // than one section.
-            resultList = new ResultList(hasTheory, ExamCatalog.GetShared().SectionCount > 1);
+            resultList = new ResultList(hasTheory, ExamCatalog.GetShared().SectionCount() > 1);
             navigator.DataSource = resultList;
             topBar.ContentControl.Controls.Add(navigator);
 
@@ -125,7 +125,7 @@ namespace Admissions
                 ControlFactory.ShowMessageDialog(StringTable.GetString3843(),StringTable.GetString2392(), StringTable.GetString3(), null, null);
                 return;
             }
-            string waitItem = SidebarManager.Instance.AddItem(StringTable.GetString3844(),tx.search, ItemAlignment.Center, null);
+            string waitItem = SidebarManager.Instance().AddItem(StringTable.GetString3844(),tx.search, ItemAlignment.Center, null);
             // Searching runs off the UI thread; after the await, execution returns to the UI
             // context, so the controls can be updated.
             List<SearchResult> found = await Task.Run(() =>
@@ -138,7 +138,7 @@ namespace Admissions
             });
 
             resultList.SetItems(found);
-            SidebarManager.Instance.RemoveItem(waitItem);
+            SidebarManager.Instance().RemoveItem(waitItem);
 
             if (found.Count == 0)
             {

@@ -37,7 +37,7 @@ namespace Admissions
             int margin = 8;
             int top = 0;
             dropButton = ControlFactory.CreateClickableLabel(StringTable.GetString3(), 40, 32, 0, 0, Theme.SelectionColor, Resources.arrow_down1);
-            dropButton.SetRadius(4);
+            dropButton.CornerRadius = 4;
             dropButton.ImageAlign = ContentAlignment.MiddleCenter;
             dropButton.Text = StringTable.GetString3();
             dropButton.SetIconOnly(true);

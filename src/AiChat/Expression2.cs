@@ -107,9 +107,9 @@ namespace AiChat
         /// <summary>
         /// True when every factor can be worked out numerically once its variables are given.
         /// </summary>
-        public bool CanEvaluate()
+        public bool IsNumeric()
         {
-            return terms.All(term => term.Terms.All(factor => factor.CanEvaluate()));
+            return terms.All(term => term.Terms.All(factor => factor.IsNumeric()));
         }
 
         /// <summary>

@@ -138,9 +138,9 @@ namespace AiChat
         /// <summary>
         /// False when the value cannot be worked out numerically, even with every variable given.
         /// </summary>
-        public virtual bool CanEvaluate()
+        public virtual bool IsNumeric()
         {
-            return exponent == null || exponent.CanEvaluate();
+            return exponent == null || exponent.IsNumeric();
         }
 
         public virtual bool IsLinearTerm()

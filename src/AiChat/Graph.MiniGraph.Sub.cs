@@ -182,7 +182,7 @@ namespace AiChat
             // Expects the equation to have the form name = constant. The left side gives the
             // parameter name and the right side its starting value.
             string name = function.GetLeft().ToString();
-            double value = function.GetRight().EvaluateConstant();
+            double value = function.GetRight().Evaluate();
 
             pW_variable = name;
             pW_valueDouble = value;

@@ -74,14 +74,14 @@ namespace AiChat
         /// </summary>
         private void InitializeAxes()
         {
-            Plot.Plot.hgg(new SKRect(0, 0, 1000, 800));
+            Plot.Plot().Bounds(new SKRect(0, 0, 1000, 800));
             // 初始化坐标轴
             Plot.ApplyTheme(true);
-            Plot.EndHandle.gyy(new AxisScale(StringTable.GetString3(), -6, 6f, 2f));
-            Plot.StartHandle.gyy(new AxisScale(StringTable.GetString3(), -6, 6f, 2f));
-            Plot.EndHandle.gyy(false);
-            Plot.StartHandle.gyy(false);
-            Plot.Plot.hgh(true);
+            Plot.EndHandle().SetRange(new AxisScale(StringTable.GetString3(), -6, 6f, 2f));
+            Plot.StartHandle().SetRange(new AxisScale(StringTable.GetString3(), -6, 6f, 2f));
+            Plot.EndHandle().ShowGridLines(false);
+            Plot.StartHandle().ShowGridLines(false);
+            Plot.Plot().IsInteractive(true);
         }
         
         #endregion
@@ -93,10 +93,10 @@ namespace AiChat
         /// </summary>
         public void SetLabelFont(string fontFamily, int textSize = 16, int titleSize = 18)
         {
-            Plot.Plot.hgg(SKTypeface.FromFamilyName(fontFamily, SKFontStyle.Normal));
-            Plot.Plot.hgg(textSize);
-            Plot.Plot.hgh(SKTypeface.FromFamilyName(fontFamily, SKFontStyle.Bold));
-            Plot.Plot.hgh(titleSize);
+            Plot.Plot().PrimaryTypeface(SKTypeface.FromFamilyName(fontFamily, SKFontStyle.Normal));
+            Plot.Plot().PrimaryFontSize(textSize);
+            Plot.Plot().SecondaryTypeface(SKTypeface.FromFamilyName(fontFamily, SKFontStyle.Bold));
+            Plot.Plot().SecondaryFontSize(titleSize);
         }
         
         /// <summary>
@@ -116,12 +116,12 @@ namespace AiChat
             // The exact min and max are written back after CreateNice, so the axis keeps the
             // requested range rather than a rounded one.
             var scale = AxisScale.CreateNice(min, max, interval, true);
-            scale.Minimum = min;
-            scale.Maximum = max;
+            scale.Minimum(min);
+            scale.Maximum(max);
             // The current axis label is copied onto the new scale so that changing the range keeps
             // the label.
-            scale.Label = this.Plot.StartHandle.gzh();
-            this.Plot.StartHandle.gyy(scale);
+            scale.Label(this.Plot.StartHandle().Title());
+            this.Plot.StartHandle().SetRange(scale);
         }
         
         /// <summary>
@@ -138,10 +138,10 @@ namespace AiChat
             }
 
             var scale = AxisScale.CreateNice(min, max, interval, true);
-            scale.Minimum = min;
-            scale.Maximum = max;
-            scale.Label = this.Plot.EndHandle.gzh();
-            this.Plot.EndHandle.gyy(scale);
+            scale.Minimum(min);
+            scale.Maximum(max);
+            scale.Label(this.Plot.EndHandle().Title());
+            this.Plot.EndHandle().SetRange(scale);
         }
 
         /// <summary>
@@ -149,7 +149,7 @@ namespace AiChat
         /// </summary>
         public void AddXLabel(string label)
         {
-            this.Plot.StartHandle.gyy(label);
+            this.Plot.StartHandle().Title(label);
         }
         
         /// <summary>
@@ -157,7 +157,7 @@ namespace AiChat
         /// </summary>
         public void AddYLabel(string label)
         {
-            this.Plot.EndHandle.gyy(label);
+            this.Plot.EndHandle().Title(label);
         }
 
         /// <summary>
@@ -165,7 +165,7 @@ namespace AiChat
         /// </summary>
         public void SetTitle(string title)
         {
-            this.Plot.Label = title;
+            this.Plot.Label(title);
         }
         
         
@@ -314,25 +314,25 @@ namespace AiChat
             int index = this.entries.Count;
             this.entries.Add(equation);
             Expression2 expression = null;
-            equation.glt();
+            equation.Simplify();
             // The branches are checked in order, so an equation matching several tests takes the
             // first one.
-            if (equation.glx() && equation.glr())
+            if (equation.IsFunction() && equation.CanSolveForX())
             {
-                expression = equation.glk();
-                this.AddFunctionGraph(expression, index, equation.gly());
+                expression = equation.GetLeft();
+                this.AddFunctionGraph(expression, index, equation.GetRelation());
             }
-            else if (equation.glq())
+            else if (equation.CanSolveForY())
             {
-                expression = equation.gll(StringTable.GetString39());
+                expression = equation.SolveFor(StringTable.GetString39());
                 this.AddSolvedGraph(StringTable.GetString39(), expression, index);
             }
-            else if (equation.glr())
+            else if (equation.CanSolveForX())
             {
-                expression = equation.gll(StringTable.GetString199());
-                this.AddFunctionGraph(expression, index, equation.gly());
+                expression = equation.SolveFor(StringTable.GetString199());
+                this.AddFunctionGraph(expression, index, equation.GetRelation());
             }
-            else if (equation.gls())
+            else if (equation.IsImplicit())
             {
                 this.AddImplicitGraph(equation, index);
             }
@@ -346,7 +346,7 @@ namespace AiChat
         {
             text = Regex.Replace(text, StringTable.uiu(), StringTable.ugp(), RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
             ChangeTracker tracker = new ChangeTracker(text);
-            Equation equation = tracker.gki();
+            Equation equation = tracker.GetEquation();
             this.AddSeries(equation);
         }
         
@@ -356,7 +356,7 @@ namespace AiChat
         /// </summary>
         private void AddSolvedGraph(string variableName, Expression2 expression, int index)
         {
-            List<string> names = expression.gmc();
+            List<string> names = expression.GetVariables();
             bool flag = true;
             // The value is constant when there is at most one name, or when every name is a known
             // variable and the solved variable is not among them.
@@ -380,19 +380,19 @@ namespace AiChat
             }
             if (flag)
             {
-                ThresholdShadeSeries shade = new ThresholdShadeSeries((float)expression.gmb(variables));
-                shade.LineColor = PaletteLookup.GetColor(index);
-                shade.LineWidth = this.lineWidth;
-                shade.ShowMarkers = false;
-                this.Plot.Elements.Add(shade);
-                shade.Text = variableName + StringTable.GetString153() + expression.ToString();
+                ThresholdShadeSeries shade = new ThresholdShadeSeries((float)expression.Evaluate(variables));
+                shade.LineColor(PaletteLookup.GetColor(index));
+                shade.LineWidth(this.lineWidth);
+                shade.ShowMarkers(false);
+                this.Plot.Elements().Add(shade);
+                shade.Text(variableName + StringTable.GetString153() + expression.ToString());
             }
             else
             {
                 FunctionSeries series = new FunctionSeries();
-                series.LineColor = PaletteLookup.GetColor(index);
-                this.Plot.Elements.Add(series);
-                series.Text = variableName + StringTable.GetString153() + expression.ToString();
+                series.LineColor(PaletteLookup.GetColor(index));
+                this.Plot.Elements().Add(series);
+                series.Text(variableName + StringTable.GetString153() + expression.ToString());
             }
         }
         
@@ -404,7 +404,7 @@ namespace AiChat
         private void AddFunctionGraph(Expression2 expression, int index, MathEquality equality)
         {
             string variableName = StringTable.GetString3();
-            List<string> names = expression.gmc();
+            List<string> names = expression.GetVariables();
             bool flag = true;
             if (names.Count == 1)
             {
@@ -429,7 +429,7 @@ namespace AiChat
                     }
                 }
             }
-            flag = flag && expression.gna();
+            flag = flag && expression.IsNumeric();
             FunctionSeries series = new FunctionSeries();
             if (flag)
             {
@@ -439,28 +439,28 @@ namespace AiChat
                 series.Function = v =>
                 {
                     values[variableName] = v;
-                    return (float)(double)expression.gmb(values);
+                    return (float)(double)expression.Evaluate(values);
                 };
             }
-            series.LineColor = PaletteLookup.GetColor(index);
-            series.LineWidth = this.lineWidth;
-            series.ShowMarkers = false;
+            series.LineColor(PaletteLookup.GetColor(index));
+            series.LineWidth(this.lineWidth);
+            series.ShowMarkers(false);
             // Strict inequalities are drawn dashed; both strict and non-strict inequalities shade
             // their side.
             if (equality.Equals(MathEquality.GreaterThan) || equality.Equals(MathEquality.LessThan))
             {
-                series.DashPattern = new float[] { this.dashLength, this.dashLength };
+                series.DashPattern(new float[] { this.dashLength, this.dashLength });
             }
             if (equality.Equals(MathEquality.GreaterThan) || equality.Equals(MathEquality.GreaterThanOrEqual))
             {
-                series.ShadeDirection = GraphShadeDirection.GreaterThan;
+                series.ShadeDirection(GraphShadeDirection.GreaterThan);
             }
             else if (equality.Equals(MathEquality.LessThan) || equality.Equals(MathEquality.LessThanOrEqual))
             {
-                series.ShadeDirection = GraphShadeDirection.LessThan;
+                series.ShadeDirection(GraphShadeDirection.LessThan);
             }
-            this.Plot.Elements.Add(series);
-            series.Text = StringTable.ubv() + expression;
+            this.Plot.Elements().Add(series);
+            series.Text(StringTable.ubv() + expression);
         }
         
         /// <summary>
@@ -471,7 +471,7 @@ namespace AiChat
         {
             string xName = StringTable.GetString39();
             string yName = StringTable.GetString199();
-            List<string> names = equation.glv();
+            List<string> names = equation.GetVariables();
             bool flag = true;
             if (!names.Contains(xName) || !names.Contains(yName))
             {
@@ -485,7 +485,7 @@ namespace AiChat
                     flag = false;
                 }
             }
-            flag = flag && equation.glk().gna() && equation.gll().gna();
+            flag = flag && equation.GetLeft().IsNumeric() && equation.GetRight().IsNumeric();
             ContourShader shader = new ContourShader();
             if (flag)
             {
@@ -494,27 +494,27 @@ namespace AiChat
                 {
                     values[xName] = v;
                     values[yName] = w;
-                    return (float)(double)(equation.glk().gmb(values) - equation.gll().gmb(values));
+                    return (float)(double)(equation.GetLeft().Evaluate(values) - equation.GetRight().Evaluate(values));
                 };
             }
-            shader.LineColor = PaletteLookup.GetColor(index);
-            shader.LineWidth = this.lineWidth;
-            shader.ShowMarkers = false;
-            MathEquality equality = equation.gly();
+            shader.LineColor(PaletteLookup.GetColor(index));
+            shader.LineWidth(this.lineWidth);
+            shader.ShowMarkers(false);
+            MathEquality equality = equation.GetRelation();
             if (equality.Equals(MathEquality.GreaterThan) || equality.Equals(MathEquality.LessThan))
             {
-                shader.DashPattern = new float[] { this.dashLength, this.dashLength };
+                shader.DashPattern(new float[] { this.dashLength, this.dashLength });
             }
             if (equality.Equals(MathEquality.GreaterThan) || equality.Equals(MathEquality.GreaterThanOrEqual))
             {
-                shader.ShadeDirection = GraphShadeDirection.GreaterThan;
+                shader.ShadeDirection(GraphShadeDirection.GreaterThan);
             }
             else if (equality.Equals(MathEquality.LessThan) || equality.Equals(MathEquality.LessThanOrEqual))
             {
-                shader.ShadeDirection = GraphShadeDirection.LessThan;
+                shader.ShadeDirection(GraphShadeDirection.LessThan);
             }
-            this.Plot.Elements.Add(shader);
-            shader.Text = equation.ToString();
+            this.Plot.Elements().Add(shader);
+            shader.Text(equation.ToString());
         }
 
 
@@ -548,7 +548,7 @@ namespace AiChat
             {
                 series.AddPoint((float)xs[i], (float)ys[i]);
             }
-            this.plot.Elements.Add(series);
+            this.plot.Elements().Add(series);
             this.AddXRangeMarker((float)xs.Min(), (float)xs.Max());
             // The Y axis uses a tick interval of 6, while the X axis keeps the default of 10.
             this.AddYRangeMarker((float)ys.Min(), (float)ys.Max(), 6f);

@@ -24,20 +24,17 @@ namespace AiChat
         #endregion
 
         #region Properties
-        public string ImagePath() { return imagePath; }
         /// <summary>
         /// Clearing iconPath makes the next render parse the new path string; if the button already
         /// exists, its image is redrawn at once in its current fore colour.
         /// </summary>
-        public void ImagePath(string value) { imagePath = value; iconPath = null; if (button != null) { button.Image = RenderIconImage(button.ForeColor); } }
+        public string ImagePath { get { return imagePath; } set { imagePath = value; iconPath = null; if (button != null) { button.Image = RenderIconImage(button.ForeColor); } } }
         /// <summary>
         /// The inner button is created lazily, so asking for it is enough to build it.
         /// </summary>
         public Dialogs.IconButton Icon() { if (button == null) { CreateIcon(); } return button; }
-        public Action OnClick() { return clickAction; }
-        public void OnClick(Action value) { clickAction = value; }
-        public string ToolTipText() { return toolTipText; }
-        public void ToolTipText(string value) { toolTipText = value; if (button != null) { toolTip.SetToolTip(button, toolTipText); } }
+        public Action OnClick { get { return clickAction; } set { clickAction = value; } }
+        public string ToolTipText { get { return toolTipText; } set { toolTipText = value; if (button != null) { toolTip.SetToolTip(button, toolTipText); } } }
         public GraphicsPath IconPath() { return iconPath; }
         #endregion
 
@@ -96,7 +93,7 @@ namespace AiChat
         /// </summary>
         private void HandleClick(object sender, EventArgs e)
         {
-            OnClick()?.Invoke();
+            OnClick?.Invoke();
         }
 
         /// <summary>
@@ -108,12 +105,12 @@ namespace AiChat
             Bitmap bitmap = new Bitmap(IconWidth, IconHeight);
             if (iconPath == null)
             {
-                if (string.IsNullOrEmpty(ImagePath()))
+                if (string.IsNullOrEmpty(ImagePath))
                 {
                     return bitmap;
                 }
 
-                iconPath = ImageExtensions.ParseSvgPath(ImagePath());
+                iconPath = ImageExtensions.ParseSvgPath(ImagePath);
             }
 
             Graphics graphics = Graphics.FromImage(bitmap);

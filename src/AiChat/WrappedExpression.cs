@@ -65,9 +65,9 @@ namespace AiChat
             return list;
         }
 
-        public override bool CanEvaluate()
+        public override bool IsNumeric()
         {
-            return base.CanEvaluate() && content.CanEvaluate();
+            return base.IsNumeric() && content.IsNumeric();
         }
 
         public override List<string> GetFunctionNames()

@@ -62,7 +62,7 @@ namespace AnswerGrid
             fileconfpath = StringHelpers.CombinePaths(new string[] { filepath, resourceDirectory });
             _configfile = configFile;
         }
-        protected override void LoadPage()
+        protected override void ClearFirstRun()
         {
             string json = Hasher.ReadEncryptedFile(_configfile, StringTable.GetString3(), null);
             _JsonList = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Dictionary<string, string>>>(json);
@@ -114,7 +114,7 @@ namespace AnswerGrid
                 new PopupDialog(null) { Owner = panel.FindForm() }.ShowMessage(String.Format(StringTable.LockedEntryMessage(), _im.ToUpper(), _JsonList[0][StringTable.TitleKey()].ToUpper()), StringTable.UpgradeTitle(), StringTable.UpgradeButtonText(), StringTable.GetString10(), delegate (object sender, EventArgs e) { new CheckoutForm(panel.FindForm()); }, null, null, null);
                 return;
             }
-            SetPlaying(false);
+            IsActive = false;
             hub.contentArea.Controls.Clear();
             _nowIndex = _i;
             FlowLayoutPanel entryPanel = new FlowLayoutPanel()
@@ -185,7 +185,7 @@ namespace AnswerGrid
             {
                 ClearBoard();
                 hub.titleLabel.Text = StringHelpers.JoinWithSeparator(new string[] { hub.DefaultTitle, label, _im });
-                hub.SetClickAction(new EventHandler(BackToMenu));
+                hub.ClickAction = new EventHandler(BackToMenu);
             }, delegate (object sender, EventArgs e)
             {
                 ControlLayoutHelpers.CenterFirstChildHorizontally(panel, null);
@@ -201,10 +201,10 @@ namespace AnswerGrid
             var transition = new ControlTransition(panel, _gamepanel, _transition, delegate (object sender, EventArgs e)
             {
                 hub.titleLabel.Text = StringHelpers.JoinWithSeparator(new string[] { hub.DefaultTitle, label, _imagemap.Title, _group });
-                hub.SetClickAction(delegate (object s, EventArgs a)
+                hub.ClickAction = delegate (object s, EventArgs a)
                 {
                     ShowEntry(_nowIndex, true);
-                });
+                };
                 if (browse)
                 {
                     StartBrowse();
@@ -228,7 +228,7 @@ namespace AnswerGrid
         /// </summary>
         void StartQuiz(bool resume = false)
         {
-            SetPlaying(true);
+            IsActive = true;
             if (!resume)
             {
                 _prompt = new Prompt(_imagemap, _group, fileconfpath);
@@ -587,7 +587,7 @@ namespace AnswerGrid
             // OnReset runs before the streak is lost, so a run that ends in a wrong answer can
             // still be saved as the best score. StartQuiz on retry then sets the streak back to 0.
             OnReset();
-            SetPlaying(false);
+            IsActive = false;
             PopupDialog dialog = new PopupDialog(null) { Owner = panel.FindForm() };
             List<FormField> fields = new List<FormField>();
             FormField message = new FormField(FormField.InputType.LABEL, StringTable.WrongChoicePrefix() + _prompt.JoinSelectedNames(StringTable.NameSeparator()) + StringTable.CorrectAnswerPrefix() + _prompt.JoinTargetNames(StringTable.NameSeparator()), StringTable.GetString3(), StringTable.GetString3(), null);
@@ -741,13 +741,13 @@ namespace AnswerGrid
             tile.Cursor = Cursors.Hand;
             return tile;
         }
-        protected override void OnPageHidden()
+        protected override void OnShown()
         {
         }
         /// <summary>
         /// The sound player and the map bitmap are released before the base page resources.
         /// </summary>
-        public override void ReleaseResources2()
+        public override void ReleaseResources()
         {
             if (_soundplayer != null)
             {
@@ -763,14 +763,14 @@ namespace AnswerGrid
             }
             base.ReleaseResources();
         }
-        protected override void OnActivated(object sender, EventArgs e)
+        protected override void OnGameLoaded(object sender, EventArgs e)
         {
         }
-        public override string GetPageTitle()
+        public override string GetGameKey()
         {
             return StringTable.AnswerGridTitle();
         }
-        public override string GetStatusText()
+        public override string GetLevel()
         {
             if (_prompt != null)
             {
@@ -813,7 +813,7 @@ namespace AnswerGrid
                 _imagemap = null;
             }
             hub.titleLabel.Text = StringHelpers.JoinWithSeparator(new string[] { hub.DefaultTitle, label });
-            hub.SetClickAction(new EventHandler(ShowGame));
+            hub.ClickAction = new EventHandler(ShowGame);
         }
         void CenterContent(object sender, EventArgs e)
         {

@@ -176,7 +176,7 @@ namespace AnswerGrid
                                                                                                                           StringTable.GetDrillTitle(),
                                                                                                                           record.SubjectName
                                                                                                                       });
-                                                                hub.SetClickAction(OnCancel);
+                                                                hub.ClickAction = OnCancel;
 
                                                                 ShowIntrigue();
                                                             }, null);
@@ -233,7 +233,7 @@ namespace AnswerGrid
 
         private void BeginRound()
         {
-            SetRunning(true);
+            IsActive = true;
             m_QuestionDisplay.StartGame();
         }
 
@@ -261,7 +261,7 @@ namespace AnswerGrid
             timer.Start();
         }
 
-        public override string GetItemText()
+        public override string GetLevel()
         {
             if (m_Deck != null)
             {
@@ -313,7 +313,7 @@ namespace AnswerGrid
         private void OnStagesShown(object sender, EventArgs e)
         {
             hub.titleLabel.Text = StringHelpers.JoinWithSeparator(new[] { hub.DefaultTitle, StringTable.GetDrillTitle() });
-            hub.SetClickAction(ShowGame);
+            hub.ClickAction = ShowGame;
         }
 
         private void OnStagesArrived(object sender, EventArgs e)

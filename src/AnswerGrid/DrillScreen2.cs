@@ -97,7 +97,7 @@ namespace AnswerGrid
             this.background = background;
         }
 
-        protected override void OnEnter()
+        protected override void ClearFirstRun()
         {
             panel.Controls.Add(canvas);
 
@@ -222,11 +222,11 @@ namespace AnswerGrid
         /// When the screen is active again, the player can continue or restart. Otherwise it resets
         /// and shows the setup dialog. The timer stays off until the player chooses.
         /// </summary>
-        protected override void OnResume()
+        protected override void OnShown()
         {
             hub.contentArea.Controls.Add(footerPanel);
             timer.Enabled = false;
-            if (IsActive())
+            if (IsActive)
             {
                 NextStage();
                 return;
@@ -287,7 +287,7 @@ namespace AnswerGrid
             buttonPanel.Controls.Add(startButton);
             buttonPanel.Controls.Add(cancelButton);
 
-            PopupDialog introPanel = new PopupDialog(null) { Owner = ControlPanel().FindForm() };
+            PopupDialog introPanel = new PopupDialog(null) { Owner = ControlPanel.FindForm() };
             List<FormField> fields = new List<FormField>();
             if (!AppState.IsRegistered)
             {
@@ -341,7 +341,7 @@ namespace AnswerGrid
             };
             cancelButton.Click += delegate (object sender, EventArgs e)
             {
-                SetRunning(false);
+                IsActive = false;
                 introPanel.Dismiss();
                 hub.OnMenuClicked(sender, e);
             };
@@ -357,7 +357,7 @@ namespace AnswerGrid
             }
             int introLabelHeight = 80;
             int introLabelWidth = 450;
-            PopupDialog introPanel = new PopupDialog(null) { Owner = ControlPanel().FindForm() };
+            PopupDialog introPanel = new PopupDialog(null) { Owner = ControlPanel.FindForm() };
             introPanel.SetHeaderVisible(false);
             introPanel.minHeight = introLabelHeight;
             introPanel.baseWidth = introLabelWidth;
@@ -379,7 +379,7 @@ namespace AnswerGrid
         }
         private void NextStage()
         {
-            PopupDialog introPanel = new PopupDialog(null) { Owner = ControlPanel().FindForm() };
+            PopupDialog introPanel = new PopupDialog(null) { Owner = ControlPanel.FindForm() };
             introPanel.minHeight = 150;
             introPanel.SetHeaderVisible(false);
             int button_width = 200;
@@ -468,7 +468,7 @@ namespace AnswerGrid
             // Shows the saved best for the current difficulty and mode selection key.
             bestBar.SetValue(GetScore(questions.GetSelectionKey()).ToString());
             timer.Enabled = true;
-            SetRunning(true);
+            IsActive = true;
         }
 
         /// <summary>
@@ -553,7 +553,7 @@ namespace AnswerGrid
             graphics.Dispose();
         }
 
-        public override void ReleaseResources3()
+        public override void ReleaseResources()
         {
             timer.Enabled = false;
             timer.Dispose();
@@ -572,7 +572,7 @@ namespace AnswerGrid
             base.ReleaseResources();
         }
 
-        protected override void OnPause(object sender, EventArgs e)
+        protected override void OnGameLoaded(object sender, EventArgs e)
         {
             timer.Enabled = false;
         }
@@ -598,7 +598,7 @@ namespace AnswerGrid
         {
             // OnReset stores the score before anything else changes it.
             OnReset();
-            SetRunning(false);
+            IsActive = false;
             timer.Enabled = false;
             explosionSound.Stream = ZenteVia.Properties.Resources.game_over_explosion;
             explosionSound.Play();
@@ -664,7 +664,7 @@ namespace AnswerGrid
         {
             return StringTable.DrillGameKey();
         }
-        public override string GetStatusText()
+        public override string GetLevel()
         {
             if (questions != null)
             {

@@ -50,7 +50,7 @@ namespace AnswerGrid
             droplet = icon;
             section = new ExamCatalog(AppState2.StartupResourcesDir, AppState.AuthorId, true).FirstSection();
         }
-        protected override void OnStart()
+        protected override void ClearFirstRun()
         {
             screen = new GameScreen2(panel, shield, new Action<int, int, int>(OnRoundFinished));
             tabOption = screen.RootPanel;
@@ -174,7 +174,7 @@ namespace AnswerGrid
             {
                 hub.contentArea.Controls.Add(infoPanel);
                 hub.titleLabel.Text = StringHelpers.JoinWithSeparator(new string[] { hub.DefaultTitle, StringTable.GameSectionTitle(), record.SubjectName });
-                hub.SetClickAction(new EventHandler(OnBackToMenu));
+                hub.ClickAction = new EventHandler(OnBackToMenu);
                 ShowPrizeMessage();
             }), null);
             transition.Start();
@@ -203,7 +203,7 @@ namespace AnswerGrid
 
         private void BeginRound()
         {
-            SetRunning(true);
+            IsActive = true;
             screen.ContinueRound();
         }
 
@@ -212,12 +212,12 @@ namespace AnswerGrid
             return StringTable.CurrencyPrefix() + value.ToString(StringTable.NumberFormat());
         }
 
-        protected override void OnClose()
+        protected override void OnShown()
         {
             base.OnShown();
         }
 
-        protected override void OnPause(object sender, EventArgs e)
+        protected override void OnGameLoaded(object sender, EventArgs e)
         {
         }
 
@@ -240,7 +240,7 @@ namespace AnswerGrid
             return StringTable.LevelGameKey();
         }
 
-        public override string GetStatusText()
+        public override string GetLevel()
         {
             if (deck != null)
             {
@@ -253,7 +253,7 @@ namespace AnswerGrid
         {
         }
 
-        public override void ReleaseResources4()
+        public override void ReleaseResources()
         {
             if (screen != null)
             {
@@ -270,7 +270,7 @@ namespace AnswerGrid
         private void OnMenuShown(object sender, EventArgs e)
         {
             hub.titleLabel.Text = StringHelpers.JoinWithSeparator(new string[] { hub.DefaultTitle, StringTable.GameSectionTitle() });
-            hub.SetClickAction(new EventHandler(ShowGame));
+            hub.ClickAction = new EventHandler(ShowGame);
         }
 
         private void OnMenuArrived(object sender, EventArgs e)

@@ -66,8 +66,7 @@ namespace App
                     iew();
                 }
                 values[key] = Convert.ToString(value, CultureInfo.InvariantCulture);
-                Directory.CreateDirectory(AppState2.UserDataDir);
-                File.WriteAllText(StorePath(), JsonConvert.SerializeObject(values));
+                Save();
             }
         }
 
@@ -80,9 +79,14 @@ namespace App
                     iew();
                 }
                 values.Remove(key);
-                Directory.CreateDirectory(AppState2.UserDataDir);
-                File.WriteAllText(StorePath(), JsonConvert.SerializeObject(values));
+                Save();
             }
+        }
+
+        private static void Save()
+        {
+            Directory.CreateDirectory(AppState2.UserDataDir);
+            File.WriteAllText(StorePath(), JsonConvert.SerializeObject(values));
         }
 
         /// <summary>

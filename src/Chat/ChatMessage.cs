@@ -68,7 +68,7 @@ namespace Chat {
             if (data.ContainsKey(vil()) && data[vil()] != null) {
                 // Any previous tool calls are replaced, not appended, when the key is present and
                 // non-null. If the key is absent, the existing attachments are kept.
-                List<Dictionary<string, object>> toolCallData = ListConverter.ToTypedList<Dictionary<string, object>>(data, vil());
+                List<Dictionary<string, object>> toolCallData = ListConverter.ToTypedList<Dictionary<string, object>>(data[vil()]);
                 attachments.Clear();
                 foreach (Dictionary<string, object> item in toolCallData) { attachments.Add(new ToolCall(item)); }
             }

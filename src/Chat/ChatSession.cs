@@ -50,7 +50,7 @@ namespace Chat {
 
         public void SetStatusCallback(Action<string, string, bool> callback) {
             this.statusCallback = callback;
-            functionRunner.hkp(callback);
+            functionRunner.BusyCallback(callback);
         }
         public ChatSession(string systemPrompt, Action<string, string, bool> statusCallback) {
             SetSystemPrompt(systemPrompt);
@@ -60,7 +60,7 @@ namespace Chat {
 
             // 传入动作来源 & 注册事件委托
             functionRunner = new();
-            functionRunner.hkp(this.statusCallback);
+            functionRunner.BusyCallback(this.statusCallback);
             functionRunner.LoadFunctions();
         }
 
@@ -113,9 +113,9 @@ namespace Chat {
             Dictionary<string, object> requestData = [];
             List<Dictionary<string, object>> history = [];
 
-            if (functionRunner.hkp().Count > 0) {
+            if (functionRunner.Functions().Count > 0) {
                 List<Dictionary<string, object>> functions = [];
-                foreach (ChatEntry entry in functionRunner.hkp()) { functions.Add(entry.ToDictionary()); }
+                foreach (ChatEntry entry in functionRunner.Functions()) { functions.Add(entry.ToDictionary()); }
                 requestData[vic()] = functions;
             }
 
@@ -252,7 +252,7 @@ namespace Chat {
                 return;
             } else {
                 try {
-                    Dictionary<string, object> messageData = ListConverter.emb<Dictionary<string, object>>(data, vii());
+                    Dictionary<string, object> messageData = ListConverter.ConvertTo<Dictionary<string, object>>(data[vii()]);
 
                     ChatMessage message = AddMessageFromData(messageData);
 

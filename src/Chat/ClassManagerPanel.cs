@@ -146,8 +146,8 @@ namespace Chat
                 Width = container.ContentControl.Width,
                 Height = container.ContentControl.Height
             };
-            wrapper.SetFlowDirection(FlowDirection.LeftToRight);
-            wrapper.SetItemSpacing(20);
+            wrapper.Direction = FlowDirection.LeftToRight;
+            wrapper.PageSize = 20;
             activityList = new ActivityListProvider(manager);
             activityList.onSelectEvent = new Action<string>(OpenLecture);
             wrapper.DataSource = activityList;
@@ -166,19 +166,19 @@ namespace Chat
         private void ResumeSession(ResumeInfo info)
         {
             LectureWindow lectureWindow = new LectureWindow(manager, selectedChapter, new Action(OnResumedLectureClosed));
-            LectureFolder folder = manager.ExtraContent.FindFolder(info.FolderName);
+            LectureFolder folder = manager.ExtraContent.FindFolder(info.Name);
             if (folder != null)
             {
                 foreach (LectureEntry entry in folder.Entries)
                 {
-                    if (entry.Identifier().Equals(info.EntryIdentifier))
+                    if (entry.Identifier().Equals(info.MaterialCode))
                     {
                         entry.Register();
                         break;
                     }
                 }
             }
-            lectureWindow.LoadLecture(info.FolderName);
+            lectureWindow.LoadLecture(info.Name);
             lectureWindow.ShowWindow();
             this.container.ContentControl.FindForm().Hide();
         }
@@ -194,7 +194,7 @@ namespace Chat
             TextInputPanel institute = popUp.AddTextField(StringTable.GetClassNameText(), 1f, StringTable.GetString3(), false, StringTable.GetString3(), PromptFactory.BuildUserPrompt(chapters.Keys.ToArray(), StringTable.GetClassNameText(), 50));
             popUp.Title = StringTable.GetAddClassText();
             popUp.AddCancelButton(StringTable.GetString130());
-            popUp.SetCloseable(false);
+            popUp.SetClosable(false);
             popUp.PrependActionButton(StringTable.GetConfirmText(), null, (object _, EventArgs __) =>
             {
                 if (!popUp.AreInputsValid())

@@ -73,7 +73,7 @@ internal class ChatPanel {
 		session = new ChatSession(StringTable.GetString3(), new Action<string, string, bool>(UpdateStatus));
 		LectureSettingsModel settings = new LectureSettingsModel();
 		session.SetHistoryLimit(settings.GetMaxContext());
-		session.AddErrorOccurredHandler(new Action<ChatMessage, bool, UiAction>(OnMessageReceived));
+		session.AddMessageReceivedHandler(new Action<ChatMessage, bool, UiAction>(OnMessageReceived));
 		session.AddErrorOccurredHandler(new Action<string, UiAction>(OnErrorOccurred));
 		Initialize();
 	}
@@ -149,7 +149,7 @@ internal class ChatPanel {
 		chatForm.AddControl(closeButton, HorizontalAlignment.Right);
 
 		sidebar = new SidebarManager();
-		chatForm.Controls.Add(sidebar.GetPanel().GetControl());
+		chatForm.Controls.Add(sidebar.GetPanel().GetRootControl());
 
 		// 본문 영역
 		bodyPanel = new System.Windows.Forms.Panel {
@@ -162,7 +162,7 @@ internal class ChatPanel {
 		webView = new WebViewHost();
 		// The callback runs once WebView2 finishes initializing. CoreWebView2 is only usable from
 		// that point.
-		webView.DeferAction(new Action<bool, string>(WebView_Initialized)); // WebView2
+		webView.InitializeAsync(new Action<bool, string>(WebView_Initialized)); // WebView2
 		
 		bodyPanel.Controls.Add(webView);
 
@@ -181,7 +181,7 @@ internal class ChatPanel {
 
 		// 첨부 버튼
 		attachButton = ControlFactory.CreateClickableLabel(StringTable.GetString3(), 32, 32, 0, 0, Theme.ProgressBaseColor, ZenteVia.Properties.Resources.attach);
-		attachButton.SetCornerRadius(4);
+		attachButton.CornerRadius = 4;
 
 		inputPanel.SendButton().Image = ImageExtensions.ApplyColorOverlay(ZenteVia.Properties.Resources.send, System.Drawing.Color.White);
 		inputPanel.Submitted(OnInputSubmitted);
@@ -214,14 +214,14 @@ internal class ChatPanel {
 		dropHandler.ImagePasted += OnImagePasted;
 
 		// Brought to front last so the sidebar stays above the body panel added after it.
-		sidebar.GetPanel().GetControl().BringToFront();
+		sidebar.GetPanel().GetRootControl().BringToFront();
 	}
 
 	private void UpdateBodyBounds()
 	{
 		Rectangle area = chatForm.GetClientArea();
 		bodyPanel.Size = area.Size;
-		sidebar.GetPanel().GetControl().Width = area.Width;
+		sidebar.GetPanel().GetRootControl().Width = area.Width;
 	}
 
 	// 본문 크기에 맞춰 대화 리스트 크기 조정

@@ -80,7 +80,7 @@ namespace Chat
             // item, whatever the caller's options say; this writes to the shared options object.
             if (Attempt.IsStudyMode() || Attempt.IsActive)
             {
-                Options.AllowLogout = true;
+                Options.AllowLogout(true);
             }
 
             // KeyPreview lets the form see key presses before focused child controls do, so
@@ -427,9 +427,9 @@ namespace Chat
 
             // MinTimeToSubmit is used as a percentage of all questions. For example, 40 of 50
             // questions gives 20 required answers, and the integer division rounds down.
-            if (!Attempt.IsActive && Options.MinTimeToSubmit > 0)
+            if (!Attempt.IsActive && Options.MinTimeToSubmit() > 0)
             {
-                int required = Options.MinTimeToSubmit * Attempt.TotalCount / 100;
+                int required = Options.MinTimeToSubmit() * Attempt.TotalCount / 100;
                 if (Attempt.AnsweredCount < required)
                 {
                     ControlFactory.ShowMessageDialog(
@@ -449,8 +449,8 @@ namespace Chat
             ModalDialog dialog = ControlFactory.CreateModal(ModalSize.SMALL, ModalSize.SMALL);
             dialog.AddLabel(StringTable.ConfirmSubmitMessage(), false, ContentAlignment.MiddleCenter, 1f, 1f, false, StringTable.GetString3(), null);
             dialog.Title = StringTable.SubmitLabel();
-            dialog.CustomHeight = false;
-            dialog.AccentColor = false;
+            dialog.AnimateOnLoad = false;
+            dialog.AnimateOnClose = false;
             dialog.AddCancelButton(StringTable.GetString130());
             dialog.PrependActionButton(StringTable.SubmitLabel(), null, (sender, args) =>
             {
@@ -472,8 +472,8 @@ namespace Chat
                     FinishAttempt();
                 }
             };
-            dialog.CustomHeight = true;
-            dialog.AccentColor = true;
+            dialog.AnimateOnLoad = true;
+            dialog.AnimateOnClose = true;
             dialog.ItemSpacing = 120;
             ActiveDialog = dialog;
             dialog.ShowDialog(MainForm);
@@ -742,7 +742,7 @@ namespace Chat
 
                 ResultsDialog results = new ResultsDialog(result, thumbnail);
                 ModalDialog dialog = ControlFactory.CreateModal(ModalSize.LARGE, ModalSize.FULL);
-                dialog.AccentColor = false;
+                dialog.AnimateOnClose = false;
                 dialog.AddSizedControl(results.ContentPanel, 1f, 1f, false, StringTable.GetString3());
                 dialog.Title = Attempt.Title;
                 dialog.AddCancelButton(StringTable.GetString10());

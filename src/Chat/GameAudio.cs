@@ -61,7 +61,7 @@ namespace Chat
             if (resumeBackground && !this.Busy)
             {
                 // After a one-shot effect ends, the looping background track is started again.
-                this.player.Completed(new Action<CompletableSoundPlayer>(this.OnPlaybackCompleted));
+                this.player.Completed = new Action<CompletableSoundPlayer>(this.OnPlaybackCompleted);
             }
             this.player.PlayAsync();
         }

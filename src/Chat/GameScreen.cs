@@ -233,7 +233,7 @@ namespace Chat
                 answer.Text = StringTable.GetString3();
                 // The index is 0-based, while the deck's correct-answer number compared in
                 // OnAnswerClick is 1-based.
-                answer.SetIndex(i);
+                answer.PanelNumber = i;
                 if (i % 2 == 0)
                 {
                     answer.LeftEdge = 40 + slantOffset;
@@ -294,7 +294,7 @@ namespace Chat
             TrapezoidPanel answer = sender as TrapezoidPanel;
             // The answer counts as correct when its 1-based position equals what the deck reports
             // as CurrentLevel.
-            if (answer.GetIndex() + 1 == this.deck.CurrentLevel())
+            if (answer.PanelNumber + 1 == this.deck.CurrentLevel())
             {
                 this.audio.PlayCorrect();
                 answer.BaseColor = Theme.HoverColor;

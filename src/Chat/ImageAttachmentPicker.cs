@@ -140,7 +140,7 @@ namespace Chat
 			imageChildForm.AddControl(pictureBox, 1f, false, StringTable.GetString3());
 			TextInputPanel pasteTextbox = imageChildForm.AddTextField(StringTable.ScreenShotSpecMessage(), 1f, StringTable.GetString3(), false, StringTable.GetString3(), dataLabel);
 			pasteTextbox.GetTextBox().Text = fileName;
-			imageChildForm.AddTitle(StringTable.FileNameForSave());
+			imageChildForm.Title = StringTable.FileNameForSave();
 			imageChildForm.AddCancelButton(StringTable.GetString130());
 			imageChildForm.SetEnterEnabled(false);
 			imageChildForm.PrependActionButton(StringTable.Paste(), null, delegate

@@ -125,7 +125,7 @@ public bool IsEmpty()
         private void SetDotState(App.Controls.EllipsePanel x, bool y = false)
         {
             System.Drawing.Color color = y ? this.activeDotColor : this.dotColor;
-            x.SetFillColor(color);
+            x.FillColor = color;
         }
         private void OnDotClick(object x, System.EventArgs y)
         {

@@ -413,7 +413,7 @@ namespace Chat
 			// The key is read again for the fetch, so both calls use the question current at that
 			// moment.
 			chatPanel.LoadConversation(newInstruction, GetThreadKey(), true);
-			lectureWindow.LectureSetAccessor().FetchChatMessages(chatPanel.ShowMessages, GetThreadKey());
+			lectureWindow.LectureSetAccessor().FetchChatMessages(chatPanel.LoadHistory, GetThreadKey());
 		}
 
 		private void OnItemAnswered(Question question)

@@ -90,7 +90,7 @@ namespace Chat
                 string thumbnail = ImageExtensions.ImageToBase64(UiResources.PlaceholderImage, true);
                 ResultsDialog results = new ResultsDialog(result, thumbnail);
                 ModalDialog dialog = ControlFactory.CreateModal(ModalSize.LARGE, ModalSize.FULL);
-                dialog.AccentColor = false;
+                dialog.AnimateOnClose = false;
                 dialog.AddSizedControl(results.ContentPanel, 1f, 1f, false, StringTable.GetString3());
                 dialog.Title = StringTable.ViewReportLabel();
                 dialog.AddCancelButton(StringTable.GetString10());
@@ -149,7 +149,7 @@ namespace Chat
             // key. The drop-down index matches the index in TopicKeys.
             ComboBoxField sectionSelector = dialog.AddDropDown(StringTable.SectionLabel(), questions, 1f, questions[0], false, StringTable.GetString3(), null);
             // The viewer takes three fifths of the working screen height.
-            reportViewer.Height = UiMetrics.ScreenWorkingHeight * 3 / 5;
+            reportViewer.Height = UiMetrics.ScreenWorkingHeight() * 3 / 5;
 
             string html = HtmlReportBuilder.BuildSectionHtml(attempt, questions[0], StringTable.GetString3(), true);
             html = reportViewer.FilterHtml(html);

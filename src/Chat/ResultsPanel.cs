@@ -498,7 +498,7 @@ namespace Chat {
         /// Reports receive the grid's current list in its current sort order, as plain results.
         /// </summary>
         private void OpenTrendReport() {
-            ReportBuilder.ShowTrendReport(this.resultsGrid.GetResults().Select(summary => summary.Result()).ToList());
+            AiChat.ReportBuilder.ShowTrendReport(this.resultsGrid.GetResults().Select(summary => summary.Result()).ToList());
         }
         private void ChooseItemStatisticsSubject() {
             this.PickSubject(StringTable.vfg(), this.ShowItemStatistics);
@@ -575,10 +575,10 @@ namespace Chat {
             this.ShowResults(results);
         }
         private void ShowItemStatistics(String subject) {
-            ReportBuilder.ShowItemStatisticsReport(this.resultsGrid.GetResults().Select(summary => summary.Result()).ToList(), subject);
+            AiChat.ReportBuilder.ShowItemStatisticsReport(this.resultsGrid.GetResults().Select(summary => summary.Result()).ToList(), subject);
         }
         private void ShowAnswerBreakdown(String subject) {
-            ReportBuilder.ShowAnswerBreakdownReport(this.resultsGrid.GetResults().Select(summary => summary.Result()).ToList(), subject);
+            AiChat.ReportBuilder.ShowAnswerBreakdownReport(this.resultsGrid.GetResults().Select(summary => summary.Result()).ToList(), subject);
         }
     }
 }

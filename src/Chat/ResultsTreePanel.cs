@@ -132,17 +132,14 @@ namespace Chat
             var iconSize = 20;
             imageList.ImageSize = new Size(iconSize, iconSize);
 
-            var collapsedImage = ZenteVia.Properties.Resources.selected_node_img
-                            .ResizeImage(new Size(iconSize, iconSize), true)
-                            .ApplyColorOverlay(Theme.DarkGrayShade);
+            var collapsedImage = ImageExtensions.ApplyColorOverlay(ZenteVia.Properties.Resources.selected_node_img
+                            .ResizeImage(new Size(iconSize, iconSize), true), Theme.DarkGrayShade);
 
-            var selectedImage = ZenteVia.Properties.Resources.selected_node_img
-                    .ResizeImage(new Size(iconSize, iconSize), true)
-                    .ApplyColorOverlay(Theme.PanelBaseColor);
+            var selectedImage = ImageExtensions.ApplyColorOverlay(ZenteVia.Properties.Resources.selected_node_img
+                    .ResizeImage(new Size(iconSize, iconSize), true), Theme.PanelBaseColor);
 
-            var expandedImage = ZenteVia.Properties.Resources.expanded_node_img
-                .ResizeImage(new Size(iconSize, iconSize), true)
-                .ApplyColorOverlay(Theme.DarkGrayShade);
+            var expandedImage = ImageExtensions.ApplyColorOverlay(ZenteVia.Properties.Resources.expanded_node_img
+                .ResizeImage(new Size(iconSize, iconSize), true), Theme.DarkGrayShade);
 
             // Order sets the image indexes used below: 0 collapsed, 1 question leaf, 2 expanded.
             imageList.Images.Add(collapsedImage);

@@ -127,7 +127,7 @@ namespace Chat
 				if (bShow)
 				{
 					ModalDialog dialog = ControlFactory.CreateModal(ModalSize.MEDIUM, ModalSize.MEDIUM);
-					dialog.AddTitle(StringTable.TutorAppInteractionMessage());
+					dialog.Title = StringTable.TutorAppInteractionMessage();
 					dialog.AddLabel(StringTable.NoConnectivityMessage(), false, ContentAlignment.TopLeft, 1f, 1f, false, StringTable.GetString3(), null);
 					dialog.AddCancelButton(StringTable.GetString130());
 					dialog.SetEnterEnabled(false);

@@ -126,35 +126,12 @@ namespace Dialogs
         public static string eoi(string path, string key, string fallback) => ReadProtectedText(path, key, fallback);
 
         /// <summary>
-        /// A read-only stream of the decrypted content of the file at the path. The whole file is
-        /// checked against its HMAC first, so a wrong key throws here rather than while reading.
+        /// A seekable read-only stream of the decrypted content of the file at the path; throws
+        /// when it is missing or the key is wrong.
         /// </summary>
         public static Stream OpenDecryptStream(string path, string key)
         {
-            byte[] keys = DeriveKeys(key);
-            FileStream file = new FileStream(path, FileMode.Open, FileAccess.Read);
-            try
-            {
-                byte[] mac = new byte[MacLength];
-                file.Read(mac, 0, MacLength);
-                using (HMACSHA256 hmac = new HMACSHA256(keys.Skip(32).ToArray()))
-                {
-                    if (!hmac.ComputeHash(file).SequenceEqual(mac))
-                    {
-                        throw new CryptographicException();
-                    }
-                }
-                file.Position = MacLength;
-                byte[] iv = new byte[IvLength];
-                file.Read(iv, 0, IvLength);
-                Aes aes = Aes.Create();
-                return new CryptoStream(file, aes.CreateDecryptor(keys.Take(32).ToArray(), iv), CryptoStreamMode.Read);
-            }
-            catch
-            {
-                file.Dispose();
-                throw;
-            }
+            return new MemoryStream(Open(File.ReadAllBytes(path), key), false);
         }
 
         private static byte[] DeriveKeys(string key)

@@ -221,7 +221,7 @@ namespace Dialogs
             }
             if (tagName.Equals(App.StringTable.GetStopTagName()))
             {
-                return new StopElement(registry, element, parent, depth);
+                return new GradientStopElement(registry, element, parent, depth);
             }
             if (tagName.Equals(App.StringTable.GetSymbolTagName()))
             {
@@ -233,7 +233,7 @@ namespace Dialogs
             }
             if (tagName.Equals(App.StringTable.GetDefsTagName()))
             {
-                return new DefinitionsElement(registry, element, parent, depth);
+                return new DefsElement(registry, element, parent, depth);
             }
             if (tagName.Equals(App.StringTable.GetLineTagName()))
             {
@@ -289,11 +289,11 @@ namespace Dialogs
             }
             if (tagName.Equals(App.StringTable.GetString88()))
             {
-                return new ImageElement(registry, element, parent, depth);
+                return new SvgImageElement(registry, element, parent, depth);
             }
             if (tagName.Equals(App.StringTable.GetTspanTagName()))
             {
-                return new TspanElement(registry, element, parent, depth);
+                return new TextNodeElement(registry, element, parent, depth);
             }
             return null;
         }

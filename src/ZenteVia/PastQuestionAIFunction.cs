@@ -62,7 +62,7 @@ namespace ZenteVia
             }
             //returns a specified chapter of some content and season.
             var responseRes = new Dictionary<string, object>();
-            var noItems = seasonChaps.QuestionTotal();
+            var noItems = seasonChaps.QuestionTotal;
             foreach (var iNo in itemNos)
             {
                 // Indexes are zero-based; a non-numeric entry throws and the whole call fails.
@@ -77,7 +77,7 @@ namespace ZenteVia
                 else
                 {
                     responseRes[parsedINo.ToString()]
-                        = seasonChaps.Questions()[parsedINo].ToMinimalDictionary();
+                        = seasonChaps.Questions[parsedINo].ToMinimalDictionary();
                 }
             }
 

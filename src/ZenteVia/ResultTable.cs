@@ -185,7 +185,7 @@ namespace ZenteVia
                     var dataMap = new SessionResult(JsonConvert.DeserializeObject<Dictionary<string, object>>(Data));
                     // The indexer throws when the subject has no item result, and the catch below
                     // absorbs that.
-                    map["Topics Taken"] = dataMap.ItemResults()[subjectName].Topic();
+                    map["Topics Taken"] = dataMap.ItemResults[subjectName].FormatGroupTotals();
                 }
                 catch { }
             }

@@ -27,7 +27,7 @@ namespace ZenteVia
             var season = ParameterData[StringTable.wra()].ToString();
 
             var version = Convert.ToInt32(ParameterData[StringTable.umq()]);
-            var itemNos = ListConverter.ToTypedList<Dictionary<string, object>>(ParameterData, StringTable.tjx());
+            var itemNos = ListConverter.ToTypedList<Dictionary<string, object>>(ParameterData[StringTable.tjx()]);
 
             ////Extracts the test for serialization, cannot use default chapters
             ///of season, because it might be shuffled.
@@ -91,7 +91,7 @@ namespace ZenteVia
                     }
 
                     // Holds the explicit matched question keys so the test keeps this exact set.
-                    testList.Add(new ExamRecord(chapNo, content.IsReadOnly(), resArr));
+                    testList.Add(new ExamRecord(chapNo, content.IsReadOnly, resArr));
                 }
             }
 

@@ -86,7 +86,7 @@ namespace App.Navigation
         public ExamEntry(ExamSection examSection)
         {
             section = examSection;
-            Title = examSection.Config.pbu;
+            Title = examSection.Config.ContentName;
             Subtitle = examSection.IsReadOnly ? StringTable.wrc() : StringTable.wrb();
             // count already starts at 0, so this assignment skips the setter body and Description
             // keeps its xfh() default. Only a later change to Count rebuilds it.

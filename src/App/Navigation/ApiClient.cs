@@ -306,7 +306,7 @@ namespace App.Navigation
             values.Add(StringTable.wsr(), Chat.DeviceInfo.GetInstance().BuildPayload());
             values.Add(StringTable.wss(), Chat.DeviceInfo.GetInstance().GetUserInfo());
             values.Add(StringTable.wst(), AppState.BuildTemplateValues());
-            values.Add(StringTable.uue(), UserRepository.GetCurrentUser().iks());
+            values.Add(StringTable.uue(), UserRepository.GetCurrentUser().GetFieldMap());
             values.Add(StringTable.vzo(), AppState.VersionNumber);
             string url = StringTable.wsu() + func;
             string json = JsonConvert.SerializeObject(values);
@@ -332,7 +332,7 @@ namespace App.Navigation
             values.Add(StringTable.wsr(), Chat.DeviceInfo.GetInstance().BuildPayload());
             values.Add(StringTable.wss(), Chat.DeviceInfo.GetInstance().GetUserInfo());
             values.Add(StringTable.wst(), AppState.BuildTemplateValues());
-            values.Add(StringTable.uue(), UserRepository.GetCurrentUser().iks());
+            values.Add(StringTable.uue(), UserRepository.GetCurrentUser().GetFieldMap());
             values.Add(StringTable.vzo(), AppState.VersionNumber);
             string url = string.Format(StringTable.wsv(), func);
             string json = JsonConvert.SerializeObject(values);

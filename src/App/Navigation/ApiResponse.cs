@@ -92,6 +92,18 @@ namespace App.Navigation
         }
 
         /**
+         * Returns the value in the [response] converted to T
+         */
+        public T GetValue<T>(string key)
+        {
+            if (!this.response.ContainsKey(key))
+            {
+                return default(T);
+            }
+            return JToken.FromObject(this.response[key]).ToObject<T>();
+        }
+
+        /**
          * Returns the list in the response
          */
         public List<T> GetList<T>(string key)

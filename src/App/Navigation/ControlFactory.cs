@@ -878,7 +878,7 @@ internal class ControlFactory
 			Text = text,
 			ForeColor = foreColor
 		};
-		badge.FillColor(badgeColor);
+		badge.FillColor = badgeColor;
 		badge.Font = font;
 		// Same sizing as CreateTextBadge: text width plus twice the text height, and height plus
 		// 8.

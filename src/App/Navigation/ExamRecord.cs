@@ -312,7 +312,7 @@ namespace App.Navigation
             flat = (bool)state[StringTable.vxn()];
 
 
-            List<Dictionary<string, object>> items = PracticeSession.ojp<Dictionary<string, object>>(state, StringTable.wrf());
+            List<Dictionary<string, object>> items = PracticeSession.ReadList<Dictionary<string, object>>(state, StringTable.wrf());
             List<Question> result = new List<Question>();
             foreach (Dictionary<string, object> item in items)
             {
@@ -468,7 +468,7 @@ namespace App.Navigation
             FullKey = state[StringTable.twr()].ToString();
             DisplayName = state[StringTable.umw()].ToString();
             currentIndex = Convert.ToInt32(state[StringTable.wre()]);
-            List<Dictionary<string, object>> items = PracticeSession.ojp<Dictionary<string, object>>(state, StringTable.wrf());
+            List<Dictionary<string, object>> items = PracticeSession.ReadList<Dictionary<string, object>>(state, StringTable.wrf());
 
             int index = 0;
             foreach (Dictionary<string, object> item in items)
@@ -487,7 +487,7 @@ namespace App.Navigation
             if (!FullKey.Equals(state[StringTable.twr()].ToString()) || !SubjectName.Equals(state[StringTable.stx()].ToString()))
                 return false;
             currentIndex = Convert.ToInt32(state[StringTable.wre()]);
-            List<Dictionary<string, object>> items = PracticeSession.ojp<Dictionary<string, object>>(state, StringTable.wrf());
+            List<Dictionary<string, object>> items = PracticeSession.ReadList<Dictionary<string, object>>(state, StringTable.wrf());
 
             int index = 0;
             foreach (Dictionary<string, object> item in items)

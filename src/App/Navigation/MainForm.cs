@@ -31,7 +31,7 @@ namespace App.Navigation
         ExamScreenPresenter customizeUI;
         SearchPanel consentbutton;
         GameHub livepanel;
-        SectionPanel games;
+        HtmlPanel games;
         TimelinePresenter matches;
         ClassManagerPanel searchquestion;
         AnimationBase db;
@@ -447,7 +447,7 @@ namespace App.Navigation
             }
             // The leaderboard tile is added only while fewer than 9 tiles exist. At 9 or more it
             // is left out, and the top bar's leaderboard item still opens the same page.
-            if (menu.Count() < 9)
+            if (menu.Count < 9)
             {
                 menu.AddTile(StringTable.wll(), StringTable.wzk(), ImageExtensions.ApplyColorOverlay(ZenteVia.Properties.Resources.ic_leaderboard, Color.White), new EventHandler(leaderboardTile_Click), false);
             }
@@ -717,9 +717,9 @@ namespace App.Navigation
                 TopBar po = new TopBar(PHolder, true, true, true, false);
                 po.LeftIcon.Visible = false;
                 po.RightInvoked = new EventHandler(BackToHome);
-                games = new SectionPanel(po);
+                games = new HtmlPanel(po, System.IO.File.ReadAllText(AppState.IndexFilePath));
             }
-            games.lvk(db);
+            games.ShowPage(db);
             UsageRepository.IncrementUsage(StringTable.wzx());
         }
         /// <summary>

@@ -249,7 +249,7 @@ namespace App.Navigation
 		{
 			this.isObjective = isObjective;
 			this.Text = (string)data[StringTable.sul()];
-			this.Choices = PracticeSession.ojp<string>(data, StringTable.sum()).ToArray<string>();
+			this.Choices = PracticeSession.ReadList<string>(data, StringTable.sum()).ToArray<string>();
 			this.Solution = (string)data[StringTable.suo()];
 			this.Comment = (string)data[StringTable.umr()];
 			this.CorrectAnswer = (string)data[StringTable.sun()];
@@ -274,7 +274,7 @@ namespace App.Navigation
 			// saved Choices are already in display order.
 			if (data.ContainsKey(StringTable.umt()) && this.OptionCount >= 1)
 			{
-				this.choiceOrder = PracticeSession.ojp<int>(data, StringTable.umt()).ToArray<int>();
+				this.choiceOrder = PracticeSession.ReadList<int>(data, StringTable.umt()).ToArray<int>();
 			}
 			else if (this.OptionCount == 1)
 			{
@@ -882,7 +882,7 @@ namespace App.Navigation
 			// and CorrectAnswer already present are not remapped.
 			if (state.ContainsKey(StringTable.umt()) && this.OptionCount >= 1)
 			{
-				this.choiceOrder = PracticeSession.ojp<int>(state, StringTable.umt()).ToArray<int>();
+				this.choiceOrder = PracticeSession.ReadList<int>(state, StringTable.umt()).ToArray<int>();
 				if (applyShuffle)
 				{
 					this.ApplyShuffle();

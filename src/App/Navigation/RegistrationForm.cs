@@ -75,13 +75,13 @@ namespace App.Navigation
                 {
                     // The stored name is title-cased, but the box keeps the text exactly as typed.
                     UserRepository.GetCurrentUser().Name = StringHelpers.ToTitleCase(z);
-                    h.SetIsInvalid(false);
+                    h.SetShowHint(false);
                 }
                 else
                 {
                     // An empty box is not marked invalid and writes nothing, so the user keeps the
                     // last valid name. Only non-empty text that fails the checks is flagged.
-                    h.SetIsInvalid(z.Length > 0);
+                    h.SetShowHint(z.Length > 0);
                 }
             };
             // Load
@@ -103,11 +103,11 @@ namespace App.Navigation
                 if (StringHelpers.IsWholeMatchTwo(z))
                 {
                     UserRepository.GetCurrentUser().Email = z;
-                    h.SetIsInvalid(false);
+                    h.SetShowHint(false);
                 }
                 else
                 {
-                    h.SetIsInvalid(z.Length > 0);
+                    h.SetShowHint(z.Length > 0);
                 }
             };
             // Load
@@ -127,11 +127,11 @@ namespace App.Navigation
                 if (StringHelpers.IsWholeMatchOne(z) && z.Length >= 2)
                 {
                     UserRepository.GetCurrentUser().Phone = z;
-                    h.SetIsInvalid(false);
+                    h.SetShowHint(false);
                 }
                 else
                 {
-                    h.SetIsInvalid(z.Length > 0);
+                    h.SetShowHint(z.Length > 0);
                 }
             };
             // Load
@@ -210,11 +210,11 @@ namespace App.Navigation
                 if (z.Length >= 4)
                 {
                     UserRepository.GetCurrentUser().Regno = z;
-                    h.SetIsInvalid(false);
+                    h.SetShowHint(false);
                 }
                 else
                 {
-                    h.SetIsInvalid(z.Length > 0);
+                    h.SetShowHint(z.Length > 0);
                 }
             };
             // Load
@@ -261,7 +261,7 @@ namespace App.Navigation
             modal.AddControl(clb, 1f, true, StringTable.GetString3());
 
             // Load Courses
-            var courses = ExamCatalog.GetShared().FirstSection().GetCourseNames().ToArray();
+            var courses = ExamCatalog.GetShared().FirstSection().GetFileNames().ToArray();
             // Previous subjects are checked below, before the ItemCheck handler is attached, so
             // loading them does not rewrite SubjectCombo.
             clb.Items.AddRange(courses);

@@ -29,7 +29,7 @@ namespace App.Navigation
             // Loads the first section of the bundled catalogue once per view; all searches run
             // against it.
             contentPackage = new ExamCatalog(AppState2.StartupResourcesDir, AppState.AuthorId, true).FirstSection();
-            view.SubjectBox.Items.AddRange(contentPackage.ObjectiveBank.pmd);
+            view.SubjectBox.Items.AddRange(contentPackage.ObjectiveBank.GroupNames);
             view.SearchButton.Click += new EventHandler(OnSearchClick);
         }
         private void OnSearchClick(object x, EventArgs y)
@@ -46,7 +46,7 @@ namespace App.Navigation
         {
             if (y.Length == 0)
                 return;
-            QuizSet quizSet = contentPackage.ObjectiveBank.pmm(x);
+            QuizSet quizSet = contentPackage.ObjectiveBank.FindGroup(x);
             quizSet.SetActiveTopic(StringTable.vle());
             quizSet.SetActiveCount(2000);
             ExamRecord record = new ExamRecord(quizSet, false, true, true, false);

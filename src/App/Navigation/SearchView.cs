@@ -60,10 +60,10 @@ namespace App.Navigation
             int num = hostWidth - 2 * spacing;
             int num3 = 30;
             DualBar left = new DualBar();
-            left.ddp(Theme.SecondaryColor);
-            left.ddq(Color.White);
-            left.ddr(Theme.SecondaryShade);
-            left.dds(Color.Black);
+            left.LeftColor = Theme.SecondaryColor;
+            left.RightColor = Color.White;
+            left.LeftBorderColor = Theme.SecondaryShade;
+            left.RightBorderColor = Color.Black;
             left.Font = FontSet.MediumFont;
             left.Width = num;
             left.Height = rowHeight;
@@ -71,8 +71,8 @@ namespace App.Navigation
             left.Top = spacing;
             // num3 is 30, a value passed to the bar; it matches the 30% label share used for the
             // offsets below.
-            left.ddq(num3);
-            left.ddp(StringTable.vfe());
+            left.Percent = num3;
+            left.LeftText = StringTable.vfe();
             SubjectBox = new ComboBox
             {
                 Width = 300,
@@ -91,17 +91,17 @@ namespace App.Navigation
             SubjectBox.Left = num * 30 / 100 + num4;
             panel.Controls.Add(left);
             DualBar rightBlank = new DualBar();
-            rightBlank.ddp(Theme.SecondaryColor);
-            rightBlank.ddq(Color.White);
-            rightBlank.ddr(Theme.SecondaryShade);
-            rightBlank.dds(Color.Black);
+            rightBlank.LeftColor = Theme.SecondaryColor;
+            rightBlank.RightColor = Color.White;
+            rightBlank.LeftBorderColor = Theme.SecondaryShade;
+            rightBlank.RightBorderColor = Color.Black;
             rightBlank.Font = FontSet.MediumFont;
             rightBlank.Width = num;
             rightBlank.Height = rowHeight;
             rightBlank.Left = spacing;
             rightBlank.Top = spacing;
-            rightBlank.ddq(num3);
-            rightBlank.ddp(StringTable.wyd());
+            rightBlank.Percent = num3;
+            rightBlank.LeftText = StringTable.wyd();
             // Fills the bar after the label, with the vertical offset kept as a margin on both
             // sides.
             QueryBox = new TextBox

@@ -24,7 +24,7 @@ internal class DaySchedule {
  /// </summary>
  public void Load ( System.Collections.Generic.Dictionary < string , object > data ) {
   Entries . Clear (  ) ;
-  foreach ( System.Collections.Generic.Dictionary < string , object > entry in Dialogs.ListConverter . emc < System.Collections.Generic.Dictionary < string , object > > ( data , StringTable . xgj (  ) ) ) {
+  foreach ( System.Collections.Generic.Dictionary < string , object > entry in Dialogs.ListConverter . ToTypedList < System.Collections.Generic.Dictionary < string , object > > ( data [ StringTable . xgj (  ) ] ) ) {
    Entries . Add ( new ResumeInfo ( entry ) ) ;
   }
   Expiry = System . Convert . ToInt64 ( data [ StringTable . xgk (  ) ] ) ;

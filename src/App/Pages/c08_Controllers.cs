@@ -168,7 +168,7 @@ namespace App.Pages
                     page = 1;
                 }
                 // The carousel index is zero-based while stored pages are one-based.
-                this.carousel.fuh(page - 1);
+                this.carousel.SelectedIndex = page - 1;
                 this.carousel.Invalidate();
             }
         }
@@ -177,7 +177,7 @@ namespace App.Pages
         {
             carousel = new CarouselPanel();
             carousel.Font = new Font(StringTable.xrc(), 14f, FontStyle.Regular);
-            carousel.fuf(2);
+            carousel.ShadowSpread = 2;
             int buttonSize = 32;
             this.previousButton = ControlFactory.CreateClickableLabel(StringTable.GetString3(), buttonSize, buttonSize, 0, 0, Theme.ProgressLightColor, ImageCatalog.PreviousArrowImage());
             this.previousButton.ImageAlign = ContentAlignment.MiddleCenter;

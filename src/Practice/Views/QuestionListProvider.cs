@@ -44,25 +44,25 @@ namespace Practice.Views
                 Width = IconSize,
                 Height = IconSize,
                 SizeMode = PictureBoxSizeMode.Zoom,
-                Image = ImageExtensions.ApplyColorOverlay(entry.GetIcon(), Theme.BackgroundColor),
+                Image = ImageExtensions.ApplyColorOverlay(entry.Image, Theme.BackgroundColor),
                 Top = Spacing, Left = Spacing,
                 BackColor = Color.Transparent
             };
             panel.Controls.Add(icon);
 
             // Title sits to the right of the icon with one spacing gap, top-aligned with it.
-            var titleLabel = ControlFactory.CreateLabel(entry.GetTitle(), icon.Top, icon.Right + Spacing, 0, 0, FontSet.MediumBoldFont);
+            var titleLabel = ControlFactory.CreateLabel(entry.Title, icon.Top, icon.Right + Spacing, 0, 0, FontSet.MediumBoldFont);
             panel.Controls.Add(titleLabel);
             titleLabel.BackColor = Color.Transparent;
 
-            var subtitleLabel = ControlFactory.CreateLabel(entry.GetSubtitle(), 0, titleLabel.Left, 0, 0, null);
+            var subtitleLabel = ControlFactory.CreateLabel(entry.Subtitle, 0, titleLabel.Left, 0, 0, null);
             // Bottom-aligns the subtitle with the icon, so the label must be created first to know
             // its height.
             subtitleLabel.Top = icon.Bottom - subtitleLabel.Height;
             subtitleLabel.BackColor = Color.Transparent;
             panel.Controls.Add(subtitleLabel);
 
-            var resultLabel = ControlFactory.CreateLabel(entry.GetResultText(), subtitleLabel.Top, 0, 0, 0, null);
+            var resultLabel = ControlFactory.CreateLabel(entry.Description, subtitleLabel.Top, 0, 0, 0, null);
             // Right-aligns the result text inside the card using its measured width.
             resultLabel.Left = ItemWidth - resultLabel.Width - Spacing;
             resultLabel.BackColor = Color.Transparent;
@@ -76,7 +76,7 @@ namespace Practice.Views
         }
         private void SelectEntry(int index)
         {
-            _entries[index].GetSection();
+            _ = _entries[index].Source;
             _onSelect?.Invoke(index);
         }
         /// <summary>

@@ -109,7 +109,7 @@ namespace Practice.Views
 
             ContentViewer viewer = ControlFactory.CreateWebViewOrBrowser(100, 30, false, true);
             ModalDialog dialog = ControlFactory.CreateModal(ModalSize.LARGE, ModalSize.LARGE);
-            dialog.AddSizedControl(viewer.View,1,1, false, StringTable.GetString3());
+            dialog.AddSizedControl(viewer.GetControl(),1,1, false, StringTable.GetString3());
 
             string details = $"{question.GetSubject()}{StringTable.GetString70()}{question.GetSeason()}{StringTable.GetString70()}{question.GetRemainder()}";
             if(showType)

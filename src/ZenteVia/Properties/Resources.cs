@@ -6,11 +6,13 @@ namespace ZenteVia.Properties
 {
     /// <summary>
     /// The program's resources. The art is not part of this source: each image is a blank 1x1
-    /// bitmap and each sound a silent WAV. Texts are in their plainest working form: a text the
-    /// code shows or joins into markup is its own name; a format has one placeholder per
-    /// argument, and a template holds the placeholders that its callers replace; data that the
-    /// code parses is the smallest value it accepts (an empty list, map, table or XML root, and
-    /// the one currency entry that price lookups fall back to).
+    /// bitmap, each sound a silent WAV and the paper logo (Img) empty. Texts are in their
+    /// plainest working form: a text the code shows or joins into markup is its own name (Empty
+    /// is empty, SLASH a slash, CCCCCC the colour, QZ_PREM lower-case as the paths it is sought
+    /// in); a format has one placeholder per argument, and a template holds the placeholders
+    /// that its callers replace; data that the code parses is the smallest value it accepts (an
+    /// empty list, map, table or XML root, one country, and the one currency entry that price
+    /// lookups fall back to).
     /// </summary>
     internal class Resources
     {

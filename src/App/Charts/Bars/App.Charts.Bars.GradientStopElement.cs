@@ -33,14 +33,14 @@ namespace App.Charts.Bars
         {
             // Starts from the style colour, and the given style's opacities then override its
             // alpha.
-            var color = Properties.ezi();
+            var color = Properties.GetStopColor();
 
             if (style != null)
             {
                 // Opacities scale to 0–255, and a negative value counts as unset. When both are
                 // set they are averaged: 0.4 and 0.8 give 102 and 204, then 153.
-                int firstAlpha = (int)((style.eye * 255f));
-                int secondAlpha = (int)((style.eyl * 255f));
+                int firstAlpha = (int)((style.FillOpacity * 255f));
+                int secondAlpha = (int)((style.Opacity * 255f));
 
                 if (firstAlpha >= 0 && secondAlpha >= 0)
                 {

@@ -21,20 +21,20 @@ namespace App.Charts.Bars
         /// </summary>
         private void InitializeSize()
         {
-            if (Properties.exw == null)
+            if (Properties.ViewBox == null)
             {
                 return;
             }
 
             // A zero size counts as unset and is filled from the viewBox; a non-zero size is kept.
-            if (Properties.exa == 0)
+            if (Properties.Width == 0)
             {
-                Properties.exa = Properties.exw.fgl;
+                Properties.Width = Properties.ViewBox.Width;
             }
 
-            if (Properties.exb == 0)
+            if (Properties.Height == 0)
             {
-                Properties.exb = Properties.exw.fgm;
+                Properties.Height = Properties.ViewBox.Height;
             }
         }
 
@@ -79,9 +79,9 @@ namespace App.Charts.Bars
         {
             List<SvgElement> ordered = new List<SvgElement>(Children);
 
-            // Children are drawn in ascending eyt order; List.Sort is not stable, so equal keys
+            // Children are drawn in ascending ZIndex order; List.Sort is not stable, so equal keys
             // may swap order.
-            ordered.Sort((x, y) => x.Properties.eyt.CompareTo(y.Properties.eyt));
+            ordered.Sort((x, y) => x.Properties.ZIndex.CompareTo(y.Properties.ZIndex));
 
             foreach (SvgElement child in ordered)
             {
@@ -92,7 +92,7 @@ namespace App.Charts.Bars
         public override SKRect GetBounds()
         {
             // Bounds start at the origin and use the group's own size, not its children's extent.
-            return new SKRect(0, 0, Properties.exa, Properties.exb);
+            return new SKRect(0, 0, Properties.Width, Properties.Height);
         }
     }
 }

@@ -20,7 +20,7 @@ namespace App.Charts.Bars
         /// </summary>
         public SKPoint[] GetPoints()
         {
-            int count = Properties.eyc.Length;
+            int count = Properties.Points.Length;
             SKPoint[] points = new SKPoint[count / 2];
 
             int pointIndex = 0;
@@ -28,7 +28,7 @@ namespace App.Charts.Bars
             count = points.Length * 2;
             for (int valueIndex = 0; valueIndex < count; valueIndex += 2)
             {
-                points[pointIndex] = new SKPoint(Properties.eyc[valueIndex], Properties.eyc[valueIndex + 1]);
+                points[pointIndex] = new SKPoint(Properties.Points[valueIndex], Properties.Points[valueIndex + 1]);
                 pointIndex++;
             }
             

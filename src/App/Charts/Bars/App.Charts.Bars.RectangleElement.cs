@@ -18,8 +18,8 @@ namespace App.Charts.Bars
 
         public SKRect GetRectangle()
         {
-            // Left/top come from exh/exi, and right/bottom add exa and exb to them.
-            return new SKRect(Properties.exh, Properties.exi, Properties.exa + Properties.exh, Properties.exb + Properties.exi);
+            // Left/top come from X/Y, and right/bottom add Width and Height to them.
+            return new SKRect(Properties.X, Properties.Y, Properties.Width + Properties.X, Properties.Height + Properties.Y);
         }
 
         public override SKPath CreatePath()
@@ -27,8 +27,8 @@ namespace App.Charts.Bars
             SKPath path = new SKPath();
 
             SKRect rectangle = GetRectangle();
-            // exf and exg are the corner radii; zero gives square corners.
-            path.AddRoundRect(rectangle, Properties.exf, Properties.exg);
+            // Rx and Ry are the corner radii; zero gives square corners.
+            path.AddRoundRect(rectangle, Properties.Rx, Properties.Ry);
 
             return path;
         }

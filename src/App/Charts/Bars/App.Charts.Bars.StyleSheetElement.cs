@@ -35,7 +35,7 @@ namespace App.Charts.Bars
 		private void AddRule(string selector, string declarations)
         {
             ElementStyle style = new ElementStyle();
-            style.eza(declarations.Trim());
+            style.ParseStyle(declarations.Trim());
             // Dictionary.Add throws on a duplicate trimmed selector, so a sheet that repeats a
             // selector fails to construct.
             rules.Add(selector.Trim(), style);

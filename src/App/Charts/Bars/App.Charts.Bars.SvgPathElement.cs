@@ -51,11 +51,11 @@ namespace App.Charts.Bars
 
             // Every number in the text is run through Convert.ToSingle and formatted again before
             // tokenising, so later splitting always sees one numeric form.
-            Properties.eyv = Regex.Replace(Properties.eyv, StringTable.xjp(), (Match x) => Convert.ToSingle(x.Value).ToString(StringTable.xut()), RegexOptions.IgnoreCase);
+            Properties.PathData = Regex.Replace(Properties.PathData, StringTable.xjp(), (Match x) => Convert.ToSingle(x.Value).ToString(StringTable.xut()), RegexOptions.IgnoreCase);
             commands = new List<KeyValuePair<string, float[]>>();
             // Group 1 of each match is the command letter and group 2 its raw argument text.
             Regex commandRegex = new Regex(StringTable.xjq(), RegexOptions.IgnoreCase);
-            foreach (Match match in commandRegex.Matches(Properties.eyv.Replace(StringTable.GetString29(), StringTable.GetString94()).Replace(StringTable.GetString24(), StringTable.xjr())))
+            foreach (Match match in commandRegex.Matches(Properties.PathData.Replace(StringTable.GetString29(), StringTable.GetString94()).Replace(StringTable.GetString24(), StringTable.xjr())))
             {
                 string command = match.Groups[1].Value;
                 string arguments = match.Groups[2].Value.Trim();
@@ -419,9 +419,9 @@ namespace App.Charts.Bars
             }
 
             // The fill rule is only set when the style reports one.
-            if (Properties.ezn())
+            if (Properties.HasFillRule())
             {
-                path.FillType = Properties.ezo();
+                path.FillType = Properties.GetFillType();
             }
 
             return path;
@@ -561,12 +561,12 @@ namespace App.Charts.Bars
         /// </summary>
         public SKPoint GetMappedCurrentPoint()
         {
-            if (ComputedProperties == null || ComputedProperties.exu.IsIdentity)
+            if (ComputedProperties == null || ComputedProperties.Transform.IsIdentity)
             {
                 return currentPoint;
             }
 
-            return ComputedProperties.exu.MapPoint(currentPoint);
+            return ComputedProperties.Transform.MapPoint(currentPoint);
         }
     }
 }

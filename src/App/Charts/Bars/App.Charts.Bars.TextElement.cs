@@ -47,7 +47,7 @@ namespace App.Charts.Bars
             // must already be set.
             textPaint.Reset();
             textPaint.Typeface = GetTypeface();
-            textPaint.TextSize = (float)ComputedProperties.eym;
+            textPaint.TextSize = (float)ComputedProperties.FontSize;
         }
 
         /// <summary>
@@ -55,7 +55,7 @@ namespace App.Charts.Bars
         /// </summary>
         public SKTypeface GetTypeface()
         {
-            return ComputedProperties.ezj();
+            return ComputedProperties.GetTypeface();
         }
 
         /// <summary>
@@ -63,7 +63,7 @@ namespace App.Charts.Bars
         /// </summary>
         public SKPoint GetTextOrigin()
         {
-            SKPoint origin = new SKPoint(Properties.exh, Properties.exi);
+            SKPoint origin = new SKPoint(Properties.X, Properties.Y);
             return origin;
         }
 
@@ -126,7 +126,7 @@ namespace App.Charts.Bars
         {
             // Parent must be non-null. Computed style is set before ApplyFontSettings because the
             // font reads it.
-            ComputedProperties = Properties.ezb(Parent.ComputedProperties);
+            ComputedProperties = Properties.Inherit(Parent.ComputedProperties);
             ApplyFontSettings();
         }
 
@@ -134,7 +134,7 @@ namespace App.Charts.Bars
         {
             // Recomputes this node's style and font before children, so they inherit the updated
             // values.
-            ComputedProperties = Properties.ezb(Parent.ComputedProperties);
+            ComputedProperties = Properties.Inherit(Parent.ComputedProperties);
             ApplyFontSettings();
 
             foreach (SvgElement child in Children)

@@ -43,7 +43,7 @@ namespace App.Charts.Bars
         {
             textPaint.Reset();
             textPaint.Typeface = GetTypeface();
-            textPaint.TextSize = (float)ComputedProperties.eym;
+            textPaint.TextSize = (float)ComputedProperties.FontSize;
         }
 
         /// <summary>
@@ -51,7 +51,7 @@ namespace App.Charts.Bars
         /// </summary>
         public SKTypeface GetTypeface()
         {
-            return ComputedProperties.ezj();
+            return ComputedProperties.GetTypeface();
         }
 
         /// <summary>
@@ -59,7 +59,7 @@ namespace App.Charts.Bars
         /// </summary>
         public SKPoint GetTextOrigin()
         {
-            SKPoint origin = new SKPoint(Properties.exh, Properties.exi);
+            SKPoint origin = new SKPoint(Properties.X, Properties.Y);
             return origin;
         }
 
@@ -88,14 +88,14 @@ namespace App.Charts.Bars
         {
             // Parent must be non-null. Computed style is set before ApplyFontSettings, which reads
             // it.
-            ComputedProperties = Properties.ezb(Parent.ComputedProperties);
+            ComputedProperties = Properties.Inherit(Parent.ComputedProperties);
             ApplyFontSettings();
         }
 
         public override void UpdateTree()
         {
             // This node is refreshed before its children so they inherit the new values.
-            ComputedProperties = Properties.ezb(Parent.ComputedProperties);
+            ComputedProperties = Properties.Inherit(Parent.ComputedProperties);
             ApplyFontSettings();
 
             foreach (SvgElement child in Children)

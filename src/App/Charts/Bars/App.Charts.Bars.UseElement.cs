@@ -28,9 +28,9 @@ namespace App.Charts.Bars
         {
             // The referenced style is copied and this element's values are applied over it. The
             // reference is cleared on the result so the combined style does not point back.
-            ElementStyle style = Document.GetElement(Properties.exy.Substring(1)).Properties.ezd();
-            style.ezc(Properties);
-            style.exy = StringTable.GetString3();
+            ElementStyle style = Document.GetElement(Properties.Href.Substring(1)).Properties.Copy();
+            style.Merge(Properties);
+            style.Href = StringTable.GetString3();
             return style;
         }
 
@@ -44,7 +44,7 @@ namespace App.Charts.Bars
             resolving = true;
             try
             {
-                SvgElement referenced = Document.GetElement(Properties.exy.Substring(1));
+                SvgElement referenced = Document.GetElement(Properties.Href.Substring(1));
                 ElementStyle style = this.GetProperties();
                 ElementStyle originalStyle = referenced.Properties;
                 // The target's style is swapped only for this call and restored after building the
@@ -71,7 +71,7 @@ namespace App.Charts.Bars
             resolving = true;
             try
             {
-                SvgElement referenced = Document.GetElement(Properties.exy.Substring(1));
+                SvgElement referenced = Document.GetElement(Properties.Href.Substring(1));
                 ElementStyle style = this.GetProperties();
                 ElementStyle originalStyle = referenced.Properties;
                 ElementStyle originalComputed = referenced.ComputedProperties;
@@ -79,7 +79,7 @@ namespace App.Charts.Bars
                 referenced.Properties = style;
                 // The target's own style is computed against this element's computed style, so
                 // this element's transform and inherited values apply.
-                referenced.ComputedProperties = originalStyle.ezb(ComputedProperties);
+                referenced.ComputedProperties = originalStyle.Inherit(ComputedProperties);
 
                 referenced.Render(canvas, paint);
 

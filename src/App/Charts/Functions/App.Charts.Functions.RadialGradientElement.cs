@@ -29,17 +29,17 @@ namespace App.Charts.Functions
             SKRect rect;
 
             //check xlink:href
-            if (!string.IsNullOrEmpty(Properties.exy))
+            if (!string.IsNullOrEmpty(Properties.Href))
             {
                 // Substring(1) drops the leading reference character. The merged style, where this
                 // element's values are applied over a copy of the referenced one, replaces
                 // Properties on this element beyond this call.
-                SvgElement referenced = Document.GetElement(Properties.exy.Substring(1));
+                SvgElement referenced = Document.GetElement(Properties.Href.Substring(1));
                 stops.AddRange(referenced.Children);
                 stops.AddRange(Children);
 
-                ElementStyle merged = referenced.Properties.ezd();
-                merged.ezc(Properties);
+                ElementStyle merged = referenced.Properties.Copy();
+                merged.Merge(Properties);
                 Properties = merged;
             }
             else
@@ -50,18 +50,18 @@ namespace App.Charts.Functions
             // Element bounds are the default; when the units property matches, the drawing area is
             // used instead.
             rect = bounds;
-            if (!string.IsNullOrEmpty(Properties.eyr) && Properties.eyr.Equals(StringTable.xus()))
+            if (!string.IsNullOrEmpty(Properties.GradientUnits) && Properties.GradientUnits.Equals(StringTable.xus()))
             {
                 rect = area;
             }
 
             // The centre is a percentage of the rectangle when flagged, otherwise absolute, and is
             // shifted by the negative left/top. With width 200 and 50%, x is 100 minus Left.
-            float x1 = -rect.Left + (Properties.ezc(StringTable.tws()) ? rect.Width * Properties.exd / 100 : Properties.exd);
-            float y1 = -rect.Top + (Properties.ezc(StringTable.twt()) ? rect.Height * Properties.exe / 100 : Properties.exe);
+            float x1 = -rect.Left + (Properties.IsPercent(StringTable.tws()) ? rect.Width * Properties.Cx / 100 : Properties.Cx);
+            float y1 = -rect.Top + (Properties.IsPercent(StringTable.twt()) ? rect.Height * Properties.Cy / 100 : Properties.Cy);
 
             // The radius is used as given, with no percentage scaling.
-            float radius = Properties.exc;
+            float radius = Properties.R;
 
             int count = stops.Count;
             SKColor[] colors = new SKColor[count];
@@ -74,23 +74,23 @@ namespace App.Charts.Functions
 
                 colors[index] = stop.ComputeColor(element.ComputedProperties);
                 // Percentage offsets are divided by 100, so 50 becomes 0.5.
-                float offset = stop.Properties.ezc(StringTable.txk()) ? stop.Properties.exz / 100 : stop.Properties.exz;
+                float offset = stop.Properties.IsPercent(StringTable.txk()) ? stop.Properties.Offset / 100 : stop.Properties.Offset;
                 positions[index] = offset;
             }
 
             // The element's transform comes first; the gradient's own transform is
             // pre-concatenated so it acts first on shader coordinates.
             SKMatrix matrix = SKMatrix.CreateIdentity();
-            if (!element.ComputedProperties.exu.IsIdentity)
+            if (!element.ComputedProperties.Transform.IsIdentity)
             {
-                matrix = matrix.PostConcat(element.ComputedProperties.exu);
+                matrix = matrix.PostConcat(element.ComputedProperties.Transform);
 			}
-			if (!Properties.exx.IsIdentity)
+			if (!Properties.GradientTransform.IsIdentity)
 			{
-				matrix = matrix.PreConcat(Properties.exx);
+				matrix = matrix.PreConcat(Properties.GradientTransform);
 			}
 
-            return SKShader.CreateRadialGradient(new SKPoint(x1, y1), radius, colors, positions, Properties.ezp(), matrix);
+            return SKShader.CreateRadialGradient(new SKPoint(x1, y1), radius, colors, positions, Properties.GetSpreadMode(), matrix);
         }
     }
 }

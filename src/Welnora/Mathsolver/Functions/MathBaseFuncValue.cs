@@ -272,9 +272,9 @@ namespace Welnora.Mathsolver.Functions
 
 		/// <summary>
 		/// Like IsConstant, this is false when there are no arguments and true only
-		/// if every argument passes CanEvaluate().
+		/// if every argument passes IsNumeric().
 		/// </summary>
-		public override bool CanEvaluate()
+		public override bool IsNumeric()
 		{
 			if (this.Arguments.Count == 0)
 			{
@@ -282,7 +282,7 @@ namespace Welnora.Mathsolver.Functions
 			}
 			foreach (Expression2 argument in this.Arguments)
 			{
-				if (!argument.CanEvaluate())
+				if (!argument.IsNumeric())
 				{
 					return false;
 				}

@@ -1,0 +1,9 @@
+using App.Pages;
+
+namespace Chat
+{
+    partial class ClassManagerPanel
+    {
+        private ActivityListProvider activityList;
+    }
+}

@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+using App.Controls;
+using App.Controls.Solver;
+using Xunit;
+
+namespace Tests.Controls
+{
+    public class SolverTests
+    {
+        [Fact]
+        public void Square_root_of_a_negative_number_is_imaginary()
+        {
+            ComplexNumber root = new Reducer((Expression2)(-4D)).Reduce();
+            Assert.Equal(0D, root.Real);
+            Assert.Equal(2D, root.Imaginary);
+        }
+
+        [Fact]
+        public void Sine_reads_its_argument_in_degrees_in_degree_mode()
+        {
+            Operation.SetAngleUnit(Operation.AngleUnit.DEGREE);
+            try
+            {
+                Assert.Equal(1D, new Sine((Expression2)90D).EvaluateWith(new Dictionary<string, double>()), 6);
+            }
+            finally
+            {
+                Operation.SetAngleUnit(Operation.AngleUnit.RADIAN);
+            }
+        }
+    }
+}
