@@ -54,6 +54,8 @@ class LectureFileAttribute
 
     public bool IsHTML() { return HasExtension(HtmlExtensions); }
 
+    public bool IsRichText() { return HasExtension(".rtf"); }
+
     public bool IsText() { return HasExtension(TextExtensions); }
 
     public bool IsZip() { return HasExtension(".zip"); }

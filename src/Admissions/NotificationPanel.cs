@@ -147,7 +147,7 @@ namespace Admissions
             RequestNotifications();
         }
         private void ShowNotifications(List<ZenteVia.NotifyTable> notifications) {
-            mapper.__nabfbd10daf8965c8860b3582(notifications);
+            mapper.SetNotifications(notifications);
             var unread = new List<ZenteVia.NotifyTable>();
             foreach (var i in notifications) {
                 if (i.IsRead()) {

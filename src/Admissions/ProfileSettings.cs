@@ -52,7 +52,7 @@
           var values = JsonConvert.DeserializeObject<Dictionary<string, object>>(json);
           if(values.ContainsKey(StringTable.wcg())) PracticeUsername = values[StringTable.wcg()].ToString();
           if(values.ContainsKey(StringTable.wch())) ClassroomUsername = values[StringTable.wch()].ToString();
-          if(values.ContainsKey(StringTable.wci())) GuardianCodes = ListConverter.emc<string>(values, StringTable.wci());
+          if(values.ContainsKey(StringTable.wci())) GuardianCodes = ListConverter.ToTypedList<string>(values[StringTable.wci()]);
         } catch {
         }
       }
@@ -97,7 +97,7 @@
           uploadData[StringTable.wcp()] = results;
           if(AppState.HasTemplateFolder) {
             var entries = new List<LectureEntry>();
-            var session = AppServices.GetActiveContent().pdb;
+            var session = AppServices.GetActiveContent().ExtraContent;
             // Only folders mapped to the classroom name are gathered; with no mapping, or an empty
             // one, entries from every folder are sent.
             if(classroomFolders.ContainsKey(classroomName) && classroomFolders[classroomName].Count > 0) {
@@ -105,13 +105,13 @@
             } else session.nhj(folder => entries.AddRange(folder.Entries));
             // The lecture key is omitted entirely when there are no entries rather than sent
             // empty.
-            if(entries.Count > 0) uploadData[StringTable.wcq()] = se.iad(classroomName, entries);
+            if(entries.Count > 0) uploadData[StringTable.wcq()] = TableService.iad(classroomName, entries);
           }
           uploadData[StringTable.wcr()] = context.QuestionAttemptTable.Where(attempt => attempt.Username.Equals(practiceName, StringComparison.OrdinalIgnoreCase)).ToList();
           SessionSnapshot snapshot = SavedAnswerStore.LoadSession(classroomName);
           if(snapshot != null) {
-            snapshot.rvk(AppServices.GetActiveContent().pdb);
-            uploadData[StringTable.wcs()] = snapshot.rvq();
+            snapshot.ApplyTables(AppServices.GetActiveContent().ExtraContent);
+            uploadData[StringTable.wcs()] = snapshot.ExportDaySummaries();
           }
         }
       }
@@ -176,7 +176,7 @@
         ModalDialog dialog = ControlFactory.CreateModal(ModalSize.SMALL, ModalSize.SMALL);
         FieldValidator validator = new FieldValidator(StringTable.wcz(), false, true);
         validator.AddRule(new RegexRule(StringTable.wda(), StringTable.GetString3()));
-        TextBox codeBox = dialog.AddTextField(StringTable.wdb(), 1f, StringTable.GetString3(), false, StringTable.GetString3(), validator).cwe();
+        TextBox codeBox = dialog.AddTextField(StringTable.wdb(), 1f, StringTable.GetString3(), false, StringTable.GetString3(), validator).GetTextBox();
         dialog.AddCancelButton(StringTable.GetString130());
         dialog.PrependActionButton(StringTable.ubb(), null, (sender, args) => {
           if(!dialog.AreInputsValid()) return;

@@ -202,7 +202,7 @@ namespace AiChat
             pmggForm.Show(window);
             Point loc = element.GetCanvas().PointToScreen(new Point(0, 0));
             int ppadding = 10;
-            int boundaryHeight = UiMetrics.ScreenWorkingHeight;
+            int boundaryHeight = UiMetrics.ScreenWorkingHeight();
             int locX = Math.Max(0, loc.X) + ppadding;
             // Keeps the form on screen vertically, with a 10 pixel margin from the bottom of the
             // working area.

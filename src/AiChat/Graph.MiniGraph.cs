@@ -95,19 +95,19 @@ namespace AiChat
             miniGraph.SetLabelFont(FontSet.LargeBoldFont);
             // The theme is set to dark here because nightMode starts as true. ApplyTheme(true)
             // below is therefore a no-op until the theme really changes.
-            miniGraph.GetGraph().SetDarkTheme(true);
+            miniGraph.GetGraph().ApplyTheme(true);
 
-            miniGraph.GetGraph().GetYAxis().SetRange(new AxisScale(StringTable.GetString3(), -6.0F, +6.0F, +2.00F));
-            miniGraph.GetGraph().GetXAxis().SetRange(new AxisScale(StringTable.GetString3(), -10.0F, +10.0F, +2.00F));
+            miniGraph.GetGraph().EndHandle().SetRange(new AxisScale(StringTable.GetString3(), -6.0F, +6.0F, +2.00F));
+            miniGraph.GetGraph().StartHandle().SetRange(new AxisScale(StringTable.GetString3(), -10.0F, +10.0F, +2.00F));
 
-            miniGraph.GetGraph().GetYAxis().SetTicksVisible(false);
-            miniGraph.GetGraph().GetXAxis().SetTicksVisible(false);
+            miniGraph.GetGraph().EndHandle().ShowMajorTicks(false);
+            miniGraph.GetGraph().StartHandle().ShowMajorTicks(false);
 
-            miniGraph.GetGraph().GetLegend().SetVisible(false);
-            miniGraph.GetGraph().GetLegend().SetAlignment(SVGContentAlignment.TopRight);
+            miniGraph.GetGraph().Legend().IsVisible(false);
+            miniGraph.GetGraph().Legend().Alignment(SVGContentAlignment.TopRight);
 
             miniGraph.SetDrawLabels(true);
-            miniGraph.GetGraph().GetShading().SetFillBlock(false);
+            miniGraph.GetGraph().Plot().IsEnabled(false);
 
             miniGraph.SettingsClicked += miniGraph_Click;
 
@@ -290,8 +290,8 @@ namespace AiChat
                 return;
             }
             nightMode = night;
-            miniGraph.GetGraph().SetDarkTheme(night);
-            Color color = SvgHelpers.ToDrawingColor(miniGraph.GetGraph().GetBackgroundColor());
+            miniGraph.GetGraph().ApplyTheme(night);
+            Color color = SvgHelpers.ToDrawingColor(miniGraph.GetGraph().PrimaryColor());
             gameCanvas.BackColor = color;
             miniGraph.Redraw();
         }
@@ -301,7 +301,7 @@ namespace AiChat
         public void RefreshPlots()
         {
             showGraphCanvas();
-            miniGraph.GetGraph().GetSeries().Clear();
+            miniGraph.GetGraph().Elements().Clear();
             // The colour index counts only items that were actually painted, so skipped items
             // leave no gaps in the palette.
             int mm = -1;
@@ -373,17 +373,17 @@ namespace AiChat
                 // Evaluated once against the current variable values. Later slider changes need
                 // another RefreshPlots.
                 ThresholdShadeSeries qf = new ThresholdShadeSeries((float)formula.Evaluate(variable));
-                qf.LineColor = PaletteLookup.GetColor(index);
-                qf.LineWidth = 2f;
-                qf.ShowMarkers = false;
-                miniGraph.GetGraph().GetSeries().Add(qf);
-                qf.Text = name + StringTable.GetString153() + formula.ToString();
+                qf.LineColor(PaletteLookup.GetColor(index));
+                qf.LineWidth(2f);
+                qf.ShowMarkers(false);
+                miniGraph.GetGraph().Elements().Add(qf);
+                qf.Text(name + StringTable.GetString153() + formula.ToString());
                 return;
             }
             FunctionSeries qfm = new FunctionSeries();
-            qfm.LineColor = PaletteLookup.GetColor(index);
-            miniGraph.GetGraph().GetSeries().Add(qfm);
-            qfm.Text = name + StringTable.GetString153() + formula.ToString();
+            qfm.LineColor(PaletteLookup.GetColor(index));
+            miniGraph.GetGraph().Elements().Add(qfm);
+            qfm.Text(name + StringTable.GetString153() + formula.ToString());
             return;
         }
         private void paintMatrix(Expression2 matrix, int index, MathEquality logic)
@@ -431,25 +431,25 @@ namespace AiChat
                     return (float)matrix.Evaluate(values);
                 };
             }
-            qfm.LineColor = PaletteLookup.GetColor(index);
-            qfm.LineWidth = 2f;
-            qfm.ShowMarkers = false;
+            qfm.LineColor(PaletteLookup.GetColor(index));
+            qfm.LineWidth(2f);
+            qfm.ShowMarkers(false);
             // Strict inequalities are drawn dashed (6 on, 6 off). Non-strict ones are drawn solid.
             if (logic.Equals(MathEquality.GreaterThan) || logic.Equals(MathEquality.LessThan))
             {
-                qfm.DashPattern = new float[] { 6, 6 };
+                qfm.DashPattern(new float[] { 6, 6 });
             }
             // An equality sets no shade direction.
             if (logic.Equals(MathEquality.GreaterThan) || logic.Equals(MathEquality.GreaterThanOrEqual))
             {
-                qfm.ShadeDirection = GraphShadeDirection.GreaterThan;
+                qfm.ShadeDirection(GraphShadeDirection.GreaterThan);
             }
             else if (logic.Equals(MathEquality.LessThan) || logic.Equals(MathEquality.LessThanOrEqual))
             {
-                qfm.ShadeDirection = GraphShadeDirection.LessThan;
+                qfm.ShadeDirection(GraphShadeDirection.LessThan);
             }
-            miniGraph.GetGraph().GetSeries().Add(qfm);
-            qfm.Text = StringTable.GetFunctionPrefix() + matrix.ToString();
+            miniGraph.GetGraph().Elements().Add(qfm);
+            qfm.Text(StringTable.GetFunctionPrefix() + matrix.ToString());
         }
         private void paintTransform(Equation gf, int index)
         {
@@ -490,60 +490,60 @@ namespace AiChat
                     return (float)(gf.GetLeft().Evaluate(gvar) - gf.GetRight().Evaluate(gvar));
                 };
             }
-            qfm.LineColor = PaletteLookup.GetColor(index);
-            qfm.LineWidth = 2f;
-            qfm.ShowMarkers = false;
+            qfm.LineColor(PaletteLookup.GetColor(index));
+            qfm.LineWidth(2f);
+            qfm.ShowMarkers(false);
             MathEquality logic = gf.GetRelation();
             if (logic.Equals(MathEquality.GreaterThan) || logic.Equals(MathEquality.LessThan))
             {
-                qfm.DashPattern = new float[] { 6, 6 };
+                qfm.DashPattern(new float[] { 6, 6 });
             }
             if (logic.Equals(MathEquality.GreaterThan) || logic.Equals(MathEquality.GreaterThanOrEqual))
             {
-                qfm.ShadeDirection = GraphShadeDirection.GreaterThan;
+                qfm.ShadeDirection(GraphShadeDirection.GreaterThan);
             }
             else if (logic.Equals(MathEquality.LessThan) || logic.Equals(MathEquality.LessThanOrEqual))
             {
-                qfm.ShadeDirection = GraphShadeDirection.LessThan;
+                qfm.ShadeDirection(GraphShadeDirection.LessThan);
             }
-            miniGraph.GetGraph().GetSeries().Add(qfm);
-            qfm.Text = gf.ToString();
+            miniGraph.GetGraph().Elements().Add(qfm);
+            qfm.Text(gf.ToString());
         }
 
         private void openGraphAttrible()
         {
             FieldValidator rangeValidator = new FieldValidator(StringTable.GetRangeFieldName(), false, true);
-            AxisScale xLim = miniGraph.GetGraph().GetXAxis().GetRange();
-            AxisScale yLim = miniGraph.GetGraph().GetYAxis().GetRange();
+            AxisScale xLim = miniGraph.GetGraph().StartHandle().GetRange();
+            AxisScale yLim = miniGraph.GetGraph().EndHandle().GetRange();
             // Checks only that the range fields are numbers. Ordering is checked on save.
             rangeValidator.AddRule(new RangeRule(double.MinValue, double.MaxValue, StringTable.GetString3()));
 
             ModalDialog editMiniAttribleForm = ControlFactory.CreateModal(ModalSize.SMALL, ModalSize.LARGE);
 
-            TextInputPanel lineWidth = editMiniAttribleForm.AddTextField(StringTable.GetString108(), 1f, miniGraph.GetGraph().GetLineWidth(), false, StringTable.GetString3(), null);
-            TextInputPanel xStep = editMiniAttribleForm.AddTextField(StringTable.GetXStepLabel(), 0.5f, miniGraph.GetGraph().GetXAxis().GetStepText(), false, StringTable.GetString3(), null);
-            TextInputPanel yStep = editMiniAttribleForm.AddTextField(StringTable.GetYStepLabel(), 0.5f, miniGraph.GetGraph().GetYAxis().GetStepText(), false, StringTable.GetString3(), null);
+            TextInputPanel lineWidth = editMiniAttribleForm.AddTextField(StringTable.GetString108(), 1f, miniGraph.GetGraph().Plot().StrokeWidth().ToString(), false, StringTable.GetString3(), null);
+            TextInputPanel xStep = editMiniAttribleForm.AddTextField(StringTable.GetXStepLabel(), 0.5f, miniGraph.GetGraph().StartHandle().TickInterval().ToString(), false, StringTable.GetString3(), null);
+            TextInputPanel yStep = editMiniAttribleForm.AddTextField(StringTable.GetYStepLabel(), 0.5f, miniGraph.GetGraph().EndHandle().TickInterval().ToString(), false, StringTable.GetString3(), null);
 
             editMiniAttribleForm.AddControl(ControlFactory.CreateTextBox(StringTable.GetXRangeTitle(), 100, 0, 0), 1f, false, StringTable.GetString3());
-            TextInputPanel xRangeMin = editMiniAttribleForm.AddTextField(StringTable.GetMinXLabel(), 0.5f, NumberFormatter.Format(xLim.Minimum, 5), false, StringTable.GetString3(), rangeValidator);
-            TextInputPanel xRangeMax = editMiniAttribleForm.AddTextField(StringTable.GetMaxXLabel(), 0.5f, NumberFormatter.Format(xLim.Maximum, 5), false, StringTable.GetString3(), rangeValidator);
+            TextInputPanel xRangeMin = editMiniAttribleForm.AddTextField(StringTable.GetMinXLabel(), 0.5f, NumberFormatter.Format(xLim.Minimum(), 5), false, StringTable.GetString3(), rangeValidator);
+            TextInputPanel xRangeMax = editMiniAttribleForm.AddTextField(StringTable.GetMaxXLabel(), 0.5f, NumberFormatter.Format(xLim.Maximum(), 5), false, StringTable.GetString3(), rangeValidator);
             editMiniAttribleForm.AddControl(ControlFactory.CreateTextBox(StringTable.GetYRangeTitle(), 100, 0, 0), 1f, false, StringTable.GetString3());
-            TextInputPanel yRangeMin = editMiniAttribleForm.AddTextField(StringTable.GetMinYLabel(), 0.5f, NumberFormatter.Format(yLim.Minimum, 5), false, StringTable.GetString3(), rangeValidator);
-            TextInputPanel yRangeMax = editMiniAttribleForm.AddTextField(StringTable.GetMaxYLabel(), 0.5f, NumberFormatter.Format(yLim.Maximum, 5), false, StringTable.GetString3(), rangeValidator);
+            TextInputPanel yRangeMin = editMiniAttribleForm.AddTextField(StringTable.GetMinYLabel(), 0.5f, NumberFormatter.Format(yLim.Minimum(), 5), false, StringTable.GetString3(), rangeValidator);
+            TextInputPanel yRangeMax = editMiniAttribleForm.AddTextField(StringTable.GetMaxYLabel(), 0.5f, NumberFormatter.Format(yLim.Maximum(), 5), false, StringTable.GetString3(), rangeValidator);
 
-            CheckBox gridBox = ControlFactory.CreateCheckBox(StringTable.GetGridLabel(), 30, 0, 0, miniGraph.GetGraph().GetXAxis().IsGridVisible());
+            CheckBox gridBox = ControlFactory.CreateCheckBox(StringTable.GetGridLabel(), 30, 0, 0, miniGraph.GetGraph().StartHandle().ShowGridLines());
             editMiniAttribleForm.AddControl(gridBox, 0.5f, false, StringTable.GetString3());
-            CheckBox ticksBox = ControlFactory.CreateCheckBox(StringTable.GetTicksLabel(), 30, 0, 0, miniGraph.GetGraph().GetXAxis().AreTicksVisible());
+            CheckBox ticksBox = ControlFactory.CreateCheckBox(StringTable.GetTicksLabel(), 30, 0, 0, miniGraph.GetGraph().StartHandle().ShowMajorTicks());
             editMiniAttribleForm.AddControl(ticksBox, 0.5f, false, StringTable.GetString3());
-            CheckBox tagVisibleBox = ControlFactory.CreateCheckBox(StringTable.GetString143(), 30, 0, 0, miniGraph.GetGraph().GetLegend().IsVisible());
+            CheckBox tagVisibleBox = ControlFactory.CreateCheckBox(StringTable.GetString143(), 30, 0, 0, miniGraph.GetGraph().Legend().IsVisible());
             editMiniAttribleForm.AddControl(tagVisibleBox, 0.5f, true, StringTable.GetString3());
 
             List<string> optionList = Enum.GetValues(typeof(ContentAlignment)).Cast<ContentAlignment>().Select(v => v.ToString()).ToList();
-            ComboBoxField tagLoc = editMiniAttribleForm.AddDropDown(StringTable.GetLegendPositionLabel(), optionList, 1f, miniGraph.GetGraph().GetLegend().GetAlignment().ToString(), false, StringTable.GetString3(), null);
+            ComboBoxField tagLoc = editMiniAttribleForm.AddDropDown(StringTable.GetLegendPositionLabel(), optionList, 1f, miniGraph.GetGraph().Legend().Alignment().ToString(), false, StringTable.GetString3(), null);
             List<string> optionList1 = new List<string>() { StringTable.GetShadeAboveOption(), StringTable.GetShadeBelowOption() };
             // The option list is ordered above then below, so index 0 means shade above, which
             // saveAttrible relies on.
-            ComboBoxField shadeDir = editMiniAttribleForm.AddDropDown(StringTable.GetShadeDirectionLabel(), optionList1, 1f, optionList1[!miniGraph.GetGraph().GetShading().IsShadeAbove() ? 1 : 0], false, StringTable.GetString3(), null);
+            ComboBoxField shadeDir = editMiniAttribleForm.AddDropDown(StringTable.GetShadeDirectionLabel(), optionList1, 1f, optionList1[!miniGraph.GetGraph().Plot().IsInteractive() ? 1 : 0], false, StringTable.GetString3(), null);
 
             void saveAttrible(object sender, EventArgs e)
             {
@@ -573,33 +573,33 @@ namespace AiChat
                 // uses exactly what the user typed.
                 xLim = AxisScale.CreateNice(xMin, xMax, 10f, true);
                 yLim = AxisScale.CreateNice(yMin, yMax, 10f, true);
-                xLim.Minimum = xMin;
-                xLim.Maximum = xMax;
-                yLim.Minimum = yMin;
-                yLim.Maximum = yMax;
+                xLim.Minimum(xMin);
+                xLim.Maximum(xMax);
+                yLim.Minimum(yMin);
+                yLim.Maximum(yMax);
 
-                miniGraph.GetGraph().GetXAxis().SetRange(xLim);
-                miniGraph.GetGraph().GetYAxis().SetRange(yLim);
+                miniGraph.GetGraph().StartHandle().SetRange(xLim);
+                miniGraph.GetGraph().EndHandle().SetRange(yLim);
 
-                miniGraph.GetGraph().SetLineWidth(lineWidth.GetValue());
-                miniGraph.GetGraph().GetXAxis().SetStep(xStep.GetValue());
-                miniGraph.GetGraph().GetYAxis().SetStep(yStep.GetValue());
-                miniGraph.GetGraph().GetXAxis().SetGridVisible(gridBox.Checked);
-                miniGraph.GetGraph().GetYAxis().SetGridVisible(gridBox.Checked);
-                miniGraph.GetGraph().GetXAxis().SetTicksVisible(ticksBox.Checked);
-                miniGraph.GetGraph().GetYAxis().SetTicksVisible(ticksBox.Checked);
+                miniGraph.GetGraph().Plot().StrokeWidth(Convert.ToInt32(lineWidth.GetValue()));
+                miniGraph.GetGraph().StartHandle().TickInterval(Convert.ToSingle(xStep.GetValue()));
+                miniGraph.GetGraph().EndHandle().TickInterval(Convert.ToSingle(yStep.GetValue()));
+                miniGraph.GetGraph().StartHandle().ShowGridLines(gridBox.Checked);
+                miniGraph.GetGraph().EndHandle().ShowGridLines(gridBox.Checked);
+                miniGraph.GetGraph().StartHandle().ShowMajorTicks(ticksBox.Checked);
+                miniGraph.GetGraph().EndHandle().ShowMajorTicks(ticksBox.Checked);
 
-                miniGraph.GetGraph().GetLegend().SetVisible(tagVisibleBox.Checked);
+                miniGraph.GetGraph().Legend().IsVisible(tagVisibleBox.Checked);
                 // The dropdown lists System.Drawing.ContentAlignment names, which are parsed as
                 // SVGContentAlignment. The two enums must share member names, or Enum.Parse
                 // throws.
-                miniGraph.GetGraph().GetLegend().SetAlignment((SVGContentAlignment)Enum.Parse(typeof(SVGContentAlignment), tagLoc.GetValue()));
-                miniGraph.GetGraph().GetShading().SetShadeAbove(shadeDir.Selector.SelectedIndex == 0);
+                miniGraph.GetGraph().Legend().Alignment((SVGContentAlignment)Enum.Parse(typeof(SVGContentAlignment), tagLoc.GetValue()));
+                miniGraph.GetGraph().Plot().IsInteractive(shadeDir.Selector.SelectedIndex == 0);
                 editMiniAttribleForm.Dismiss();
                 miniGraph.Redraw();
             }
 
-            editMiniAttribleForm.AddNote(StringTable.GetSettingsNote());
+            editMiniAttribleForm.AddLabel(StringTable.GetSettingsNote());
             editMiniAttribleForm.AddCancelButton(StringTable.GetString130());
             editMiniAttribleForm.PrependActionButton(StringTable.GetApplyText(), null, saveAttrible, StringTable.GetString3(), StringTable.GetString3());
 

@@ -153,7 +153,7 @@ namespace AnswerGrid
         }
         /// <summary>Resizes this panel.</summary>
         /// <param name="x">The size.</param>
-        public override void Resize(Size x)
+        public override void SetSize(Size x)
         {
             this.panel.Width = x.Width;
             this.panel.Height = x.Height;
@@ -171,7 +171,7 @@ namespace AnswerGrid
         /// <summary>Selects the cell with the specified index in the specified section.</summary>
         /// <param name="x">The section name.</param>
         /// <param name="y">The index of the cell.</param>
-        public override void HighlightItem(string x, int y)
+        public override void SetHeader(string x, int y)
         {
             this.selectedCell?.SetIsSelected(false);
             SetCurrentGroup(x);
@@ -181,7 +181,7 @@ namespace AnswerGrid
         }
         /// <summary>Selects the cell with the specified index in the current section.</summary>
         /// <param name="x">The index of the cell.</param>
-        public override void SelectIndex(int x)
+        public override void SetIndex(int x)
         {
             // Before any section has been selected, index calls do nothing.
             if (string.IsNullOrEmpty(this.currentGroup))
@@ -196,7 +196,7 @@ namespace AnswerGrid
         /// <summary>Sets the highlight of the cell with the specified index in the current section.</summary>
         /// <param name="x">The index of the cell.</param>
         /// <param name="y">Whether the cell is highlighted.</param>
-        public override void SetCellHighlight(int x, bool y)
+        public override void SetIndexVisible(int x, bool y)
         {
             int qn = this.ToOverallIndex(x);
             cells[qn - 1].SetIsHighlighted(y);
@@ -209,7 +209,7 @@ namespace AnswerGrid
         /// <param name="x">The index of the cell.</param>
         /// <param name="z">The question.</param>
         /// <param name="qc">Whether the score is shown.</param>
-        public override void UpdateCell(string y, int x, Question z, bool qc)
+        public override void AddRow(string y, int x, Question z, bool qc)
         {
             int qn = this.ToAbsoluteIndex(y, x);
             BadgePanel lb = cells[qn - 1];
@@ -218,11 +218,11 @@ namespace AnswerGrid
             {
                 lb.SetFillLevel((float)z.GetScore());
             }
-            lb.SetIsHighlighted(z.HasAnswer);
+            lb.SetIsHighlighted(z.HasAnswer());
             this.Reset();
         }
         /// <summary>Refreshes the caption with the number of highlighted cells.</summary>
-        public override void RefreshCaption()
+        public override void Reset()
         {
             if (string.IsNullOrEmpty(this.currentGroup))
             {
@@ -245,7 +245,7 @@ namespace AnswerGrid
         /// <param name="x">The index of the cell.</param>
         /// <param name="z">The question.</param>
         /// <param name="qc">Whether the score is shown.</param>
-        public override void RefreshCell(string y, int x, Question z, bool qc)
+        public override void AddItem(string y, int x, Question z, bool qc)
         {
             int qn = this.ToAbsoluteIndex(y, x);
             BadgePanel lb = cells[qn - 1];
@@ -255,7 +255,7 @@ namespace AnswerGrid
                 lb.SetFillLevel((float)z.GetScore());
                 lb.SetBorderStep(z.GetReviews());
             }
-            lb.SetIsHighlighted(z.HasAnswer);
+            lb.SetIsHighlighted(z.HasAnswer());
             lb.Invalidate();
         }
     }

@@ -54,7 +54,7 @@ namespace AnswerGrid
         /// as the streak. Setting it also updates the streak bar, so the displayed streak always
         /// matches the stored value.
         /// </summary>
-        public int CurrentIndex { get => scoreThreshold; set { scoreThreshold = value; _streakbar.ValueText = scoreThreshold.ToString(); } }
+        public int CurrentIndex { get => scoreThreshold; set { scoreThreshold = value; _streakbar.RightText = scoreThreshold.ToString(); } }
 
         public BrowserPage(GameHub gameHub, string title, Image image, string key, string configFile, string resourceDirectory) : base(gameHub, title, image, key)
         {
@@ -239,7 +239,7 @@ namespace AnswerGrid
             }
             // The best score is looked up per prompt key, which differs by group, so each group
             // keeps its own best.
-            _bestbar.ValueText = GetScore(_prompt.GetKey()).ToString();
+            _bestbar.RightText = GetScore(_prompt.GetKey()).ToString();
             CurrentIndex = 0;
             ClearBoard();
             ShowQuizSidebar();
@@ -350,20 +350,20 @@ namespace AnswerGrid
                 Dock = DockStyle.Fill
             };
             DualBar c = new DualBar();
-            c.TitleText = StringTable.StreakTitle();
-            c.ValueText = StringTable.GetString11();
-            c.TitleColor = Theme.SecondaryColor;
-            c.ValueColor = ControlPaint.Light(Theme.BackgroundColor, 0.8f);
+            c.LeftText = StringTable.StreakTitle();
+            c.RightText = StringTable.GetString11();
+            c.LeftColor = Theme.SecondaryColor;
+            c.RightColor = ControlPaint.Light(Theme.BackgroundColor, 0.8f);
             c.Font = FontSet.MediumFont;
             c.Width = 200;
             c.Height = 24;
             c.BorderRadius = 4;
             _streakbar = c;
             DualBar e = new DualBar();
-            e.TitleText = StringTable.BestScoreTitle();
-            e.ValueText = StringTable.GetString11();
-            e.TitleColor = Theme.SecondaryColor;
-            e.ValueColor = ControlPaint.Light(Theme.BackgroundColor, 0.8f);
+            e.LeftText = StringTable.BestScoreTitle();
+            e.RightText = StringTable.GetString11();
+            e.LeftColor = Theme.SecondaryColor;
+            e.RightColor = ControlPaint.Light(Theme.BackgroundColor, 0.8f);
             e.Font = FontSet.MediumFont;
             e.Width = 250;
             e.Height = 24;
@@ -380,9 +380,9 @@ namespace AnswerGrid
             _zoombutton.ValueChanged += new EventHandler(ZoomButton_ValueChanged);
             DualBar search = new DualBar() { Width = 300, Height = 24 };
             search.BorderRadius = 4;
-            search.TitleText = StringTable.SearchTitle();
-            search.TitleColor = Theme.SecondaryColor;
-            search.ValueColor = Color.White;
+            search.LeftText = StringTable.SearchTitle();
+            search.LeftColor = Theme.SecondaryColor;
+            search.RightColor = Color.White;
             search.Font = FontSet.MediumFont;
             _searchbar = search;
             _searchbox = new TextBox(){Width=146,Height=20,Left=152,Top=1,Font=FontSet.MediumFont,BorderStyle=BorderStyle.None, AutoCompleteMode = AutoCompleteMode.Suggest, AutoCompleteSource = AutoCompleteSource.CustomSource};
@@ -421,9 +421,9 @@ namespace AnswerGrid
                 AutoSizeMode = AutoSizeMode.GrowAndShrink,
                 BackColor = ControlPaint.Dark(Theme.HoverColor, 0.1F),
             };
-            s.SetItemMargin(marg / 2);
-            s.SetItemPadding(marg / 2);
-            s.SetItemColor(Color.White);
+            s.DotMargin = marg / 2;
+            s.DotRadius = marg / 2;
+            s.DotColor = Color.White;
             _sidepanel = s;
             _promptlabel = new Label()
             {
@@ -556,7 +556,7 @@ namespace AnswerGrid
             OnReset();
             PopupDialog dialog = new PopupDialog(null) { Owner = panel.FindForm() };
             List<FormField> fields = new List<FormField>();
-            FormField message = new FormField(FormField.InputType.LABEL, StringTable.GetString3(), StringTable.CorrectMessage() + _prompt.JoinTargetNames(StringTable.NameSeparator()), StringTable.GetString3(), null);
+            FormField message = new FormField(FormField.InputType.LABEL, StringTable.GetString3(), StringTable.CorrectMessage() + _prompt.JoinCurrentNames(StringTable.NameSeparator()), StringTable.GetString3(), null);
             int width = 500;
             int height = 400;
             PictureBox picture = new PictureBox() { Width = width, Height = height, SizeMode = PictureBoxSizeMode.Zoom, Image = _imagemap.RenderAreas(_prompt.CurrentItems) };
@@ -590,7 +590,7 @@ namespace AnswerGrid
             IsActive = false;
             PopupDialog dialog = new PopupDialog(null) { Owner = panel.FindForm() };
             List<FormField> fields = new List<FormField>();
-            FormField message = new FormField(FormField.InputType.LABEL, StringTable.WrongChoicePrefix() + _prompt.JoinSelectedNames(StringTable.NameSeparator()) + StringTable.CorrectAnswerPrefix() + _prompt.JoinTargetNames(StringTable.NameSeparator()), StringTable.GetString3(), StringTable.GetString3(), null);
+            FormField message = new FormField(FormField.InputType.LABEL, StringTable.WrongChoicePrefix() + _prompt.JoinSelectedNames(StringTable.NameSeparator()) + StringTable.CorrectAnswerPrefix() + _prompt.JoinCurrentNames(StringTable.NameSeparator()), StringTable.GetString3(), StringTable.GetString3(), null);
             int width = 500;
             int height = 400;
             PictureBox picture = new PictureBox() { Width = width, Height = height, SizeMode = PictureBoxSizeMode.Zoom, Image = _imagemap.RenderAreas(_prompt.CurrentItems) };
@@ -734,10 +734,10 @@ namespace AnswerGrid
         ImageTile CreateTile(string text, Image image)
         {
             ImageTile tile = new ImageTile() { Height = 150, Width = 150, Text = text, Font = FontSet.MediumBoldFont, ForeColor = Theme.SecondaryShade };
-            tile.CornerRadius = 10;
-            tile.ImagePadding = 10;
-            tile.TileImage = image;
-            tile.TileColor = Theme.SecondaryColor;
+            tile.SetCornerRadius(10);
+            tile.SetPaddingSize(10);
+            tile.SetImage(image);
+            tile.SetTileColor(Theme.SecondaryColor);
             tile.Cursor = Cursors.Hand;
             return tile;
         }
@@ -788,7 +788,7 @@ namespace AnswerGrid
             if (IsScoreBelowThreshold(_prompt.GetKey()))
             {
                 SaveScore(_prompt.GetKey(), scoreThreshold);
-                _bestbar.ValueText = scoreThreshold.ToString();
+                _bestbar.RightText = scoreThreshold.ToString();
             }
         }
         /// <summary>

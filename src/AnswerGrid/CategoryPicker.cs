@@ -208,7 +208,7 @@ namespace AnswerGrid
         /// Unlike AddRow this also sets the border step from the review count and redraws the
         /// badge, but leaves the title count untouched.
         /// </summary>
-        public override void RefreshItemStyle(string unit, int position, Question question, bool isEnable)
+        public override void AddItem(string unit, int position, Question question, bool isEnable)
         {
             BadgePanel block = m_Knobs[unit][position - 1];
             block.SetShowFillBand(isEnable);

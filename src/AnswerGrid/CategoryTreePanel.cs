@@ -36,7 +36,7 @@ namespace AnswerGrid
             // they stay aligned only while the dictionary is not changed in between.
             foreach (var unit in slotSettings.Keys)
             {
-                m_UnitKnobCnts[unit] = slotSettings[unit].QuestionTotal();
+                m_UnitKnobCnts[unit] = slotSettings[unit].QuestionTotal;
                 m_UnitBeginIdx[unit] = m_TotalKnobCnt;
                 m_TotalKnobCnt += m_UnitKnobCnts[unit];
             }
@@ -121,7 +121,7 @@ namespace AnswerGrid
                     // The last part of the split is the question's label; the parts before it name
                     // nested branches, and a single part hangs the question straight under its
                     // category node.
-                    string[] heirarchy = slotSettings[unit].Questions()[j].SplitOptions(j);
+                    string[] heirarchy = slotSettings[unit].Questions[j].SplitOptions(j);
                     string subUnit = heirarchy[heirarchy.Length - 1];
 
                     TreeNode parentNode = null;
@@ -369,7 +369,7 @@ namespace AnswerGrid
             m_Title.Invalidate();
         }
 
-        public override void RefreshItemStyle(string unit, int position, Question question, bool isEnable)
+        public override void AddItem(string unit, int position, Question question, bool isEnable)
         {
             int nodeIdx = ToGlobalIndexFor(unit, position);
             CheckableTreeNode knob = m_Knobs[nodeIdx - 1];

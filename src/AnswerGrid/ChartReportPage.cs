@@ -132,13 +132,13 @@ namespace AnswerGrid
             }
             // The summaries array sets the count, so labels, rows and values must be at least as
             // long.
-            int length = scoreReport.Summaries.Length;
+            int length = scoreReport.Summaries().Length;
             for (int index = 0; index < length; ++index)
             {
-                string label = scoreReport.Labels[index];
-                string summary = scoreReport.Summaries[index];
-                string[] categories = scoreReport.Rows[index];
-                double[] values = scoreReport.Values[index];
+                string label = scoreReport.Labels()[index];
+                string summary = scoreReport.Summaries()[index];
+                string[] categories = scoreReport.Rows()[index];
+                double[] values = scoreReport.Values()[index];
                 Panel panel = new Panel()
                 {
                     Width = 400,

@@ -29,7 +29,7 @@ namespace AnswerGrid
             m_HiddenKnobPicture = hiddenKnobPicture;
             m_QuestionPicture = intro;
 
-            m_Section = ExamCatalog.GetShared().FirstSection();
+            m_Section = ExamCatalog.GetShared().FirstSection().ObjectiveBank;
         }
 
         public int GetScore()
@@ -83,7 +83,7 @@ namespace AnswerGrid
             // followed by an upload of pending records. The result dialog appears either way.
             if (scoreTable.IsBetterThan(m_MaxScore))
             {
-                m_ScoreDisplay.ShowScore(FetchText((int) scoreTable.Score));
+                m_ScoreDisplay.RightText = FetchText((int) scoreTable.Score);
                 ScoreRepository.SaveScore(scoreTable, null);
 
                 m_MaxScore = scoreTable;
@@ -117,13 +117,13 @@ namespace AnswerGrid
                                              };
 
             // Only hidden seats get a tile; the index is copied so each tile starts its own seat.
-            for (int i = 0; i < m_Section.GameSetting.Slots; i++)
+            for (int i = 0; i < m_Section.GroupCount; i++)
             {
                 int index = i;
 
-                if (m_Section.GameSetting.Seats[i].IsHidden())
+                if (m_Section.Groups[i].IsHidden())
                 {
-                    string unitName = m_Section.GameSetting.Units[i];
+                    string unitName = m_Section.GroupNames[i];
                     ImageTile unit = CreatePreviewButton(unitName, m_QuestionPicture);
                     unit.Click += (sender, e) => { Start(index); };
                     knobContainder.Controls.Add(unit);
@@ -141,11 +141,11 @@ namespace AnswerGrid
                                    ForeColor = Color.White
                                };
 
-            button.RadiusSquare(4);
-            button.RadiusLeft(4);
-            button.SetDepth(50);
-            button.Round(picture);
-            button.Round(Theme.BackgroundColor);
+            button.SetCornerRadius(4);
+            button.SetPaddingSize(4);
+            button.SetImagePercent(50);
+            button.SetImage(picture);
+            button.SetTileColor(Theme.BackgroundColor);
             button.Cursor = Cursors.Hand;
             return button;
         }
@@ -155,7 +155,7 @@ namespace AnswerGrid
         /// </summary>
         private void Start(int idx)
         {
-            QuizSet quizSet = m_Section.GameSetting.Seats[idx];
+            QuizSet quizSet = m_Section.Groups[idx];
             quizSet.SetActiveTopic(StringTable.GetDrillTopic());
             quizSet.SetActiveCount(200);
             ExamRecord record = new ExamRecord(quizSet, false, true, true, false);
@@ -329,7 +329,7 @@ namespace AnswerGrid
         private void CalculateScore(ScoreTable x)
         {
             m_MaxScore = x;
-            m_ScoreDisplay.ShowScore(FetchText((int) x.Score));
+            m_ScoreDisplay.RightText = FetchText((int) x.Score);
         }
     }
 }

@@ -62,7 +62,7 @@ namespace AnswerGrid
             get => scoreThreshold; set
             {
                 scoreThreshold = value;
-                scoreBar.SetValue(scoreThreshold.ToString());
+                scoreBar.RightText = scoreThreshold.ToString();
             }
         }
         /// <summary>
@@ -73,7 +73,7 @@ namespace AnswerGrid
         {
             get => speed; set
             {
-                speedBar.SetValue((value * 10).ToString());
+                speedBar.RightText = (value * 10).ToString();
             }
         }
         public DrillScreen2(GameHub hub, string title, Image icon, string description, Image background) : base(hub, title, icon, description)
@@ -146,34 +146,34 @@ namespace AnswerGrid
             footerPanel = new FlowLayoutPanel() { FlowDirection = FlowDirection.RightToLeft, Dock = DockStyle.Fill };
 
             speedBar = new DualBar();
-            speedBar.SetLabel(StringTable.SpeedLabel());
-            speedBar.SetValue(startSpeed.ToString());
-            speedBar.SetBarColor(Theme.SecondaryColor);
-            speedBar.SetTextColor(ControlPaint.Light(Theme.BackgroundColor, 0.8f));
+            speedBar.LeftText = StringTable.SpeedLabel();
+            speedBar.RightText = startSpeed.ToString();
+            speedBar.LeftColor = Theme.SecondaryColor;
+            speedBar.RightColor = ControlPaint.Light(Theme.BackgroundColor, 0.8f);
             speedBar.Font = FontSet.LargeBoldFont;
             speedBar.Width = 200;
             speedBar.Height = 24;
-            speedBar.SetBorderRadius(4);
+            speedBar.BorderRadius = 4;
 
             scoreBar = new DualBar();
-            scoreBar.SetLabel(StringTable.ScoreLabel());
-            scoreBar.SetValue(0.ToString());
-            scoreBar.SetBarColor(Theme.SecondaryColor);
-            scoreBar.SetTextColor(ControlPaint.Light(Theme.BackgroundColor, 0.8f));
+            scoreBar.LeftText = StringTable.ScoreLabel();
+            scoreBar.RightText = 0.ToString();
+            scoreBar.LeftColor = Theme.SecondaryColor;
+            scoreBar.RightColor = ControlPaint.Light(Theme.BackgroundColor, 0.8f);
             scoreBar.Font = FontSet.LargeBoldFont;
             scoreBar.Width = 200;
             scoreBar.Height = 24;
-            scoreBar.SetBorderRadius(4);
+            scoreBar.BorderRadius = 4;
 
             bestBar = new DualBar();
-            bestBar.SetLabel(StringTable.BestLabel());
-            bestBar.SetValue(0.ToString());
-            bestBar.SetBarColor(Theme.SecondaryColor);
-            bestBar.SetTextColor(ControlPaint.Light(Theme.BackgroundColor, 0.8f));
+            bestBar.LeftText = StringTable.BestLabel();
+            bestBar.RightText = 0.ToString();
+            bestBar.LeftColor = Theme.SecondaryColor;
+            bestBar.RightColor = ControlPaint.Light(Theme.BackgroundColor, 0.8f);
             bestBar.Font = FontSet.LargeBoldFont;
             bestBar.Width = 250;
             bestBar.Height = 24;
-            bestBar.SetBorderRadius(4);
+            bestBar.BorderRadius = 4;
 
             footerPanel.Controls.Add(scoreBar);
             footerPanel.Controls.Add(bestBar);
@@ -450,7 +450,7 @@ namespace AnswerGrid
             Speed = speed;
             distance = 0;
             Score = 0;
-            bestBar.SetValue(0.ToString());
+            bestBar.RightText = 0.ToString();
             // Sets the normal explosion sound again, because HandleGameOver changes it to the
             // game-over clip.
             explosionSound.Stream = ZenteVia.Properties.Resources.explosion_sound;
@@ -466,7 +466,7 @@ namespace AnswerGrid
             ticker.ResetWithText(questions.QuestionText);
             wheel.SetLabels(questions.Choices);
             // Shows the saved best for the current difficulty and mode selection key.
-            bestBar.SetValue(GetScore(questions.GetSelectionKey()).ToString());
+            bestBar.RightText = GetScore(questions.GetSelectionKey()).ToString();
             timer.Enabled = true;
             IsActive = true;
         }
@@ -507,7 +507,7 @@ namespace AnswerGrid
             if (tickCount % 10 == 0)
             {
                 scoreThreshold += 10;
-                scoreBar.SetValue(scoreThreshold.ToString());
+                scoreBar.RightText = scoreThreshold.ToString();
             }
         }
 
@@ -679,7 +679,7 @@ namespace AnswerGrid
             if (IsScoreBelowThreshold(questions.GetSelectionKey()))
             {
                 SaveScore(questions.GetSelectionKey(), scoreThreshold);
-                bestBar.SetValue(scoreThreshold.ToString());
+                bestBar.RightText = scoreThreshold.ToString();
             }
         }
     }

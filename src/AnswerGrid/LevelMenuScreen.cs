@@ -48,7 +48,7 @@ namespace AnswerGrid
             score = new int[] { 500, 1000, 2000, 3000, 5000, 7500, 10000, 12500, 15000, 25000, 50000, 100000, 250000, 500000, 1000000 };
             shield = screenImage;
             droplet = icon;
-            section = new ExamCatalog(AppState2.StartupResourcesDir, AppState.AuthorId, true).FirstSection();
+            section = new ExamCatalog(AppState2.StartupResourcesDir, AppState.AuthorId, true).FirstSection().ObjectiveBank;
         }
         protected override void ClearFirstRun()
         {
@@ -81,7 +81,7 @@ namespace AnswerGrid
             // reset in every case.
             if (result.IsBetterThan(TSCORE))
             {
-                balanceBar.SetValue(FormatPrize((int)result.Score));
+                balanceBar.RightText = FormatPrize((int)result.Score);
                 ScoreRepository.SaveScore(result, null);
                 TSCORE = result;
                 string title = StringTable.RecordTitle();
@@ -106,7 +106,7 @@ namespace AnswerGrid
         private void OnScoreLoaded(ScoreTable x)
         {
             TSCORE = x;
-            balanceBar.SetValue(FormatPrize((int)x.Score));
+            balanceBar.RightText = FormatPrize((int)x.Score);
         }
 
         FlowLayoutPanel DropMenu()
@@ -121,12 +121,12 @@ namespace AnswerGrid
 
             // Only sets for which IsHidden() returns true get a tile. The index is copied so that
             // each click handler keeps its own set.
-            for (int i = 0; i < section.Content.Count; i++)
+            for (int i = 0; i < section.GroupCount; i++)
             {
                 int index = i;
-                if (section.Content.Sets[i].IsHidden())
+                if (section.Groups[i].IsHidden())
                 {
-                    string name = section.Content.Names[i];
+                    string name = section.GroupNames[i];
                     ImageTile picturePanel = PicturePanel(name, droplet);
                     picturePanel.Click += delegate (object sender, EventArgs e)
                     {
@@ -149,17 +149,17 @@ namespace AnswerGrid
                 ForeColor = Color.White,
             };
             picturePanel.SetCornerRadius(4);
-            picturePanel.SetBorderWidth(4);
-            picturePanel.SetImageAlpha(50);
+            picturePanel.SetPaddingSize(4);
+            picturePanel.SetImagePercent(50);
             picturePanel.SetImage(image);
-            picturePanel.SetFillColor(Theme.BackgroundColor);
+            picturePanel.SetTileColor(Theme.BackgroundColor);
             picturePanel.Cursor = Cursors.Hand;
             return picturePanel;
         }
 
         void PushToRun(int index)
         {
-            QuizSet quizSet = section.Content.Sets[index];
+            QuizSet quizSet = section.Groups[index];
             quizSet.SetActiveTopic(StringTable.AllTopics());
             // Each run draws from all topics with a question count of 200.
             quizSet.SetActiveCount(200);
@@ -189,7 +189,7 @@ namespace AnswerGrid
         private void ShowPrizeMessage()
         {
             RefreshScoreTable();
-            screen.GetSoundPlayer().Stop();
+            screen.GetSoundPlayer().StopPlayback();
             PopupDialog plot_1 = new PopupDialog(null) { Owner = panel.FindForm() };
             plot_1.SetHeaderVisible(false);
             plot_1.baseWidth = 300;

@@ -52,7 +52,7 @@ namespace AnswerGrid
             // if the list changes in between. It is removed from the list only in the callback
             // after the repository delete.
             ControlFactory.ShowMessageDialog(StringTable.GetDeleteConfirmTitle(), StringTable.GetDeleteConfirmText(), StringTable.GetDeleteText(), dialog =>
-                ResultRepository.DeleteResult(result.Result.Id, () =>
+                ResultRepository.DeleteResult(result.Result().Id, () =>
                 {
                     _resultTables.Remove(result);
                     NotifyChanged();
@@ -61,12 +61,12 @@ namespace AnswerGrid
 
         private void Make_Score(int x)
         {
-            ResultsDialog.ShowResults(_resultTables[x].Result);
+            ResultsDialog.ShowResults(_resultTables[x].Result());
         }
 
         private void Make_Question(int x)
         {
-            ResultsDialog.ShowObjectiveResults(_resultTables[x].Result);
+            ResultsDialog.ShowObjectiveResults(_resultTables[x].Result());
         }
 
         public override int GetCount()
@@ -97,7 +97,7 @@ namespace AnswerGrid
             panel.BorderWidth = 0;
 
             ResultSummary resultTable = _resultTables[index];
-            Color color = resultTable.Passed ? Theme.LightestColor : Theme.InputColor;
+            Color color = resultTable.Passed() ? Theme.LightestColor : Theme.InputColor;
 
             RoundedLabel title = ControlFactory.CreateTextBadge(string.Format(StringTable.GetItemNumberFormat(), index + 1), color, null);
             title.Left = 10;
@@ -111,28 +111,28 @@ namespace AnswerGrid
 
             // The label is added and set to AutoSize before centring, so its Width matches its
             // text.
-            Label schoolName = ControlFactory.CreateLabel(resultTable.SchoolName, 10, 0, 0, 0, FontSet.MediumBoldFont);
+            Label schoolName = ControlFactory.CreateLabel(resultTable.UserName(), 10, 0, 0, 0, FontSet.MediumBoldFont);
             panel.Controls.Add(schoolName);
             schoolName.AutoSize = true;
             schoolName.Left = (height - schoolName.Width) / 2;
 
-            Label time = ControlFactory.CreateLabel(resultTable.Time, 10, 0, 0, 0, null);
+            Label time = ControlFactory.CreateLabel(resultTable.DateText(), 10, 0, 0, 0, null);
             time.Left = 10;
             time.Top = button.Bottom + 10;
             panel.Controls.Add(time);
 
-            Label time2 = ControlFactory.CreateLabel(resultTable.Time2, 10, 0, 0, 0, null);
+            Label time2 = ControlFactory.CreateLabel(resultTable.ScoreText(), 10, 0, 0, 0, null);
             time2.AutoSize = true;
             panel.Controls.Add(time2);
             time2.Left = height - time2.Width - 10;
             time2.Top = time.Top;
 
-            Label duration = ControlFactory.CreateLabel(StringTable.GetDurationText() + resultTable.Duration, 10, 0, 0, 0, null);
+            Label duration = ControlFactory.CreateLabel(StringTable.GetDurationText() + resultTable.TimeText(), 10, 0, 0, 0, null);
             duration.Left = 10;
             duration.Top = time.Bottom + 5;
             panel.Controls.Add(duration);
 
-            Label examSubject = ControlFactory.CreateLabel(StringTable.GetExamModeText() + resultTable.Result.ExamMode, 10, 0, 0, 0, null);
+            Label examSubject = ControlFactory.CreateLabel(StringTable.GetExamModeText() + resultTable.Result().ExamMode, 10, 0, 0, 0, null);
             panel.Controls.Add(examSubject);
             examSubject.AutoSize = true;
             examSubject.Left = height - examSubject.Width - 10;
@@ -140,8 +140,8 @@ namespace AnswerGrid
             panel.Controls.Add(examSubject);
 
             // A comma in Subjects means several subjects, which changes the wording of the label.
-            string text = resultTable.Result.Subjects.Split(',').Length > 1 ? StringTable.GetString72() : StringTable.GetString3();
-            Label scoreMark = ControlFactory.CreateLabel(StringTable.GetScoresMarksText() + text + StringTable.GetColonText() + resultTable.Result.SubjectsScoresMarks(), duration.Bottom + 5, 10, 0, 0, null);
+            string text = resultTable.Result().Subjects.Split(',').Length > 1 ? StringTable.GetString72() : StringTable.GetString3();
+            Label scoreMark = ControlFactory.CreateLabel(StringTable.GetScoresMarksText() + text + StringTable.GetColonText() + resultTable.Result().SubjectsScoresMarks(), duration.Bottom + 5, 10, 0, 0, null);
             scoreMark.AutoSize = true;
             scoreMark.Top = duration.Bottom + 5;
             // The score text is held to the card width minus 10 px of margin each side and 60 px
@@ -152,7 +152,7 @@ namespace AnswerGrid
 
             if (_question)
             {
-                Label examType = ControlFactory.CreateLabel(StringTable.GetExamTypeText() + resultTable.Result.ExamType, scoreMark.Bottom + 5, 10, 0, 0, null);
+                Label examType = ControlFactory.CreateLabel(StringTable.GetExamTypeText() + resultTable.Result().ExamType, scoreMark.Bottom + 5, 10, 0, 0, null);
                 panel.Controls.Add(examType);
             }
 

@@ -29,10 +29,10 @@ namespace AnswerGrid
         private void AddRings()
         {
             ContentFlow.FlowDirection = FlowDirection.LeftToRight;
-            this.AddRing(StringTable.GetString1750(), Summary.ScoreWhole.ToString() + StringTable.GetString5() + (object)Summary.TargetWhole, Summary.ScorePercentWhole);
-            this.AddRing(StringTable.GetString1766(), FormatHelper.ToClockText((long)Summary.ItemCount), Summary.TargetPercentWhole);
-            double target = Summary.TargetPerHour;
-            double score = Summary.ScorePerHour;
+            this.AddRing(StringTable.GetString1750(), Summary.ScoreWhole().ToString() + StringTable.GetString5() + (object)Summary.TargetWhole(), Summary.ScorePercentWhole());
+            this.AddRing(StringTable.GetString1766(), FormatHelper.ToClockText((long)Summary.ItemCount), Summary.TargetPercentWhole());
+            double target = Summary.TargetPerHour();
+            double score = Summary.ScorePerHour();
             // Pace percent is score rate over target rate, truncated toward zero; a zero target
             // gives infinity or NaN in double, and the int cast of that is not a meaningful
             // percent.
@@ -57,10 +57,10 @@ namespace AnswerGrid
             ring.Height = 200;
             ring.Font = new Font(FontSet.MediumFont.FontFamily, 28f, FontStyle.Bold);
             ring.EndCap = 0;
-            ring.ShowValueText = false;
+            ring.ShowNeedle = false;
             ring.ForeColor = Theme.DefaultTextColor;
-            ring.BackgroundColor = Theme.DarkGrayShade;
-            ring.BarColor = Theme.LinkColor;
+            ring.TrackColor = Theme.DarkGrayShade;
+            ring.ProgressColor = Theme.LinkColor;
             ring.Shape = ProgressBar2.ProgressBarShape.RING;
             ring.Minimum = 0;
             ring.Maximum = 100;

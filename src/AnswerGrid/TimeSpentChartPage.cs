@@ -33,23 +33,21 @@ namespace AnswerGrid
             this.toolTip = new RichToolTip();
             this.toolTip.AutoPopDelay = 120000;
             this.toolTip.ReshowDelay = 100;
-            this.toolTip.TipBackColor = Theme.DisabledColor;
+            this.toolTip.FillColor = Theme.DisabledColor;
             this.toolTip.ForeColor = Theme.HighlightColor;
-            this.toolTip.TipFont = FontSet.XSmallFont;
+            this.toolTip.TextFont = FontSet.XSmallFont;
             this.chart = new ChartControl();
             this.chart.Width = 200;
             this.chart.Height = 300;
             this.chart.Padding = new Padding(20, 0, 10, 10);
             this.chart.Margin = padding;
             this.chart.Font = FontSet.LargeFont;
-            this.chart.TitleFont = FontSet.LargeBoldFont;
-            this.chart.Plot.ShowBorder = true;
-            this.chart.Plot.YAxis.AutoScale = false;
-            this.chart.Plot.XAxis.AutoScale = false;
-            this.chart.Plot.Legend.Alignment = Welnora.SVGraphics.SVGContentAlignment.TopRight;
-            this.chart.EnableHover = true;
-            this.chart.Plot.Grid.Visible = true;
-            this.chart.Plot.YAxis.Title = StringTable.GetString3712();
+            this.chart.SetLabelFont(FontSet.LargeBoldFont);
+            this.chart.GetGraph().Plot().IsEnabled(true);
+            this.chart.GetGraph().Legend().Alignment(Welnora.SVGraphics.SVGContentAlignment.TopRight);
+            this.chart.GetGraph().StartHandle().ShowGridLines(true);
+            this.chart.GetGraph().EndHandle().ShowGridLines(true);
+            this.chart.GetGraph().EndHandle().Title(StringTable.GetString3712());
             // Series index i picks both the line and marker colour and the tooltip icon tint, so
             // each item keeps one colour.
             int count = result.ItemIds.Count;
@@ -58,15 +56,15 @@ namespace AnswerGrid
             for (int i = 0; i < count; ++i)
             {
                 string itemId = result.ItemIds[i];
-                System.Collections.Generic.List<int> times = result.ItemResults[itemId].Times;
+                System.Collections.Generic.List<int> times = result.ItemResults[itemId].GetSkippedList();
                 this.subjectColors[itemId] = SvgHelpers.ToDrawingColor(PaletteLookup.GetColor(i));
                 ScatterSeries series = new ScatterSeries();
-                series.LineColor = PaletteLookup.GetColor(i);
-                series.LineWidth = 1f;
-                series.ShowMarkers = true;
-                series.MarkerColor = PaletteLookup.GetColor(i);
-                series.MarkerSize = 6f;
-                series.MarkerBorderWidth = 0.0f;
+                series.LineColor(PaletteLookup.GetColor(i));
+                series.LineWidth(1f);
+                series.ShowMarkers(true);
+                series.MarkerColor(PaletteLookup.GetColor(i));
+                series.MarkerSize(6f);
+                series.MarkerBorderWidth(0.0f);
                 // These track the longest time list and the largest single time, which set the x
                 // and y axis ranges.
                 num2 = Math.Max(num2, times.Count);
@@ -77,22 +75,22 @@ namespace AnswerGrid
                     series.AddPoint((float)(index + 1), (float)times[index]);
                     num1 = Math.Max(num1, times[index]);
                 }
-                series.Text = itemId;
-                this.chart.Plot.Items.Add((DiagramItem)series);
+                series.Text(itemId);
+                this.chart.GetGraph().Elements().Add((DiagramItem)series);
             }
             AxisScale xScale = AxisScale.CreateNice(0.0f, (float)num2, 10f, false);
-            xScale.Label = StringTable.GetString3713();
-            xScale.Minimum = 0.0f;
-            this.chart.Plot.XAxis.Scale = xScale;
+            xScale.Label(StringTable.GetString3713());
+            xScale.Minimum(0.0f);
+            this.chart.GetGraph().StartHandle().SetRange(xScale);
             // The y axis starts just below zero so points with a time of 0 stay visible above the
             // border.
             AxisScale yScale = AxisScale.CreateNice(-0.5f, (float)num1, 6f, false);
-            yScale.Label = StringTable.GetString3714();
-            yScale.Minimum = -0.5f;
-            this.chart.Plot.YAxis.Scale = yScale;
-            this.chart.Plot.Legend.Visible = true;
+            yScale.Label(StringTable.GetString3714());
+            yScale.Minimum(-0.5f);
+            this.chart.GetGraph().EndHandle().SetRange(yScale);
+            this.chart.GetGraph().Legend().IsVisible(true);
             // Removes the last tool button of the chart.
-            this.chart.ToolButtons.RemoveAt(this.chart.ToolButtons.Count - 1);
+            this.chart.GetButtons().RemoveAt(this.chart.GetButtons().Count - 1);
             this.ContentFlow.Controls.Add((Control)this.chart);
             this.chart.HoverText = new Func<float, float, string>(this.GetHoverText);
         }
@@ -133,7 +131,7 @@ namespace AnswerGrid
                     this.toolTip.Items.Add(new TooltipItem()
                     {
                         Text = StringTable.GetString2557() + caption,
-                        Image = ImageExtensions.ApplyColorOverlay((Image)Resources.subject, color)
+                        Icon = ImageExtensions.ApplyColorOverlay((Image)Resources.subject, color)
                     });
                     this.toolTip.Items.Add(new TooltipItem()
                     {

@@ -149,7 +149,7 @@ namespace Chat
             wrapper.Direction = FlowDirection.LeftToRight;
             wrapper.PageSize = 20;
             activityList = new ActivityListProvider(manager);
-            activityList.onSelectEvent = new Action<string>(OpenLecture);
+            activityList.FolderClicked = new Action<string>(OpenLecture);
             wrapper.DataSource = activityList;
             container.ContentControl.Controls.Add(wrapper);
             activityList.NotifyChanged();

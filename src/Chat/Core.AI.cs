@@ -539,9 +539,9 @@ public class DeviceInfo {
 	public string DeviceFingerprint { get { return deviceFingerprint; } }
 
 	public DeviceInfo() {
-		// Substring(0, 2) assumes a drive-letter root such as "C:\" and keeps "C:". The same rule
-		// is used in GetAllInfo.
-		var volume = VolumeInfo.FromDrive(Path.GetPathRoot(Application.StartupPath).Substring(0, 2));
+		// Trimming the trailing backslash turns a drive-letter root such as "C:\" into "C:"; a root
+		// without one, such as "/" under Mono, is kept whole. The same rule is used in GetAllInfo.
+		var volume = VolumeInfo.FromDrive(Path.GetPathRoot(Application.StartupPath).TrimEnd('\\'));
 		hardwareId = WmiHelper.GetWmiValueFromClassG().Trim();
 		osName = WmiHelper.GetAlternateWmiValue().Trim();
 		networkName = WmiHelper.GetPrimaryWmiValue().Trim();
@@ -591,7 +591,7 @@ public class DeviceInfo {
 	public Dictionary<string, string> GetAllInfo()
 	{ Dictionary<string, string> info = new Dictionary<string, string>();
 		string drive = Path.GetPathRoot(Application.StartupPath); // 현재 경로의 드라이브 (예: "C:\")
-		drive = drive.Substring(0, 2); // 드라이브 이름만 추출 (예: "C:")
+		drive = drive.TrimEnd('\\'); // 드라이브 이름만 추출 (예: "C:")
 		info[DriveKey] = drive; info[ApplicationNameKey] = applicationName;
 		info[HardwareIdKey] = hardwareId; info[OsNameKey] = osName;
 		info[NetworkNameKey] = networkName; info[MachineNameKey] = machineName;

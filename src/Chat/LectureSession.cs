@@ -416,7 +416,7 @@ namespace Chat
                     summary.Metric4 = materialQueries.Count;
                     foreach (LectureEntry materialQuery2 in materialQueries)
                     {
-                        string key = materialQuery2.Identifier;
+                        string key = materialQuery2.Identifier();
                         if (!activityData.ContainsKey(materialQuery2))
                         {
                             continue;
@@ -425,7 +425,7 @@ namespace Chat
                         summary.Metric1 = summary.Metric1 + referenceActivityData.CompletionLevel;
                         summary.Metric3 = summary.Metric3 + referenceActivityData.ActiveTimeSpent;
                         summary.Metric2 = summary.Metric2 + referenceActivityData.TimeSpent;
-                        if (materialQuery2.IsFileKind)
+                        if (materialQuery2.IsFileKind())
                         {
                             summary.Metric5 = summary.Metric5 + 1;
                             summary.Metric13 = summary.Metric13 + materialQuery2.File.PageCount;
@@ -438,7 +438,7 @@ namespace Chat
                         }
                         if (referenceActivityData.CompletionLevel >= 100)
                         {
-                            if (materialQuery2.IsFileKind)
+                            if (materialQuery2.IsFileKind())
                             {
                                 summary.Metric7 = summary.Metric7 + 1;
                             }

@@ -142,8 +142,8 @@ namespace Chat
 			LectureSession session = lectureWindow.LectureSetAccessor();
 			// Both buttons stay disabled for a session of one entry, even if the first/last checks
 			// would allow a move.
-			previousButton.Enabled = (!session.IsFirstItem() && session.Entries().Count > 1);
-			nextButton.Enabled = (!session.IsLastItem() && session.Entries().Count > 1);
+			previousButton.Enabled = (!session.IsFirstItem() && session.GetItems().Count > 1);
+			nextButton.Enabled = (!session.IsLastItem() && session.GetItems().Count > 1);
 		}
 
 		private void GoToPrevious()
@@ -286,16 +286,16 @@ namespace Chat
 		/// </summary>
 		private void StartTest()
 		{
-			LectureEntry entry = lectureWindow.AppContext().Learner.CurrentEntry();
+			LectureEntry entry = lectureWindow.AppContext().ExtraContent.CurrentEntry();
 			LectureTestAttribute test = entry.Test;
 			ExamSection section = null;
-			if (test.IsObjective && lectureWindow.AppContext().HasObjectiveSection())
+			if (test.IsObjective && lectureWindow.AppContext().HasObjectiveBank())
 			{
-				section = lectureWindow.AppContext().ObjectiveSection;
+				section = lectureWindow.AppContext().ObjectiveBank;
 			}
-			else if (!test.IsObjective && lectureWindow.AppContext().HasTheorySection())
+			else if (!test.IsObjective && lectureWindow.AppContext().HasTheoryBank())
 			{
-				section = lectureWindow.AppContext().TheorySection;
+				section = lectureWindow.AppContext().TheoryBank;
 			}
 			if (section == null)
 			{
@@ -394,7 +394,7 @@ namespace Chat
 		private void UpdateChatContext(Question question)
 		{
 			string newInstruction = StringTable.GetString3();
-			LectureEntry entry = lectureWindow.AppContext().Learner.CurrentEntry();
+			LectureEntry entry = lectureWindow.AppContext().ExtraContent.CurrentEntry();
 			// An exam-mode attempt that is not yet passed and any other unmatched state get the
 			// first message; only completed or active attempts that fall outside that case get the
 			// secondary one.
@@ -437,7 +437,7 @@ namespace Chat
 					// either is not in exam mode or passed.
 					if ((attempt.IsExamMode() && attempt.IsPassed() || !attempt.IsExamMode()) && s)
 					{
-						string text = lectureWindow.CurrentCourse().Entry().ResourceKey();
+						string text = lectureWindow.CurrentCourse().CurrentEntry().ResourceKey();
 						string msg = string.Format(StringTable.CongratulationsYouScored(), lectureWindow.LectureTitle(), result.ScoreWhole(), text, FormatHelper.ToShortDuration(result.ItemCount.ToString()));
 						string title = StringTable.QuizResult();
 						Dictionary<string, string> data = new Dictionary<string, string>

@@ -310,7 +310,7 @@ namespace Chat
                     string fullPath = App.Navigation.AppState.ResolveSharedPath(fileName);
                     string relativePath = MarkupRenderer.ToRelativePath(fileName);
                     var document = new Dialogs.SvgDocument(svg);
-                    document.GetRootElement().Prepare();
+                    document.GetRootElement().UpdateTree();
                     // Always a square of Size pixels, 512 as set by ExpandDrawings.
                     var skBitmap = document.RenderToBitmap(Size, Size);
                     var bitmap = AiChat.BitmapConverter.ToBitmap(skBitmap);

@@ -140,7 +140,7 @@ namespace Chat
             if (App.Navigation.AppState.IsTemplateFolderPresent())
             {
                 script += App.StringTable.GetString2215();
-                values[App.StringTable.GetString2216()] = App.Navigation.AppServices.GetActiveContent().Index.ToSummary();
+                values[App.StringTable.GetString2216()] = App.Navigation.AppServices.GetActiveContent().BuildSummary();
             }
             script += App.StringTable.GetString2217();
             script += Newtonsoft.Json.JsonConvert.SerializeObject(values);

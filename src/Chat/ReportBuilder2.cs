@@ -24,7 +24,7 @@ namespace Chat
         {
             // These discarded reads touch Values, Labels and Summaries before any formatting
             // starts; any work or failure in those getters happens here, ahead of the header text.
-            _ = this.report.Values; _ = this.report.Labels; _ = this.report.Summaries; string title = this.Title; string header = App.StringTable.ReportHeaderTemplate();
+            _ = this.report.Values(); _ = this.report.Labels(); _ = this.report.Summaries(); string title = this.Title; string header = App.StringTable.ReportHeaderTemplate();
             // The header template takes three arguments in order: exam title, exam id, and the
             // current local time in the table's date format.
             header = string.Format(header, examTitle, this.result.ExamId, System.DateTime.Now.ToString(App.StringTable.ReportDateFormat())); string learner = App.StringTable.ReportLearnerTemplate();
@@ -35,7 +35,7 @@ namespace Chat
             // Durations go through ToShortDuration as text, using the double's default ToString
             // form. An empty item list leaves rows empty and still yields a results block.
             for (int i = 0; i < itemIds.Count; i++) { string itemId = itemIds[i]; double time = times[i]; double value = values[i]; rows += string.Format(App.StringTable.ReportResultRowTemplate(), itemId, value, App.Controls.FormatHelper.ToShortDuration(time.ToString())); }
-            results = string.Format(results, rows, this.report.FirstSummary, this.report.ThirdSummary);
+            results = string.Format(results, rows, this.report.FirstSummary(), this.report.ThirdSummary());
             // Placeholder replacement runs after all parts are joined, so a placeholder inside a
             // learner name or item id is replaced too.
             return (header + learner + results).Replace(App.StringTable.TitlePlaceholder(), title).Replace(App.StringTable.ThemePlaceholder(), App.StringTable.ThemeValue());
@@ -52,11 +52,11 @@ namespace Chat
             string html = App.StringTable.GetString3(); string cellStyle = string.Format(App.StringTable.CellStyleTemplate(), this.HeaderSize, this.Title); string headerStyle = string.Format(App.StringTable.HeaderCellStyleTemplate(), this.HeaderSize, this.Title);
             // The indexer throws KeyNotFoundException when itemId is not in ItemResults.
             Admissions.ItemResult item = this.result.ItemResults[itemId]; string table = App.StringTable.TableHeaderStart() + headerStyle + App.StringTable.TableHeaderSeparator1() + headerStyle + App.StringTable.SummaryHeaderItem() + headerStyle + App.StringTable.TableHeaderSeparator2() + headerStyle + App.StringTable.TableHeaderEnd(); int rowNumber = 0;
-            foreach (string answer in item.AnswerKeys)
+            foreach (string answer in item.GetSortedGroups())
             {
                 // Rounding uses AwayFromZero, so 72.5 shows as 73 and not the banker's 72.
                 // rowNumber starts at 1.
-                rowNumber++; Admissions.AnswerStat stat = item.AnswerStats[answer]; double accuracy = System.Math.Round(stat.Accuracy, 0, System.MidpointRounding.AwayFromZero); double averageTime = System.Math.Round(stat.AverageTime, 0, System.MidpointRounding.AwayFromZero);
+                rowNumber++; Admissions.AnswerStat stat = item.GroupTotals[answer]; double accuracy = System.Math.Round(stat.Score, 0, System.MidpointRounding.AwayFromZero); double averageTime = System.Math.Round(stat.Time, 0, System.MidpointRounding.AwayFromZero);
                 // The row template receives nine arguments in this fixed order; cellStyle repeats
                 // before each cell group, so the template's indices must match.
                 int count = stat.Count; table += string.Format(App.StringTable.StatRowTemplate(), new object[] { cellStyle, rowNumber, cellStyle, answer, cellStyle, accuracy, averageTime, cellStyle, count });
@@ -64,7 +64,7 @@ namespace Chat
             table = App.StringTable.TableStart() + table + App.StringTable.TableEnd(); html = html + table + App.StringTable.SectionEnd();
             // The detail table is a bare fragment without a document wrapper, so it can sit inside
             // this document.
-            if (includeDetails && item.HasDifficultyStats) { html = html + App.StringTable.DetailSectionHeading() + this.BuildDetailTable(itemId); }
+            if (includeDetails && item.HasMultipleStats()) { html = html + App.StringTable.DetailSectionHeading() + this.BuildDetailTable(itemId); }
             html = App.StringTable.DocumentStart() + this.Title + App.StringTable.DocumentBodyStart() + html + App.StringTable.DocumentEnd();
             return html;
         }
@@ -77,9 +77,9 @@ namespace Chat
         {
             string html = App.StringTable.GetString3(); string cellStyle = string.Format(App.StringTable.CellStyleTemplate(), this.HeaderSize, this.Title); string headerStyle = string.Format(App.StringTable.HeaderCellStyleTemplate(), this.HeaderSize, this.Title);
             Admissions.ItemResult item = this.result.ItemResults[itemId]; string table = App.StringTable.TableHeaderStart() + headerStyle + App.StringTable.TableHeaderSeparator1() + headerStyle + App.StringTable.DetailHeaderItem() + headerStyle + App.StringTable.TableHeaderSeparator2() + headerStyle + App.StringTable.TableHeaderEnd(); int rowNumber = 0;
-            foreach (int difficulty in item.Difficulties)
+            foreach (int difficulty in item.GetSortedStatKeys())
             {
-                rowNumber++; System.Collections.Generic.Dictionary<string, object> stats = item.DifficultyStats[difficulty]; string difficultyName = App.Navigation.Question.DifficultyName(difficulty);
+                rowNumber++; System.Collections.Generic.Dictionary<string, object> stats = item.StatsByKey[difficulty]; string difficultyName = App.Navigation.Question.DifficultyName(difficulty);
                 double accuracy = System.Convert.ToDouble(stats[App.StringTable.AccuracyKey()]); double averageTime = System.Convert.ToDouble(stats[App.StringTable.AverageTimeKey()]);
                 accuracy = System.Math.Round(accuracy, 0, System.MidpointRounding.AwayFromZero); averageTime = System.Math.Round(averageTime, 0, System.MidpointRounding.AwayFromZero); int count = System.Convert.ToInt32(stats[App.StringTable.CountKey()]);
                 // This uses the same row template and argument order as the per-answer table, so
@@ -97,7 +97,7 @@ namespace Chat
         public string BuildStatisticsTable()
         {
             // The statistics styles use FooterSize, not HeaderSize.
-            System.Collections.Generic.List<string> itemIds = this.result.ItemIds; string cellStyle = string.Format(App.StringTable.StatisticsCellStyle(), this.FooterSize, this.Title); string headerStyle = string.Format(App.StringTable.StatisticsHeaderStyle(), this.FooterSize, this.Title); var values = this.report.Values;
+            System.Collections.Generic.List<string> itemIds = this.result.ItemIds; string cellStyle = string.Format(App.StringTable.StatisticsCellStyle(), this.FooterSize, this.Title); string headerStyle = string.Format(App.StringTable.StatisticsHeaderStyle(), this.FooterSize, this.Title); var values = this.report.Values();
             string[] labels = this.report.Labels(); string[] summaries = this.report.Summaries(); string table = App.StringTable.GetString3(); string headerRow = string.Format(App.StringTable.StatisticsHeaderStart(), headerStyle); string[] columns = labels;
             for (int i = 0; i < columns.Length; i++) { string column = columns[i]; headerRow += string.Format(App.StringTable.StatisticsHeaderCell(), column, headerStyle); } headerRow = string.Format(App.StringTable.StatisticsRowTemplate(), headerRow); table = headerRow;
             for (int j = 0; j < itemIds.Count; j++)

@@ -70,7 +70,7 @@ namespace Chat
 			{
 				dictionary = new Dictionary<string, List<Dictionary<string, object>>>();
 			}
-			dictionary[interactionKey] = lastInteractionDriller.ToDictionaryList();
+			dictionary[interactionKey] = lastInteractionDriller.ExportDays();
 			KeyStore.StoreSessions(JsonConvert.SerializeObject(dictionary));
 			return true;
 		}
@@ -134,7 +134,7 @@ namespace Chat
 					dialog.PrependActionButton(StringTable.ReSync(), null, delegate
 					{
 						dialog.Dismiss();
-						SavedAnswerStore store = new SavedAnswerStore(AppServices.GetActiveContent().Learner, interactionKey, acknowledgement);
+						SavedAnswerStore store = new SavedAnswerStore(AppServices.GetActiveContent().ExtraContent, interactionKey, acknowledgement);
 						store.RestoreAnswers();
 					}, StringTable.GetString3(), StringTable.GetString3());
 					dialog.ShowDialog();

@@ -64,10 +64,10 @@ namespace Chat
                 // through Labels(string[]) before construction cannot happen here, but the
                 // accessors below will throw if Labels or Values is later replaced with fewer
                 // entries.
-                Values()[0][index] = result.FirstMetric();
-                Values()[1][index] = result.SecondMetric();
-                Values()[2][index] = result.ThirdMetric();
-                Values()[3][index] = result.FourthMetric();
+                Values()[0][index] = result.ScaledScore;
+                Values()[1][index] = result.AnsweredCount;
+                Values()[2][index] = result.ScaledTime;
+                Values()[3][index] = result.GetRatePerMinute();
                 index++;
             }
 

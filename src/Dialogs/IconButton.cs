@@ -30,6 +30,9 @@ namespace Dialogs
         private int imagePadding = 2;
         private int textPadding = 2;
         private bool reserveImageSpace;
+        private bool showBorder = true;
+        private bool iconOnly;
+        private bool autoWidth;
 
         public int ImagePadding
         {
@@ -164,6 +167,41 @@ namespace Dialogs
             }
         }
 
+        public void BoldText(bool fBoldTxt)
+        {
+            this.Font = new Font(this.Font, fBoldTxt ? FontStyle.Bold : FontStyle.Regular);
+        }
+
+        public void ShowBorder(bool show)
+        {
+            showBorder = show;
+            this.Invalidate();
+        }
+
+        /// <summary>
+        /// An icon-only button draws its image but not its text.
+        /// </summary>
+        public void SetIconOnly(bool value)
+        {
+            iconOnly = value;
+            this.Invalidate();
+        }
+
+        /// <summary>
+        /// With auto width the button takes the width of its content whenever its text changes.
+        /// </summary>
+        public void SetAutoWidth(bool value)
+        {
+            autoWidth = value;
+            if (autoWidth) this.Width = GetContentBounds().Width;
+        }
+
+        protected override void OnTextChanged(EventArgs e)
+        {
+            base.OnTextChanged(e);
+            if (autoWidth) this.Width = GetContentBounds().Width;
+        }
+
         public float BorderWidth
         {
             get
@@ -283,7 +321,7 @@ namespace Dialogs
             Pen sPen = new Pen(ImageExtensions.PickContrastColor(fillColor, Color.LightGray, Color.DarkGray));
             sPen.Alignment = PenAlignment.Inset;
             x.FillPath(sCenter, sGraphPath);
-            x.DrawPath(sPen, sGraphPath);
+            if (showBorder) x.DrawPath(sPen, sGraphPath);
             // Text is drawn before the image, so the image covers the text where they meet.
             DrawButtonText(x);
             DrawButtonImage(x);
@@ -353,7 +391,7 @@ namespace Dialogs
 
         private void DrawButtonText(Graphics x)
         {
-            if (string.IsNullOrEmpty(this.Text))
+            if (iconOnly || string.IsNullOrEmpty(this.Text))
             {
                 return;
             }

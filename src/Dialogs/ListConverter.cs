@@ -27,5 +27,22 @@ namespace Dialogs
             catch { }
             return new List<T>();
         }
+
+        /// <summary>
+        /// Converts a parsed JSON value, or JSON text, to T. Any failure yields the default of T.
+        /// </summary>
+        public static T ConvertTo<T>(Object value)
+        {
+            try
+            {
+                if (value is string)
+                {
+                    return JsonConvert.DeserializeObject<T>((string)value);
+                }
+                return JToken.FromObject(value).ToObject<T>();
+            }
+            catch { }
+            return default(T);
+        }
     }
 }

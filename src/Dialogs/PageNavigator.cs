@@ -115,6 +115,25 @@ namespace Dialogs
 			}
 		}
 
+		private int itemSpacing = -1;
+
+		/// <summary>
+		/// The gap between items: each item shown gets half of it as its margin on every side.
+		/// While it is unset (negative) items keep their own margins. It applies from the next page
+		/// shown.
+		/// </summary>
+		public int ItemSpacing
+		{
+			get
+			{
+				return this.itemSpacing;
+			}
+			set
+			{
+				this.itemSpacing = value;
+			}
+		}
+
 		public FlowDirection Direction
 		{
 			get
@@ -383,6 +402,10 @@ namespace Dialogs
 			for (int i = 0; i < itemCount; i++)
 			{
 				items[i] = this.dataSource.GetItem(i + firstIndex);
+				if (this.itemSpacing >= 0)
+				{
+					items[i].Margin = new Padding(this.itemSpacing / 2);
+				}
 			}
 			this.flowPanel.Controls.AddRange(items);
 			this.FitItemWidths();

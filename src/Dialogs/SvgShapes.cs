@@ -138,7 +138,7 @@ namespace Dialogs
             bitmap = null;
         }
 
-        public void SetBitmap(SKBitmap image)
+        public void SetImage(SKBitmap image)
         {
             bitmap = image;
         }

@@ -139,7 +139,7 @@ namespace Dialogs
 
         public PasswordCheckPanel(string title, int width, int height, int padding) : base(title, width, height, padding)
         {
-            passwordBox = new TextBox { Multiline = true, ScrollBars = ScrollBars.Vertical, BorderStyle = BorderStyle.FixedSingle, BackColor = FieldFactory.InputBackColor };
+            passwordBox = new TextBox { Multiline = true, AcceptsReturn = true, ScrollBars = ScrollBars.Vertical, BorderStyle = BorderStyle.FixedSingle, BackColor = FieldFactory.InputBackColor };
             SetHostControl(passwordBox);
             passwordBox.Height = HintLabel.Top - passwordBox.Top;
             passwordBox.Anchor = AnchorStyles.Left | AnchorStyles.Top | AnchorStyles.Right | AnchorStyles.Bottom;

@@ -162,6 +162,29 @@ namespace Dialogs
             get { return this._duration; }
             set { this._duration = value; }
         }
+        //: Tells if the footer buttons are laid out
+        private bool _footerVisible = true;
+        public void SetFooterVisible(bool fVisible)
+        {
+            this._footerVisible = fVisible;
+        }
+        //: Tells if the height follows the content instead of HeightSize
+        private bool _autoSizeHeight;
+        public void AutoSizeHeight(bool autoSize)
+        {
+            this._autoSizeHeight = autoSize;
+        }
+        //: Tells if the Enter key presses the first footer button
+        private bool _enterEnabled = true;
+        public void SetEnterEnabled(bool enabled)
+        {
+            this._enterEnabled = enabled;
+        }
+        //: Tells if other windows may cover the modal
+        public void SetCanGoBehind(bool canGoBehind)
+        {
+            this.TopMost = !canGoBehind;
+        }
         //: The number of animation steps
         private int _steps = 30;
         //: The direction of the animation is 1 for fade in and -1 for fade out
@@ -318,6 +341,14 @@ namespace Dialogs
          */
         public int ComputeHeight()
         {
+            // With AutoSizeHeight, the height is the title bar, the laid-out content, one spacing
+            // and the footer.
+            if (this._autoSizeHeight)
+            {
+                foreach (Control c in this.elements.Values) this.contentStructure.Controls.Add(c);
+                int contentHeight = this.contentStructure.GetPreferredSize(new Size(this.ContentWidth(), 0)).Height;
+                return this._topPanelHeight + contentHeight + this._spacing + this._bottomPanelHeight;
+            }
             // Same rule as ComputeWidth, applied to the height and CustomHeight.
             if (!this._heightSize.Equals(ModalSize.CUSTOM))
             {
@@ -449,6 +480,8 @@ namespace Dialogs
             this.Visible = true;
             this.BringToFront();
             if (DefaultIcon != null) Icon = DefaultIcon;
+            // Enter presses the first footer button, the one added or prepended first.
+            if (this._enterEnabled && this.buttons.Count > 0) this.AcceptButton = this.buttons[0].Value as IButtonControl;
             // If no title was set use the default
             this.Text = string.IsNullOrEmpty(this.Title) ? StringTable.GetString3() : this.Title;
             base.OnLoad(e);
@@ -506,6 +539,7 @@ namespace Dialogs
          **/
         private void LayoutButtons()
         {
+            if (!this._footerVisible) return;
             Rectangle r = this.GetBottomBarBounds();
             // New footer panels are created on each call, and the old ones are not removed from
             // canvasPanel. The buttons are moved into the new panels.

@@ -28,6 +28,24 @@ namespace Dialogs
 		}
 
 		/// <summary>
+		/// Same as above, with work producing a result that is handed to continuation.
+		/// </summary>
+		public static async void RunThenAsync<T>(Func<T> work, Action<T> continuation)
+		{
+			T result = await Task.Run(() => work());
+			continuation?.Invoke(result);
+		}
+
+		/// <summary>
+		/// Same again, with work taking the given argument.
+		/// </summary>
+		public static async void RunThenAsync<TArg, TResult>(Func<TArg, TResult> work, Action<TResult> continuation, TArg argument)
+		{
+			TResult result = await Task.Run(() => work(argument));
+			continuation?.Invoke(result);
+		}
+
+		/// <summary>
 		/// Waits delayMs on a pool thread instead of blocking the caller, then runs continuation on
 		/// the captured context. A negative value other than -1 makes Thread.Sleep throw.
 		/// </summary>

@@ -47,7 +47,7 @@ internal class ActivityListProvider : DataSourceBase
         }
         // Metrics come back through SetMetrics, which replaces the whole dictionary and raises a
         // change notification.
-        se.iad(x, entriesByFolder, new Action<Dictionary<string, PageMetrics>>(SetMetrics));
+        TableService.iad(x, entriesByFolder, new Action<Dictionary<string, PageMetrics>>(SetMetrics));
     }
 
     public override int GetCount()

@@ -367,7 +367,7 @@ namespace App.Pages
 
         private void ShowActivityReport()
         {
-            ActivityReport report = new ActivityReport(LectureSetAccessor().VisibleEntries(), DisplayName(), lecture.Name);
+            ActivityReport report = new ActivityReport(LectureSetAccessor().GetItems(), DisplayName(), lecture.Name);
             report.ShowReportDialog(mForm);
         }
 
@@ -411,7 +411,7 @@ namespace App.Pages
         public void SelectPrevious()
         {
             var x = AppContext().ExtraContent.CurrentEntry();
-            var y = this.mLessonInfo.VisibleEntries();
+            var y = this.mLessonInfo.GetItems();
             var z = y.IndexOf(x);
             if (z <= 0)
             {
@@ -425,7 +425,7 @@ namespace App.Pages
         public void SelectNext()
         {
             var x = AppContext().ExtraContent.CurrentEntry();
-            var y = this.mLessonInfo.VisibleEntries();
+            var y = this.mLessonInfo.GetItems();
             var z = y.IndexOf(x);
             // Only the last visible entry stops here; a current entry that is not visible gives -1
             // and selects index 0.
@@ -491,7 +491,7 @@ namespace App.Pages
             BuildLectureBox();
 
             var x = AppContext().ExtraContent.CurrentEntry();
-            var y = mLessonInfo.VisibleEntries();
+            var y = mLessonInfo.GetItems();
             // After filtering, if the current entry is no longer visible, the first visible entry
             // is selected so the viewer never shows an entry that is missing from the list.
             if(!y.Contains(x) && y.Count > 0)
@@ -517,8 +517,8 @@ namespace App.Pages
             // again at the end.
             mListPanel.Visible = false;
             mRightBox.Sections.Clear();
-            var y = mLessonInfo.VisibleEntries();
-            // The list returned by VisibleEntries is cleared and filled here, so SelectPrevious,
+            var y = mLessonInfo.GetItems();
+            // The list returned by GetItems is cleared and filled here, so SelectPrevious,
             // SelectNext and RefreshList see the filtered order built in this pass.
             y.Clear();
             var width = mListPanel.Width - 24;
@@ -568,7 +568,7 @@ namespace App.Pages
             // position, matching the order the sections were added.
             foreach (var x in y)
             {
-                string lessonId = x.Path();
+                string lessonId = x.Path;
                 if (mVisibleIdOrder.Contains(lessonId) == false)
                 {
                     mVisibleIdOrder.Add(lessonId);
@@ -609,7 +609,7 @@ namespace App.Pages
 
             if(!x.IsTestKind())
             {
-                mLessonInfo.FetchChatMessages(mInboxPopUp.ShowMessages, StringTable.GetString3());
+                mLessonInfo.FetchChatMessages(mInboxPopUp.LoadHistory, StringTable.GetString3());
             }
             
 
@@ -742,7 +742,7 @@ namespace App.Pages
             SelectLecture(lecture.CurrentEntry());
             // The chat fetch waits 500 ms and is skipped for test entries, the same rule
             // LoadLectureDoc uses for showing the chat panel.
-            AsyncInvoker.RunDelayedAsync(() => { if (lecture.CurrentEntry().IsTestKind() == false) { mLessonInfo.FetchChatMessages(mInboxPopUp.ShowMessages, StringTable.GetString3()); } }, 500);
+            AsyncInvoker.RunDelayedAsync(() => { if (lecture.CurrentEntry().IsTestKind() == false) { mLessonInfo.FetchChatMessages(mInboxPopUp.LoadHistory, StringTable.GetString3()); } }, 500);
             // Set last, so the Activated and Deactivate handlers only resume or pause the timer
             // once the table is built.
             mIsLectureLoaded = true;

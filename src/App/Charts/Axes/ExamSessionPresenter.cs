@@ -25,7 +25,7 @@ namespace App.Charts.Axes
         private PracticeSession session;
         private TestOptions options;
         private TestHooks hooks;
-        private adx chatDialog;
+        private ChatPanel chatDialog;
         private SessionResult lastResult;
         private bool isInteractive;
 
@@ -69,16 +69,16 @@ namespace App.Charts.Axes
             bestScore = new ScoreTable();
             this.session = contentScheme;
             TestOptions ParameterIn = new TestOptions();
-            ParameterIn.Mode = contentScheme.Mode;
-            ParameterIn.FullScreen = false;
-            ParameterIn.AllowLogout = true;
-            ParameterIn.IncludeUserColumn = false;
+            ParameterIn.Mode(contentScheme.Mode);
+            ParameterIn.FullScreen(false);
+            ParameterIn.AllowLogout(true);
+            ParameterIn.IncludeUserColumn(false);
             this.options = ParameterIn;
             TestHooks ParameterIn2 = new TestHooks();
-            ParameterIn2.AllowPause = true;
-            ParameterIn2.AllowReview = true;
-            ParameterIn2.AllowNavigation = true;
-            ParameterIn2.ShowTimer = false;
+            ParameterIn2.AllowPause(true);
+            ParameterIn2.AllowReview(true);
+            ParameterIn2.AllowNavigation(true);
+            ParameterIn2.ShowTimer(false);
             this.hooks = ParameterIn2;
         }
         public override bool IsRetryable()
@@ -90,13 +90,13 @@ namespace App.Charts.Axes
             return true;
         }
         /// <summary>Starts the session, asking for confirmation first when interactive.</summary>
-        public override void Start()
+        public override void Execute()
         {
             if (session == null)
             {
                 return;
             }
-            // Both Start and Launch return without any message when there is no session or the
+            // Both Execute and Launch return without any message when there is no session or the
             // user is not registered.
             if (!AppState.IsRegistered)
             {
@@ -126,10 +126,10 @@ namespace App.Charts.Axes
             }
             // Only the first question of the current topic decides between single and multiple
             // choice; an empty topic throws here.
-            Boolean isMultipleChoice = session.GetCurrentTopic().poc()[0].IsMultipleChoice;
+            Boolean isMultipleChoice = session.GetCurrentTopic().Questions[0].IsMultipleChoice();
             if (!isMultipleChoice)
             {
-                options.QuickView = StringTable.uxe();
+                options.QuickView(StringTable.uxe());
             }
 
             hooks.Completed = this.OnCompleted;
@@ -140,7 +140,7 @@ namespace App.Charts.Axes
             // The pause handler and the tutor chat are set up only when the timer is shown;
             // ShowTimer starts false, so chatDialog stays null unless a caller turns it on before
             // Launch.
-            if (hooks.ShowTimer)
+            if (hooks.ShowTimer())
             {
                 hooks.Paused = this.OnPaused;
             }
@@ -149,7 +149,7 @@ namespace App.Charts.Axes
             // opens.
             ScoreRepository.LoadScore(StringTable.vvy(), StringTable.usk(), this.OnScoreLoaded);
 
-            if (hooks.ShowTimer)
+            if (hooks.ShowTimer())
             {
                 OpenTutorChat(session.Category);
             }
@@ -171,19 +171,19 @@ namespace App.Charts.Axes
         }
         private void OnPaused(PracticeSession x)
         {
-            if (!x.IsActive && !x.IsStudyMode)
+            if (!x.IsActive && !x.IsStudyMode())
             {
                 ControlFactory.ShowMessageDialog(StringTable.vvz(), StringTable.uya(), StringTable.GetString3(), null, null);
                 return;
             }
             // A second pause while the chat is visible closes it instead of asking again.
-            if (chatDialog.lni().Visible)
+            if (chatDialog.Window.Visible)
             {
-                chatDialog.lno();
+                chatDialog.Dismiss();
                 return;
             }
-            AskTutor(x.GetCurrentTopic().pog());
-            chatDialog.lnh(Form.ActiveForm);
+            AskTutor(x.GetCurrentTopic().CurrentQuestion);
+            chatDialog.ShowAt(Form.ActiveForm);
         }
         private void AskTutor(Question et)
         {
@@ -191,7 +191,7 @@ namespace App.Charts.Axes
             var y = et.GetSubject();
             string ai = ReportBuilder.BuildUrl(UserRepository.GetCurrentUser().Name, x, y);
             var z = et.Path.ToLower();
-            chatDialog.lnh(ai, z, true);
+            chatDialog.LoadConversation(ai, z, true);
             TutorChatStore.LoadChatRecords(z, chatDialog);
         }
         /// <summary>Saves the result of the session and then its score.</summary>
@@ -201,7 +201,7 @@ namespace App.Charts.Axes
         {
             // The result is kept for OnCompleted, which builds its summary text from it.
             lastResult = e;
-            var alfName = e.FirstItemFlagged ? ContentPackage.ExamType.Objective.ToString() : ContentPackage.ExamType.Theory.ToString();
+            var alfName = e.FirstItemFlagged() ? ContentPackage.ExamType.Objective.ToString() : ContentPackage.ExamType.Theory.ToString();
             // The score is imported only after the result is saved, inside the save callback, so
             // these two steps keep that order.
             ResultRepository.AddResultFromSummary(e, alfName, sender.CurrentAttempt.Mode, savedResult =>
@@ -223,7 +223,7 @@ namespace App.Charts.Axes
                 Dictionary<string, string> data = new Dictionary<string, string>();
                 data.Add(StringTable.xdj(), StringTable.vsh());
                 data.Add(StringTable.xcx(), StringTable.upk());
-                PushNotification.Publish(title, message, data);
+                PushNotification.Publish(title, message, NotifyCategory.NEW_SCORE.ToString(), data, false);
             }
             ApiClient client = new ApiClient();
             client.UploadPendingRecords(null);
@@ -234,7 +234,7 @@ namespace App.Charts.Axes
         {
             // The hash is computed after all fields are set, since it is derived from them.
             BookmarkTable bookmark = new BookmarkTable() { ContentName = session.Title, EntryDate = FormatHelper.NowInUnixSeconds() };
-            bookmark.ExamType = et.IsSubjective ? ContentPackage.ExamType.Theory.ToString() : ContentPackage.ExamType.Objective.ToString();
+            bookmark.ExamType = et.IsSubjective() ? ContentPackage.ExamType.Theory.ToString() : ContentPackage.ExamType.Objective.ToString();
             bookmark.QuestionID = et.Path;
             bookmark.QuestionNo = et.GetRemainder();
             bookmark.Season = et.GetSeason();
@@ -249,13 +249,13 @@ namespace App.Charts.Axes
         /// <param name="et">The question.</param>
         private void OnItemReviewed(Question et)
         {
-            ModalDialogs.ShowFeedbackDialog(et.IsSubjective ? StringTable.vlg() : StringTable.vlf(), et.GetSubject(), et.GetSeason(), et.GetRemainder());
+            ModalDialogs.ShowFeedbackDialog(et.IsSubjective() ? StringTable.vlg() : StringTable.vlf(), et.GetSubject(), et.GetSeason(), et.GetRemainder());
         }
         /// <summary>Opens the search panel, or shows a message when the session is not available.</summary>
         /// <param name="et">The session.</param>
         private void OnResumed(PracticeSession et)
         {
-            if (et.IsActive || et.IsStudyMode)
+            if (et.IsActive || et.IsStudyMode())
             {
                 new SearchPanel();
             }

@@ -1,0 +1,41 @@
+using App;
+using Dialogs;
+using SkiaSharp;
+using Welnora.SVGraphics;
+using Xunit;
+
+namespace Tests.Dialogs
+{
+    public class SvgDocumentTests
+    {
+        // The program's tag names are its string-table keys, so the markup uses those.
+        private static string Markup(string body)
+        {
+            return "<" + StringTable.GetGroupTagName() + " width=\"20\" height=\"20\">" + body + "</" + StringTable.GetGroupTagName() + ">";
+        }
+
+        [Fact]
+        public void A_parsed_document_draws_its_shapes()
+        {
+            SvgDocument document = new SvgDocument(Markup("<" + StringTable.GetRectTagName() + " x=\"0\" y=\"0\" width=\"10\" height=\"20\" fill=\"red\"/>"));
+
+            SKBitmap bitmap = document.RenderBitmap(20, 20, SVGContentAlignment.TopLeft);
+
+            Assert.Equal(SKColors.Red, bitmap.GetPixel(5, 10));
+            Assert.Equal(0, bitmap.GetPixel(15, 10).Alpha);
+        }
+
+        [Fact]
+        public void A_circle_fills_only_its_disc_and_a_hidden_shape_is_not_drawn()
+        {
+            string circle = "<" + StringTable.GetCircleTagName() + " cx=\"10\" cy=\"10\" r=\"5\" fill=\"blue\"/>";
+            string hidden = "<" + StringTable.GetRectTagName() + " width=\"20\" height=\"20\" fill=\"red\" display=\"" + StringTable.GetHiddenDisplayValue() + "\"/>";
+            SvgDocument document = new SvgDocument(Markup(hidden + circle));
+
+            SKBitmap bitmap = document.RenderBitmap(20, 20, SVGContentAlignment.TopLeft);
+
+            Assert.Equal(SKColors.Blue, bitmap.GetPixel(10, 10));
+            Assert.Equal(0, bitmap.GetPixel(1, 1).Alpha);
+        }
+    }
+}

@@ -1,0 +1,76 @@
+using System.Collections.Generic;
+using System.Xml.Linq;
+using Admissions;
+using App;
+using App.Navigation;
+using Newtonsoft.Json;
+using Xunit;
+
+namespace Tests.Admissions
+{
+    public class PracticeSessionTests
+    {
+        // A four-option objective question whose correct option is "2", worth one mark.
+        private static Question MakeQuestion(string path)
+        {
+            var element = new XElement("question",
+                new XAttribute(StringTable.twr(), path),
+                new XAttribute(StringTable.sup(), "1"),
+                new XAttribute(StringTable.wpo(), "4"),
+                new XElement(StringTable.sul(), "text"),
+                new XElement(StringTable.sun(), "2"),
+                new XElement(StringTable.suo(), "solution"),
+                new XElement(StringTable.suq(), "1"),
+                new XElement(StringTable.umr(), "Algebra"),
+                new XElement(StringTable.sum(), "a"),
+                new XElement(StringTable.sum(), "b"),
+                new XElement(StringTable.sum(), "c"),
+                new XElement(StringTable.sum(), "d"));
+            return new Question(element, true, false, "");
+        }
+
+        private static PracticeSession MakeSession()
+        {
+            var record = new ExamRecord("Maths", true, new List<Question> { MakeQuestion("m/2020/1"), MakeQuestion("m/2020/2"), MakeQuestion("m/2020/3") });
+            record.SetAnswer(0, 2); // right
+            record.SetAnswer(1, 3); // wrong
+            // the third question is left unanswered
+            return new PracticeSession(new List<ExamRecord> { record }, 30, StringTable.PracticeModeName(), "Mock");
+        }
+
+        [Fact]
+        public void Started_practice_session_marks_the_answers_and_totals_the_score()
+        {
+            PracticeSession session = MakeSession();
+            session.Start();
+
+            Assert.True(session.IsActive);
+            Assert.True(session.Randomized); // practice sessions are always randomized
+            ExamRecord topic = session.GetCurrentTopic();
+            Assert.Equal(1.0, topic.TotalScore);  // one right answer of weight 1
+            Assert.Equal(3.0, topic.TotalTime);   // the weights of all three questions
+            Assert.Equal(2, topic.CorrectCount);  // questions answered
+            Assert.Equal(1, topic.ScoredCount);   // questions that scored
+
+            session.MarkCurrentAnswered();
+            Assert.Equal(1, session.AnsweredCount);
+            Assert.Equal(29, session.RemainingCount);
+        }
+
+        [Fact]
+        public void Saved_session_resumes_with_its_answers_and_score()
+        {
+            PracticeSession session = MakeSession();
+            session.Start();
+            string json = JsonConvert.SerializeObject(session.ExportState(true));
+
+            PracticeSession resumed = new PracticeSession(JsonConvert.DeserializeObject<Dictionary<string, object>>(json));
+
+            Assert.True(resumed.IsActive); // saved active, so it starts again on load
+            Assert.Equal(new List<string> { "Maths" }, resumed.TopicKeys);
+            Assert.Equal("Mock", resumed.Title);
+            Assert.Equal(1.0, resumed.GetCurrentTopic().TotalScore);
+            Assert.Equal(2, resumed.GetCurrentTopic().CorrectCount);
+        }
+    }
+}
