@@ -75,7 +75,7 @@ namespace Admissions
                 };
                 dialog.AddControl(allBox, 0.1f);
             }
-            dialog.AddControl(countLabel, 1f, true);
+            dialog.AddControl(countLabel, ShowSelectAll ? 0.9f : 1f, true);
 
             foreach (var item in items)
             {

@@ -138,36 +138,31 @@ namespace Admissions
             chartsPanel = new Panel { Width = contentWidth, Top = filterButton.Bottom + yh, Height = contentHeight - filterButton.Bottom - yh, AutoScroll = true };
 
             attemptChart = new ChartControl { Left = xlr };
-            attemptChart.TitleFont = FontSet.LargeBoldFont;
+            attemptChart.SetLabelFont(FontSet.LargeBoldFont);
             attemptChart.Font = FontSet.MediumFont;
             attemptChart.Width = contentWidth - xlr * 2;
             attemptChart.Height = graphsheight;
 
             Padding fg = new Padding(20, 10, 4, 20);
 
-            attemptChart.Chart.Title = AttemptChartTitleText();
-            attemptChart.Chart.ShowTitle = true;
-            attemptChart.InitializeAxes();
-            attemptChart.Chart.XAxis.ShowGrid = false;
-            attemptChart.Chart.YAxis.ShowGrid = false;
-            attemptChart.Chart.Legend.Visible = true;
+            attemptChart.GetGraph().Label(AttemptChartTitleText());
+            attemptChart.GetGraph().StartHandle().ShowGridLines(false);
+            attemptChart.GetGraph().EndHandle().ShowGridLines(false);
+            attemptChart.GetGraph().Legend().IsVisible(true);
 
             attemptChart.Padding = fg;
             chartsPanel.Controls.Add(attemptChart);
 
             subjectChart = new ChartControl { Left = xlr, Top = attemptChart.Bottom + 8 };
-            subjectChart.TitleFont = FontSet.LargeBoldFont;
+            subjectChart.SetLabelFont(FontSet.LargeBoldFont);
             subjectChart.Font = FontSet.MediumFont;
             subjectChart.Width = contentWidth - xlr * 2;
             subjectChart.Height = graphsheight;
 
-            subjectChart.Chart.Title = SubjectChartTitleText();
-            subjectChart.Chart.ShowTitle = true;
-            subjectChart.InitializeAxes();
-            subjectChart.Chart.XAxis.ShowGrid = false;
-            subjectChart.Chart.YAxis.ShowGrid = false;
-            subjectChart.Chart.Interaction.Enabled = true;
-            subjectChart.Chart.Legend.Visible = true;
+            subjectChart.GetGraph().Label(SubjectChartTitleText());
+            subjectChart.GetGraph().StartHandle().ShowGridLines(false);
+            subjectChart.GetGraph().EndHandle().ShowGridLines(false);
+            subjectChart.GetGraph().Legend().IsVisible(true);
             subjectChart.Padding = fg;
 
             chartToolTip = new RichToolTip();
@@ -196,8 +191,8 @@ namespace Admissions
             resultMenu.AddItem(ResultDetailsText(), Resources.result, ResultDetailsMenuClick, Keys.None);
             resultMenu.AddItem(ObjectiveReportText(), Resources.report, ObjectiveReportMenuClick, Keys.None);
 
-            attemptChart.TooltipProvider = GetAttemptTooltip;
-            subjectChart.TooltipProvider = GetSubjectTooltip;
+            attemptChart.HoverText = GetAttemptTooltip;
+            subjectChart.HoverText = GetSubjectTooltip;
 
             attemptChart.Click += OnAttemptChartClick;
 
@@ -600,10 +595,10 @@ namespace Admissions
             chartsPanel.Visible = list.Count > 0;
             noResultsLabel.Visible = list.Count == 0;
 
-            attemptChart.Chart.Title = AttemptChartHeadingText() + selectedMetric + ChartHeadingSuffixText();
-            attemptChart.Chart.Series.Clear();
+            attemptChart.GetGraph().Label(AttemptChartHeadingText() + selectedMetric + ChartHeadingSuffixText());
+            attemptChart.GetGraph().Elements().Clear();
 
-            subjectChart.Chart.Series.Clear();
+            subjectChart.GetGraph().Elements().Clear();
 
             // Both charts are still redrawn when there are no results so the series cleared above
             // vanish. The report is not rebuilt, which leaves BuildReport free to assume at least
@@ -633,7 +628,7 @@ namespace Admissions
                 attemptSeries.AddPoint((float)(i + 1), (float)values[i]);
             }
 
-            attemptChart.Chart.Series.Add(attemptSeries);
+            attemptChart.GetGraph().Elements().Add(attemptSeries);
 
             // The range is padded 10% past the last attempt. Starting at 0.5 and rounding the step
             // up keeps the ticks on whole attempt numbers, for example a step of 2.5 becomes 3.
@@ -642,14 +637,14 @@ namespace Admissions
             xScale.Minimum(0.5f);
             xScale.Step((float)Math.Ceiling(xScale.Step()));
 
-            attemptChart.Chart.XAxis.Scale = xScale;
+            attemptChart.GetGraph().StartHandle().SetRange(xScale);
 
             // The y axis reaches 10% above the largest value, so the top point is not drawn on the
             // border.
             AxisScale yScale = AxisScale.CreateNice(0f, (float)values.Max() * 1.1f, 5f, false);
             yScale.Label(selectedMetric ?? GetString3());
 
-            attemptChart.Chart.YAxis.Scale = yScale;
+            attemptChart.GetGraph().EndHandle().SetRange(yScale);
 
             // The per-subject values are indexed by attempt, so each subject's points line up with
             // the attempt chart's x values.
@@ -659,7 +654,7 @@ namespace Admissions
             int maxCount = results.Count;
             double maxValue = 0;
 
-            subjectChart.Chart.Title = SubjectChartHeadingText() + selectedMetric + ChartHeadingSuffixText();
+            subjectChart.GetGraph().Label(SubjectChartHeadingText() + selectedMetric + ChartHeadingSuffixText());
 
             foreach (string subject in subjectValues.Keys)
             {
@@ -693,7 +688,7 @@ namespace Admissions
 
                 series.Text(subject);
 
-                subjectChart.Chart.Series.Add(series);
+                subjectChart.GetGraph().Elements().Add(series);
 
                 colorIndex++;
             }
@@ -703,12 +698,12 @@ namespace Admissions
             xScale.Minimum(0.5f);
             xScale.Step((float)Math.Ceiling(xScale.Step()));
 
-            subjectChart.Chart.XAxis.Scale = xScale;
+            subjectChart.GetGraph().StartHandle().SetRange(xScale);
 
             yScale = AxisScale.CreateNice(0f, (float)maxValue * 1.1f, 5f, false);
             yScale.Label(selectedMetric);
 
-            subjectChart.Chart.YAxis.Scale = yScale;
+            subjectChart.GetGraph().EndHandle().SetRange(yScale);
 
             BuildReport(values);
 

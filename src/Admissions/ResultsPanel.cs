@@ -472,13 +472,13 @@ namespace Admissions
 			string value = ReportHtml.BuildTable(list, nuh, false);
 			value = StringTable.uqb() + value + StringTable.tdf();
 			ChartBuilder chart = new ChartBuilder();
-			chart.grr(nud, 10);
-			chart.grr().hei().gyy(subjectName + StringTable.vsw());
-			chart.grr().hej().gyy(StringTable.tbe());
+			chart.PlotHistogram(nud, 10);
+			chart.Plot.StartHandle().Title(subjectName + StringTable.vsw());
+			chart.Plot.EndHandle().Title(StringTable.tbe());
 			// Lays out an 800x400 chart at a 0.8 scale. The same size is then used to render it
 			// into a bitmap, which is embedded as base64 ahead of the stats table.
-			SkiaSharp.SKRect skRect = chart.grr().heh(800f, 400f, 0.8f);
-			Bitmap bitmap = BitmapConverter.fpg(chart.grr().heh(skRect, 800, 400, 1f));
+			SkiaSharp.SKRect skRect = chart.Plot.ApplyPlotLayout(800f, 400f, 0.8f);
+			Bitmap bitmap = BitmapConverter.ToBitmap(chart.Plot.RenderBitmap(skRect, 800, 400, 1f));
 			string doc = ReportHtml.BuildLink(StringTable.upz() + ImageExtensions.BitmapToBase64(bitmap, true) + StringTable.vsx() + value, ReportHtml.WrapText(StringTable.upk()));
 			WebBrowser browser = ControlFactory.CreateWebBrowser(0, 0, 100, 50);
 			browser.ScrollBarsEnabled = true;

@@ -593,15 +593,14 @@ namespace Admissions
                 // hidden.
                 AsyncInvoker.RunThenAsync(() => round.BuildExam(), async (PracticeSession session) =>
                 {
-                    var options = new TestOptions { Mode = session.Mode };
-                    var hooks = new TestHooks
-                    {
-                        ShowTimer = false,
-                        AllowNavigation = false,
-                        AllowReview = false,
-                        AllowPause = false,
-                        ShowProgress = true,
-                    };
+                    var options = new TestOptions();
+                    options.Mode(session.Mode);
+                    var hooks = new TestHooks();
+                    hooks.ShowTimer(false);
+                    hooks.AllowNavigation(false);
+                    hooks.AllowReview(false);
+                    hooks.AllowPause(false);
+                    hooks.ShowProgress(true);
                     hooks.Completed = (PracticeSession finished) =>
                     {
                         RefreshResultPanel();

@@ -79,10 +79,10 @@ namespace Admissions
             // Stretches the box to the right edge of the content, with a 16-pixel inset on both
             // sides.
             searchBox.Width = width - patternCombo.Right - title * 2;
-            searchBox.InputBox.Placeholder = StringTable.GetString2597();
+            searchBox.TextInput.HintText = StringTable.GetString2597();
             searchBox.Left = patternCombo.Right + title;
             searchBox.Top = title;
-            searchBox.FillColor = Color.WhiteSmoke;
+            searchBox.InputBackColor = Color.WhiteSmoke;
             topBar.ContentControl.Controls.Add(searchBox);
 
             // Box Board
@@ -98,10 +98,10 @@ namespace Admissions
 
             // GUI
             searchBox.Click += OnSearchClick;
-            searchBox.InputBox.KeyUp += OnSearchKeyUp;
+            searchBox.TextInput.KeyUp += OnSearchKeyUp;
             // Enter triggers the search on KeyUp; swallowing it on KeyDown stops the text box from
             // beeping.
-            searchBox.InputBox.KeyDown += (s, e) => 
+            searchBox.TextInput.KeyDown += (s, e) => 
             {
                 if (e.KeyCode == Keys.Return)
                 {
@@ -119,7 +119,7 @@ namespace Admissions
             // Control values are read here on the UI thread, before the background task starts.
             string subject = subjectCombo.Text;
             string pattern = patternCombo.Text;
-            string query =  searchBox.InputBox.Text;
+            string query =  searchBox.TextInput.Text;
             if(query.Trim().Length == 0)
             {
                 ControlFactory.ShowMessageDialog(StringTable.GetString3843(),StringTable.GetString2392(), StringTable.GetString3(), null, null);
@@ -146,7 +146,7 @@ namespace Admissions
                 return;
             }
         }
-        public void Activate(AnimationBase animation = null) { topBar.Close(animation); searchBox.InputBox.Focus(); }
+        public void Activate(AnimationBase animation = null) { topBar.Close(animation); searchBox.TextInput.Focus(); }
         /// <summary>
         /// Neither handler awaits, so a second Enter or click can start another search while one is
         /// still running.

@@ -252,6 +252,24 @@ namespace AiChat
             return new Expression2(terms.Select(term => term.Differentiate(variable)).ToList());
         }
 
+        /// <summary>
+        /// Two sums are equal when each term of one is found in the other, in any order.
+        /// </summary>
+        public override bool Equals(object obj)
+        {
+            Expression2 other = obj as Expression2;
+            if (other == null || other.terms.Count != terms.Count)
+            {
+                return false;
+            }
+            return terms.All(term => other.terms.Contains(term)) && other.terms.All(term => terms.Contains(term));
+        }
+
+        public override int GetHashCode()
+        {
+            return ToString().GetHashCode();
+        }
+
         public override string ToString()
         {
             return string.Concat(terms.Select((term, index) => term.Render(index)));

@@ -136,7 +136,7 @@ namespace AnswerGrid
             // Restart draws a frame with the ticker and wheel, so it must run after they and the
             // sounds are created.
             Restart();
-            ClearFirstRun();
+            base.ClearFirstRun();
 
             UsageRepository.IncrementUsage(StringTable.DrillUsageKey());
         }

@@ -63,7 +63,7 @@ namespace AnswerGrid
             balanceBar = screen.balanceLabel;
 
             RefreshScoreTable();
-            ClearFirstRun();
+            base.ClearFirstRun();
         }
 
         private void OnRoundFinished(int answered, int level, int seconds)

@@ -29,6 +29,8 @@ namespace Chat
             this.sendButton.Click += SendButton_Click;
             this.Controls.Add(this.inputBox);
             this.Controls.Add(this.sendButton);
+            // Keeps the panel at the same distance from the bottom when its parent is resized.
+            this.Anchor = AnchorStyles.Left | AnchorStyles.Bottom;
         }
 
         public TextBox InputBox() { return inputBox; }

@@ -308,10 +308,11 @@ namespace Dialogs
             }
             else
             {
-                // Without animation, the form closes and is disposed at once, instead of being
-                // closed from timer_Tick.
+                // Without animation, the form closes at once, instead of being closed from
+                // timer_Tick. A modeless form is disposed here too; a modal one is left to its
+                // ShowDialog, which still runs its message loop on it.
                 Close();
-                this.Dispose();
+                if (!this.Modal) this.Dispose();
             }
         }
 

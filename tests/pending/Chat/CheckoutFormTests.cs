@@ -11,6 +11,8 @@ namespace Tests.Chat
         [Fact]
         public void Checkout_refuses_a_made_up_product_key()
         {
+            // Only the product key tab is built; the other tabs follow configuration flags.
+            AppState.AllowPin = AppState.AllowBuy = AppState.AllowCardPay = AppState.AllowBankPay = AppState.AllowSalesPointPay = false;
             AppState.IsRegistered = false;
             string storedBefore = AppState.StoredKey;
             CheckoutForm checkout = new CheckoutForm(new Panel { Width = 1000, Height = 510 });
@@ -24,6 +26,7 @@ namespace Tests.Chat
                 {
                     if (form is global::Dialogs.PopupDialog)
                     {
+                        closer.Stop();
                         messagesShown++;
                         form.Close();
                         return;

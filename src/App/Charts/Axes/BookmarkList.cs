@@ -33,7 +33,7 @@ namespace App.Charts.Axes {
             if (package == null) {
                 return;
             }
-            App.Navigation.QuizSet quizSet = package.GetBank(bookmark.ExamType).FindQuizSet(bookmark.Subject);
+            App.Navigation.QuizSet quizSet = package.GetBank(bookmark.ExamType).FindGroup(bookmark.Subject);
             quizSet.SetActiveTopic(bookmark.Season);
             // The record is built with fixed flags and the question is looked up by ID inside the
             // quiz set whose active topic was just set to the bookmark's season, so the season
@@ -49,8 +49,8 @@ namespace App.Charts.Axes {
             if (showExamType) {
                 title = string.Concat(bookmark.ExamType, App.StringTable.GetString70(), title);
             }
-            modal.SetTitle(title);
-            viewer.LoadContent(question.ToFullText(), false);
+            modal.Title = title;
+            viewer.SetContent(question.ToFullText(), false);
             modal.AddCancelButton(App.StringTable.GetString10());
             modal.ShowDialog();
         }

@@ -89,7 +89,7 @@ class MaterialListPanel: DataSourceBase
         sizeLabel.Top = pad;
         layoutView.Controls.Add(sizeLabel);
 
-        var statusBtn = ControlFactory.CreateClickableLabel(item.GetStatus(), buttonWith, 32, 0, 0, Theme.HoverColor, ImageCatalog.DownloadImage());
+        var statusBtn = ControlFactory.CreateClickableLabel(item.GetStatus(), buttonWith, 32, 0, 0, Theme.HoverColor, ImageCatalog.DownloadImage);
         statusBtn.SetActive(false);
         statusBtn.TextAlign = ContentAlignment.MiddleCenter;
         statusBtn.Left = 460 - statusBtn.Width - pad;

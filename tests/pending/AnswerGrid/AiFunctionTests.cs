@@ -1,0 +1,53 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SQLite;
+using System.IO;
+using App;
+using Dialogs;
+using Xunit;
+using ZenteVia;
+
+namespace Tests.AnswerGrid
+{
+    [Collection("Database")]
+    public class AiFunctionTests
+    {
+        [Fact]
+        public void Every_tutor_function_is_found_by_its_name_and_an_unknown_name_finds_none()
+        {
+            foreach (string name in new[] { "ContentInfo", "PastQuestion", "PracticeInfo", "PracticeResult", "PracticeTopicAnalysis", "PracticedSeason", "SearchQuestion", "TakeTest" })
+            {
+                Assert.Equal("ZenteVia." + name + "AIFunction", BaseAIFunction.InstantiateFromString(name).GetType().FullName);
+            }
+            Assert.Null(BaseAIFunction.InstantiateFromString("NoSuchTool"));
+        }
+
+        [Fact]
+        public void Practice_info_answers_with_the_stored_scores_of_the_user()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".db");
+            using (SQLiteConnection connection = new SQLiteConnection("Data Source=" + file))
+            {
+                connection.Open();
+                using (SQLiteCommand command = connection.CreateCommand())
+                {
+                    command.CommandText = "CREATE TABLE ResultTable (Id INTEGER PRIMARY KEY AUTOINCREMENT, ContentName TEXT, ExamType TEXT, TotalScore REAL, TotalTimeSpent INTEGER, TimeProvided INTEGER, TotalMark REAL, TotalAttempted INTEGER, Data TEXT, UserId INTEGER, Username TEXT, ExamMode TEXT, Subjects TEXT, Scores TEXT, Marks TEXT, TimeSpents TEXT, NumberQuestions TEXT, EntryDate INTEGER);"
+                        + "INSERT INTO ResultTable (ContentName, TotalScore, TotalMark, Username, EntryDate) VALUES ('Mathematics', 7, 10, 'Ada', 0)";
+                    command.ExecuteNonQuery();
+                }
+            }
+            global::AiChat.ZenteViaContext.DatabaseFile = file;
+
+            BaseAIFunction function = BaseAIFunction.InstantiateFromString("PracticeInfo");
+            function.ParameterData = new Dictionary<string, object> { [StringTable.use()] = "ada" };
+            ParameterBag answer = function.Execute();
+
+            Assert.True(answer.GetFlag());
+            Dictionary<string, object> scores = (Dictionary<string, object>)answer.GetData();
+            Assert.Equal("7" + StringTable.GetString5() + "10", Assert.Single(scores.Values));
+
+            function.ParameterData = new Dictionary<string, object> { [StringTable.use()] = "Bea" };
+            Assert.False(function.Execute().GetFlag());
+        }
+    }
+}
