@@ -101,7 +101,7 @@
             // Only folders mapped to the classroom name are gathered; with no mapping, or an empty
             // one, entries from every folder are sent.
             if(classroomFolders.ContainsKey(classroomName) && classroomFolders[classroomName].Count > 0) {
-              foreach(var folderName in classroomFolders[classroomName]) if(session.nhj(folderName)) entries.AddRange(session.nhl(folderName).Entries);
+              foreach(var folderName in classroomFolders[classroomName]) if(session.nhj(folderName)) entries.AddRange(session.FindFolder(folderName).Entries);
             } else session.nhj(folder => entries.AddRange(folder.Entries));
             // The lecture key is omitted entirely when there are no entries rather than sent
             // empty.

@@ -13,7 +13,7 @@ namespace Admissions
 	/// <summary>
 	/// The competition schedule, read from the protected stats file of the data folder (the file
 	/// whose presence shows the challenge tile). Each scheduled round is paired with its saved
-	/// RoundTable row; with no stats file there are no rounds.
+	/// RoundTable row; with no readable stats file there are no rounds.
 	/// </summary>
 	class RoundConfig
 	{
@@ -52,8 +52,8 @@ namespace Admissions
 			this.roundCount = schedule.RoundCount;
 			this.tableCount = schedule.Rounds.Count;
 
-			// New rows start with every subject slot empty; rows created on this call are not
-			// returned, so their rounds have no table until the next load.
+			// New rows start with every subject slot empty. Rows are matched to rounds by Id, as the
+			// repository matches them.
 			var tables = RoundTableRepository.LoadOrCreateRounds(this.tableCount, Enumerable.Repeat(StringTable.GetString3(), this.roundCount).ToArray());
 			for (int i = 0; i < this.tableCount; i++)
 			{

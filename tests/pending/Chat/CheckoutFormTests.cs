@@ -1,4 +1,5 @@
 using System.Reflection;
+using System.Runtime.Serialization;
 using System.Windows.Forms;
 using App.Navigation;
 using Chat;
@@ -11,11 +12,11 @@ namespace Tests.Chat
         [Fact]
         public void Checkout_refuses_a_made_up_product_key()
         {
-            // Only the product key tab is built; the other tabs follow configuration flags.
-            AppState.AllowPin = AppState.AllowBuy = AppState.AllowCardPay = AppState.AllowBankPay = AppState.AllowSalesPointPay = false;
             AppState.IsRegistered = false;
             string storedBefore = AppState.StoredKey;
-            CheckoutForm checkout = new CheckoutForm(new Panel { Width = 1000, Height = 510 });
+            // Only the key check is exercised, so the window itself (prices, tabs) is not built.
+            CheckoutForm checkout = (CheckoutForm)FormatterServices.GetUninitializedObject(typeof(CheckoutForm));
+            checkout.HostControl = new Panel();
 
             // The refusal is a modal message; the timer closes it once it is open.
             int messagesShown = 0;
