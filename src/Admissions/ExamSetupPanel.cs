@@ -177,7 +177,7 @@ namespace Admissions
 
             dialog.AddControl(picture,1f,false,StringTable.GetString3());
             dialog.AddLabel(StringTable.HelpText(),true, ContentAlignment.TopLeft,0f,1f,false,StringTable.GetString3(), null);
-            dialog.SetTitle(StringTable.HelpTitle());
+            dialog.Title = StringTable.HelpTitle();
             dialog.AddCancelButton(StringTable.GetString10());
             dialog.ShowDialog();
         }
@@ -374,7 +374,7 @@ namespace Admissions
             else
             {
                 var dialog = ControlFactory.CreateModal(ModalSize.SMALL, ModalSize.MEDIUM);
-                dialog.SetTitle(StringTable.TrialTitle());
+                dialog.Title = StringTable.TrialTitle();
                 dialog.AddLabel(StringTable.TrialMessage(), false, ContentAlignment.MiddleCenter, 1, 1, false, StringTable.GetString3(), null);
                 // Unregistered users can't close this dialog; they must either start the trial or
                 // go to upgrade.

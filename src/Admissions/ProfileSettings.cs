@@ -138,7 +138,7 @@
         if(string.IsNullOrEmpty(PracticeUsername) && practiceNames.Count > 0) PracticeUsername = practiceNames[0];
         if(string.IsNullOrEmpty(ClassroomUsername) && classroomNames.Count > 0) ClassroomUsername = classroomNames[0];
         ModalDialog dialog = ControlFactory.CreateModal(ModalSize.MEDIUM, ModalSize.MEDIUM);
-        dialog.czc(title);
+        dialog.Title = title;
         ComboBox practiceCombo = dialog.AddDropDown(StringTable.wcv(), practiceNames, 0.5f, PracticeUsername, false, StringTable.GetString3(), null).Selector;
         ComboBox classroomCombo = dialog.AddDropDown(StringTable.wcw(), classroomNames, 0.5f, ClassroomUsername, false, StringTable.GetString3(), null).Selector;
         dialog.AddControl(ControlFactory.CreateTextBox(StringTable.wcx(), 100, 0, 0), 1f, false, StringTable.GetString3());

@@ -255,7 +255,7 @@ namespace Admissions
                          0.25f, _default2,
                          false, rg2_prefix + a.ToString(), null));
                 }
-                m_view.SetTitle(CHOICE_TEXTS[head][StringTable.GetString131()]);
+                m_view.Title = CHOICE_TEXTS[head][StringTable.GetString131()];
                 m_view.AddCancelButton(StringTable.GetString130());
                 m_view.PrependActionButton(StringTable.SaveButtonText(), null,
                     (sender, args) =>

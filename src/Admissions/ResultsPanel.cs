@@ -178,7 +178,7 @@ namespace Admissions
 		{
 			ModalDialog dialog = ControlFactory.CreateModal(ModalSize.MEDIUM, ModalSize.MEDIUM);
 			dialog.AddLabel(StringTable.vsq(), false, ContentAlignment.MiddleCenter, 1f, 1f, false, StringTable.GetString3(), null);
-			dialog.czc(StringTable.vsr());
+			dialog.Title = StringTable.vsr();
 			dialog.AddCancelButton(StringTable.GetString130());
 			dialog.czg(false);
 			// The dialog is dismissed and the panel disabled before the asynchronous clear. Both
@@ -486,7 +486,7 @@ namespace Admissions
 			browser.DocumentText = doc;
 			ModalDialog dialog = ControlFactory.CreateModal(ModalSize.LARGE, ModalSize.ALMOST_FULL);
 			dialog.AddSizedControl(browser, 1f, 1f, false, StringTable.GetString3());
-			dialog.czc(subjectName + StringTable.vsy());
+			dialog.Title = subjectName + StringTable.vsy();
 			dialog.AddCancelButton(StringTable.GetString10());
 			dialog.PrependActionButton(StringTable.GetString51(), null, delegate
 			{
@@ -570,7 +570,7 @@ namespace Admissions
 			browser.DocumentText = doc;
 			ModalDialog dialog = ControlFactory.CreateModal(ModalSize.LARGE, ModalSize.ALMOST_FULL);
 			dialog.AddSizedControl(browser, 1f, 1f, false, StringTable.GetString3());
-			dialog.czc(StringTable.vtc() + subjectName + StringTable.vsw());
+			dialog.Title = StringTable.vtc() + subjectName + StringTable.vsw();
 			dialog.AddCancelButton(StringTable.GetString10());
 			dialog.PrependActionButton(StringTable.GetString51(), null, delegate
 			{
@@ -676,7 +676,7 @@ namespace Admissions
 			browser.DocumentText = doc;
 			ModalDialog dialog = ControlFactory.CreateModal(ModalSize.LARGE, ModalSize.ALMOST_FULL);
 			dialog.AddSizedControl(browser, 1f, 1f, false, StringTable.GetString3());
-			dialog.czc(StringTable.vso());
+			dialog.Title = StringTable.vso();
 			dialog.AddCancelButton(StringTable.GetString10());
 			dialog.PrependActionButton(StringTable.GetString51(), null, delegate
 			{

@@ -629,7 +629,7 @@ namespace Admissions
 			var dialog = ControlFactory.CreateModal(NiceViews.ModalSize.MEDIUM, NiceViews.ModalSize.LARGE);
 			dialog.AddLabel(this.config.title, true, ContentAlignment.TopLeft, 1f, 1f, true, StringTable.GetString3(), default(Color?)).ForeColor = Color.Black;
 			dialog.AddCancelButton(StringTable.vdc());
-			dialog.czc(StringTable.vsd());
+			dialog.Title = StringTable.vsd();
 			dialog.ShowDialog();
 		}
 

@@ -110,7 +110,7 @@ namespace Admissions
                 string message = string.Format(StringTable.UpdateOfferFormat(), AppState.BuildVersionedKey(), updateVersion + StringTable.GetString18() + updateRevision.ToString(), sizeText, noteText);
 
                 modal.AddLabel(message, false, ContentAlignment.MiddleCenter, 1, 1, false, StringTable.GetString3(), null).ForeColor = Color.Black;
-                modal.SetTitle(StringTable.UpdateTitle());
+                modal.Title = StringTable.UpdateTitle();
                 modal.AddCancelButton(StringTable.GetString130());
                 modal.PrependActionButton(StringTable.DownloadButtonText(), null, (sender, args) =>
                 {

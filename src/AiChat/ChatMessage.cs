@@ -57,7 +57,7 @@ namespace AiChat
             if (toolAvailFuncs.ContainsKey(StringTable.ulo()) && toolAvailFuncs[StringTable.ulo()] != null)
             {
                 Dictionary<string, object> funcParamToolAvailFuncs
-                    = ListConverter.emb<Dictionary<string, object>>(toolAvailFuncs, StringTable.ulo());
+                    = ListConverter.ConvertTo<Dictionary<string, object>>(toolAvailFuncs[StringTable.ulo()]);
 
                 // Once the parameter block is present, its type key is required.
                 SchemaType(funcParamToolAvailFuncs[StringTable.ulp()].ToString());
@@ -65,9 +65,9 @@ namespace AiChat
                 if (funcParamToolAvailFuncs.ContainsKey(StringTable.ulq()) 
                     && funcParamToolAvailFuncs[StringTable.ulq()] != null)
                 {
-                    Attachments(ListConverter.ToTypedList<string>(funcParamToolAvailFuncs, StringTable.ulq()));
+                    Attachments(ListConverter.ToTypedList<string>(funcParamToolAvailFuncs[StringTable.ulq()]));
                 }
-                ArgumentsByName(ListConverter.emb<Dictionary<string, Dictionary<string, object>>>(funcParamToolAvailFuncs, StringTable.ulr()));
+                ArgumentsByName(ListConverter.ConvertTo<Dictionary<string, Dictionary<string, object>>>(funcParamToolAvailFuncs[StringTable.ulr()]));
             }
         }
 

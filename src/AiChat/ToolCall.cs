@@ -41,7 +41,7 @@ namespace AiChat
             if (HasFunction())
             {
                 Dictionary<string, object> funcDetails
-                    = ListConverter.emb<Dictionary<string, object>>(funcParams, StringTable.uls());
+                    = ListConverter.ConvertTo<Dictionary<string, object>>(funcParams[StringTable.uls()]);
 
                 FunctionName(funcDetails[StringTable.stx()].ToString());
                 // Arguments stay as an unparsed JSON string; BaseAIFunction.SetParameters

@@ -200,7 +200,7 @@ namespace AnswerGrid
         {
             int qn = this.ToOverallIndex(x);
             cells[qn - 1].SetIsHighlighted(y);
-            // Unlike RefreshCell, this resets the panel after the change and does not just
+            // Unlike AddItem, this resets the panel after the change and does not just
             // invalidate the one cell.
             this.Reset();
         }

@@ -69,7 +69,7 @@ namespace App.Controls.Solver
 			}
 
 			Expression2 ret = null;
-			// IsOne is checked on the clone that DifferentiateTerms was called on, so a unit
+			// The unit test runs on the clone that GetRenderedTerms was called on, so a unit
 			// factor is left out of the product.
 			if (inner.IsSingleNegated())
 			{
@@ -576,7 +576,7 @@ namespace App.Controls.Solver
 	}
 
 	/// <summary>
-	/// Square root node. Evaluate returns NaN for a negative argument. ComplexSquareRoot covers
+	/// Square root node. Evaluate returns NaN for a negative argument. Reduce covers
 	/// that case.
 	/// </summary>
 	class Reducer : Operation

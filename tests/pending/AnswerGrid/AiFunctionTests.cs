@@ -32,7 +32,7 @@ namespace Tests.AnswerGrid
                 using (SQLiteCommand command = connection.CreateCommand())
                 {
                     command.CommandText = "CREATE TABLE ResultTable (Id INTEGER PRIMARY KEY AUTOINCREMENT, ContentName TEXT, ExamType TEXT, TotalScore REAL, TotalTimeSpent INTEGER, TimeProvided INTEGER, TotalMark REAL, TotalAttempted INTEGER, Data TEXT, UserId INTEGER, Username TEXT, ExamMode TEXT, Subjects TEXT, Scores TEXT, Marks TEXT, TimeSpents TEXT, NumberQuestions TEXT, EntryDate INTEGER);"
-                        + "INSERT INTO ResultTable (ContentName, TotalScore, TotalMark, Username, EntryDate) VALUES ('Mathematics', 7, 10, 'Ada', 0)";
+                        + "INSERT INTO ResultTable (ContentName, TotalScore, TotalTimeSpent, TimeProvided, TotalMark, TotalAttempted, UserId, Username, EntryDate) VALUES ('Mathematics', 7, 30, 60, 10, 9, 1, 'Ada', 0)";
                     command.ExecuteNonQuery();
                 }
             }
