@@ -56,7 +56,7 @@ namespace AiChat {
                 Height = height - clearButton.Bottom - gap
             };
             pager.Direction = System.Windows.Forms.FlowDirection.LeftToRight;
-            pager.Spacing = 20;
+            pager.ItemSpacing = 20;
             navigator = pager;
             // The content name is prefixed on cards only when the catalog has more than one
             // section.

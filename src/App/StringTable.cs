@@ -1736,9 +1736,9 @@ namespace App
         public static string GetTitlePrefix() => Token();
         public static string GetTitleSectionFormat() => Format(2);
         public static string GetTitleTag() => Token();
-        public static string GetToastColor1() => Token();
-        public static string GetToastColor2() => Token();
-        public static string GetToastColor3() => Token();
+        public static string GetToastColor1() => Colour();
+        public static string GetToastColor2() => Colour();
+        public static string GetToastColor3() => Colour();
         public static string GetTokensButtonText() => Token();
         public static string GetToolbarItemFilter() => Token();
         public static string GetTopicHeader() => Token();

@@ -194,7 +194,7 @@ namespace Chat
             TextInputPanel institute = popUp.AddTextField(StringTable.GetClassNameText(), 1f, StringTable.GetString3(), false, StringTable.GetString3(), PromptFactory.BuildUserPrompt(chapters.Keys.ToArray(), StringTable.GetClassNameText(), 50));
             popUp.Title = StringTable.GetAddClassText();
             popUp.AddCancelButton(StringTable.GetString130());
-            popUp.SetClosable(false);
+            popUp.AnchorTop = true;
             popUp.PrependActionButton(StringTable.GetConfirmText(), null, (object _, EventArgs __) =>
             {
                 if (!popUp.AreInputsValid())

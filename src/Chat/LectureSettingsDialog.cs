@@ -125,7 +125,7 @@ namespace Chat
             FieldValidator.CreateEmailField(StringTable.EmailFieldLabel(), false));
          dialog.Title = dialogTitle;
          dialog.AddCancelButton(StringTable.GetString130());
-         dialog.SetClosable(false);
+         dialog.AnchorTop = true;
          dialog.PrependActionButton(StringTable.LoginButtonText(), null, OnSaveClicked,
             StringTable.GetString3(), StringTable.GetString3());
          dialog.ShowDialog();

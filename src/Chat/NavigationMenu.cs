@@ -105,9 +105,9 @@ namespace Chat
             this.progressBar.Width = 124;
             this.progressBar.Height = 48;
             this.progressBar.StartCap = 0;
-            // Start and end caps are 0, and TextMode 1 is set so the bar shows the text assigned
-            // in UpdateTimer.
-            this.progressBar.TextMode = 1;
+            // Start and end caps are 0, and an outline width of 1 draws the text assigned in
+            // UpdateTimer as an outlined path.
+            this.progressBar.OutlineWidth = 1;
             this.progressItem = new HostedControlItem(this.progressBar);
             this.progressItem.SetAlignment(Lib.ItemAlignment.Right);
             this.itemPanel.AddItem((ItemBase)this.logOutItem);

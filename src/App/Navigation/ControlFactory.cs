@@ -437,11 +437,11 @@ internal class ControlFactory
 		};
 		dialog.WidthSize = widthSize;
 		dialog.HeightSize = heightSize;
-		dialog.HeaderColor(Theme.SecondaryColor);
+		dialog.TextColor = Theme.SecondaryColor;
 		dialog.AccentColor = Theme.ListColor;
 		dialog.Icon = AppState.AppIcon;
-		dialog.BorderThickness(1);
-		dialog.FooterColor(Theme.TabColor);
+		dialog.TitleInset = 1;
+		dialog.TitleTextColor = Theme.TabColor;
 		return dialog;
 	}
 

@@ -132,7 +132,7 @@ namespace App.Navigation
             //View
             navigator = new PageNavigator { Width = panelWidth, BackColor = Theme.WhiteColor, ForeColor = Theme.DarkPanelColor };
             navigator.Direction = System.Windows.Forms.FlowDirection.LeftToRight;
-            navigator.SetItemSpacing(20);
+            navigator.ItemSpacing = 20;
             contentWidth = panelWidth - (8 * spacing);
 
             ContentPanel.Controls.Add(bar);

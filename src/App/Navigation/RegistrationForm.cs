@@ -40,7 +40,7 @@ namespace App.Navigation
             compactMode = compact;
             modal = ControlFactory.CreateModal(ModalSize.MEDIUM, ModalSize.LARGE);
             modal.SetCanGoBehind(false);
-            modal.SetAccentVisible(false);
+            modal.ShowTitle = false;
             // Add ID conditionally
             if (!compact)
             {

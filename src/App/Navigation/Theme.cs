@@ -114,7 +114,7 @@ namespace App.Navigation
             // Controls built before this call keep the old colours; the factory is reset so new
             // fields pick up the new theme.
             FieldFactory.ResetTheme();
-            NotificationStack.GetInstance(400, ItemAlignment.Right).day(FontSet.SmallFont);
+            NotificationStack.GetInstance(400, ItemAlignment.Right).ToastFont = FontSet.SmallFont;
             PhoneIcon = Resources.phone;
             ComputerIcon = Resources.computer;
             // The user icon is tinted with the menu colour, so it has to be reassigned whenever

@@ -181,8 +181,8 @@ internal class CalendarForm {
    System.Windows.Forms.DateTimePicker timePicker = new System.Windows.Forms.DateTimePicker (  ) { Font = Admissions.FontSet . MediumFont } ;
    timeDialog . AddControl ( timePicker , 1f , true , StringTable . GetString3 (  ) ) ;
    timeDialog . AddCancelButton ( StringTable . GetString130 (  ) ) ;
-   timeDialog . czf ( false ) ;
-   timeDialog . czg ( false ) ;
+   timeDialog . AnimateOnLoad = false ;
+   timeDialog . AnimateOnClose = false ;
    timeDialog . PrependActionButton ( StringTable . ubb (  ) , null , ( timeSender , timeArgs ) => {
     // The slot's full picker value is stored in Unix seconds, and the badge shows it formatted.
     timeSlots . Add ( App.Controls.FormatHelper . ToUnixSeconds ( timePicker . Value ) ) ;
@@ -199,7 +199,7 @@ internal class CalendarForm {
    timeSlots . Clear (  ) ;
   } ;
   dialog . AddCancelButton ( StringTable . GetString130 (  ) ) ;
-  dialog . czg ( false ) ;
+  dialog . AnimateOnClose = false ;
   dialog . PrependActionButton ( StringTable . xgv (  ) , null , ( sender , args ) => {
    // The range ends are cast to int Unix seconds before they reach BlockScheduler.
    int start = ( int ) App.Controls.FormatHelper . ToUnixSeconds ( startPicker . Value ) ;

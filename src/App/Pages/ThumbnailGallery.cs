@@ -76,7 +76,7 @@ namespace App.Pages
                 Height = 300
             };
             navigator.Direction = FlowDirection.LeftToRight;
-            navigator.SetSpacing(30);
+            navigator.ItemSpacing = 30;
             self.mainContainer = navigator;
             // The removal callback lets a row ask this page to drop it.
             detailsPanel = new MaterialListPanel(new Action<LectureEntry>(OnDocInfoItemRemoved));

@@ -16,6 +16,13 @@ namespace Tests.Controls
         }
 
         [Fact]
+        public void A_logarithm_uses_its_base_and_falls_back_to_the_natural_one()
+        {
+            Assert.Equal(3D, new Logarithm((Expression2)8D, (Expression2)2D).EvaluateWith(new Dictionary<string, double>()), 6);
+            Assert.Equal(1D, new Logarithm((Expression2)System.Math.E).EvaluateWith(new Dictionary<string, double>()), 6);
+        }
+
+        [Fact]
         public void Sine_reads_its_argument_in_degrees_in_degree_mode()
         {
             Operation.SetAngleUnit(Operation.AngleUnit.DEGREE);

@@ -90,7 +90,7 @@ class MaterialListPanel: DataSourceBase
         layoutView.Controls.Add(sizeLabel);
 
         var statusBtn = ControlFactory.CreateClickableLabel(item.GetStatus(), buttonWith, 32, 0, 0, Theme.HoverColor, ImageCatalog.DownloadImage);
-        statusBtn.SetActive(false);
+        statusBtn.Enabled = false;
         statusBtn.TextAlign = ContentAlignment.MiddleCenter;
         statusBtn.Left = 460 - statusBtn.Width - pad;
         statusBtn.Top = (120 - statusBtn.Height) / 2;
