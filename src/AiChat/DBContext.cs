@@ -158,6 +158,17 @@ namespace AiChat
             // The provider services come from the EF6 factory, cast from its GetService result,
             // because the plain SQLite factory does not supply DbProviderServices.
             SetProviderServices(App.StringTable.SQLiteInvariantName(), (System.Data.Entity.Core.Common.DbProviderServices)System.Data.SQLite.EF6.SQLiteProviderFactory.Instance.GetService(typeof(System.Data.Entity.Core.Common.DbProviderServices)));
+            // The served SQLite build does not report its factory from the connection, so EF6 is
+            // told which factory a SQLite connection belongs to.
+            SetProviderFactoryResolver(new SQLiteFactoryResolver());
+        }
+    }
+
+    internal class SQLiteFactoryResolver : System.Data.Entity.Infrastructure.IDbProviderFactoryResolver
+    {
+        public System.Data.Common.DbProviderFactory ResolveProviderFactory(System.Data.Common.DbConnection connection)
+        {
+            return connection is System.Data.SQLite.SQLiteConnection ? System.Data.SQLite.SQLiteFactory.Instance : System.Data.Common.DbProviderFactories.GetFactory(connection);
         }
     }
 }

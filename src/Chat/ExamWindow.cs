@@ -188,10 +188,12 @@ namespace Chat
                 MainForm.FormBorderStyle = FormBorderStyle.None;
             }
 
-            // The calculator item toggles the fade effect instead of opening a calculator.
             Fader = new FadeEffect(MainForm, new Control[0], 300);
             Fader.FadeIn();
-            Toolbar.CalculatorItem.Handler = (sender, args) => Fader.Toggle();
+            // The calculator item shows and hides the calculator, which starts hidden.
+            Calculator calculator = new Calculator(MainForm, new Control[0], 300);
+            calculator.Hide();
+            Toolbar.CalculatorItem.Handler = (sender, args) => calculator.Toggle();
             Sidebar.Toggled = ShowBusy;
         }
 

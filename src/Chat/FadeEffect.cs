@@ -4,13 +4,12 @@ using System.Windows.Forms;
 namespace Chat
 {
     /// <summary>
-    /// Timer-driven opacity fade of a form. FadeIn brings the form from clear to opaque; Toggle
-    /// fades between opaque and dimmed. The given controls are hidden while the form is dimmed.
+    /// Timer-driven opacity fade of a form: FadeIn brings the form from clear to opaque and shows
+    /// the given controls.
     /// </summary>
     internal class FadeEffect
     {
         private const int TickMs = 15;
-        private const double DimmedOpacity = 0.5;
         private readonly Form form;
         private readonly Control[] controls;
         private readonly int durationMs;
@@ -34,11 +33,6 @@ namespace Chat
             FadeTo(1.0);
         }
 
-        public void Toggle()
-        {
-            FadeTo(targetOpacity >= 1.0 ? DimmedOpacity : 1.0);
-        }
-
         private void FadeTo(double opacity)
         {
             startOpacity = form.Opacity;
@@ -55,7 +49,6 @@ namespace Chat
             form.Opacity = startOpacity + (targetOpacity - startOpacity) * progress;
             if (progress < 1.0) return;
             timer.Stop();
-            if (targetOpacity < 1.0) SetControlsVisible(false);
         }
 
         private void SetControlsVisible(bool visible)
