@@ -378,8 +378,8 @@ namespace Admissions
                 dialog.AddLabel(StringTable.TrialMessage(), false, ContentAlignment.MiddleCenter, 1, 1, false, StringTable.GetString3(), null);
                 // Unregistered users can't close this dialog; they must either start the trial or
                 // go to upgrade.
-                dialog.AllowClose(false);
-                dialog.ShowHeader(false);
+                dialog.AnchorTop = true;
+                dialog.ShowTitle = false;
                 dialog.PrependActionButton(StringTable.StartButtonText(), null, (sender, args) => 
                 {
                     dialog.Dismiss();

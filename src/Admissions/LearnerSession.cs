@@ -26,14 +26,6 @@ class LearnerSession
 
     public List<LectureFolder> Folders = new List<LectureFolder>();
 
-    public List<LectureFolder> nhg
-    {
-        get
-        {
-            return Folders;
-        }
-    }
-
     public LearnerSession(string contentPath, string defaultKey)
     {
         _contentPath = contentPath;
@@ -105,11 +97,6 @@ class LearnerSession
         return RESULT;
     }
 
-    public List<string> nho()
-    {
-        return GetMaterialNames();
-    }
-
     /// <summary>
     /// Case-insensitive; null when no folder has that name.
     /// </summary>
@@ -123,24 +110,6 @@ class LearnerSession
             }
         }
         return null;
-    }
-
-    public LectureFolder nhl(string name)
-    {
-        return FindFolder(name);
-    }
-
-    public bool nhj(string name)
-    {
-        return FindFolder(name) != null;
-    }
-
-    public void nhj(Action<LectureFolder> action)
-    {
-        foreach (var folder in Folders)
-        {
-            action(folder);
-        }
     }
 
     public LectureFolder CurrentFolder()

@@ -27,7 +27,7 @@ namespace Admissions
             ModalDialog dialog = ControlFactory.CreateModal(NiceViews.ModalSize.SMALL, NiceViews.ModalSize.MEDIUM);
             ComboBoxField optionField = dialog.AddDropDown(StringTable.GetString2523(), options.ToList(), 1f, StringTable.GetString2524(), true, StringTable.GetString3());
             TextInputPanel messageField = dialog.AddTextField(StringTable.GetString2525(), 1f, StringTable.GetString3());
-            dialog.AddNote(StringTable.GetString2526());
+            dialog.AddLabel(StringTable.GetString2526());
             dialog.AddCancelButton(StringTable.GetString130());
 
             
@@ -50,7 +50,7 @@ namespace Admissions
                     
                     ModalDialog resultDialog = ControlFactory.CreateModal(NiceViews.ModalSize.SMALL, NiceViews.ModalSize.SMALL);
                     resultDialog.AddLabel(response.GetMessage(), false, ContentAlignment.MiddleCenter, 1f, 1f, false, StringTable.GetString3(), Color.Black);
-                    resultDialog.AddNote(StringTable.GetString2526());
+                    resultDialog.AddLabel(StringTable.GetString2526());
                     resultDialog.AddCancelButton(StringTable.GetString10());
                     resultDialog.ShowDialog();
                 });
@@ -64,7 +64,7 @@ namespace Admissions
 
             ModalDialog dialog = ControlFactory.CreateModal(NiceViews.ModalSize.SMALL, NiceViews.ModalSize.MEDIUM);
             TextInputPanel messageField = dialog.AddTextField(StringTable.GetString2525(), 1f, StringTable.GetString3());
-            dialog.AddNote(StringTable.GetString1956());
+            dialog.AddLabel(StringTable.GetString1956());
             dialog.AddCancelButton(StringTable.GetString130());
 
 
@@ -89,7 +89,7 @@ namespace Admissions
                 {
                     ModalDialog resultDialog = ControlFactory.CreateModal(NiceViews.ModalSize.SMALL, NiceViews.ModalSize.SMALL);
                     resultDialog.AddLabel(response.GetMessage(), false, ContentAlignment.MiddleCenter, 1f, 1f, false, StringTable.GetString3(), Color.Black);
-                    resultDialog.AddNote(StringTable.GetString1956());
+                    resultDialog.AddLabel(StringTable.GetString1956());
                     resultDialog.AddCancelButton(StringTable.GetString10());
                     resultDialog.ShowDialog();
                 });

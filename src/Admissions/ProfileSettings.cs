@@ -101,8 +101,8 @@
             // Only folders mapped to the classroom name are gathered; with no mapping, or an empty
             // one, entries from every folder are sent.
             if(classroomFolders.ContainsKey(classroomName) && classroomFolders[classroomName].Count > 0) {
-              foreach(var folderName in classroomFolders[classroomName]) if(session.nhj(folderName)) entries.AddRange(session.FindFolder(folderName).Entries);
-            } else session.nhj(folder => entries.AddRange(folder.Entries));
+              foreach(var folderName in classroomFolders[classroomName]) if(session.FindFolder(folderName) != null) entries.AddRange(session.FindFolder(folderName).Entries);
+            } else session.Folders.ForEach(folder => entries.AddRange(folder.Entries));
             // The lecture key is omitted entirely when there are no entries rather than sent
             // empty.
             if(entries.Count > 0) uploadData[StringTable.wcq()] = TableService.iad(classroomName, entries);
@@ -155,7 +155,7 @@
         dialog.AddControl(guardianPanel, 1f, false, StringTable.GetString3());
         addButton.Click += (sender, args) => ShowGuardianCodeDialog(guardianPanel);
         dialog.AddCancelButton(StringTable.GetString130());
-        dialog.czg(false);
+        dialog.AnimateOnClose = false;
         // Saving happens before the upload, so the chosen names and codes persist even if the
         // upload fails.
         dialog.PrependActionButton(StringTable.wcy(), null, (sender, args) => {

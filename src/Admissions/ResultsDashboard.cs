@@ -170,7 +170,7 @@ namespace Admissions
             chartToolTip.ReshowDelay = 100;
             chartToolTip.BorderColor = Theme.DisabledColor;
             chartToolTip.ForeColor = Theme.HighlightColor;
-            chartToolTip.Font = FontSet.XSmallFont;
+            chartToolTip.TextFont = FontSet.XSmallFont;
 
             subjectChart.MouseLeave += OnSubjectChartMouseLeave;
 
@@ -455,10 +455,10 @@ namespace Admissions
             // The first class is preselected, so an empty class list throws here.
             ComboBox classBox = dialog.AddDropDown(ClassText(), classes, 1f, classes[0], false, GetString3(), null).Selector;
 
-            dialog.AddHeading(SelectClassText());
+            dialog.Title = SelectClassText();
 
             dialog.AddCancelButton(GetString130());
-            dialog.ShowCloseButton(false);
+            dialog.AnchorTop = true;
 
             dialog.PrependActionButton(ApplyText(), null, (sender, args) =>
             {
@@ -476,8 +476,8 @@ namespace Admissions
         private void FilterByDate()
         {
             ModalDialog dialog = ControlFactory.CreateDateRangeDialog(DateRangeTitleText(), OnDateRangeSelected);
-            dialog.ShowCloseButton(false);
-            dialog.AddHeading(ByDateText());
+            dialog.AnchorTop = true;
+            dialog.Title = ByDateText();
             dialog.ShowDialog();
         }
 
@@ -492,10 +492,10 @@ namespace Admissions
 
             ComboBox examTypeBox = dialog.AddDropDown(ExamTypeText(), examTypes, 1f, examTypes[0], false, GetString3(), null).Selector;
 
-            dialog.AddHeading(heading);
+            dialog.Title = heading;
 
             dialog.AddCancelButton(GetString130());
-            dialog.ShowCloseButton(false);
+            dialog.AnchorTop = true;
 
             dialog.PrependActionButton(ApplyText(), null, (sender, args) =>
             {
@@ -539,10 +539,10 @@ namespace Admissions
             dialog.AddLabel(ToText(), false, ContentAlignment.TopLeft, 0f, 0.3f, false, GetString3(), null);
             dialog.AddControl(toPicker, 0.7f, false, GetString3());
 
-            dialog.AddHeading(FilterText());
+            dialog.Title = FilterText();
 
             dialog.AddCancelButton(GetString130());
-            dialog.ShowCloseButton(false);
+            dialog.AnchorTop = true;
 
             dialog.PrependActionButton(ApplyText(), null, (sender, args) =>
             {
@@ -810,11 +810,11 @@ namespace Admissions
 
             ModalDialog dialog = ControlFactory.CreateModal(ModalSize.SMALL, ModalSize.SMALL);
 
-            dialog.AddHeading(title);
+            dialog.Title = title;
             ComboBox subjectBox = dialog.AddDropDown(SubjectText(), subjects, 1f, subjects[0], false, GetString3(), null).Selector;
 
             dialog.AddCancelButton(GetString130());
-            dialog.ShowCloseButton(false);
+            dialog.AnchorTop = true;
 
             dialog.PrependActionButton(ShowText(), null, (sender, args) =>
              {

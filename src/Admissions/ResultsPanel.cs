@@ -180,7 +180,7 @@ namespace Admissions
 			dialog.AddLabel(StringTable.vsq(), false, ContentAlignment.MiddleCenter, 1f, 1f, false, StringTable.GetString3(), null);
 			dialog.Title = StringTable.vsr();
 			dialog.AddCancelButton(StringTable.GetString130());
-			dialog.czg(false);
+			dialog.AnimateOnClose = false;
 			// The dialog is dismissed and the panel disabled before the asynchronous clear. Both
 			// are undone only in the completion callback, so the panel stays locked until the
 			// clear reports back.

@@ -136,7 +136,7 @@ namespace Admissions
 				Width = BadgeWidth,
 				Height = LabelHeight,
 			};
-			badge.dcm(1f);
+			badge.BorderWidth = 1f;
 			badge.FillColor = x.GetStatusColor();
 			badge.Text = x.GetStatusText();
 			badge.TextAlign = ContentAlignment.MiddleCenter;

@@ -98,20 +98,20 @@ namespace Admissions
 
         private void OnDownloadConfirmed(ModalDialog dialog)
         {
-            dialog.czg(false);
+            dialog.AnimateOnClose = false;
             DownloadInstaller();
         }
 
         private void OnInstallConfirmed(ModalDialog dialog)
         {
-            dialog.czg(false);
+            dialog.AnimateOnClose = false;
             Process.Start(StringTable.vwy(), StringTable.vwz() + path + StringTable.tuv());
             Process.Start(path);
         }
 
         private void OnRetryConfirmed(ModalDialog dialog)
         {
-            dialog.czg(false);
+            dialog.AnimateOnClose = false;
             EnsureWebViewAsync();
         }
     }

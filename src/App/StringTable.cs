@@ -2397,6 +2397,7 @@ namespace App
         public static string ScorePrefixText() => Token();
         public static string ScoreTableHeadingSuffixText() => Token();
         public static string ScoreTableHeadingText() => Token();
+        public static string ScoreText() => Token();
         public static string ScreenShotSpecMessage() => Token();
         public static string ScriptEnd() => Token();
         public static string ScriptPattern() => Token();
@@ -2435,6 +2436,7 @@ namespace App
         public static string SettingsTitle() => Token();
         public static string SetupTitleSuffix() => Token();
         public static string ShowAnswersLabel() => Token();
+        public static string ShowText() => Token();
         public static string ShuffleOptionsCaption() => Token();
         public static string ShuffleQuestionsCaption() => Token();
         public static string SketchSvg() => Token();

@@ -608,7 +608,7 @@ internal class ControlFactory
 		tile.Font = FontSet.SmallBoldFont;
 		tile.Width = tileSize;
 		tile.Height = tileSize;
-		tile.IconPadding(14);
+		tile.IconMargin = 14;
 		tile.Cursor = Cursors.Hand;
 		return tile;
 	}

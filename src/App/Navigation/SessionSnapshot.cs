@@ -95,7 +95,7 @@ namespace App.Navigation
             {
                 // Folders are looked up by record Name. A folder that is not found is skipped, and
                 // its records are never evaluated.
-                LectureFolder folder = session.nhl(folderName);
+                LectureFolder folder = session.FindFolder(folderName);
                 if (folder != null)
                 {
                     foreach (LectureEntry entry in folder.Entries)
@@ -170,7 +170,7 @@ namespace App.Navigation
             Dictionary<string, LectureEntry> lookup = new Dictionary<string, LectureEntry>();
             foreach (string name in names)
             {
-                LectureFolder lectureFolder = session.nhl(name);
+                LectureFolder lectureFolder = session.FindFolder(name);
                 if (lectureFolder == null)
                 {
                     continue;

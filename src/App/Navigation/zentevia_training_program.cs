@@ -135,7 +135,7 @@ internal class CalendarForm {
   ShowNewScheduleDialog ( lectureKeys ) ;
  }
  public void ShowNewScheduleDialog ( System.Collections.Generic.List < string > lectureKeys ) {
-  Admissions.ChoiceDialog dialog = new Admissions.ChoiceDialog ( StringTable . vfe (  ) , session . nho (  ) , OnLecturesChosen , null ) ;
+  Admissions.ChoiceDialog dialog = new Admissions.ChoiceDialog ( StringTable . vfe (  ) , session . GetMaterialNames (  ) , OnLecturesChosen , null ) ;
   dialog . SelectedItems = lectureKeys ;
   // At least one lecture must be chosen before the editor can open.
   dialog . MinSelection = 1 ;
@@ -215,7 +215,7 @@ internal class CalendarForm {
    dialog . Dismiss (  ) ;
    System.Collections.Generic.List < Admissions.LectureFolder > folders = new System.Collections.Generic.List < Admissions.LectureFolder > (  ) ;
    foreach ( string key in lectureKeys ) {
-    folders . Add ( session . nhl ( key ) ) ;
+    folders . Add ( session . FindFolder ( key ) ) ;
    }
    BlockScheduler scheduler = new BlockScheduler ( start , end , days , timeSlots , folders ) ;
    if ( ! scheduler . TryPlan (  ) ) {

@@ -37,7 +37,7 @@ internal class ActivityListProvider : DataSourceBase
         // Rebuilds the folder list from the package, keeping only names in y; case is ignored.
         this.folders.Clear();
         Dictionary<string, List<LectureEntry>> entriesByFolder = new Dictionary<string, List<LectureEntry>>();
-        foreach (LectureFolder item in this.package.ExtraContent.nhg)
+        foreach (LectureFolder item in this.package.ExtraContent.Folders)
         {
             if (y.Contains(item.Name, StringComparer.OrdinalIgnoreCase))
             {

@@ -71,34 +71,43 @@ namespace Tests.Admissions
         public void Course_finder_ranks_the_courses_a_score_and_subjects_qualify_for()
         {
             string english = StringTable.wbd(); // required of every course, taken by everyone
-            WriteCatalog(AppState.SettingsFileName, Institution("Uni A", "Federal",
-                Course("Nursing", 2, 60, Selection(4, english + ",Chemistry", 2, "Physics,Biology,Mathematics")),
-                Course("Pharmacy", 3, 30, Selection(4, english + ",Chemistry", 2, "Physics,Biology,Mathematics")),
-                Course("Medicine", 3, 100, Selection(4, english + ",Physics", 2, "Chemistry,Biology,Mathematics")),
-                Course("Law", 4, 100, Selection(4, english, 3, "Physics,Chemistry,Mathematics")),
-                Course("Economics", 2, 100, Selection(4, english + ",Economics", 2, "Physics,Chemistry,Mathematics")),
-                Course("Geology", 1, 100, Selection(4, english + ",Physics", 2, "Chemistry,Mathematics,Biology"), Selection(5, "Biology"))));
-            WriteCatalog(AppState.ConfigFileName, Institution("Poly B", "State",
-                Course("Nursing", 1, 60, Selection(4, english + ",Chemistry", 2, "Physics,Biology,Mathematics"))));
-            WriteCatalog(AppState.DatabaseFileName);
-            WriteCatalog(AppState.LogFileName);
-            AppServices.ClearInstitutions();
+            string[] files = { AppState.SettingsFileName, AppState.ConfigFileName, AppState.DatabaseFileName, AppState.LogFileName };
+            try
+            {
+                WriteCatalog(AppState.SettingsFileName, Institution("Uni A", "Federal",
+                    Course("Nursing", 2, 60, Selection(4, english + ",Chemistry", 2, "Physics,Biology,Mathematics")),
+                    Course("Pharmacy", 3, 30, Selection(4, english + ",Chemistry", 2, "Physics,Biology,Mathematics")),
+                    Course("Medicine", 3, 100, Selection(4, english + ",Physics", 2, "Chemistry,Biology,Mathematics")),
+                    Course("Law", 4, 100, Selection(4, english, 3, "Physics,Chemistry,Mathematics")),
+                    Course("Economics", 2, 100, Selection(4, english + ",Economics", 2, "Physics,Chemistry,Mathematics")),
+                    Course("Geology", 1, 100, Selection(4, english + ",Physics", 2, "Chemistry,Mathematics,Biology"), Selection(5, "Biology"))));
+                WriteCatalog(AppState.ConfigFileName, Institution("Poly B", "State",
+                    Course("Nursing", 1, 60, Selection(4, english + ",Chemistry", 2, "Physics,Biology,Mathematics"))));
+                WriteCatalog(AppState.DatabaseFileName);
+                WriteCatalog(AppState.LogFileName);
+                AppServices.ClearInstitutions();
 
-            var state = new SelectionState();
-            state.SetResults(new Dictionary<string, string> { { english, "A1" }, { "Mathematics", "B2" }, { "Physics", "C4" }, { "Chemistry", "C6" }, { "Biology", "F9" } });
-            state.SetSubjects(new List<string> { "Mathematics", "Physics", "Chemistry" });
-            state.SetCutoff(3);
-            state.DepartmentKinds = new List<string> { "Federal" };
-            Assert.True(state.IsValid());
+                var state = new SelectionState();
+                state.SetResults(new Dictionary<string, string> { { english, "A1" }, { "Mathematics", "B2" }, { "Physics", "C4" }, { "Chemistry", "C6" }, { "Biology", "F9" } });
+                state.SetSubjects(new List<string> { "Mathematics", "Physics", "Chemistry" });
+                state.SetCutoff(3);
+                state.DepartmentKinds = new List<string> { "Federal" };
+                Assert.True(state.IsValid());
 
-            var result = new ResultBuilder(state).Build();
+                var result = new ResultBuilder(state).Build();
 
-            // Law is above the cutoff, Economics needs a subject not taken, Geology needs a credit in
-            // Biology, and the State polytechnic is not of a chosen kind. The rest are ranked by
-            // level, then by weight.
-            Assert.Equal(new List<string> { ProgramCatalog.CategoryNames[0] }, result.Keys.ToList());
-            List<Course> courses = result[ProgramCatalog.CategoryNames[0]]["Federal"]["Uni A"];
-            Assert.Equal(new List<string> { "Medicine", "Pharmacy", "Nursing" }, courses.Select(course => course.Code).ToList());
+                // Law is above the cutoff, Economics needs a subject not taken, Geology needs a credit in
+                // Biology, and the State polytechnic is not of a chosen kind. The rest are ranked by
+                // level, then by weight.
+                Assert.Equal(new List<string> { ProgramCatalog.CategoryNames[0] }, result.Keys.ToList());
+                List<Course> courses = result[ProgramCatalog.CategoryNames[0]]["Federal"]["Uni A"];
+                Assert.Equal(new List<string> { "Medicine", "Pharmacy", "Nursing" }, courses.Select(course => course.Code).ToList());
+            }
+            finally
+            {
+                foreach (string file in files) File.Delete(Path.Combine(AppState.ResourceDirectory, file));
+                AppServices.ClearInstitutions();
+            }
         }
     }
 }
