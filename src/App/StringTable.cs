@@ -17,7 +17,7 @@ namespace App
 
         private static string Colour([CallerMemberName] string name = null) => "#" + (Hash(name) & 0xFFFFFF).ToString("X6");
 
-        private static string Character([CallerMemberName] string name = null) => "!$&*+-=?@^_~"[(int)(Hash(name) % 12)].ToString();
+        private static string Character([CallerMemberName] string name = null) => "01"[(int)(Hash(name) % 2)].ToString();
 
         private static string Alphabet([CallerMemberName] string name = null)
         {

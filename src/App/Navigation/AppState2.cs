@@ -141,6 +141,8 @@ namespace App.Navigation
             AppState.SupportPhone = keyValues[StringTable.wwn()];
             AppState.UnitPriceText = keyValues[StringTable.wwo()];
             AppState.SmsNumberList = keyValues[StringTable.wwp()];
+            // Read under the configuration key that AppState names for it; the device key uses it.
+            AppState.SmsParserNumber = keyValues[AppState.SmsParserNumberKey];
             AppState.ExtraData = keyValues[StringTable.wwq()];
             AppState.GuardianUrl = keyValues[StringTable.wwr()];
             // Convert.ToBoolean accepts only "True" or "False" in any case; anything else throws.
