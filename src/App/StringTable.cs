@@ -880,7 +880,7 @@ namespace App
         public static string GetString1372() => Token();
         public static string GetString138() => Token();
         public static string GetString139() => Token();
-        public static string GetString14() => Token();
+        public static string GetString14() => Character();
         public static string GetString140() => Token();
         public static string GetString141() => Token();
         public static string GetString142() => Token();
