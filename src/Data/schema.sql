@@ -1,5 +1,5 @@
 -- Schema of the bundled database (file "wwf" beside this one), one table a DbSet of AiChat.ZenteViaContext,
--- columns as the EF6 entities declare them. Made with: sqlite3 wwf < schema.sql
+-- columns as the EF6 entities declare them. make-data.sh makes the file from it.
 CREATE TABLE "BookmarkTable" (
     "Id" INTEGER PRIMARY KEY AUTOINCREMENT,
     "Hash" TEXT,
