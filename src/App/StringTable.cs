@@ -1,6 +1,7 @@
 // The program's string table. Its texts are not part of this source: each accessor yields a token
 // made from its own name, shaped only where the code can't run on a bare name (a format keeps one
-// placeholder per argument, a colour parses, a library-parsed value is what the library needs).
+// placeholder per argument, a colour or a time of day parses, a library-parsed value is what the
+// library needs).
 // The configuration's appSettings (key = accessor name) may give an accessor another value; only
 // service addresses use that. Generated from the accessors the code calls, one a line, sorted.
 using System.Configuration;
@@ -18,6 +19,8 @@ namespace App
         private static string Colour([CallerMemberName] string name = null) => "#" + (Hash(name) & 0xFFFFFF).ToString("X6");
 
         private static string Character([CallerMemberName] string name = null) => "01"[(int)(Hash(name) % 2)].ToString();
+
+        private static string Time([CallerMemberName] string name = null) => (Hash(name) % 24).ToString("00") + ":" + (Hash(name) / 24 % 60).ToString("00");
 
         private static string Alphabet([CallerMemberName] string name = null)
         {
@@ -224,7 +227,7 @@ namespace App
         public static string DefaultShuffleOptionField() => Token();
         public static string DefaultShuffleQuestionField() => Token();
         public static string DefaultSubject() => Token();
-        public static string DefaultTime() => Token();
+        public static string DefaultTime() => Time();
         public static string DefaultTopicAttribute() => Token();
         public static string DefaultUncheckedText() => Token();
         public static string DegreePrefix() => Token();
@@ -449,7 +452,7 @@ namespace App
         public static string GetDateTimeFormat() => Token();
         public static string GetDecimalSeparator() => Token();
         public static string GetDefaultItemPrefix() => Token();
-        public static string GetDefaultTimeText() => Token();
+        public static string GetDefaultTimeText() => Time();
         public static string GetDefsTagName() => Token();
         public static string GetDegreeCategoryName() => Token();
         public static string GetDeleteBookmarkTitle() => Token();
