@@ -1730,7 +1730,7 @@ namespace App
         public static string GetTextKey() => Token();
         public static string GetTextTagName() => Token();
         public static string GetTicksLabel() => Token();
-        public static string GetTimeFormat() => Token();
+        public static string GetTimeFormat() => "HH:mm";
         public static string GetTimeLimitLabel() => Token();
         public static string GetTimerCaption() => Token();
         public static string GetTimeSpentHeader() => Token();
@@ -2712,7 +2712,7 @@ namespace App
         public static string thf() => Token();
         public static string thg() => Colour();
         public static string thh() => "en-US";
-        public static string thi() => Token();
+        public static string thi() => "HH:mm";
         public static string ThirdModeName() => Token();
         public static string ThirdPlaceholder() => Token();
         public static string ThirdSeriesLabel() => Token();
@@ -2736,7 +2736,7 @@ namespace App
         public static string til() => Token();
         public static string TimeCaption() => Token();
         public static string TimeColumnMarker() => Token();
-        public static string TimeFormat() => Token();
+        public static string TimeFormat() => "HH:mm";
         public static string tio() => Token();
         public static string tip() => Token();
         public static string tiq() => Token();
