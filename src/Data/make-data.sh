@@ -1,7 +1,8 @@
 #!/usr/bin/env bash
 # Makes the start data in this folder from its plain sources, with the program's own Hasher
 # (build the program first: dotnet build src/App.csproj). Run from this folder.
-#   config.json  -> won/woo                (start configuration, AppState2.LoadFullConfig)
+#   config.json  -> won/woo                (start configuration, AppState2.LoadFullConfig; its one advert
+#                   image is won/advert.png, a blank placeholder)
 #   catalog.json -> won/CatalogConfigFile  (exam catalog settings, ExamCatalog)
 #   content.json -> won/content/ContentDataFileName  (the catalog's one content package, ContentPackage;
 #                   its key is the first 8 characters of Hasher.HashKey of the secret in catalog.json)
