@@ -1,6 +1,7 @@
-using System;
+using System.Drawing;
 using App;
 using App.Controls;
+using App.Navigation;
 using Xunit;
 
 namespace Tests.Core
@@ -18,6 +19,21 @@ namespace Tests.Core
 
             Assert.Equal(StringTable.GetString251(), FormatHelper.ToTimeAgo(now - 61));
             Assert.Equal(string.Empty, StringTable.GetString3());
+        }
+
+        [Fact]
+        public void The_theme_colours_load_from_the_configured_colours_and_the_table()
+        {
+            AppState.PrimaryColor = "#102030";
+            AppState.SecondaryColor = "#405060";
+            AppState.MenuColor = "#708090";
+
+            Theme.ApplyTheme();
+
+            Assert.Equal(Color.FromArgb(0x10, 0x20, 0x30), Theme.BackgroundColor);
+            Assert.Equal(Color.FromArgb(0x40, 0x50, 0x60), Theme.AccentColor);
+            Assert.Equal(ColorTranslator.FromHtml(StringTable.wxp()), Theme.HeaderColor);
+            Assert.Equal(ColorTranslator.FromHtml(StringTable.GetString26()), Theme.FooterColor);
         }
     }
 }
