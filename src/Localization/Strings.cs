@@ -1,5 +1,5 @@
-// The other version's string table, kept for the other-version screens that are in the build
-// (the calculators, the SVG shapes and maths functions joined into the main version). As in
+// The other version's string table, kept for the other-version code that is in the build (the
+// calculators, and the validators joined into Dialogs/ValidationRules.cs). As in
 // App.StringTable, each accessor yields a token made from its own name, shaped only where the code
 // can't run on a bare name.
 using System.Linq;
@@ -78,43 +78,12 @@ namespace Localization
         public static string sgg() => Token();
         public static string sgh() => Token();
         public static string sgi() => Token();
-        public static string shd() => Token();
-        public static string shm() => Token();
         public static string shq() => Token();
-        public static string sig() => Token();
-        public static string sih() => Token();
-        public static string sii() => Token();
-        public static string sij() => Token();
-        public static string sik() => Token();
-        public static string sim() => Token();
         public static string SixStr => Token();
-        public static string sle() => Token();
-        public static string slf() => Token();
-        public static string slg() => Token();
-        public static string sqd() => Token();
         public static string SqrOpStr => Token();
-        public static string ssi() => Token();
         public static string SubOpStr => Token();
-        public static string tff() => Token();
-        public static string tgg() => Token();
         public static string ThreeStr => Token();
         public static string TwoStr => Token();
-        public static string ube() => Token();
-        public static string ubf() => Token();
-        public static string ubg() => Token();
-        public static string ubh() => Token();
-        public static string udr() => Token();
-        public static string uds() => Token();
-        public static string udu() => Token();
-        public static string udw() => Token();
-        public static string udx() => Token();
-        public static string udy() => Token();
-        public static string udz() => Token();
-        public static string uee() => Token();
-        public static string uid() => Token();
-        public static string uie() => Token();
-        public static string umq() => Token();
-        public static string umr() => Token();
         public static string WingdingsStr => Token();
         public static string xst() => Token();
         public static string xsu() => Token();
@@ -126,18 +95,6 @@ namespace Localization
         public static string xta() => Format(2);
         public static string xtb() => Token();
         public static string xtc() => Token();
-        public static string xtp() => Token();
-        public static string xtq() => Token();
-        public static string xtr() => Token();
-        public static string xts() => Token();
-        public static string xtt() => Token();
-        public static string ygf() => Token();
-        public static string ygg() => Token();
-        public static string ygs() => Token();
-        public static string ygt() => Token();
-        public static string ygu() => Token();
-        public static string ygv() => Token();
-        public static string ygw() => Token();
         public static string YSqrBaseStr => Token();
         public static string ZeroStr => Token();
     }
