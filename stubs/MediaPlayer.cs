@@ -25,7 +25,7 @@ namespace WMPLib
 
     public class IWMPMedia
     {
-        public double duration { get; set; }
+        public double duration { get; internal set; }
     }
 
     public class IWMPControls
@@ -47,10 +47,6 @@ namespace WMPLib
                 player.OnPositionChange(value);
             }
         }
-
-        public void play() { player.SetState(WMPPlayState.wmppsPlaying); }
-
-        public void pause() { player.SetState(WMPPlayState.wmppsPaused); }
 
         public void stop()
         {

@@ -13,8 +13,6 @@ namespace System.Speech.Synthesis
         }
 
         internal string Text { get; }
-
-        public bool IsCompleted { get; internal set; }
     }
 
     public class SpeakCompletedEventArgs : AsyncCompletedEventArgs
@@ -31,24 +29,15 @@ namespace System.Speech.Synthesis
     {
         public event EventHandler<SpeakCompletedEventArgs> SpeakCompleted;
 
-        public int Rate { get; set; }
-
-        public int Volume { get; set; } = 100;
-
         public void SetOutputToDefaultAudioDevice()
         {
         }
 
         public Prompt SpeakAsync(string textToSpeak)
         {
-            var prompt = new Prompt(textToSpeak) { IsCompleted = true };
+            var prompt = new Prompt(textToSpeak);
             SpeakCompleted?.Invoke(this, new SpeakCompletedEventArgs(prompt, false));
             return prompt;
-        }
-
-        public void Speak(string textToSpeak)
-        {
-            SpeakAsync(textToSpeak);
         }
 
         public void SpeakAsyncCancelAll()
