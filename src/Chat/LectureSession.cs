@@ -89,7 +89,7 @@ namespace Chat
         /// </summary>
         public string BuildThreadKey(string additional = "")
         {
-            return Hasher.Hash(username + chapter.CurrentEntry().Identifier + additional).Substring(0, 20);
+            return Hasher.Hash(username + chapter.CurrentEntry().Identifier() + additional).Substring(0, 20);
         }
 
         public void FetchChatMessages(Action<List<ChatMessage>> callback, string threadCode = "")

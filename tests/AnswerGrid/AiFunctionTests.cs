@@ -25,18 +25,16 @@ namespace Tests.AnswerGrid
         [Fact]
         public void Practice_info_answers_with_the_stored_scores_of_the_user()
         {
-            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".db");
+            string file = TestDatabase.UseFreshCopy();
             using (SQLiteConnection connection = new SQLiteConnection("Data Source=" + file))
             {
                 connection.Open();
                 using (SQLiteCommand command = connection.CreateCommand())
                 {
-                    command.CommandText = "CREATE TABLE ResultTable (Id INTEGER PRIMARY KEY AUTOINCREMENT, ContentName TEXT, ExamType TEXT, TotalScore REAL, TotalTimeSpent INTEGER, TimeProvided INTEGER, TotalMark REAL, TotalAttempted INTEGER, Data TEXT, UserId INTEGER, Username TEXT, ExamMode TEXT, Subjects TEXT, Scores TEXT, Marks TEXT, TimeSpents TEXT, NumberQuestions TEXT, EntryDate INTEGER);"
-                        + "INSERT INTO ResultTable (ContentName, TotalScore, TotalTimeSpent, TimeProvided, TotalMark, TotalAttempted, UserId, Username, EntryDate) VALUES ('Mathematics', 7, 30, 60, 10, 9, 1, 'Ada', 0)";
+                    command.CommandText = "INSERT INTO ResultTable (ContentName, TotalScore, TotalTimeSpent, TimeProvided, TotalMark, TotalAttempted, UserId, Username, EntryDate) VALUES ('Mathematics', 7, 30, 60, 10, 9, 1, 'Ada', 0)";
                     command.ExecuteNonQuery();
                 }
             }
-            global::AiChat.ZenteViaContext.DatabaseFile = file;
 
             BaseAIFunction function = BaseAIFunction.InstantiateFromString("PracticeInfo");
             function.ParameterData = new Dictionary<string, object> { [StringTable.use()] = "ada" };

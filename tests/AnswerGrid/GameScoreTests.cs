@@ -28,17 +28,7 @@ namespace Tests.AnswerGrid
         [Fact]
         public void A_game_score_below_the_threshold_reaches_ScoreTable()
         {
-            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".db");
-            using (SQLiteConnection connection = new SQLiteConnection("Data Source=" + file))
-            {
-                connection.Open();
-                using (SQLiteCommand command = connection.CreateCommand())
-                {
-                    command.CommandText = "CREATE TABLE ScoreTable (Id INTEGER PRIMARY KEY AUTOINCREMENT, Tag TEXT, Subject TEXT, Score REAL, Percent REAL, Time INTEGER, UpdateDate INTEGER)";
-                    command.ExecuteNonQuery();
-                }
-            }
-            global::AiChat.ZenteViaContext.DatabaseFile = file;
+            string file = TestDatabase.UseFreshCopy();
 
             GameHub hub = (GameHub)FormatterServices.GetUninitializedObject(typeof(GameHub));
             hub.container = new Panel { Width = 300, Height = 200 };

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SQLite;
-using System.IO;
 using System.Threading.Tasks;
 using App;
 using Chat;
@@ -13,21 +11,6 @@ namespace Tests.Chat
     [Collection("Database")]
     public class RepositoryTests
     {
-        private static void UseNewDatabase(string createTable)
-        {
-            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".db");
-            using (SQLiteConnection connection = new SQLiteConnection("Data Source=" + file))
-            {
-                connection.Open();
-                using (SQLiteCommand command = connection.CreateCommand())
-                {
-                    command.CommandText = createTable;
-                    command.ExecuteNonQuery();
-                }
-            }
-            global::AiChat.ZenteViaContext.DatabaseFile = file;
-        }
-
         private static async Task<T> Within10s<T>(TaskCompletionSource<T> done)
         {
             Assert.Same(done.Task, await Task.WhenAny(done.Task, Task.Delay(10000)));
@@ -37,7 +20,7 @@ namespace Tests.Chat
         [Fact]
         public async Task A_finished_test_is_stored_and_read_back()
         {
-            UseNewDatabase("CREATE TABLE ResultTable (Id INTEGER PRIMARY KEY AUTOINCREMENT, ContentName TEXT, ExamType TEXT, TotalScore REAL, TotalTimeSpent INTEGER, TimeProvided INTEGER, TotalMark REAL, TotalAttempted INTEGER, Data TEXT, UserId INTEGER, Username TEXT, ExamMode TEXT, Subjects TEXT, Scores TEXT, Marks TEXT, TimeSpents TEXT, NumberQuestions TEXT, EntryDate INTEGER)");
+            TestDatabase.UseFreshCopy();
             global::Admissions.SessionResult finished = new global::Admissions.SessionResult(new Dictionary<string, object>
             {
                 { StringTable.KeyExamId(), "Mathematics" }, { StringTable.KeyExamMode(), "Exam" },
@@ -65,7 +48,7 @@ namespace Tests.Chat
         [Fact]
         public async Task A_score_is_replaced_only_by_a_better_or_faster_one()
         {
-            UseNewDatabase("CREATE TABLE ScoreTable (Id INTEGER PRIMARY KEY AUTOINCREMENT, Tag TEXT, Subject TEXT, Score REAL, Percent REAL, Time INTEGER, UpdateDate INTEGER)");
+            TestDatabase.UseFreshCopy();
             foreach (var attempt in new[] { new { Score = 7.0, Time = 300 }, new { Score = 5.0, Time = 100 }, new { Score = 7.0, Time = 200 } })
             {
                 TaskCompletionSource<bool> done = new TaskCompletionSource<bool>();

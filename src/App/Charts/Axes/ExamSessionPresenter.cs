@@ -285,7 +285,7 @@ namespace App.Charts.Axes
                     // repeated below.
                     lastResult.FormatScoreRates(StringTable.sub());
                     text = StringTable.xll();
-                    text = text + string.Format(StringTable.xlm(), lastResult.ScoreWhole, lastResult.TargetWhole);
+                    text = text + string.Format(StringTable.xlm(), lastResult.ScoreWhole(), lastResult.TargetWhole());
                     // The item count is formatted as clock text.
                     text = text + StringTable.xln() + FormatHelper.ToClockText((long)lastResult.ItemCount) + StringTable.sue();
                     text = text + string.Join(StringTable.sue(), lastResult.FormatScoreRates(StringTable.sub()));
