@@ -13,7 +13,7 @@ namespace Tests
         {
             string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".db");
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GetString2781", "wwf"), file);
-            AiChat.ZenteViaContext.DatabaseFile = file;
+            global::AiChat.ZenteViaContext.DatabaseFile = file;
             return file;
         }
     }
