@@ -54,7 +54,7 @@ namespace Chat
             g.SmoothingMode = SmoothingMode.AntiAlias;
             g.Clear(Parent != null ? Parent.BackColor : BackColor);
             Rectangle bounds = new Rectangle(0, 0, Width - 1, Height - 1);
-            using (GraphicsPath path = RoundedPath(bounds, cornerRadius))
+            using (GraphicsPath path = App.Controls.ImageExtensions.CreateRoundedRectPath(bounds, cornerRadius))
             {
                 using (Brush back = new SolidBrush(isHighlighted ? highlightColor : normalColor))
                     g.FillPath(back, path);
@@ -81,19 +81,6 @@ namespace Chat
         {
             base.OnTextChanged(e);
             Invalidate();
-        }
-
-        private static GraphicsPath RoundedPath(Rectangle r, int radius)
-        {
-            GraphicsPath path = new GraphicsPath();
-            if (radius <= 0) { path.AddRectangle(r); return path; }
-            int d = radius * 2;
-            path.AddArc(r.X, r.Y, d, d, 180, 90);
-            path.AddArc(r.Right - d, r.Y, d, d, 270, 90);
-            path.AddArc(r.Right - d, r.Bottom - d, d, d, 0, 90);
-            path.AddArc(r.X, r.Bottom - d, d, d, 90, 90);
-            path.CloseFigure();
-            return path;
         }
     }
 }

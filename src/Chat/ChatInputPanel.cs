@@ -116,14 +116,8 @@ namespace Chat
             {
                 Rectangle bounds = new Rectangle(0, 0, Width - 1, Height - 1);
                 if (cornerRadius <= 0) { e.Graphics.DrawRectangle(pen, bounds); return; }
-                using (GraphicsPath path = new GraphicsPath())
+                using (GraphicsPath path = App.Controls.ImageExtensions.CreateRoundedRectPath(bounds, cornerRadius))
                 {
-                    int d = cornerRadius * 2;
-                    path.AddArc(bounds.X, bounds.Y, d, d, 180, 90);
-                    path.AddArc(bounds.Right - d, bounds.Y, d, d, 270, 90);
-                    path.AddArc(bounds.Right - d, bounds.Bottom - d, d, d, 0, 90);
-                    path.AddArc(bounds.X, bounds.Bottom - d, d, d, 90, 90);
-                    path.CloseFigure();
                     e.Graphics.DrawPath(pen, path);
                 }
             }
