@@ -91,8 +91,6 @@ namespace Localization
         public static string xsw() => Format(3);
         public static string xsx() => Format(3);
         public static string xsy() => Token();
-        public static string xsz() => Format(2);
-        public static string xta() => Format(2);
         public static string xtb() => Token();
         public static string xtc() => Token();
         public static string YSqrBaseStr => Token();
