@@ -7,16 +7,26 @@
 #   content.json -> won/content/ContentDataFileName  (the catalog's one content package, ContentPackage;
 #                   its key is the first 8 characters of Hasher.HashKey of the secret in catalog.json)
 #   schema.sql   -> wwf                    (bundled database, AppState2.EnsureUserDirectories)
+# Plain sources of the other data sit under sources/ (not copied to the output).
+# A sealed file is made again only when its source is newer, so what did not change keeps its bytes.
 set -euo pipefail
-exe=${1:-../bin/Debug/net48/App.exe}
+exe=$(realpath "${1:-../bin/Debug/net48/App.exe}")
+hasher="System.Reflection.Assembly.LoadFrom(\"$exe\").GetType(\"Dialogs.Hasher\")"
+
+# seal SOURCE DEST [KEY]: the source's bytes sealed with the key as the code opens them.
 seal() {
-  csharp -e "var h = System.Reflection.Assembly.LoadFrom(\"$exe\").GetType(\"Dialogs.Hasher\");
-    var key = \"${3:-}\" == \"\" ? \"\" : ((string)h.GetMethod(\"HashKey\").Invoke(null, new object[] { \"${3:-}\" })).Substring(0, 8);
-    var text = (string)h.GetMethod(\"Encrypt\").Invoke(null, new object[] { System.IO.File.ReadAllText(\"$1\"), key });
-    System.IO.File.WriteAllBytes(\"$2\", System.Convert.FromBase64String(text));"
+  [ "$2" -nt "$1" ] && return 0
+  mkdir -p "$(dirname "$2")"
+  csharp -e "var seal = $hasher.GetMethod(\"Seal\", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+    System.IO.File.WriteAllBytes(\"$2\", (byte[])seal.Invoke(null, new object[] { System.IO.File.ReadAllBytes(\"$1\"), \"${3:-}\" }));"
 }
-mkdir -p won/content
+
+# package_key SECRET: a content package's key, the first 8 characters of Hasher.HashKey of its secret.
+package_key() {
+  csharp -e "System.Console.Write(((string)$hasher.GetMethod(\"HashKey\").Invoke(null, new object[] { \"$1\" })).Substring(0, 8));"
+}
+
 seal config.json won/woo
 seal catalog.json won/CatalogConfigFile
-seal content.json won/content/ContentDataFileName ContentSecretField
-rm -f wwf && sqlite3 wwf < schema.sql
+seal content.json won/content/ContentDataFileName "$(package_key ContentSecretField)"
+[ wwf -nt schema.sql ] || { rm -f wwf && sqlite3 wwf < schema.sql; }
