@@ -30,3 +30,14 @@ seal config.json won/woo
 seal catalog.json won/CatalogConfigFile
 seal content.json won/content/ContentDataFileName "$(package_key ContentSecretField)"
 [ wwf -nt schema.sql ] || { rm -f wwf && sqlite3 wwf < schema.sql; }
+
+# The notepad (AppState.ReportFolderPath is ZenteVia.lnk/; AppServices.GetProfileData reads Txt/):
+#   sources/notepad/exam.json  -> ZenteVia.lnk/exam.rtf     (the recognizer's configuration, ImageProcessor)
+#   sources/notepad/layout.txt -> Txt/ProfileDataFileName  (the text layout)
+#   ZenteVia.lnk/ZenteVia.lnk and ZenteVia.lnk/instru.lnk: stand-ins for the recognizer's encoder and
+#   decoder models, made by stubs/NotepadModels from the configuration's vocabulary.
+mkdir -p ZenteVia.lnk Txt
+[ ZenteVia.lnk/exam.rtf -nt sources/notepad/exam.json ] || cp sources/notepad/exam.json ZenteVia.lnk/exam.rtf
+[ Txt/ProfileDataFileName -nt sources/notepad/layout.txt ] || cp sources/notepad/layout.txt Txt/ProfileDataFileName
+{ [ ZenteVia.lnk/instru.lnk -nt sources/notepad/exam.json ] && [ ZenteVia.lnk/instru.lnk -nt ../../stubs/NotepadModels/Program.cs ]; } ||
+  dotnet run --project ../../stubs/NotepadModels -- sources/notepad/exam.json ZenteVia.lnk

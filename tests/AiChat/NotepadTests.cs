@@ -1,0 +1,37 @@
+using System;
+using System.Drawing;
+using System.IO;
+using AiChat;
+using App;
+using App.Navigation;
+using Xunit;
+
+namespace Tests.AiChat
+{
+    // The maths notepad from what the data folder ships: the recognizer's configuration, its
+    // stand-in encoder and decoder, and the text layout.
+    public class NotepadTests
+    {
+        public NotepadTests()
+        {
+            // The recognizer's folder in the data folder, as the start's loader sets it
+            // (AppState.LoadCurrencyAndCountryData, which needs the whole start configuration).
+            AppState.ReportFolderPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GetString2781", "ZenteVia.lnk");
+        }
+
+        [Fact]
+        public void A_drawn_bitmap_is_recognised_through_the_models()
+        {
+            // The stand-in models read the ink's share of the image in tenths: a bar over 45 of
+            // 128 columns is "3".
+            Bitmap image = new Bitmap(128, 32);
+            using (Graphics graphics = Graphics.FromImage(image))
+            {
+                graphics.Clear(Color.White);
+                graphics.FillRectangle(Brushes.Black, 0, 0, 45, 32);
+            }
+
+            Assert.Equal("3", AppServices.GetUserProfile().Recognize(image));
+        }
+    }
+}
