@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
+using System.Linq;
+using AiChat;
 using App;
 using Dialogs;
 using Xunit;
@@ -13,12 +15,14 @@ namespace Tests.AnswerGrid
     public class AiFunctionTests
     {
         [Fact]
-        public void Every_tutor_function_is_found_by_its_name_and_an_unknown_name_finds_none()
+        public void The_tutor_is_offered_every_function_each_found_by_its_name_and_an_unknown_name_finds_none()
         {
-            foreach (string name in new[] { "ContentInfo", "PastQuestion", "PracticeInfo", "PracticeResult", "PracticeTopicAnalysis", "PracticedSeason", "SearchQuestion", "TakeTest" })
-            {
-                Assert.Equal("ZenteVia." + name + "AIFunction", BaseAIFunction.InstantiateFromString(name).GetType().FullName);
-            }
+            AiFunctionRunner runner = new AiFunctionRunner();
+            runner.LoadFunctions();
+
+            IEnumerable<Type> offered = runner.Functions().Select(entry => BaseAIFunction.InstantiateFromString(entry.Message().Name()).GetType());
+            IEnumerable<Type> all = typeof(BaseAIFunction).Assembly.GetTypes().Where(type => type.IsSubclassOf(typeof(BaseAIFunction)));
+            Assert.Equal(all.OrderBy(type => type.Name), offered.OrderBy(type => type.Name));
             Assert.Null(BaseAIFunction.InstantiateFromString("NoSuchTool"));
         }
 

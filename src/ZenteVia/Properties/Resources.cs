@@ -19,6 +19,23 @@ namespace ZenteVia.Properties
         private const string Page = "<!DOCTYPE html><html><head><meta charset=\"utf-8\"></head><body></body></html>";
 
         /// <summary>
+        /// The tutor's functions as AiChat.ChatMessage reads them: each of the program's
+        /// BaseAIFunction classes under the name InstantiateFromString finds it by, with the
+        /// parameters it reads (those it requires listed); a description is a string-table token
+        /// (the function's busy message, the parameter's key).
+        /// </summary>
+        private const string Functions = @"[
+            {""stx"": ""ContentInfo"", ""uln"": ""xke"", ""ulo"": {""ulp"": ""ulm"", ""ulr"": {""uin"": {""uln"": ""uin""}}}},
+            {""stx"": ""PastQuestion"", ""uln"": ""xkl"", ""ulo"": {""ulp"": ""ulm"", ""ulr"": {""wra"": {""uln"": ""wra""}, ""umv"": {""uln"": ""umv""}, ""umw"": {""uln"": ""umw""}, ""xkf"": {""uln"": ""xkf""}}, ""ulq"": [""umv"", ""umw"", ""xkf""]}},
+            {""stx"": ""PracticeInfo"", ""uln"": ""xkr"", ""ulo"": {""ulp"": ""ulm"", ""ulr"": {""use"": {""uln"": ""use""}, ""umv"": {""uln"": ""umv""}}, ""ulq"": [""use""]}},
+            {""stx"": ""PracticeResult"", ""uln"": ""xku"", ""ulo"": {""ulp"": ""ulm"", ""ulr"": {""use"": {""uln"": ""use""}, ""umv"": {""uln"": ""umv""}, ""xks"": {""uln"": ""xks""}, ""xkt"": {""uln"": ""xkt""}}, ""ulq"": [""use""]}},
+            {""stx"": ""PracticeTopicAnalysis"", ""uln"": ""vet"", ""ulo"": {""ulp"": ""ulm"", ""ulr"": {""use"": {""uln"": ""use""}, ""umv"": {""uln"": ""umv""}, ""uin"": {""uln"": ""uin""}}, ""ulq"": [""use"", ""umv"", ""uin""]}},
+            {""stx"": ""PracticedSeason"", ""uln"": ""xkp"", ""ulo"": {""ulp"": ""ulm"", ""ulr"": {""use"": {""uln"": ""use""}, ""umv"": {""uln"": ""umv""}}, ""ulq"": [""use"", ""umv""]}},
+            {""stx"": ""SearchQuestion"", ""uln"": ""xla"", ""ulo"": {""ulp"": ""ulm"", ""ulr"": {""umv"": {""uln"": ""umv""}, ""xkx"": {""uln"": ""xkx""}, ""xky"": {""uln"": ""xky""}}, ""ulq"": [""umv"", ""xkx""]}},
+            {""stx"": ""TakeTest"", ""uln"": ""xli"", ""ulo"": {""ulp"": ""ulm"", ""ulr"": {""use"": {""uln"": ""use""}, ""uin"": {""uln"": ""uin""}, ""wra"": {""uln"": ""wra""}, ""umq"": {""uln"": ""umq""}, ""tjx"": {""uln"": ""tjx"", ""ulr"": {""umv"": {""uln"": ""umv""}, ""wqz"": {""uln"": ""wqz""}, ""xlc"": {""uln"": ""xlc""}, ""xld"": {""uln"": ""xld""}}}}, ""ulq"": [""use"", ""uin"", ""wra"", ""umq"", ""tjx""]}}
+        ]";
+
+        /// <summary>
         /// A WAV holding one silent 8-bit mono sample at 8 kHz.
         /// </summary>
         private static Stream Silence()
@@ -127,7 +144,7 @@ namespace ZenteVia.Properties
         internal static Bitmap add_user => new Bitmap(1, 1);
         internal static Bitmap ai => new Bitmap(1, 1);
         internal static string ai_chat_html => Page;
-        internal static string ai_functions_file => "[]";
+        internal static string ai_functions_file => Functions;
         internal static Bitmap analytics => new Bitmap(1, 1);
         internal static Stream applause => Silence();
         internal static Bitmap arrow_down => new Bitmap(1, 1);
