@@ -1,7 +1,8 @@
 // The program's string table. Its texts are not part of this source: each accessor yields a token
 // made from its own name, shaped only where the code can't run on a bare name (a format keeps one
 // placeholder per argument, a colour or a time of day parses, a library-parsed value is what the
-// library needs).
+// library needs, an SVG document or shape that the sketch pad parses is one element of a tag the
+// program's SVG reader knows, holding the token).
 // The configuration's appSettings (key = accessor name) may give an accessor another value; only
 // service addresses use that. Generated from the accessors the code calls, one a line, sorted.
 using System.Configuration;
@@ -28,6 +29,8 @@ namespace App
             int shift = (int)(Hash(name) % (uint)symbols.Length);
             return symbols.Substring(shift) + symbols.Substring(0, shift);
         }
+
+        private static string Element(string tag, string text) => "<" + tag + ">" + text + "</" + tag + ">";
 
         internal static uint Hash(string name)
         {
@@ -75,8 +78,8 @@ namespace App
         public static string AuthTokenKey() => Token();
         public static string AvailableUpdateKey() => Token();
         public static string AverageTimeKey() => Token();
-        public static string BackgroundRectFormat() => Format(2);
-        public static string BackgroundSvg() => Token();
+        public static string BackgroundRectFormat() => Element(GetRectTagName(), Format(2));
+        public static string BackgroundSvg() => Element(GetGroupTagName(), Token());
         public static string BaseUrlKey() => Token();
         public static string BestLabel() => Token();
         public static string BestScoreTitle() => Token();
@@ -99,7 +102,7 @@ namespace App
         public static string CalculatorKey() => Token();
         public static string CalculatorNone() => Token();
         public static string CancelText() => Token();
-        public static string CanvasSvg() => Token();
+        public static string CanvasSvg() => Element(GetGroupTagName(), Token());
         public static string CatalogConfigFile() => Token();
         public static string CatalogFolder() => Token();
         public static string CategoryCaption() => Token();
@@ -174,7 +177,7 @@ namespace App
         public static string CsvExtension() => Token();
         public static string CurrencyPrefix() => Token();
         public static string CurrentTopicKey() => Token();
-        public static string CursorSvg() => Token();
+        public static string CursorSvg() => Element(GetGroupTagName(), Token());
         public static string CustomNameKey() => Token();
         public static string CutoffKey() => Token();
         public static string CutoffOption1() => Token();
@@ -304,10 +307,10 @@ namespace App
         public static string ExecutablePathKey() => Token();
         public static string ExitLabel() => Token();
         public static string ExploreText() => Token();
-        public static string ExportRectPrefix() => Token();
-        public static string ExportRectSuffix() => Token();
+        public static string ExportRectPrefix() => "<" + GetRectTagName() + ">" + Token();
+        public static string ExportRectSuffix() => Token() + "</" + GetRectTagName() + ">";
         public static string ExportRootFolder() => Token();
-        public static string ExportSvg() => Token();
+        public static string ExportSvg() => Element(GetGroupTagName(), Token());
         public static string ExpressionCloseMarkupText() => Token();
         public static string ExpressionMarkupText() => Token();
         public static string ExtraContentField() => Token();
@@ -2252,7 +2255,7 @@ namespace App
         public static string PassPercentKey() => Token();
         public static string Paste() => Token();
         public static string PathSeparator() => Token();
-        public static string PathTag() => Token();
+        public static string PathTag() => Element(GetString293(), Token());
         public static string PdfExtension() => Token();
         public static string PercentSign() => Token();
         public static string PercentSuffix() => Token();
@@ -2431,7 +2434,7 @@ namespace App
         public static string SectionStartText() => Token();
         public static string SelectCategoryPrompt() => Token();
         public static string SelectClassText() => Token();
-        public static string SelectionRectFormat() => Format(2);
+        public static string SelectionRectFormat() => Element(GetRectTagName(), Format(2));
         public static string SelectionTopicName() => Token();
         public static string SelectSubjectText() => Token();
         public static string SessionArgument() => Token();
@@ -2442,7 +2445,7 @@ namespace App
         public static string ShowText() => Token();
         public static string ShuffleOptionsCaption() => Token();
         public static string ShuffleQuestionsCaption() => Token();
-        public static string SketchSvg() => Token();
+        public static string SketchSvg() => Element(GetGroupTagName(), Token());
         public static string SliderCaption() => Token();
         public static string SolutionIntroFour() => Token();
         public static string SolutionIntroOne() => Token();

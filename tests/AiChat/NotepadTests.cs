@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Threading.Tasks;
 using AiChat;
 using App;
 using App.Navigation;
@@ -17,6 +18,19 @@ namespace Tests.AiChat
             // The recognizer's folder in the data folder, as the start's loader sets it
             // (AppState.LoadCurrencyAndCountryData, which needs the whole start configuration).
             AppState.ReportFolderPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GetString2781", "ZenteVia.lnk");
+        }
+
+        [Fact]
+        public void The_notepad_window_is_built_and_an_unlicensed_user_gets_its_welcome_text()
+        {
+            var built = new TaskCompletionSource<BrowserWindow>();
+            AppServices.StartAsync(window => built.SetResult(window));
+
+            Assert.True(built.Task.Wait(30000));
+            BrowserWindow notepad = built.Task.Result;
+            Assert.NotNull(notepad);
+            Assert.False(notepad.IsWebReady);
+            Assert.Equal(StringTable.ChatWelcomeText(), notepad.PendingHtml);
         }
 
         [Fact]
