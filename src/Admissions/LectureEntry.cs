@@ -183,9 +183,7 @@ class LectureEntry
 
     public string ExportPath()
     {
-        string path = System.IO.Path.Combine(StringTable.FilesFolderName(), File.Filename.Split('.')[0] + StringTable.CacheFileExtension());
-        path = System.IO.Path.Combine(StringTable.ExportRootFolder(), path);
-        return path;
+        return System.IO.Path.Combine(StringTable.FilesFolderName(), File.Filename.Split('.')[0] + StringTable.CacheFileExtension());
     }
 
     /// <summary>

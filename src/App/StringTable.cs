@@ -104,9 +104,6 @@ namespace App
         public static string CatalogFolder() => Token();
         public static string CategoryCaption() => Token();
         public static string CategoryKey() => Token();
-        public static string CategoryOption1() => Token();
-        public static string CategoryOption2() => Token();
-        public static string CategoryOption3() => Token();
         public static string CategoryPrefix() => Token();
         public static string CelebrityGameName() => Token();
         public static string CelebrityGameSubject() => Token();
@@ -306,7 +303,6 @@ namespace App
         public static string ExploreText() => Token();
         public static string ExportRectPrefix() => Token();
         public static string ExportRectSuffix() => Token();
-        public static string ExportRootFolder() => Token();
         public static string ExportSvg() => Token();
         public static string ExpressionCloseMarkupText() => Token();
         public static string ExpressionMarkupText() => Token();

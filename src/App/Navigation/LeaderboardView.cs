@@ -92,9 +92,9 @@ namespace App.Navigation
             bar.Controls.Add(categoryIcon);
             categoryBox = ControlFactory.CreateComboBox(120, 0, categoryIcon.Right + spacing, null);
             categoryBox.Height = 28;
-            categoryBox.Items.Add(StringTable.CategoryOption1());
-            categoryBox.Items.Add(StringTable.CategoryOption2());
-            categoryBox.Items.Add(StringTable.CategoryOption3());
+            categoryBox.Items.Add(StringTable.ProgramsKey());
+            categoryBox.Items.Add(StringTable.ObjectiveTopicsKey());
+            categoryBox.Items.Add(StringTable.TheoryTopicsKey());
             categoryBox.SelectedIndexChanged += OnCategoryChanged;
             bar.Controls.Add(categoryBox);
 
@@ -172,7 +172,7 @@ namespace App.Navigation
 
             // For the first category, the first subject entry stands for all subjects and is sent
             // as the AllSubjects value rather than its display text.
-            if (selectedCategory.Equals(StringTable.CategoryOption1()) && subjectBox.SelectedIndex == 0) { selectedSubject = StringTable.AllSubjects(); }
+            if (selectedCategory.Equals(StringTable.ProgramsKey()) && subjectBox.SelectedIndex == 0) { selectedSubject = StringTable.AllSubjects(); }
             else { selectedSubject = subjectBox.Text; }
 
             LoadLeaderboard();
