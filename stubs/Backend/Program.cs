@@ -266,11 +266,12 @@ namespace Backend
             Submission submission = new Submission { User = User(), Score = (double)request[StringTable.usi()], Time = (int)request[StringTable.usj()] };
             foreach (JProperty subject in request[StringTable.ush()])
             {
+                // The cup page ranks by the score and shows the total score (GetString2527).
                 bool total = subject.Name == StringTable.TotalLabel();
+                double score = total ? submission.Score : (double)subject.Value[StringTable.KeyScore()];
                 submission.Results[total ? StringTable.usk() : subject.Name] = new Dictionary<string, object>
                 {
-                    [StringTable.GetString1666()] = total ? submission.Score : (double)subject.Value[StringTable.KeyScore()],
-                    [StringTable.GetString1662()] = submission.Time,
+                    [StringTable.GetString1666()] = score, [StringTable.GetString2527()] = score, [StringTable.GetString1662()] = submission.Time,
                 };
             }
             Write(Round(StringTable.wrq()), device, submission);

@@ -134,8 +134,8 @@ namespace Tests.Backend
 
             ZenteVia.ChallengeResultTable row = Assert.Single(Wait<List<ZenteVia.ChallengeResultTable>>(done => ChallengeResultRepository.LoadRound(2, done)));
             Assert.Equal("ada", row.Username);
-            // As the cup page reads it: the total and each subject.
-            Assert.Equal(6.0, new ScoreEntry(1, row, StringTable.usk()).Score);
+            // As the cup page shows it: the total's score, a subject's time.
+            Assert.Equal("6", new ScoreEntry(1, row, StringTable.usk()).FormatScore(true));
             Assert.Equal(40, new ScoreEntry(1, row, "Mathematics").Points);
         }
 
