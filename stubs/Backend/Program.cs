@@ -303,10 +303,10 @@ namespace Backend
 
         private static void ServeContent(HttpListenerContext call)
         {
-            string prefix = "/" + StringTable.wso() + "/";
-            string path = Path.GetFullPath(Path.Combine(content, Uri.UnescapeDataString(call.Request.Url.AbsolutePath.Substring(Math.Min(prefix.Length, call.Request.Url.AbsolutePath.Length)))));
-            Console.WriteLine("GET " + path);
-            if (!call.Request.Url.AbsolutePath.StartsWith(prefix) || !path.StartsWith(Path.GetFullPath(content)) || !File.Exists(path))
+            string prefix = "/" + StringTable.wso() + "/", asked = call.Request.Url.AbsolutePath;
+            string path = asked.StartsWith(prefix) ? Path.GetFullPath(Path.Combine(content, Uri.UnescapeDataString(asked.Substring(prefix.Length)))) : content;
+            Console.WriteLine("GET " + asked);
+            if (!path.StartsWith(Path.GetFullPath(content)) || !File.Exists(path))
             {
                 call.Response.StatusCode = 404;
                 return;
