@@ -107,9 +107,6 @@ namespace App
         public static string CatalogFolder() => Token();
         public static string CategoryCaption() => Token();
         public static string CategoryKey() => Token();
-        public static string CategoryOption1() => Token();
-        public static string CategoryOption2() => Token();
-        public static string CategoryOption3() => Token();
         public static string CategoryPrefix() => Token();
         public static string CelebrityGameName() => Token();
         public static string CelebrityGameSubject() => Token();
@@ -309,7 +306,6 @@ namespace App
         public static string ExploreText() => Token();
         public static string ExportRectPrefix() => "<" + GetRectTagName() + ">" + Token();
         public static string ExportRectSuffix() => Token() + "</" + GetRectTagName() + ">";
-        public static string ExportRootFolder() => Token();
         public static string ExportSvg() => Element(GetGroupTagName(), Token());
         public static string ExpressionCloseMarkupText() => Token();
         public static string ExpressionMarkupText() => Token();
