@@ -30,3 +30,34 @@ seal config.json won/woo
 seal catalog.json won/CatalogConfigFile
 seal content.json won/content/ContentDataFileName "$(package_key ContentSecretField)"
 [ wwf -nt schema.sql ] || { rm -f wwf && sqlite3 wwf < schema.sql; }
+
+# Games, terms, literature, find and rounds (sources under sources/games, terms, find, rounds). The
+# literature page GetString3249, the course finder's subject tables GetString2909/GetString3246 and
+# GetString3247 and the map images GetString870/*.png are read as they are, so they are their own sources.
+#   games/maps.json      -> GetString870/wxd   (the map game's list, AppState.ExamRevision)
+#   games/<name>.json    -> GetString870/<name>.map  (a map, keyed with its name thrice, first 8 characters)
+for map in grid strip; do
+  seal sources/games/$map.json GetString870/$map.map "$(echo $map$map$map | cut -c1-8)"
+done
+seal sources/games/maps.json GetString870/wxd
+#   terms/*              -> GetString3255/     (the terms page's catalog, one package with a theory bank)
+seal sources/terms/catalog.json GetString3255/CatalogConfigFile
+seal sources/terms/content.json GetString3255/terms/ContentDataFileName "$(package_key ContentSecretField)"
+seal sources/terms/terms.xml GetString3255/terms/wqx/1/termsTopicFileExtension "$(package_key ContentSecretField)"
+#   find/*               -> GetString2909/     (institution catalogs by category, the first also the
+#                           find tile's marker; the institutions' subject map; the lookup's glossary)
+seal sources/find/degree.xml GetString2909/GetString2960
+seal sources/find/ond.xml GetString2909/GetString2962
+seal sources/find/empty.xml GetString2909/GetString2964
+seal sources/find/empty.xml GetString2909/GetString2966
+seal sources/find/institutions.json GetString2909/GetString3244
+seal sources/find/glossary.json GetString2909/GetString3245
+#   rounds/schedule.json -> GetString3251      (the challenge schedule). Each round's Start in the source
+#   counts seconds from when this runs; the second round is open from a day before that to a year after,
+#   so the cup has an open round for a year after the data is made (the third starts when it ends).
+if [ ! GetString3251 -nt sources/rounds/schedule.json ]; then
+  schedule=$(mktemp)
+  perl -pe "s/(\"Start\": *)(-?\d+)/\$1.(\$2+$(date +%s))/e" sources/rounds/schedule.json > "$schedule"
+  seal "$schedule" GetString3251
+  rm "$schedule"
+fi
