@@ -54,7 +54,7 @@ namespace Chat
                 }
                 var roundList = new List<RoundTable>();
                 // Any number missing from the saved Ids gets a new row with the default subjects.
-                // The returned list holds only rows that already existed.
+                // The returned list holds the saved rows and the new ones, in round order.
                 for(int i = 1; i <= numberOfRounds; i++)
                 {
                     if (currentRoundMap.ContainsKey(i))
@@ -70,8 +70,9 @@ namespace Chat
                     // display.
                     round.EntryDate = StringHelpers.FileTimeToUnixSeconds(DateTime.Now.ToFileTime());
                     db.RoundTable.Add(round);
+                    roundList.Add(round);
                 }
-                // A single SaveChanges call writes all new rows together.
+                // A single SaveChanges call writes all new rows together and sets their Ids.
                 db.SaveChanges();
                 return roundList;
             }

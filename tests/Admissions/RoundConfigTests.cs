@@ -1,10 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
 using Admissions;
-using App;
 using App.Navigation;
-using Dialogs;
-using Newtonsoft.Json;
 using Xunit;
 
 namespace Tests.Admissions
@@ -13,30 +11,43 @@ namespace Tests.Admissions
     public class RoundConfigTests
     {
         [Fact]
-        public void The_schedule_pairs_each_round_with_its_table_row_and_knows_when_rounds_remain()
+        public void The_shipped_rounds_on_a_fresh_database_come_with_the_rows_made_for_them_and_are_listed()
         {
             TestDatabase.UseFreshCopy();
-            long now = (long)(DateTime.Now - new DateTime(1970, 1, 1)).TotalSeconds;
-            string schedule = JsonConvert.SerializeObject(new
+            string schedule = AppState.StatsFilePath;
+            AppState.StatsFilePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, AppState.DataFolderName, AppState.StatsFileName);
+            try
             {
-                Title = "Cup",
-                RoundCount = 2,
-                Rounds = new[] { new { Start = now - 7200, Duration = 3600 }, new { Start = now + 3600, Duration = 3600 } }
-            });
-            AppState.StatsFilePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            File.WriteAllBytes(AppState.StatsFilePath, Convert.FromBase64String(Hasher.Encrypt(schedule, StringTable.GetString3())));
+                RoundConfig config = new RoundConfig();
 
-            RoundConfig config = new RoundConfig();
+                Assert.Equal(new[] { 1, 2, 3 }, config.rounds.Select(round => round.GetTable().Id));
+                Assert.True(config.rounds[0].IsEnded());
+                Assert.True(config.rounds[1].IsActive());
+                Assert.True(config.rounds[2].IsUpcoming());
+                Assert.Equal(3, new RoundTimeline(400, 300, config, null).Canvas().Controls.Count);
+                // The next load pairs the same rows.
+                Assert.Equal(new[] { 1, 2, 3 }, new RoundConfig().rounds.Select(round => round.GetTable().Id));
+            }
+            finally
+            {
+                AppState.StatsFilePath = schedule;
+            }
+        }
 
-            Assert.Equal(2, config.rounds.Count);
-            Assert.True(config.rounds[0].IsEnded());
-            Assert.False(config.rounds[1].IsEnded());
-            Assert.True(config.HasMoreRounds());
-            // The first load stores a row for each round; the next one pairs them.
-            Assert.Equal(2, new RoundConfig().rounds[1].GetTable().Id);
-
-            File.Delete(AppState.StatsFilePath);
-            Assert.Empty(new RoundConfig().rounds);
+        [Fact]
+        public void Without_a_schedule_there_are_no_rounds()
+        {
+            TestDatabase.UseFreshCopy();
+            string schedule = AppState.StatsFilePath;
+            AppState.StatsFilePath = Path.Combine(Path.GetTempPath(), "missing");
+            try
+            {
+                Assert.Empty(new RoundConfig().rounds);
+            }
+            finally
+            {
+                AppState.StatsFilePath = schedule;
+            }
         }
     }
 }
