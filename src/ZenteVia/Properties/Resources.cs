@@ -166,7 +166,7 @@ namespace ZenteVia.Properties
         internal static Bitmap copy => new Bitmap(1, 1);
         internal static Bitmap correct => new Bitmap(1, 1);
         internal static string countries => "{\"US\":\"United States\"}";
-        internal static string course_choice_text => "{}";
+        internal static string course_choice_text => "{\"ResultsKey\":{\"GetString131\":\"ResultsKey\",\"DescriptionKey\":\"ResultsKey\"},\"SubjectsKey\":{\"GetString131\":\"SubjectsKey\",\"DescriptionKey\":\"SubjectsKey\"},\"FacultiesKey\":{\"GetString131\":\"FacultiesKey\",\"DescriptionKey\":\"FacultiesKey\"},\"DepartmentKindsKey\":{\"GetString131\":\"DepartmentKindsKey\",\"DescriptionKey\":\"DepartmentKindsKey\"},\"LocationLabel\":{\"GetString131\":\"LocationLabel\",\"DescriptionKey\":\"LocationLabel\"},\"HomeLocationKey\":{\"GetString131\":\"HomeLocationKey\",\"DescriptionKey\":\"HomeLocationKey\"},\"CutoffKey\":{\"GetString131\":\"CutoffKey\",\"DescriptionKey\":\"CutoffKey\"}}";
         internal static Bitmap create_new => new Bitmap(1, 1);
         internal static Bitmap credit_card => new Bitmap(1, 1);
         internal static Bitmap csv_file => new Bitmap(1, 1);
