@@ -559,7 +559,8 @@ namespace AnswerGrid
             FormField message = new FormField(FormField.InputType.LABEL, StringTable.GetString3(), StringTable.CorrectMessage() + _prompt.JoinCurrentNames(StringTable.NameSeparator()), StringTable.GetString3(), null);
             int width = 500;
             int height = 400;
-            PictureBox picture = new PictureBox() { Width = width, Height = height, SizeMode = PictureBoxSizeMode.Zoom, Image = _imagemap.RenderAreas(_prompt.CurrentItems) };
+            Image preview = _imagemap.RenderAreas(_prompt.CurrentItems);
+            PictureBox picture = new PictureBox() { Width = width, Height = height, SizeMode = PictureBoxSizeMode.Zoom, Image = preview };
             FormField pictureField = new FormField(FormField.InputType.USERDEFINED, StringTable.GetString3(), StringTable.GetString3(), StringTable.GetString3(), picture);
             fields.Add(message);
             fields.Add(pictureField);
@@ -574,7 +575,7 @@ namespace AnswerGrid
             // disposed.
             dialog.Disposed += delegate (object sender, EventArgs e)
             {
-                picture.Image.Dispose();
+                preview.Dispose();
             };
             dialog.ArrangeLayout();
             dialog.PrepareEntrance(true, true);
@@ -593,7 +594,8 @@ namespace AnswerGrid
             FormField message = new FormField(FormField.InputType.LABEL, StringTable.WrongChoicePrefix() + _prompt.JoinSelectedNames(StringTable.NameSeparator()) + StringTable.CorrectAnswerPrefix() + _prompt.JoinCurrentNames(StringTable.NameSeparator()), StringTable.GetString3(), StringTable.GetString3(), null);
             int width = 500;
             int height = 400;
-            PictureBox picture = new PictureBox() { Width = width, Height = height, SizeMode = PictureBoxSizeMode.Zoom, Image = _imagemap.RenderAreas(_prompt.CurrentItems) };
+            Image preview = _imagemap.RenderAreas(_prompt.CurrentItems);
+            PictureBox picture = new PictureBox() { Width = width, Height = height, SizeMode = PictureBoxSizeMode.Zoom, Image = preview };
             FormField pictureField = new FormField(FormField.InputType.USERDEFINED, StringTable.GetString3(), StringTable.GetString3(), StringTable.GetString3(), picture);
             fields.Add(message);
             fields.Add(pictureField);
@@ -606,7 +608,7 @@ namespace AnswerGrid
             }, null);
             dialog.Disposed += delegate (object sender, EventArgs e)
             {
-                picture.Image.Dispose();
+                preview.Dispose();
             };
             dialog.ArrangeLayout();
             dialog.PrepareEntrance(true, true);
