@@ -2814,7 +2814,7 @@ namespace App
         public static string tlf() => Token();
         public static string tlg() => Token();
         public static string tlh() => Token();
-        public static string tli() => Token();
+        public static string tli() => "csv";
         public static string tlj() => Token();
         public static string tlk() => Token();
         public static string tll() => Token();
@@ -3323,7 +3323,7 @@ namespace App
         public static string vez() => Token();
         public static string vfa() => Token();
         public static string vfb() => Token();
-        public static string vfc() => Token();
+        public static string vfc() => "xlsx";
         public static string vfd() => Token();
         public static string vfe() => Token();
         public static string vff() => Token();
