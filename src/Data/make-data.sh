@@ -30,3 +30,35 @@ seal config.json won/woo
 seal catalog.json won/CatalogConfigFile
 seal content.json won/content/ContentDataFileName "$(package_key ContentSecretField)"
 [ wwf -nt schema.sql ] || { rm -f wwf && sqlite3 wwf < schema.sql; }
+
+# The sample lecture package (classroom tile, AppState.TemplateFolderPath), from sources/lectures:
+#   catalog.json   -> GetString2660/CatalogConfigFile  (names the package folder and its secret)
+#   content.json   -> GetString2660/lectures/ContentDataFileName  (with ExtraContentField and a one-group
+#                     question bank whose topic file is quiz.xml -> lectures/bank/r1/T1TopicFileExtension)
+#   workspace.json -> GetString2660/lectures/workspace.dat  (the folder list, LearnerSession)
+#   sample.pdf (a blank one-page document made here), audio.wav, page.html, notes.txt, picture.png
+#                  -> GetString2660/lectures/FilesFolderName/<name>CacheFileExtension  (entry files)
+#   sample.pdf     -> ../../stubs/Backend/content/ExportRootFolder/FilesFolderName/handoutCacheFileExtension
+#                     (the one entry shipped only by the backend stand-in, fetched at LectureEntry.ExportPath())
+# Entry files and the folder list are sealed with the package's session key: the first 32 characters of
+# Hasher.HashText of the secret followed by its upper-case form (ContentPackage).
+lec=sources/lectures
+if [ ! -f $lec/sample.pdf ]; then
+  pdf=$'%PDF-1.4\n' table=$'0000000000 65535 f \n' n=0
+  for obj in '<< /Type /Catalog /Pages 2 0 R >>' '<< /Type /Pages /Kids [3 0 R] /Count 1 >>' \
+             '<< /Type /Page /Parent 2 0 R /MediaBox [0 0 200 200] >>'; do
+    n=$((n + 1)); table+=$(printf '%010d 00000 n ' ${#pdf})$'\n'; pdf+="$n 0 obj $obj endobj"$'\n'
+  done
+  printf '%sxref\n0 %d\n%strailer << /Size %d /Root 1 0 R >>\nstartxref\n%d\n%%%%EOF\n' \
+    "$pdf" $((n + 1)) "$table" $((n + 1)) ${#pdf} > $lec/sample.pdf
+fi
+lecture_key=$(package_key LectureSecretField)
+session_key=$(csharp -e "System.Console.Write(((string)$hasher.GetMethod(\"HashText\").Invoke(null, new object[] { \"LectureSecretFieldLECTURESECRETFIELD\" })).Substring(0, 32));")
+seal $lec/catalog.json GetString2660/CatalogConfigFile
+seal $lec/content.json GetString2660/lectures/ContentDataFileName "$lecture_key"
+seal $lec/quiz.xml GetString2660/lectures/bank/r1/T1TopicFileExtension "$lecture_key"
+seal $lec/workspace.json GetString2660/lectures/workspace.dat "$session_key"
+for f in sample.pdf audio.wav page.html notes.txt picture.png; do
+  seal $lec/$f GetString2660/lectures/FilesFolderName/${f%.*}CacheFileExtension "$session_key"
+done
+seal $lec/sample.pdf ../../stubs/Backend/content/ExportRootFolder/FilesFolderName/handoutCacheFileExtension "$session_key"
