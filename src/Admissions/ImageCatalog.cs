@@ -70,10 +70,18 @@ namespace Admissions
         }
         public static Image TestImage()
         {
+            if (fileIcons == null)
+            {
+                BuildFileIcons();
+            }
             return testImage;
         }
         public static Image CardsImage()
         {
+            if (fileIcons == null)
+            {
+                BuildFileIcons();
+            }
             return cardsImage;
         }
         public static Image PreviousArrowImage()

@@ -2,15 +2,54 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
+using System.Windows.Forms;
 using Admissions;
 using App;
 using App.Navigation;
+using App.Pages;
+using Chat;
 using Xunit;
 
 namespace Tests.Admissions
 {
     public class LecturePackageTests
     {
+        private static LearnerSession SampleLectures()
+        {
+            string template = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, StringTable.GetString2781(), StringTable.GetString2660());
+            return new ExamCatalog(template, StringTable.GetString3(), true).FirstSection().ExtraContent;
+        }
+
+        // The lecture window as a viewer page sees it: here only the progress it reports.
+        private class Window : PageHost
+        {
+            public readonly TaskCompletionSource<int> Progress = new TaskCompletionSource<int>();
+            public LectureEntry CurrentLecture() => null;
+            public ContentPackage GetContext() => null;
+            public LectureSession GetLectureSet() => null;
+            public string DisplayName() => null;
+            public void RefreshItem(int x) => Progress.TrySetResult(x);
+            public void ReleaseEntry(LectureEntry entry) { }
+        }
+
+        [Fact]
+        public void The_packages_text_and_image_entries_open_in_their_viewers()
+        {
+            LearnerSession lectures = SampleLectures();
+            foreach (var (folder, makePage) in new (string, Func<PageHost, PageBase>)[] { ("text", host => new DocumentView(host)), ("image", host => new ImagePage(host)) })
+            {
+                Window window = new Window();
+                makePage(window).LoadMaterial(lectures.FindFolder(folder).Entries[0]);
+                // The page reads the file off the UI thread and reports its progress back on it.
+                DateTime deadline = DateTime.Now.AddSeconds(10);
+                while (!window.Progress.Task.IsCompleted && DateTime.Now < deadline)
+                    Application.DoEvents();
+                Assert.True(window.Progress.Task.IsCompleted, folder + " did not open");
+                Assert.Equal(100, window.Progress.Task.Result);
+            }
+        }
+
         [Fact]
         public void The_sample_lecture_package_lists_its_folders_with_entries_that_open()
         {

@@ -64,9 +64,9 @@ namespace App.Pages
 
         private async Task LoadDocument(LectureEntry lecture)
         {
-            // When the local file is absent nothing changes: the text box keeps its current text
-            // and progress is not set.
-            if (File.Exists(lecture.LocalFilePath()))
+            // When the file is absent nothing changes: the text box keeps its current text and
+            // progress is not set.
+            if (File.Exists(lecture.PreferredPath()))
             {
                 string text = await Task.Run(() => lecture.Content());
                 text = cleanupPattern.Replace(text, StringTable.GetDocumentCleanupReplacement());

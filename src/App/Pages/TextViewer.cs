@@ -48,8 +48,7 @@ namespace App.Pages
 
         private async System.Threading.Tasks.Task OpenFileAsync(LectureEntry fileEntry)
         {
-            // This checks LocalFilePath, unlike the other viewers, which check PreferredPath.
-            if (!System.IO.File.Exists(fileEntry.LocalFilePath()))
+            if (!System.IO.File.Exists(fileEntry.PreferredPath()))
             {
                 return;
             }

@@ -277,7 +277,7 @@ namespace App.Pages
 
         private async Task LoadHtmlAsync(LectureEntry material)
         {
-            if(File.Exists(material.LocalFilePath()))
+            if(File.Exists(material.PreferredPath()))
             {
                 System.Windows.Forms.WebBrowser target = this.browser;
                 // The content is read off the UI thread. The await resumes on the UI thread, so
@@ -331,9 +331,9 @@ namespace App.Pages
 
         private async Task LoadImageAsync(LectureEntry material)
         {
-            if(File.Exists(material.LocalFilePath()))
+            if(File.Exists(material.PreferredPath()))
             {
-                Stream stream = await Task.Run(() => material.OpenLocalStream(true));
+                Stream stream = await Task.Run(() => material.OpenStream(true));
                 try
                 {
                     // Decoding failures are swallowed, and progress is still reported as 100
