@@ -400,23 +400,23 @@ namespace Admissions
         }
         public bool IsPracticeMode()
         {
-            return mode.Equals(StringTable.PracticeModeName());
+            return mode.Equals(PracticeMode);
         }
         public bool IsMockMode()
         {
-            return mode.Equals(StringTable.MockModeName());
+            return mode.Equals(MockMode);
         }
         public bool IsStudyMode()
         {
-            return mode.Equals(StringTable.StudyModeName());
+            return mode.Equals(StudyMode);
         }
         public bool IsPassMode()
         {
-            return mode.Equals(StringTable.PassModeName());
+            return mode.Equals(PassMode);
         }
         public bool IsExamMode()
         {
-            return mode.Equals(StringTable.ExamModeName());
+            return mode.Equals(ExamMode);
         }
         public bool IsPassed()
         {

@@ -293,7 +293,6 @@ namespace App
         public static string ExamFileName3() => Token();
         public static string ExamModeHint() => Token();
         public static string ExamModeLabelField() => Token();
-        public static string ExamModeName() => Token();
         public static string ExampleUsernameField() => Token();
         public static string ExamTimeLabelField() => Token();
         public static string ExamTypeStatusText() => Token();
@@ -1976,8 +1975,6 @@ namespace App
         public static string MinusSign() => Token();
         public static string MissingNameMessage() => Token();
         public static string MissingTimeMessage() => Token();
-        public static string MockMode() => Token();
-        public static string MockModeName() => Token();
         public static string ModeCaption() => Token();
         public static string ModeKey() => Token();
         public static string ModelChoice1() => Token();
@@ -2247,8 +2244,6 @@ namespace App
         public static string PaidTokensResponseKey() => Token();
         public static string PairFormat() => Format(2);
         public static string PairSeparator() => Token();
-        public static string PassMode() => Token();
-        public static string PassModeName() => Token();
         public static string PassPercentKey() => Token();
         public static string Paste() => Token();
         public static string PathSeparator() => Token();
@@ -2277,9 +2272,7 @@ namespace App
         public static string PostValue5() => Token();
         public static string PostValue6() => Token();
         public static string PostValue8() => Token();
-        public static string PracticeMode() => Token();
         public static string PracticeModeHint() => Token();
-        public static string PracticeModeName() => Token();
         public static string PreviousLabel() => Token();
         public static string PreviousLecture() => Token();
         public static string PriceFormat() => Token();
@@ -2584,9 +2577,7 @@ namespace App
         public static string StreakTitle() => Token();
         public static string StrokeColorAttribute() => Token();
         public static string StrokeWidthAttribute() => Token();
-        public static string StudyMode() => Token();
         public static string StudyModeHint() => Token();
-        public static string StudyModeName() => Token();
         public static string stw() => Token();
         public static string stx() => Token();
         public static string StyleAttributeName() => Token();

@@ -38,7 +38,7 @@ class LectureTestAttribute
     public string Season { get; set; } = StringTable.GetString3();
     public string QuestionNumber { get; set; } = StringTable.DefaultQuestionNumber();
     public int Duration { get; set; } = 1800;
-    public string Mode { get; set; } = StringTable.PracticeMode();
+    public string Mode { get; set; } = PRACTICE_MODE;
     public int ObtainableMark { get; set; } = 100;
     public int PassMark { get; set; } = 50;
     public bool Retake { get; set; } = true;
@@ -50,18 +50,18 @@ class LectureTestAttribute
     /// </summary>
     public bool IsPracticeMode()
     {
-        return Mode.Equals(StringTable.PracticeMode());
+        return Mode.Equals(PRACTICE_MODE);
     }
     public bool IsPassMode()
     {
-        return Mode.Equals(StringTable.PassMode());
+        return Mode.Equals(PASS_MODE);
     }
     public bool IsStudyMode()
     {
-        return Mode.Equals(StringTable.StudyMode());
+        return Mode.Equals(STUDY_MODE);
     }
     public bool IsMockMode()
     {
-        return Mode.Equals(StringTable.MockMode());
+        return Mode.Equals(MOCK_MODE);
     }
 }

@@ -35,7 +35,7 @@ namespace Tests.Admissions
             record.SetAnswer(0, 2); // right
             record.SetAnswer(1, 3); // wrong
             // the third question is left unanswered
-            return new PracticeSession(new List<ExamRecord> { record }, 30, StringTable.PracticeModeName(), "Mock");
+            return new PracticeSession(new List<ExamRecord> { record }, 30, PracticeSession.PracticeMode, "Mock");
         }
 
         [Fact]
@@ -55,6 +55,17 @@ namespace Tests.Admissions
             session.MarkCurrentAnswered();
             Assert.Equal(1, session.AnsweredCount);
             Assert.Equal(29, session.RemainingCount);
+        }
+
+        [Fact]
+        public void The_modes_the_setup_panel_gives_are_recognised()
+        {
+            // The setup panel's mode is a ContentPackage.EXAM_MODES name, upper-cased.
+            PracticeSession Session(ContentPackage.EXAM_MODES mode) => new PracticeSession(new List<ExamRecord>(), 60, mode.ToString().ToUpper(), "Mock");
+
+            Assert.True(Session(ContentPackage.EXAM_MODES.Practice).IsPracticeMode());
+            Assert.True(Session(ContentPackage.EXAM_MODES.Study).IsStudyMode());
+            Assert.True(Session(ContentPackage.EXAM_MODES.Mock).IsMockMode());
         }
 
         [Fact]
