@@ -120,37 +120,37 @@ namespace AiChat {
         /// indexer throws.
         /// </summary>
         public QuestionRecord(System.Collections.Generic.Dictionary<string, object> data) {
-            SetExamType(data[App.StringTable.GetExamTypeField()].ToString());
-            SetSubject(data[App.StringTable.GetSubjectField()].ToString());
-            SetQuestionId(data[App.StringTable.GetQuestionIdField()].ToString());
-            SetCorrect(System.Convert.ToInt32(data[App.StringTable.GetCorrectField()]));
-            SetIncorrect(System.Convert.ToInt32(data[App.StringTable.GetIncorrectField()]));
-            SetSkipped(System.Convert.ToInt32(data[App.StringTable.GetSkippedField()]));
-            if (data.ContainsKey(App.StringTable.GetSeasonField())) {
-                SetSeason(data[App.StringTable.GetSeasonField()].ToString());
+            SetExamType(data[App.StringTable.twr()].ToString());
+            SetSubject(data[App.StringTable.umm()].ToString());
+            SetQuestionId(data[App.StringTable.umn()].ToString());
+            SetCorrect(System.Convert.ToInt32(data[App.StringTable.umo()]));
+            SetIncorrect(System.Convert.ToInt32(data[App.StringTable.ump()]));
+            SetSkipped(System.Convert.ToInt32(data[App.StringTable.umq()]));
+            if (data.ContainsKey(App.StringTable.umw())) {
+                SetSeason(data[App.StringTable.umw()].ToString());
             }
             if (data.ContainsKey(App.StringTable.GetYearField())) {
                 SetYear(System.Convert.ToInt32(data[App.StringTable.GetYearField()]));
             }
             // Answers may arrive as a List<int>, an int[], or another shape read by ReadList, such
             // as after deserialization.
-            System.Collections.Generic.List<int> answerList = data[App.StringTable.GetAnswersField()] as System.Collections.Generic.List<int>;
+            System.Collections.Generic.List<int> answerList = data[App.StringTable.umt()] as System.Collections.Generic.List<int>;
             if (answerList != null) {
                 SetAnswers(answerList);
             } else {
-                int[] answerArray = data[App.StringTable.GetAnswersField()] as int[];
+                int[] answerArray = data[App.StringTable.umt()] as int[];
                 if (answerArray != null) {
                     SetAnswers(System.Linq.Enumerable.ToList<int>(answerArray));
                 } else {
-                    SetAnswers(Admissions.PracticeSession.ReadList<int>(data, App.StringTable.GetAnswersField()));
+                    SetAnswers(Admissions.PracticeSession.ReadList<int>(data, App.StringTable.umt()));
                 }
             }
-            SetMark(System.Convert.ToDouble(data[App.StringTable.GetMarkField()]));
-            SetTotalMark(System.Convert.ToDouble(data[App.StringTable.GetTotalMarkField()]));
-            SetHeading(data[App.StringTable.GetHeadingField()].ToString());
-            SetSubtitle(data[App.StringTable.GetSubtitleField()].ToString());
-            if (data.ContainsKey(App.StringTable.GetKindField())) {
-                SetKind(System.Convert.ToInt32(data[App.StringTable.GetKindField()]));
+            SetMark(System.Convert.ToDouble(data[App.StringTable.umu()]));
+            SetTotalMark(System.Convert.ToDouble(data[App.StringTable.suq()]));
+            SetHeading(data[App.StringTable.umv()].ToString());
+            SetSubtitle(data[App.StringTable.umr()].ToString());
+            if (data.ContainsKey(App.StringTable.umx())) {
+                SetKind(System.Convert.ToInt32(data[App.StringTable.umx()]));
             }
         }
         public bool IsSingleChoice() {
@@ -214,7 +214,7 @@ namespace AiChat {
         }
         public System.Collections.Generic.Dictionary<string, object> ToDictionary() {
             // Season and year are not written, so a round trip drops them.
-            return new System.Collections.Generic.Dictionary<string, object> { [App.StringTable.GetExamTypeField()] = GetExamType(), [App.StringTable.GetSubjectField()] = GetSubject(), [App.StringTable.GetQuestionIdField()] = GetQuestionId(), [App.StringTable.GetCorrectField()] = GetCorrect(), [App.StringTable.GetIncorrectField()] = GetIncorrect(), [App.StringTable.GetSkippedField()] = GetSkipped(), [App.StringTable.GetAnswersField()] = GetAnswers(), [App.StringTable.GetMarkField()] = GetMark(), [App.StringTable.GetTotalMarkField()] = GetTotalMark(), [App.StringTable.GetHeadingField()] = GetHeading(), [App.StringTable.GetSubtitleField()] = GetSubtitle(), [App.StringTable.GetKindField()] = GetKind() };
+            return new System.Collections.Generic.Dictionary<string, object> { [App.StringTable.twr()] = GetExamType(), [App.StringTable.umm()] = GetSubject(), [App.StringTable.umn()] = GetQuestionId(), [App.StringTable.umo()] = GetCorrect(), [App.StringTable.ump()] = GetIncorrect(), [App.StringTable.umq()] = GetSkipped(), [App.StringTable.umt()] = GetAnswers(), [App.StringTable.umu()] = GetMark(), [App.StringTable.suq()] = GetTotalMark(), [App.StringTable.umv()] = GetHeading(), [App.StringTable.umr()] = GetSubtitle(), [App.StringTable.umx()] = GetKind() };
         }
         public bool HasFullMark() {
             // Marks are doubles, so equality uses a tolerance of 1e-8.

@@ -227,7 +227,7 @@ namespace App
         public static string DefaultShuffleOptionField() => Token();
         public static string DefaultShuffleQuestionField() => Token();
         public static string DefaultSubject() => Token();
-        public static string DefaultTime() => Time();
+        public static string DefaultTime() => Time() + ":00";
         public static string DefaultTopicAttribute() => Token();
         public static string DefaultUncheckedText() => Token();
         public static string DegreePrefix() => Token();
@@ -382,7 +382,6 @@ namespace App
         public static string GetAnswerKeyHeader() => Token();
         public static string GetAnswerReportSuffix() => Token();
         public static string GetAnswerReportTitleSuffix() => Token();
-        public static string GetAnswersField() => Token();
         public static string GetApplyText() => Token();
         public static string GetAssistantText() => Token();
         public static string GetAttemptedHeader() => Token();
@@ -437,7 +436,6 @@ namespace App
         public static string GetCopyImageText() => Token();
         public static string GetCornerInnerColor() => Colour();
         public static string GetCorrectCaption() => Token();
-        public static string GetCorrectField() => Token();
         public static string GetCorrectGuessText() => Token();
         public static string GetCorrectHeader() => Token();
         public static string GetCourseTag() => Token();
@@ -488,7 +486,6 @@ namespace App
         public static string GetEndDateLabel() => Token();
         public static string GetExamAssessmentTag() => Token();
         public static string GetExamModeText() => Token();
-        public static string GetExamTypeField() => Token();
         public static string GetExamTypeText() => Token();
         public static string GetExpandTip() => Token();
         public static string GetExportMenuText() => Token();
@@ -510,7 +507,6 @@ namespace App
         public static string GetGroupTagName() => Token();
         public static string GetHeaderFormat() => Format(2);
         public static string GetHeaderSuffix() => Token();
-        public static string GetHeadingField() => Token();
         public static string GetHeadingFormat() => Format(1);
         public static string GetHeadingSeparator() => Token();
         public static string GetHeightName() => Token();
@@ -526,7 +522,6 @@ namespace App
         public static string GetImageFolder() => Token();
         public static string GetImageStyle() => Token();
         public static string GetImportMenuText() => Token();
-        public static string GetIncorrectField() => Token();
         public static string GetInitialRatio() => Token();
         public static string GetIntroFormat() => Format(1);
         public static string GetInvalidGuessText() => Token();
@@ -536,7 +531,6 @@ namespace App
         public static string GetKeyCharset() => Token();
         public static string GetKeyField() => Token();
         public static string GetKeywordsTag() => Token();
-        public static string GetKindField() => Token();
         public static string GetKindImageFormat() => Format(4);
         public static string GetKindImageName() => Token();
         public static string GetKindKey() => Token();
@@ -571,7 +565,6 @@ namespace App
         public static string GetLowestPrefix() => Token();
         public static string GetLowestScoreLabel() => Token();
         public static string GetMarkerPattern() => Token();
-        public static string GetMarkField() => Token();
         public static string GetMaskedWordPrefix() => Token();
         public static string GetMaxXLabel() => Token();
         public static string GetMaxYLabel() => Token();
@@ -666,7 +659,6 @@ namespace App
         public static string GetProviderLabel() => Token();
         public static string GetProviderText() => Token();
         public static string GetQuestionCountLabel() => Token();
-        public static string GetQuestionIdField() => Token();
         public static string GetQuestionsHeader() => Token();
         public static string GetQuestionUnit() => Token();
         public static string GetQueuedStatus() => Token();
@@ -725,7 +717,6 @@ namespace App
         public static string GetScoresMarksText() => Token();
         public static string GetScoreSuffixText() => Token();
         public static string GetSearchText() => Token();
-        public static string GetSeasonField() => Token();
         public static string GetSectionBreak() => Token();
         public static string GetSectionColor1() => Colour();
         public static string GetSectionColor2() => Colour();
@@ -817,7 +808,6 @@ namespace App
         public static string GetSizeSmall() => Token();
         public static string GetSizeTiny() => Token();
         public static string GetSizeVeryLarge() => Token();
-        public static string GetSkippedField() => Token();
         public static string GetSliderTitle() => Token();
         public static string GetSlugImageFormat() => Format(4);
         public static string GetSlugImageName() => Token();
@@ -1171,7 +1161,7 @@ namespace App
         public static string GetString263() => Token();
         public static string GetString264() => Token();
         public static string GetString265() => Token();
-        public static string GetString266() => Token();
+        public static string GetString266() => ":";
         public static string GetString2660() => Token();
         public static string GetString267() => Token();
         public static string GetString268() => Token();
@@ -1706,12 +1696,10 @@ namespace App
         public static string GetString98() => Token();
         public static string GetString99() => Token();
         public static string GetStrokeWidthKey() => Token();
-        public static string GetSubjectField() => Token();
         public static string GetSubjectHeader() => Token();
         public static string GetSubjectReportPrefix() => Token();
         public static string GetSubjectSelectionTag() => Token();
         public static string GetSubjectTrendHeader() => Token();
-        public static string GetSubtitleField() => Token();
         public static string GetSuffixImageName() => Token();
         public static string GetSuffixKey() => Token();
         public static string GetSuffixLabel() => Token();
@@ -1746,7 +1734,6 @@ namespace App
         public static string GetTopicHeader() => Token();
         public static string GetTopicsSectionFormat() => Format(3);
         public static string GetTopicsTag() => Token();
-        public static string GetTotalMarkField() => Token();
         public static string GetTotalMarksLabel() => Token();
         public static string GetTotalTimeLabel() => Token();
         public static string GetTransparencyColor() => Colour();
@@ -2727,7 +2714,7 @@ namespace App
         public static string til() => Token();
         public static string TimeCaption() => Token();
         public static string TimeColumnMarker() => Token();
-        public static string TimeFormat() => "HH:mm";
+        public static string TimeFormat() => "HH:mm:ss";
         public static string tio() => Token();
         public static string tip() => Token();
         public static string tiq() => Token();
