@@ -5,7 +5,12 @@
 #                   image is won/advert.png, a blank placeholder)
 #   catalog.json -> won/CatalogConfigFile  (exam catalog settings, ExamCatalog)
 #   content.json -> won/content/ContentDataFileName  (the catalog's one content package, ContentPackage;
-#                   its key is the first 8 characters of Hasher.HashKey of the secret in catalog.json)
+#                   its key is the first 8 characters of Hasher.HashKey of the secret in catalog.json;
+#                   its bank, ObjectiveSourceField, names the groups, their topics and folders)
+#   sources/content/objective/<group>/<topic>.xml -> won/content/objective/<group>/<topic>TopicFileExtension
+#                   (the groups' topic files, QuizSet, sealed with the package key; the hidden group's file
+#                   also as GetDrillTopicTopicFileExtension, the topic the drill game reads)
+#   sources/dictionary/words.json -> GetString3243  (the dictionary's words, SpellChecker, key VocabularyKey)
 #   schema.sql   -> wwf                    (bundled database, AppState2.EnsureUserDirectories)
 # Plain sources of the other data sit under sources/ (not copied to the output).
 # A sealed file is made again only when its source is newer, so what did not change keeps its bytes.
@@ -28,5 +33,12 @@ package_key() {
 
 seal config.json won/woo
 seal catalog.json won/CatalogConfigFile
-seal content.json won/content/ContentDataFileName "$(package_key ContentSecretField)"
+content_key=$(package_key ContentSecretField)
+seal content.json won/content/ContentDataFileName "$content_key"
+for topic in sources/content/objective/*/*.xml; do
+  rel=${topic#sources/content/}
+  seal "$topic" "won/content/${rel%.xml}TopicFileExtension" "$content_key"
+done
+seal sources/content/objective/general/AllTopics.xml won/content/objective/general/GetDrillTopicTopicFileExtension "$content_key"
+seal sources/dictionary/words.json GetString3243 VocabularyKey
 [ wwf -nt schema.sql ] || { rm -f wwf && sqlite3 wwf < schema.sql; }
