@@ -14,7 +14,7 @@ namespace Chat
     /// <summary>
     /// The exam window's question panel: the item label, a read-aloud toggle, the question text and
     /// one lettered option row (GameTile) per choice. A click on an option reports its 1-based
-    /// number. Once answering is over, or at once in a randomized attempt, the chosen option gets a
+    /// number; a fill-in item reports the text typed in its answer box. Once answering is over, or at once in a randomized attempt, the chosen option gets a
     /// cross when wrong and the correct one a tick.
     /// </summary>
     internal class LookupPanel
@@ -29,6 +29,7 @@ namespace Chat
         private readonly FlowLayoutPanel contentFlow;
         private readonly ContentViewer questionViewer;
         private readonly List<GameTile> tiles = new List<GameTile>();
+        private readonly TextBox answerBox;
         private bool toggled;
         private bool canAnswer = true;
 
@@ -60,6 +61,10 @@ namespace Chat
                 tiles.Add(tile);
                 contentFlow.Controls.Add(tile.TilePanel);
             }
+            // A fill-in item (one choice, its answer text) is answered by typing; Enter gives the text.
+            answerBox = new TextBox { Font = FontSet.MediumFont, Margin = new Padding(20, 0, 20, 6), Visible = false };
+            answerBox.KeyUp += (sender, args) => { if (args.KeyCode == Keys.Return && canAnswer) answerSelected(answerBox.Text.Trim()); };
+            contentFlow.Controls.Add(answerBox);
         }
 
         public Control GetContainer()
@@ -76,6 +81,7 @@ namespace Chat
             contentFlow.Size = new Size(size.Width, Math.Max(0, size.Height - HeaderHeight));
             int rowWidth = Math.Max(0, size.Width - 40 - SystemInformation.VerticalScrollBarWidth);
             questionViewer.GetControl().Width = rowWidth;
+            answerBox.Width = rowWidth;
             questionViewer.UpdateLayout();
             foreach (GameTile tile in tiles)
             {
@@ -95,11 +101,16 @@ namespace Chat
             int answer = question.GetAnswerIndex();
             bool reveal = !answering || (randomized && answer > 0);
             canAnswer = !reveal;
-            int correct = reveal ? question.GetCorrectIndex() : 0;
+            bool fillIn = question.IsSingleOption();
+            int correct = reveal ? (fillIn ? 1 : question.GetCorrectIndex()) : 0;
+            answerBox.Visible = fillIn;
+            answerBox.Text = question.GetAnswer();
+            answerBox.Enabled = canAnswer;
             for (int i = 0; i < tiles.Count; i++)
             {
                 GameTile tile = tiles[i];
-                bool shown = i < question.Choices.Length;
+                // A fill-in item's one choice is its answer, shown only once revealed.
+                bool shown = i < question.Choices.Length && (reveal || !fillIn);
                 tile.TilePanel.Visible = shown;
                 if (!shown)
                 {

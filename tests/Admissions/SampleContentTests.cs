@@ -32,6 +32,11 @@ namespace Tests.Admissions
             typeof(ExamCatalog).GetField("shared", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, new ExamCatalog(start, AppState.AuthorId, true));
         }
 
+        private static IEnumerable<Control> Controls(Control parent)
+        {
+            return parent.Controls.Cast<Control>().SelectMany(i => new[] { i }.Concat(Controls(i)));
+        }
+
         private static object Query(string file, string sql)
         {
             using (SQLiteConnection connection = new SQLiteConnection("Data Source=" + file))
@@ -64,6 +69,13 @@ namespace Tests.Admissions
             exam.Start();
 
             exam.HandleKeyPress(Keys.C); // 7 + 5 = 12, the third option of the first question
+            for (int i = 0; i < 7; i++)
+            {
+                exam.HandleKeyPress(Keys.N); // on to the last English question, the fill-in
+            }
+            TextBox answer = Controls(exam.Window).OfType<TextBox>().Single(i => i.Visible);
+            answer.Text = "Children";
+            typeof(Control).GetMethod("OnKeyUp", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(answer, new object[] { new KeyEventArgs(Keys.Return) });
             // The review is a modal dialog; the timer closes it once it is open.
             int reviewsShown = 0;
             System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 100 };
@@ -93,9 +105,9 @@ namespace Tests.Admissions
                 Thread.Sleep(100);
                 score = Query(file, "SELECT Score FROM ScoreTable WHERE Subject = '" + StringTable.usk() + "'");
             }
-            // One of the four mathematics questions right, on the default target of 100 a subject.
-            Assert.Equal(25D, score);
-            Assert.Equal(25D, Query(file, "SELECT TotalScore FROM ResultTable WHERE ExamMode = 'PRACTICE'"));
+            // One of four right in each subject (the English one typed), on the default target of 100 a subject.
+            Assert.Equal(50D, score);
+            Assert.Equal(50D, Query(file, "SELECT TotalScore FROM ResultTable WHERE ExamMode = 'PRACTICE'"));
         }
 
         [Fact]
