@@ -727,6 +727,11 @@ namespace Dialogs
 
 		public void ArrangeSections()
 		{
+			// Mono does not grow an auto-sized section as items join it (it keeps the size of its
+			// first item and wraps the rest out of sight), so each section takes the size that holds them.
+			leftPanel.Size = leftPanel.PreferredSize;
+			centerPanel.Size = centerPanel.PreferredSize;
+			rightPanel.Size = rightPanel.PreferredSize;
 			int width = rootPanel.Width;
 			if (leftPanel.Controls.Count > 0)
 			{
