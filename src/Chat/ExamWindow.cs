@@ -654,7 +654,13 @@ namespace Chat
                 MainForm.Close();
                 return;
             }
-            ControlFactory.ShowMessageDialog(StringTable.ConfirmExitMessage(), StringTable.ExitLabel(), StringTable.ExitLabel(), dialog => MainForm.Close(), Window);
+            // Mono ignores closing a form while a modal dialog it owns is open, so the window closes
+            // once the confirmation has.
+            ControlFactory.ShowMessageDialog(StringTable.ConfirmExitMessage(), StringTable.ExitLabel(), StringTable.ExitLabel(), dialog => force = true, Window);
+            if (force)
+            {
+                MainForm.Close();
+            }
         }
 
         private void HandleClosed()
