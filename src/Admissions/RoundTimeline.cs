@@ -487,7 +487,7 @@ namespace Admissions
 			// Time already used in the round counts against the mock exam. For a 3600 second round
 			// with 1000 seconds left, the session starts 2600 seconds in.
 			var elapsed = this.durationSeconds - this.GetRemainingSeconds();
-			PracticeSession session = new PracticeSession(records, this.durationSeconds, ContentPackage.EXAM_MODES.Mock.ToString(), section.Config.ContentName, elapsed);
+			PracticeSession session = new PracticeSession(records, this.durationSeconds, ContentPackage.EXAM_MODES.Mock.ToString().ToUpper(), section.Config.ContentName, elapsed);
 			session.Category = UserRepository.GetCurrentUser().Name;
 
 			return session;

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
-using System.Windows.Forms;
 using Admissions;
 using App;
 using App.Navigation;
@@ -40,12 +40,11 @@ namespace Tests.Admissions
             foreach (var (folder, makePage) in new (string, Func<PageHost, PageBase>)[] { ("text", host => new DocumentView(host)), ("image", host => new ImagePage(host)) })
             {
                 Window window = new Window();
-                makePage(window).LoadMaterial(lectures.FindFolder(folder).Entries[0]);
-                // The page reads the file off the UI thread and reports its progress back on it.
-                DateTime deadline = DateTime.Now.AddSeconds(10);
-                while (!window.Progress.Task.IsCompleted && DateTime.Now < deadline)
-                    Application.DoEvents();
-                Assert.True(window.Progress.Task.IsCompleted, folder + " did not open");
+                PageBase page = makePage(window);
+                // The page reads the file off the UI thread; here it reports back from the pool.
+                SynchronizationContext.SetSynchronizationContext(null);
+                page.LoadMaterial(lectures.FindFolder(folder).Entries[0]);
+                Assert.True(window.Progress.Task.Wait(10000), folder + " did not open");
                 Assert.Equal(100, window.Progress.Task.Result);
             }
         }
@@ -68,6 +67,7 @@ namespace Tests.Admissions
             Assert.True(lectures.FindFolder("download").Entries[0].NeedsFetch());
 
             LectureEntry quiz = entries.Single(entry => entry.IsTestKind());
+            Assert.True(quiz.Test.IsPracticeMode());
             QuizSet questions = package.ObjectiveBank.FindGroup(quiz.Test.Subject);
             questions.SetActiveTopic(quiz.Test.Season);
             Assert.Equal(2, new ExamRecord(questions, quiz.Test.ShuffleQuestion, quiz.Test.ShuffleOption).QuestionTotal);
