@@ -819,6 +819,10 @@ namespace Dialogs
                                 control2 = new Control();
                             }
                             control2.Margin = margin2;
+                            // Mono's flow layout measures an auto-sized control at its current
+                            // size, where a button row still at its first size wraps out of the
+                            // panel, so the control keeps the size that holds it.
+                            if (control2.AutoSize) { control2.Size = control2.PreferredSize; control2.AutoSize = false; }
                             inputPanel.Controls.Add(control2);
                             array[i] = control2;
                             break;

@@ -249,7 +249,7 @@ namespace Dialogs
                 AutoScroll = true
             };
             // setups the flow layout panel to hold elementsData in
-            contentStructure = new FlowLayoutPanel()
+            contentStructure = new WrapPanel()
             {
                 Left = _spacing,
                 FlowDirection = FlowDirection.LeftToRight,
@@ -522,7 +522,9 @@ namespace Dialogs
                 this.topPanel.Location = r.Location;
                 this.topPanel.Size = r.Size;
                 this.contentStructure.Left = this._spacing / 2;
-                this.contentStructure.MaximumSize = new Size(this.ContentWidth(), 0);
+                // One pixel over the content width: Mono's measure wraps a row that fills the
+                // width exactly, where its layout keeps it on the row.
+                this.contentStructure.MaximumSize = new Size(this.ContentWidth() + 1, 0);
                 // Adding a control that already has this parent does nothing, so repeated resizes
                 // do not duplicate these panels.
                 this.canvasPanel.Controls.Add(this.topPanel);
@@ -1013,6 +1015,16 @@ namespace Dialogs
         {
             this.Dismiss();
         }
+    }
+
+    /// <summary>
+    /// A flow panel whose auto size holds the rows it lays out. Mono measures a FlowLayoutPanel
+    /// asked for no size as one row, whatever its MaximumSize, so the panel got the height of one
+    /// row and clipped the rows it wrapped onto; this one is measured at its MaximumSize then.
+    /// </summary>
+    internal class WrapPanel : FlowLayoutPanel
+    {
+        public override Size GetPreferredSize(Size proposedSize) => base.GetPreferredSize(proposedSize.Width == 0 ? MaximumSize : proposedSize);
     }
 
     internal class NotificationStack
