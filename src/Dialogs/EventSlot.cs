@@ -7,7 +7,7 @@ namespace Dialogs
 {
     /// <summary>
     /// Menu item drawn as an icon followed by its caption on a panel. Hovering shows the selected
-    /// colours; a click toggles the item and runs its handler.
+    /// colours; a click runs its handler and toggles an activatable item.
     /// </summary>
     class EventSlot : ItemBase
     {
@@ -140,10 +140,10 @@ namespace Dialogs
 
         private void OnHostClick(object sender, EventArgs e)
         {
-            if (GetCanClick() && GetIsActivatable())
-            {
-                Toggle();
-            }
+            // A clickable item runs its handler; being activatable only adds the checked highlight.
+            if (!GetCanClick()) return;
+            if (GetIsActivatable()) Toggle();
+            else ClickHandler.Invoke(this, null);
         }
     }
 
