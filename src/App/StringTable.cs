@@ -22,6 +22,8 @@ namespace App
 
         private static string Time([CallerMemberName] string name = null) => (Hash(name) % 24).ToString("00") + ":" + (Hash(name) / 24 % 60).ToString("00");
 
+        private static string List(int items, [CallerMemberName] string name = null) => string.Join(",", Enumerable.Range(0, items).Select(i => Token(name) + i));
+
         private static string Alphabet([CallerMemberName] string name = null)
         {
             const string symbols = "ABCDEFGHJKLMNPQRSTUVWXYZ23456789";
@@ -3371,7 +3373,7 @@ namespace App
         public static string vow() => Format(1);
         public static string vox() => Token();
         public static string voy() => Token();
-        public static string voz() => Token();
+        public static string voz() => List(2);
         public static string vpa() => Token();
         public static string vpb() => Token();
         public static string vpc() => Token();
