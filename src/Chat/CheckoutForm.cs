@@ -509,7 +509,7 @@ namespace Chat {
 				BackColor = Color.DarkGray
 			};
 			// right sequence in center
-			FlowLayoutPanel cent12 = new FlowLayoutPanel() {
+			FlowLayoutPanel cent12 = new WrapPanel() {
 				AutoSize = true,
 				AutoSizeMode = AutoSizeMode.GrowAndShrink,
 				FlowDirection = FlowDirection.TopDown,
@@ -616,7 +616,7 @@ namespace Chat {
 				BackColor = Color.DarkGray
 			};
 			// right sequence
-			FlowLayoutPanel tabset = new FlowLayoutPanel() {
+			FlowLayoutPanel tabset = new WrapPanel() {
 				AutoSize = true,
 				AutoSizeMode = AutoSizeMode.GrowAndShrink,
 				FlowDirection = FlowDirection.TopDown,

@@ -347,7 +347,8 @@ namespace Dialogs
             if (this._autoSizeHeight)
             {
                 foreach (Control c in this.elements.Values) this.contentStructure.Controls.Add(c);
-                int contentHeight = this.contentStructure.GetPreferredSize(new Size(this.ContentWidth(), 0)).Height;
+                this.contentStructure.MaximumSize = new Size(this.ContentWidth() + 1, 0);
+                int contentHeight = this.contentStructure.PreferredSize.Height;
                 return this._topPanelHeight + contentHeight + this._spacing + this._bottomPanelHeight;
             }
             // Same rule as ComputeWidth, applied to the height and CustomHeight.
@@ -1018,13 +1019,15 @@ namespace Dialogs
     }
 
     /// <summary>
-    /// A flow panel whose auto size holds the rows it lays out. Mono measures a FlowLayoutPanel
-    /// asked for no size as one row, whatever its MaximumSize, so the panel got the height of one
-    /// row and clipped the rows it wrapped onto; this one is measured at its MaximumSize then.
+    /// A flow panel whose auto size holds the rows (or columns) it lays out. Mono measures a
+    /// FlowLayoutPanel at the size it is asked about: no size from a plain parent, which is one
+    /// row whatever its MaximumSize, and its own current size from a parent flow panel, so the
+    /// panel got the size of other rows than it laid out and clipped the rest. This one is always
+    /// measured at its MaximumSize width, with no height limit.
     /// </summary>
     internal class WrapPanel : FlowLayoutPanel
     {
-        public override Size GetPreferredSize(Size proposedSize) => base.GetPreferredSize(proposedSize.Width == 0 ? MaximumSize : proposedSize);
+        public override Size GetPreferredSize(Size proposedSize) => base.GetPreferredSize(new Size(MaximumSize.Width, 0));
     }
 
     internal class NotificationStack

@@ -171,7 +171,7 @@ internal class ControlFactory
 	public static ComboBox CreateComboBox(int width, int top = 0, int left = 0, Font font = null)
 	{
 		font = ResolveFont(font);
-		return new ComboBox
+		ComboBox combo = new ComboBox
 		{
 			Width = width,
 			Top = top,
@@ -181,6 +181,10 @@ internal class ControlFactory
 			Margin = new Padding(0),
 			Cursor = Cursors.Hand
 		};
+		// Mono's flow layout measures a combo box at the height it was last given, not the taller
+		// one its font makes it, and wraps what follows out of the panel: it is given that height.
+		combo.Height = combo.PreferredHeight;
+		return combo;
 	}
 
 	public static Panel CreateSectionHeader(string text, int width, int top = 0, int left = 0)
