@@ -249,7 +249,7 @@ namespace Dialogs
                 AutoScroll = true
             };
             // setups the flow layout panel to hold elementsData in
-            contentStructure = new FlowLayoutPanel()
+            contentStructure = new WrapPanel()
             {
                 Left = _spacing,
                 FlowDirection = FlowDirection.LeftToRight,
@@ -347,7 +347,8 @@ namespace Dialogs
             if (this._autoSizeHeight)
             {
                 foreach (Control c in this.elements.Values) this.contentStructure.Controls.Add(c);
-                int contentHeight = this.contentStructure.GetPreferredSize(new Size(this.ContentWidth(), 0)).Height;
+                this.contentStructure.MaximumSize = new Size(this.ContentWidth() + 1, 0);
+                int contentHeight = this.contentStructure.PreferredSize.Height;
                 return this._topPanelHeight + contentHeight + this._spacing + this._bottomPanelHeight;
             }
             // Same rule as ComputeWidth, applied to the height and CustomHeight.
@@ -522,7 +523,9 @@ namespace Dialogs
                 this.topPanel.Location = r.Location;
                 this.topPanel.Size = r.Size;
                 this.contentStructure.Left = this._spacing / 2;
-                this.contentStructure.MaximumSize = new Size(this.ContentWidth(), 0);
+                // One pixel over the content width: Mono's measure wraps a row that fills the
+                // width exactly, where its layout keeps it on the row.
+                this.contentStructure.MaximumSize = new Size(this.ContentWidth() + 1, 0);
                 // Adding a control that already has this parent does nothing, so repeated resizes
                 // do not duplicate these panels.
                 this.canvasPanel.Controls.Add(this.topPanel);
@@ -1013,6 +1016,18 @@ namespace Dialogs
         {
             this.Dismiss();
         }
+    }
+
+    /// <summary>
+    /// A flow panel whose auto size holds the rows (or columns) it lays out. Mono measures a
+    /// FlowLayoutPanel at the size it is asked about: no size from a plain parent, which is one
+    /// row whatever its MaximumSize, and its own current size from a parent flow panel, so the
+    /// panel got the size of other rows than it laid out and clipped the rest. This one is always
+    /// measured at its MaximumSize width, with no height limit.
+    /// </summary>
+    internal class WrapPanel : FlowLayoutPanel
+    {
+        public override Size GetPreferredSize(Size proposedSize) => base.GetPreferredSize(new Size(MaximumSize.Width, 0));
     }
 
     internal class NotificationStack
