@@ -1,11 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Windows.Forms;
 using Admissions;
 using App;
+using App.Controls;
 using App.Navigation;
 using App.Pages;
 using Chat;
@@ -13,6 +17,7 @@ using Xunit;
 
 namespace Tests.Admissions
 {
+    [Collection("Database")]
     public class LecturePackageTests
     {
         private static LearnerSession SampleLectures()
@@ -71,6 +76,39 @@ namespace Tests.Admissions
             QuizSet questions = package.ObjectiveBank.FindGroup(quiz.Test.Subject);
             questions.SetActiveTopic(quiz.Test.Season);
             Assert.Equal(2, new ExamRecord(questions, quiz.Test.ShuffleQuestion, quiz.Test.ShuffleOption).QuestionTotal);
+        }
+
+        private static T Field<T>(LectureWindow window, string name)
+        {
+            return (T)typeof(LectureWindow).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(window);
+        }
+
+        [Fact]
+        public void The_lecture_window_lists_a_folder_s_entries_one_under_another_in_its_sidebar()
+        {
+            TestDatabase.UseFreshCopy();
+            AppState2.UserDataDir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            string template = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, StringTable.GetString2781(), StringTable.GetString2660());
+            // The list is built once the folder's activities are read; here it is built from the pool.
+            WindowsFormsSynchronizationContext.AutoInstall = false;
+            SynchronizationContext.SetSynchronizationContext(null);
+            LectureWindow window = new LectureWindow(new ExamCatalog(template, StringTable.GetString3(), true).FirstSection(), "CLASS", null);
+            window.LoadLecture("licence");
+            SectionManager list = Field<SectionManager>(window, "mRightBox");
+            for (int i = 0; i < 100 && (list.Sections.Count == 0 || !list.Sections[0].IsExpanded); i++)
+            {
+                Thread.Sleep(100);
+            }
+            WindowsFormsSynchronizationContext.AutoInstall = true;
+            window.ShowWindow();
+            Application.DoEvents();
+
+            Control sidebar = Field<SplitContainer>(window, "splitContainer").Panel1;
+            List<Rectangle> entries = list.Sections.Single().Items.Select(item => sidebar.RectangleToClient(item.GetCachedControl().RectangleToScreen(item.GetCachedControl().ClientRectangle))).ToList();
+            Field<Form>(window, "mForm").Close();
+            Assert.Equal(2, entries.Count);
+            Assert.All(entries, entry => Assert.True(entry.Width > 0 && entry.Left >= 0 && entry.Right <= sidebar.Width, entry + " is not within the sidebar, " + sidebar.Width + " wide"));
+            Assert.True(entries[1].Top >= entries[0].Bottom, "the second entry is beside the first");
         }
     }
 }

@@ -79,7 +79,7 @@ class SectionGroup
         }
         else
         {
-            destn = new FlowLayoutPanel
+            destn = new Dialogs.WrapPanel
             {
                 FlowDirection = FlowDirection.TopDown,
                 AutoSize = true,
@@ -87,7 +87,7 @@ class SectionGroup
                 Margin = new Padding(0),
                 Padding = new Padding(0),
             };
-            basic2 = new FlowLayoutPanel
+            basic2 = new Dialogs.WrapPanel
             {
                 FlowDirection = FlowDirection.TopDown,
                 AutoSize = true,

@@ -65,7 +65,7 @@ internal class SectionManager
         {
             im.Manager = this;
         }
-        grps = new FlowLayoutPanel
+        grps = new Dialogs.WrapPanel
         {
             FlowDirection = FlowDirection.TopDown,
             AutoSize = true,

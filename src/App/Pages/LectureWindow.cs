@@ -195,7 +195,10 @@ namespace App.Pages
             // This is the second FormClosed handler, registered after the one that deletes temp
             // files, so the lecture is re-locked in the same close.
             mForm.FormClosed += (x, y) => ReleaseLecture();
-            var width = splitContainer.Panel1.Width;
+            // The sidebar's width is the splitter distance: Mono lays the panels out anew once the
+            // container is on the form and reports Panel1 0 wide until then, which gave the entry
+            // list and its header no width.
+            var width = splitContainer.SplitterDistance;
 
             //HEADER BAR
             mHeaderBar = new ToolbarPanel();
