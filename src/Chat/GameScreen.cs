@@ -185,7 +185,7 @@ namespace Chat
             int width = panel.Width;
             int height = panel.Height;
             int buttonAreaHeight = 60;
-            this.questionFlow = new FlowLayoutPanel
+            this.questionFlow = new WrapPanel
             {
                 MaximumSize = new Size(width, 0),
                 AutoSize = true,

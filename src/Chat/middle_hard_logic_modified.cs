@@ -216,7 +216,7 @@ namespace Chat
             dial.ArcSize = dialSize / 10;
             countdown = dial;
 
-            answersPanel = new FlowLayoutPanel(){ MaximumSize = new Size(width, 0), AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink,
+            answersPanel = new WrapPanel(){ MaximumSize = new Size(width, 0), AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink,
                 FlowDirection = FlowDirection.LeftToRight, Padding = new Padding(0), Top = countdown.Bottom + 4
             };
 
@@ -584,7 +584,14 @@ namespace Chat
             // The question on screen is level, so the last prize actually won is level - 2
             // (0-based). For example, walking away on level 4 offers prizes[2] = 2000. On level 1
             // nothing has been won, so the branch above only shows a message.
-            dialog.ShowMessage(string.Format(StringTable.vdd(), FormatPrize(level - 2)), StringTable.vdb(), StringTable.vdb(), StringTable.vde(), OnWalkAwayConfirmed, null, null, null);
+            // Mono ignores closing a dialog while another modal dialog is open, so the cheque of a
+            // walk-away is shown once the confirmation has closed.
+            bool confirmed = false;
+            dialog.ShowMessage(string.Format(StringTable.vdd(), FormatPrize(level - 2)), StringTable.vdb(), StringTable.vdb(), StringTable.vde(), (s, a) => confirmed = true, null, null, null);
+            if (confirmed)
+            {
+                OnWalkAwayConfirmed(null, null);
+            }
         }
 
         private void OnFiftyFiftyClick(object sender, EventArgs e)

@@ -1,0 +1,95 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using App;
+using App.Navigation;
+using Chat;
+using Dialogs;
+using Xunit;
+
+namespace Tests.Chat
+{
+    [Collection("Database")]
+    public class MillionaireTests
+    {
+        private static object Call(GameScreen2 screen, string method, object sender = null)
+        {
+            return typeof(GameScreen2).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(screen, new[] { sender, EventArgs.Empty });
+        }
+
+        private static T Field<T>(GameScreen2 screen, string name)
+        {
+            return (T)typeof(GameScreen2).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(screen);
+        }
+
+        [Fact]
+        public void A_walk_away_on_the_sample_general_set_ends_the_round_with_the_rungs_answered()
+        {
+            // The program's start folder is the test host's; the game screen reads the package from
+            // the start folder's data, here the data folder beside the tests.
+            FieldInfo data = typeof(AppState2).GetField(nameof(AppState2.StartupResourcesDir));
+            object startup = data.GetValue(null);
+            data.SetValue(null, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GetString2781", "won"));
+            int reached = -1;
+            string failure = null;
+            // The game's dialogs are modal, so it plays on a thread of its own that must come back.
+            Thread game = new Thread(() =>
+            {
+                try { reached = Play(); } catch (Exception e) { failure = e.ToString(); }
+            }) { IsBackground = true };
+            game.SetApartmentState(ApartmentState.STA);
+            game.Start();
+            bool back = game.Join(60000);
+            data.SetValue(null, startup);
+            Assert.True(back, "the game did not come back from walking away");
+            Assert.True(failure == null, failure);
+            Assert.Equal(1, reached);
+        }
+
+        private static int Play()
+        {
+            // The hidden group of the sample package, as the millionaire menu starts it.
+            QuizSet general = new ExamCatalog(AppState2.StartupResourcesDir, AppState.AuthorId, true).FirstSection().ObjectiveBank.Groups.Single(group => group.IsHidden());
+            general.SetActiveTopic(StringTable.AllTopics());
+            general.SetActiveCount(200);
+            QuestionDeck deck = new QuestionDeck(new ExamRecord(general, false, true, true, false));
+            int reached = -1;
+            GameScreen2 screen = new GameScreen2(new Panel { Width = 950, Height = 416 }, new Bitmap(1, 1), (level, rungs, seconds) => reached = rungs);
+            screen.AttachQuestions(deck);
+            screen.ResetGame();
+            screen.ContinueRound();
+
+            FlowLayoutPanel answers = Field<FlowLayoutPanel>(screen, "answersPanel");
+            List<TrapezoidPanel> choices = Field<List<TrapezoidPanel>>(screen, "answerPanels");
+            Assert.All(choices, choice => Assert.True(choice.Visible && choice.Bottom <= answers.Height, choice.Text));
+
+            // A right answer (its cheque closes itself), the next question, then walking away, confirmed.
+            Call(screen, "OnAnswerClick", choices[deck.CurrentLevel() - 1]);
+            Call(screen, "OnNextClick");
+            System.Windows.Forms.Timer confirm = new System.Windows.Forms.Timer { Interval = 200 };
+            confirm.Tick += (sender, args) =>
+            {
+                foreach (IconButton ok in Application.OpenForms.OfType<PopupDialog>().SelectMany(dialog => dialog.Controls.Cast<Control>().SelectMany(ControlsOf)).OfType<IconButton>().Where(button => button.Text == StringTable.vdb()).ToList())
+                {
+                    confirm.Stop();
+                    ok.PerformClick();
+                }
+            };
+            confirm.Start();
+            Call(screen, "OnWalkAwayClick");
+            confirm.Stop();
+            screen.ReleaseResources();
+            return reached;
+        }
+
+        private static IEnumerable<Control> ControlsOf(Control parent)
+        {
+            return new[] { parent }.Concat(parent.Controls.Cast<Control>().SelectMany(ControlsOf));
+        }
+    }
+}
