@@ -11,6 +11,9 @@ namespace ZenteVia
     [Obfuscation(Exclude = true, ApplyToMembers = true, StripAfterObfuscation = false)]
     class ResultTable
     {
+        // The per-subject lists are joined with this separator (ResultRepository.AddResultFromSummary).
+        private static readonly string[] ListSeparator = { App.StringTable.GetString68() };
+
         public int Id { set; get; }
         public string ContentName { set; get; }
         public string ExamType { set; get; }
@@ -60,8 +63,8 @@ namespace ZenteVia
         /// </summary>
         public string ScoresMarks()
         {
-            var scoreArr = Scores.Split(',');
-            var marksArr = Marks.Split(',');
+            var scoreArr = Scores.Split(ListSeparator, StringSplitOptions.None);
+            var marksArr = Marks.Split(ListSeparator, StringSplitOptions.None);
             int n = scoreArr.Length;
             List<string> list = new List<string>();
             for (int i = 0; i < n; i++)
@@ -76,9 +79,9 @@ namespace ZenteVia
         /// </summary>
         public string SubjectsScoresMarks()
         {
-            var subjectArr = Subjects.Split(',');
-            var scoreArr = Scores.Split(',');
-            var marksArr = Marks.Split(',');
+            var subjectArr = Subjects.Split(ListSeparator, StringSplitOptions.None);
+            var scoreArr = Scores.Split(ListSeparator, StringSplitOptions.None);
+            var marksArr = Marks.Split(ListSeparator, StringSplitOptions.None);
             int n = scoreArr.Length;
             List<string> list = new List<string>();
             for (int i = 0; i < n; i++)
@@ -93,8 +96,8 @@ namespace ZenteVia
         /// </summary>
         public string SubjectsQuestionNumbers()
         {
-            var subjectArr = Subjects.Split(',');
-            var questionArr = NumberQuestions.Split(',');
+            var subjectArr = Subjects.Split(ListSeparator, StringSplitOptions.None);
+            var questionArr = NumberQuestions.Split(ListSeparator, StringSplitOptions.None);
             int n = subjectArr.Length;
             List<string> list = new List<string>();
             for (int i = 0; i < n; i++)
@@ -110,7 +113,7 @@ namespace ZenteVia
         /// </summary>
         public int TotalNumberOfQuestion()
         {
-            var questionArr = NumberQuestions.Split(',');
+            var questionArr = NumberQuestions.Split(ListSeparator, StringSplitOptions.None);
             int num = 0;
             foreach (var item in questionArr)
             {
@@ -158,11 +161,11 @@ namespace ZenteVia
         /// </summary>
         public Dictionary<string, object> SubjectToExportMap(string subjectName,bool includeTopic = false)
         {
-            var subjectArr = Subjects.Split(',');
-            var scoreArr = Scores.Split(',');
-            var marksArr = Marks.Split(',');
-            var timeArr = TimeSpents.Split(',');
-            var questionArr = NumberQuestions.Split(',');
+            var subjectArr = Subjects.Split(ListSeparator, StringSplitOptions.None);
+            var scoreArr = Scores.Split(ListSeparator, StringSplitOptions.None);
+            var marksArr = Marks.Split(ListSeparator, StringSplitOptions.None);
+            var timeArr = TimeSpents.Split(ListSeparator, StringSplitOptions.None);
+            var questionArr = NumberQuestions.Split(ListSeparator, StringSplitOptions.None);
             var i = Array.IndexOf(subjectArr, subjectName);
             if (i < 0)
             {
@@ -198,8 +201,8 @@ namespace ZenteVia
         /// </summary>
         public Dictionary<string, double> SubjectScoresMap()
         {
-            var subjects = Subjects.Split(',');
-            var arr = Scores.Split(',');
+            var subjects = Subjects.Split(ListSeparator, StringSplitOptions.None);
+            var arr = Scores.Split(ListSeparator, StringSplitOptions.None);
             int n = arr.Length;
             var map = new Dictionary<string, double>();
             for (int i = 0; i < n; i++)
@@ -211,8 +214,8 @@ namespace ZenteVia
 
         public Dictionary<string, double> SubjectMarksMap()
         {
-            var subjects = Subjects.Split(',');
-            var arr = Marks.Split(',');
+            var subjects = Subjects.Split(ListSeparator, StringSplitOptions.None);
+            var arr = Marks.Split(ListSeparator, StringSplitOptions.None);
             int n = arr.Length;
             var map = new Dictionary<string, double>();
             for (int i = 0; i < n; i++)
@@ -228,9 +231,9 @@ namespace ZenteVia
         /// </summary>
         public Dictionary<string, double> SubjectSpeedsMap()
         {
-            var subjects = Subjects.Split(',');
-            var scoreArr = Scores.Split(',');
-            var timeArr = TimeSpents.Split(',');;
+            var subjects = Subjects.Split(ListSeparator, StringSplitOptions.None);
+            var scoreArr = Scores.Split(ListSeparator, StringSplitOptions.None);
+            var timeArr = TimeSpents.Split(ListSeparator, StringSplitOptions.None);;
             int n = scoreArr.Length;
             var map = new Dictionary<string,double>();
             for (int i = 0; i < n; i++)
@@ -245,8 +248,8 @@ namespace ZenteVia
 
         public Dictionary<string, int> SubjectTimesMap()
         {
-            var subjects = Subjects.Split(',');
-            var arr = TimeSpents.Split(',');
+            var subjects = Subjects.Split(ListSeparator, StringSplitOptions.None);
+            var arr = TimeSpents.Split(ListSeparator, StringSplitOptions.None);
             // The count comes from Subjects, so TimeSpents needs at least as many entries.
             int n = subjects.Length;
             var map = new Dictionary<string, int>();
@@ -259,8 +262,8 @@ namespace ZenteVia
 
         public Dictionary<string, int> SubjectQuestionCountsMap()
         {
-            var subjects = Subjects.Split(',');
-            var arr = NumberQuestions.Split(',');
+            var subjects = Subjects.Split(ListSeparator, StringSplitOptions.None);
+            var arr = NumberQuestions.Split(ListSeparator, StringSplitOptions.None);
             int n = subjects.Length;
             var map = new Dictionary<string, int>();
             for (int i = 0; i < n; i++)
@@ -272,8 +275,8 @@ namespace ZenteVia
 
         public Dictionary<string, int> SubjectTimeSpentMap()
         {
-            var subjects = Subjects.Split(',');
-            var arr = TimeSpents.Split(',');
+            var subjects = Subjects.Split(ListSeparator, StringSplitOptions.None);
+            var arr = TimeSpents.Split(ListSeparator, StringSplitOptions.None);
             int n = subjects.Length;
             var map = new Dictionary<string, int>();
             for (int i = 0; i < n; i++)
@@ -297,7 +300,7 @@ namespace ZenteVia
 
         public List<string> SubjectList()
         {
-            return Subjects.Split(',').ToList();
+            return Subjects.Split(ListSeparator, StringSplitOptions.None).ToList();
         }
     }
 }

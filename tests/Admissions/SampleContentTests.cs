@@ -108,6 +108,13 @@ namespace Tests.Admissions
             // One of four right in each subject (the English one typed), on the default target of 100 a subject.
             Assert.Equal(50D, score);
             Assert.Equal(50D, Query(file, "SELECT TotalScore FROM ResultTable WHERE ExamMode = 'PRACTICE'"));
+            // The saved row's per-subject lists read back, as the result tile's export reads them.
+            using (global::AiChat.ZenteViaContext db = new global::AiChat.ZenteViaContext())
+            {
+                global::ZenteVia.ResultTable saved = db.ResultTable.Single();
+                Assert.Equal(saved.Subjects, saved.ToExportMap()["Subject Taken"]);
+                Assert.Equal("ENGLISH", saved.SubjectToExportMap("ENGLISH")["Subject"]);
+            }
         }
 
         [Fact]
