@@ -20,10 +20,10 @@ namespace Tests.Admissions
     [Collection("Database")]
     public class LecturePackageTests
     {
-        private static LearnerSession SampleLectures()
+        private static ContentPackage SamplePackage()
         {
             string template = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, StringTable.GetString2781(), StringTable.GetString2660());
-            return new ExamCatalog(template, StringTable.GetString3(), true).FirstSection().ExtraContent;
+            return new ExamCatalog(template, StringTable.GetString3(), true).FirstSection();
         }
 
         // The lecture window as a viewer page sees it: here only the progress it reports.
@@ -41,7 +41,7 @@ namespace Tests.Admissions
         [Fact]
         public void The_packages_text_and_image_entries_open_in_their_viewers()
         {
-            LearnerSession lectures = SampleLectures();
+            LearnerSession lectures = SamplePackage().ExtraContent;
             foreach (var (folder, makePage) in new (string, Func<PageHost, PageBase>)[] { ("text", host => new DocumentView(host)), ("image", host => new ImagePage(host)) })
             {
                 Window window = new Window();
@@ -57,8 +57,7 @@ namespace Tests.Admissions
         [Fact]
         public void The_sample_lecture_package_lists_its_folders_with_entries_that_open()
         {
-            string template = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, StringTable.GetString2781(), StringTable.GetString2660());
-            ContentPackage package = new ExamCatalog(template, StringTable.GetString3(), true).FirstSection();
+            ContentPackage package = SamplePackage();
             LearnerSession lectures = package.ExtraContent;
 
             Assert.Equal(new List<string> { "pdf", "media", "html", "text", "image", "quiz", "licence", "download" }, lectures.GetMaterialNames());
@@ -88,11 +87,10 @@ namespace Tests.Admissions
         {
             TestDatabase.UseFreshCopy();
             AppState2.UserDataDir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
-            string template = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, StringTable.GetString2781(), StringTable.GetString2660());
             // The list is built once the folder's activities are read; here it is built from the pool.
             WindowsFormsSynchronizationContext.AutoInstall = false;
             SynchronizationContext.SetSynchronizationContext(null);
-            LectureWindow window = new LectureWindow(new ExamCatalog(template, StringTable.GetString3(), true).FirstSection(), "CLASS", null);
+            LectureWindow window = new LectureWindow(SamplePackage(), "CLASS", null);
             window.LoadLecture("licence");
             SectionManager list = Field<SectionManager>(window, "mRightBox");
             for (int i = 0; i < 100 && (list.Sections.Count == 0 || !list.Sections[0].IsExpanded); i++)
