@@ -2,7 +2,8 @@
 // made from its own name, shaped only where the code can't run on a bare name (a format keeps one
 // placeholder per argument, a colour or a time of day parses, a library-parsed value is what the
 // library needs, an SVG document or shape that the sketch pad parses is one element of a tag the
-// program's SVG reader knows, holding the token).
+// program's SVG reader knows, holding the token; a separator or path command that the code writes
+// through an accessor and reads back as a literal is that literal).
 // The configuration's appSettings (key = accessor name) may give an accessor another value; only
 // service addresses use that. Generated from the accessors the code calls, one a line, sorted.
 using System.Configuration;
@@ -1627,7 +1628,7 @@ namespace App
         public static string GetString677() => Token();
         public static string GetString678() => Token();
         public static string GetString679() => Token();
-        public static string GetString68() => Token();
+        public static string GetString68() => ",";
         public static string GetString680() => Token();
         public static string GetString681() => Token();
         public static string GetString682() => Token();
@@ -1687,7 +1688,7 @@ namespace App
         public static string GetString90() => Token();
         public static string GetString91() => Token();
         public static string GetString917() => Token();
-        public static string GetString92() => Token();
+        public static string GetString92() => "L";
         public static string GetString923() => Token();
         public static string GetString93() => Token();
         public static string GetString94() => Token();
@@ -1979,7 +1980,7 @@ namespace App
         public static string ModeResultLabel() => Token();
         public static string ModeText() => Token();
         public static string ModeTitle() => Token();
-        public static string MoveToCommand() => Token();
+        public static string MoveToCommand() => "M";
         public static string NameCaption() => Token();
         public static string NameElement() => Token();
         public static string NameField() => Token();

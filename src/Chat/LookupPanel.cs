@@ -99,7 +99,7 @@ namespace Chat
             itemLabel.Text = label;
             questionViewer.SetContent(question.Text, true);
             int answer = question.GetAnswerIndex();
-            bool reveal = !answering || (randomized && answer > 0);
+            bool reveal = !answering || (randomized && question.HasAnswer());
             canAnswer = !reveal;
             bool fillIn = question.IsSingleOption();
             int correct = reveal ? (fillIn ? 1 : question.GetCorrectIndex()) : 0;

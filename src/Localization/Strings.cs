@@ -1,7 +1,8 @@
 // The other version's string table, kept for the other-version code that is in the build (the
 // calculators, and the validators joined into Dialogs/ValidationRules.cs). As in
 // App.StringTable, each accessor yields a token made from its own name, shaped only where the code
-// can't run on a bare name.
+// can't run on a bare name: the calculator's digits, radix point, operators and root exponent are the
+// characters and number its parse needs, and its empty input is empty.
 using System.Linq;
 using System.Runtime.CompilerServices;
 
@@ -15,8 +16,8 @@ namespace Localization
 
         private static string Colour([CallerMemberName] string name = null) => "#" + (App.StringTable.Hash(name) & 0xFFFFFF).ToString("X6");
 
-        public static string AddOpStr => Token();
-        public static string AltMulOpStr => Token();
+        public static string AddOpStr => "+";
+        public static string AltMulOpStr => "*";
         public static string BackspaceCharStr => Token();
         public static string CalcCloseHoverClr => Colour();
         public static string CalcCloseNormClr => Colour();
@@ -26,19 +27,19 @@ namespace Localization
         public static string CancelStr => Token();
         public static string ClearStr => Token();
         public static string CloseCalculatorMsg => Token();
-        public static string DivOpStr => Token();
-        public static string EightStr => Token();
-        public static string EmptyInputStr => Token();
+        public static string DivOpStr => "/";
+        public static string EightStr => "8";
+        public static string EmptyInputStr => "";
         public static string EqualsStr => Token();
-        public static string FiveStr => Token();
-        public static string FourStr => Token();
-        public static string HalfStr => Token();
-        public static string MulOpStr => Token();
-        public static string NineStr => Token();
-        public static string OneStr => Token();
-        public static string RadixPointStr => Token();
+        public static string FiveStr => "5";
+        public static string FourStr => "4";
+        public static string HalfStr => "0.5";
+        public static string MulOpStr => "×";
+        public static string NineStr => "9";
+        public static string OneStr => "1";
+        public static string RadixPointStr => ".";
         public static string SegoeUiStr => Token();
-        public static string SevenStr => Token();
+        public static string SevenStr => "7";
         public static string sew() => Colour();
         public static string sex() => Colour();
         public static string sey() => Colour();
@@ -79,11 +80,11 @@ namespace Localization
         public static string sgh() => Token();
         public static string sgi() => Token();
         public static string shq() => Token();
-        public static string SixStr => Token();
+        public static string SixStr => "6";
         public static string SqrOpStr => Token();
-        public static string SubOpStr => Token();
-        public static string ThreeStr => Token();
-        public static string TwoStr => Token();
+        public static string SubOpStr => "-";
+        public static string ThreeStr => "3";
+        public static string TwoStr => "2";
         public static string WingdingsStr => Token();
         public static string xst() => Token();
         public static string xsu() => Token();
@@ -94,6 +95,6 @@ namespace Localization
         public static string xtb() => Token();
         public static string xtc() => Token();
         public static string YSqrBaseStr => Token();
-        public static string ZeroStr => Token();
+        public static string ZeroStr => "0";
     }
 }

@@ -11,9 +11,6 @@ namespace ZenteVia
     [Obfuscation(Exclude = true, ApplyToMembers = true, StripAfterObfuscation = false)]
     class ResultTable
     {
-        // The per-subject lists are joined with this separator (ResultRepository.AddResultFromSummary).
-        private static readonly string[] ListSeparator = { App.StringTable.GetString68() };
-
         public int Id { set; get; }
         public string ContentName { set; get; }
         public string ExamType { set; get; }
@@ -63,8 +60,8 @@ namespace ZenteVia
         /// </summary>
         public string ScoresMarks()
         {
-            var scoreArr = Scores.Split(ListSeparator, StringSplitOptions.None);
-            var marksArr = Marks.Split(ListSeparator, StringSplitOptions.None);
+            var scoreArr = Scores.Split(',');
+            var marksArr = Marks.Split(',');
             int n = scoreArr.Length;
             List<string> list = new List<string>();
             for (int i = 0; i < n; i++)
@@ -79,9 +76,9 @@ namespace ZenteVia
         /// </summary>
         public string SubjectsScoresMarks()
         {
-            var subjectArr = Subjects.Split(ListSeparator, StringSplitOptions.None);
-            var scoreArr = Scores.Split(ListSeparator, StringSplitOptions.None);
-            var marksArr = Marks.Split(ListSeparator, StringSplitOptions.None);
+            var subjectArr = Subjects.Split(',');
+            var scoreArr = Scores.Split(',');
+            var marksArr = Marks.Split(',');
             int n = scoreArr.Length;
             List<string> list = new List<string>();
             for (int i = 0; i < n; i++)
@@ -96,8 +93,8 @@ namespace ZenteVia
         /// </summary>
         public string SubjectsQuestionNumbers()
         {
-            var subjectArr = Subjects.Split(ListSeparator, StringSplitOptions.None);
-            var questionArr = NumberQuestions.Split(ListSeparator, StringSplitOptions.None);
+            var subjectArr = Subjects.Split(',');
+            var questionArr = NumberQuestions.Split(',');
             int n = subjectArr.Length;
             List<string> list = new List<string>();
             for (int i = 0; i < n; i++)
@@ -113,7 +110,7 @@ namespace ZenteVia
         /// </summary>
         public int TotalNumberOfQuestion()
         {
-            var questionArr = NumberQuestions.Split(ListSeparator, StringSplitOptions.None);
+            var questionArr = NumberQuestions.Split(',');
             int num = 0;
             foreach (var item in questionArr)
             {
@@ -161,11 +158,11 @@ namespace ZenteVia
         /// </summary>
         public Dictionary<string, object> SubjectToExportMap(string subjectName,bool includeTopic = false)
         {
-            var subjectArr = Subjects.Split(ListSeparator, StringSplitOptions.None);
-            var scoreArr = Scores.Split(ListSeparator, StringSplitOptions.None);
-            var marksArr = Marks.Split(ListSeparator, StringSplitOptions.None);
-            var timeArr = TimeSpents.Split(ListSeparator, StringSplitOptions.None);
-            var questionArr = NumberQuestions.Split(ListSeparator, StringSplitOptions.None);
+            var subjectArr = Subjects.Split(',');
+            var scoreArr = Scores.Split(',');
+            var marksArr = Marks.Split(',');
+            var timeArr = TimeSpents.Split(',');
+            var questionArr = NumberQuestions.Split(',');
             var i = Array.IndexOf(subjectArr, subjectName);
             if (i < 0)
             {
@@ -201,8 +198,8 @@ namespace ZenteVia
         /// </summary>
         public Dictionary<string, double> SubjectScoresMap()
         {
-            var subjects = Subjects.Split(ListSeparator, StringSplitOptions.None);
-            var arr = Scores.Split(ListSeparator, StringSplitOptions.None);
+            var subjects = Subjects.Split(',');
+            var arr = Scores.Split(',');
             int n = arr.Length;
             var map = new Dictionary<string, double>();
             for (int i = 0; i < n; i++)
@@ -214,8 +211,8 @@ namespace ZenteVia
 
         public Dictionary<string, double> SubjectMarksMap()
         {
-            var subjects = Subjects.Split(ListSeparator, StringSplitOptions.None);
-            var arr = Marks.Split(ListSeparator, StringSplitOptions.None);
+            var subjects = Subjects.Split(',');
+            var arr = Marks.Split(',');
             int n = arr.Length;
             var map = new Dictionary<string, double>();
             for (int i = 0; i < n; i++)
@@ -231,9 +228,9 @@ namespace ZenteVia
         /// </summary>
         public Dictionary<string, double> SubjectSpeedsMap()
         {
-            var subjects = Subjects.Split(ListSeparator, StringSplitOptions.None);
-            var scoreArr = Scores.Split(ListSeparator, StringSplitOptions.None);
-            var timeArr = TimeSpents.Split(ListSeparator, StringSplitOptions.None);;
+            var subjects = Subjects.Split(',');
+            var scoreArr = Scores.Split(',');
+            var timeArr = TimeSpents.Split(',');;
             int n = scoreArr.Length;
             var map = new Dictionary<string,double>();
             for (int i = 0; i < n; i++)
@@ -248,8 +245,8 @@ namespace ZenteVia
 
         public Dictionary<string, int> SubjectTimesMap()
         {
-            var subjects = Subjects.Split(ListSeparator, StringSplitOptions.None);
-            var arr = TimeSpents.Split(ListSeparator, StringSplitOptions.None);
+            var subjects = Subjects.Split(',');
+            var arr = TimeSpents.Split(',');
             // The count comes from Subjects, so TimeSpents needs at least as many entries.
             int n = subjects.Length;
             var map = new Dictionary<string, int>();
@@ -262,8 +259,8 @@ namespace ZenteVia
 
         public Dictionary<string, int> SubjectQuestionCountsMap()
         {
-            var subjects = Subjects.Split(ListSeparator, StringSplitOptions.None);
-            var arr = NumberQuestions.Split(ListSeparator, StringSplitOptions.None);
+            var subjects = Subjects.Split(',');
+            var arr = NumberQuestions.Split(',');
             int n = subjects.Length;
             var map = new Dictionary<string, int>();
             for (int i = 0; i < n; i++)
@@ -275,8 +272,8 @@ namespace ZenteVia
 
         public Dictionary<string, int> SubjectTimeSpentMap()
         {
-            var subjects = Subjects.Split(ListSeparator, StringSplitOptions.None);
-            var arr = TimeSpents.Split(ListSeparator, StringSplitOptions.None);
+            var subjects = Subjects.Split(',');
+            var arr = TimeSpents.Split(',');
             int n = subjects.Length;
             var map = new Dictionary<string, int>();
             for (int i = 0; i < n; i++)
@@ -300,7 +297,7 @@ namespace ZenteVia
 
         public List<string> SubjectList()
         {
-            return Subjects.Split(ListSeparator, StringSplitOptions.None).ToList();
+            return Subjects.Split(',').ToList();
         }
     }
 }

@@ -114,6 +114,9 @@ namespace Tests.Admissions
                 global::ZenteVia.ResultTable saved = db.ResultTable.Single();
                 Assert.Equal(saved.Subjects, saved.ToExportMap()["Subject Taken"]);
                 Assert.Equal("ENGLISH", saved.SubjectToExportMap("ENGLISH")["Subject"]);
+                // The trend report's per-subject table, over two such results, has a row a subject.
+                var trend = global::AiChat.ReportBuilder.BuildScoreTable(new List<global::ZenteVia.ResultTable> { saved, saved }, true);
+                Assert.Equal(new[] { "ENGLISH", "MATHEMATICS" }, trend[StringTable.GetSubjectHeader()].OrderBy(i => i));
             }
         }
 

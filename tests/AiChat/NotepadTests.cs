@@ -1,6 +1,8 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
 using System.Threading.Tasks;
 using AiChat;
 using App;
@@ -46,6 +48,22 @@ namespace Tests.AiChat
             }
 
             Assert.Equal("3", AppServices.GetUserProfile().Recognize(image));
+        }
+    
+        [Fact]
+        public void A_stroke_drawn_on_the_pad_shows_in_its_bitmap()
+        {
+            SketchPanel pad = new SketchPanel { Size = new Size(200, 100) };
+            void Mouse(string handler, int x) => typeof(SketchPanel).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(pad, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, 50, 0) });
+            Mouse("OnMouseDown", 20);
+            for (int x = 30; x <= 180; x += 10)
+            {
+                Mouse("OnMouseMove", x);
+            }
+
+            Bitmap shown = (Bitmap)typeof(SketchPanel).GetField("renderedBitmap", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(pad);
+            Assert.NotEqual(shown.GetPixel(100, 80).ToArgb(), shown.GetPixel(100, 50).ToArgb());
         }
     }
 }
