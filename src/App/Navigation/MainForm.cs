@@ -1406,7 +1406,7 @@ namespace App.Navigation
             // MainForm
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(12F, 30F);
-            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.None;
             this.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(236)))), ((int)(((byte)(239)))), ((int)(((byte)(241)))));
             this.BackgroundImage = ZenteVia.Properties.Resources.edu8;
             this.ClientSize = new System.Drawing.Size(984, 711);
