@@ -1,7 +1,9 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
 using App.Navigation;
 using Xunit;
 
@@ -33,6 +35,19 @@ namespace Tests.Navigation
             {
                 data.SetValue(null, startup);
             }
+        }
+
+        // Eleven tiles, as all the shipped start data gives, fill four rows of the home's tile panel.
+        [Fact]
+        public void Every_home_tile_lies_in_the_tile_panel()
+        {
+            FlowLayoutPanel panel = new FlowLayoutPanel { Width = 507, Height = 376 };
+            TileBuilder tiles = new TileBuilder(panel, new TileSelectionTracker());
+            for (int i = 0; i < 11; i++)
+                tiles.AddTile("tile", "", new Bitmap(1, 1), null);
+            tiles.BuildTiles();
+
+            Assert.All(panel.Controls.Cast<Control>(), tile => Assert.InRange(tile.Bottom, 0, panel.Height));
         }
     }
 }

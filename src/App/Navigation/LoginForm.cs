@@ -180,7 +180,7 @@ namespace App.Navigation {
         /// <summary>
         /// メニューCardを表示する
         /// </summary>
-        public ModuleTile(System.Windows.Forms.Control parent, string title, string description, System.Drawing.Image image, EventHandler onClick, TileSelectionTracker selectionTracker, bool isNew = false, int columns = 2) {
+        public ModuleTile(System.Windows.Forms.Control parent, string title, string description, System.Drawing.Image image, EventHandler onClick, TileSelectionTracker selectionTracker, bool isNew = false, int columns = 2, int rows = 3) {
             tracker = selectionTracker;
             control = parent;
             Title = title;
@@ -190,8 +190,8 @@ namespace App.Navigation {
             // Tile size comes from the parent size at construction. For example, a 920-wide parent
             // with 2 columns gives 460 - 4 = 456. Later parent resizes are not followed.
             int width = (control.Width / columns) - (2 * margin);
-            // Always sized for three rows, whatever the tile count.
-            int height = (control.Height / 3) - (2 * margin);
+            // Sized for the rows the tiles fill, at least three.
+            int height = (control.Height / rows) - (2 * margin);
             //色替え
             var color = System.Drawing.ColorTranslator.FromHtml(tileColors[tileIndex % tileColors.Length]);
             System.Drawing.Color lightColor = ImageExtensions.BlendColorWithWhite(color, 0.8f);
@@ -389,7 +389,7 @@ namespace App.Navigation {
                 }
 
                 // The tile attaches itself to the container, so the reference is not kept.
-                _ = new ModuleTile(container, names[i], descriptions[i], images[i], handlers[i], tracker, newFlags[i], columns);
+                _ = new ModuleTile(container, names[i], descriptions[i], images[i], handlers[i], tracker, newFlags[i], columns, Math.Max(3, (total + 2) / 3));
 
             }
 
