@@ -116,6 +116,9 @@ namespace App.Controls {
 			// 移動アニメーション開始前の初期画面を前面に配置しておく
 			source.Controls.Clear();
 			source.Controls.Add(target);
+			// Mono sizes a scrolling panel's scroll bars only once it has a window; hidden and shown
+			// again, the page's panels (built before they had one) lay out their scroll bars.
+			target.Visible = false; target.Visible = true;
 
 			// 切り替え直前の処理
 			if(beforeSwitch != null) {
