@@ -148,7 +148,7 @@ namespace Dialogs
             get { return this._animateOnLoad; }
             set { this._animateOnLoad = value; }
         }
-        //: Tells if the modal has a fadeOut animation or not
+        //: No longer read: Dismiss closes the modal at once, without a fadeOut animation
         private bool _animateOnClose = true;
         public bool AnimateOnClose
         {
@@ -292,28 +292,12 @@ namespace Dialogs
         }
         public void Dismiss()
         {
-            // While a fade is running, a second dismiss request is ignored. This also blocks
-            // closing during the fade-in, until it has finished.
-            if (timer.Enabled) return;
-            if (_animateOnClose)
-            {
-                // Integer division: 150 / 30 gives a 5 ms interval. A duration smaller than the
-                // step count gives 0, which Timer rejects with an exception when the timer is
-                // enabled.
-                timer.Interval = _duration / this._steps;
-                // The direction must be set before the timer starts, so that the first tick
-                // already fades out.
-                _direction = -1;
-                timer.Enabled = true;
-            }
-            else
-            {
-                // Without animation, the form closes at once, instead of being closed from
-                // timer_Tick. A modeless form is disposed here too; a modal one is left to its
-                // ShowDialog, which still runs its message loop on it.
-                Close();
-                if (!this.Modal) this.Dispose();
-            }
+            // The form closes at once, also while it fades in: a fade-out's close would come after
+            // the caller has opened its next dialog, and Mono ignores closing a dialog that is not
+            // the top one. A modeless form is disposed here too; a modal one is left to its
+            // ShowDialog, which still runs its message loop on it.
+            Close();
+            if (!this.Modal) this.Dispose();
         }
 
         /**
