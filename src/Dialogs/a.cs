@@ -274,9 +274,6 @@ namespace Dialogs
             if (this.Opacity == 1 || this.Opacity == 0)
             {
                 timer.Enabled = false;
-                // Only a fade-out closes the form. A fade-in that reaches full opacity just stops
-                // the timer.
-                if (_direction == -1) this.Close();
             }
         }
         protected override void OnFormClosing(FormClosingEventArgs e)

@@ -370,6 +370,8 @@ namespace App.Navigation {
 
         public void BuildTiles() {
             int total = names.Count;
+            // Rows of three, at least three rows.
+            int rows = Math.Max(3, (total + 2) / 3);
 
             for (int i = 0; i < total; i++) {
                 int columns = 3;
@@ -389,7 +391,7 @@ namespace App.Navigation {
                 }
 
                 // The tile attaches itself to the container, so the reference is not kept.
-                _ = new ModuleTile(container, names[i], descriptions[i], images[i], handlers[i], tracker, newFlags[i], columns, Math.Max(3, (total + 2) / 3));
+                _ = new ModuleTile(container, names[i], descriptions[i], images[i], handlers[i], tracker, newFlags[i], columns, rows);
 
             }
 
