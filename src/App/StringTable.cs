@@ -3,7 +3,9 @@
 // placeholder per argument, a colour or a time of day parses, a library-parsed value is what the
 // library needs, an SVG document or shape that the sketch pad parses is one element of a tag the
 // program's SVG reader knows, holding the token; a separator or path command that the code writes
-// through an accessor and reads back as a literal is that literal).
+// through an accessor and reads back as a literal is that literal; an item offered for picking that
+// the code compares with its own names, the test modes and the planner's weekdays, is that name, and
+// the format that yields a weekday's name is that format).
 // The configuration's appSettings (key = accessor name) may give an accessor another value; only
 // service addresses use that. Generated from the accessors the code calls, one a line, sorted.
 using System.Configuration;
@@ -334,7 +336,7 @@ namespace App
         public static string FindCaption() => Token();
         public static string FindCourseCaption() => Token();
         public static string FirstLabelPrefix() => Token();
-        public static string FirstModeName() => Token();
+        public static string FirstModeName() => "Practice";
         public static string FirstPlaceholder() => Token();
         public static string FirstSeriesLabel() => Token();
         public static string FirstStepClass() => Token();
@@ -2403,7 +2405,7 @@ namespace App
         public static string SecondaryKeyC() => Token();
         public static string SecondaryKeyD() => Token();
         public static string SecondLabelPrefix() => Token();
-        public static string SecondModeName() => Token();
+        public static string SecondModeName() => "Study";
         public static string SecondPlaceholder() => Token();
         public static string SecondSeriesLabel() => Token();
         public static string SectionClose() => Token();
@@ -2693,7 +2695,7 @@ namespace App
         public static string thg() => Colour();
         public static string thh() => "en-US";
         public static string thi() => "HH:mm";
-        public static string ThirdModeName() => Token();
+        public static string ThirdModeName() => "Mock";
         public static string ThirdPlaceholder() => Token();
         public static string ThirdSeriesLabel() => Token();
         public static string thj() => Token();
@@ -3515,7 +3517,7 @@ namespace App
         public static string wdn() => Token();
         public static string wdu() => Token();
         public static string wea() => Token();
-        public static string WeekdayFormat() => Token();
+        public static string WeekdayFormat() => "dddd";
         public static string wei() => Token();
         public static string WeightsElement() => Token();
         public static string WelcomeMessage() => Token();
@@ -3932,13 +3934,13 @@ namespace App
         public static string xgk() => Token();
         public static string xgl() => Token();
         public static string xgm() => Token();
-        public static string xgn() => Token();
-        public static string xgo() => Token();
-        public static string xgp() => Token();
-        public static string xgq() => Token();
-        public static string xgr() => Token();
-        public static string xgs() => Token();
-        public static string xgt() => Token();
+        public static string xgn() => "SUNDAY";
+        public static string xgo() => "MONDAY";
+        public static string xgp() => "TUESDAY";
+        public static string xgq() => "WEDNESDAY";
+        public static string xgr() => "THURSDAY";
+        public static string xgs() => "FRIDAY";
+        public static string xgt() => "SATURDAY";
         public static string xgu() => Token();
         public static string xgv() => Token();
         public static string xgw() => Token();

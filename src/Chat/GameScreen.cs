@@ -185,9 +185,11 @@ namespace Chat
             int width = panel.Width;
             int height = panel.Height;
             int buttonAreaHeight = 60;
+            // One pixel over the width: Mono's measure wraps a row that fills the width exactly,
+            // where its layout keeps it on the row, so a pair of answers would be measured as two rows.
             this.questionFlow = new WrapPanel
             {
-                MaximumSize = new Size(width, 0),
+                MaximumSize = new Size(width + 1, 0),
                 AutoSize = true,
                 AutoSizeMode = AutoSizeMode.GrowAndShrink,
                 FlowDirection = FlowDirection.LeftToRight,

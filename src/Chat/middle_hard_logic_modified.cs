@@ -216,7 +216,9 @@ namespace Chat
             dial.ArcSize = dialSize / 10;
             countdown = dial;
 
-            answersPanel = new WrapPanel(){ MaximumSize = new Size(width, 0), AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink,
+            // One pixel over the width: Mono's measure wraps a row that fills the width exactly,
+            // where its layout keeps it on the row, so a pair of answers would be measured as two rows.
+            answersPanel = new WrapPanel(){ MaximumSize = new Size(width + 1, 0), AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink,
                 FlowDirection = FlowDirection.LeftToRight, Padding = new Padding(0), Top = countdown.Bottom + 4
             };
 

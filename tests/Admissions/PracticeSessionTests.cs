@@ -58,17 +58,6 @@ namespace Tests.Admissions
         }
 
         [Fact]
-        public void The_modes_the_setup_panel_gives_are_recognised()
-        {
-            // The setup panel's mode is a ContentPackage.EXAM_MODES name, upper-cased.
-            PracticeSession Session(ContentPackage.EXAM_MODES mode) => new PracticeSession(new List<ExamRecord>(), 60, mode.ToString().ToUpper(), "Mock");
-
-            Assert.True(Session(ContentPackage.EXAM_MODES.Practice).IsPracticeMode());
-            Assert.True(Session(ContentPackage.EXAM_MODES.Study).IsStudyMode());
-            Assert.True(Session(ContentPackage.EXAM_MODES.Mock).IsMockMode());
-        }
-
-        [Fact]
         public void Saved_session_resumes_with_its_answers_and_score()
         {
             PracticeSession session = MakeSession();

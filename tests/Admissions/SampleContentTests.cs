@@ -133,6 +133,35 @@ namespace Tests.Admissions
         }
 
         [Fact]
+        public void A_mode_picked_from_the_setup_panel_list_shows_its_time_field_and_runs_as_that_mode()
+        {
+            TestDatabase.UseFreshCopy();
+            ExamSetupPanel setup = new ExamSetupPanel(800, 600);
+            setup.LoadExam(Bank);
+            Form host = new Form();
+            host.Controls.Add(setup.Root());
+            host.Show();
+            FieldInfo Field(string name) => typeof(ExamSetupPanel).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
+            global::Dialogs.ComboBoxField mode = (global::Dialogs.ComboBoxField)Field("_modeField").GetValue(setup);
+            Control time = (Control)Field("_timeField").GetValue(setup);
+            List<QuizSet> groups = Bank.GetEnabledNames().Select(Bank.FindGroup).ToList();
+            // The session in the picked mode, upper-cased, as StartAsync builds it.
+            PracticeSession Pick(int index)
+            {
+                mode.Selector.SelectedIndex = index;
+                return new PracticeSession(groups, 1800, mode.GetInputText().ToUpper(), false, false, false, Bank.Config.ContentName);
+            }
+
+            Assert.True(Pick(1).IsStudyMode());
+            Assert.False(time.Visible);
+            Assert.True(Pick(0).IsPracticeMode());
+            Assert.True(time.Visible);
+            Assert.True(Pick(2).IsMockMode());
+            Assert.True(time.Visible);
+            host.Close();
+        }
+
+        [Fact]
         public void A_time_picked_in_the_setup_panel_reads_back_as_its_seconds()
         {
             TestDatabase.UseFreshCopy();

@@ -67,6 +67,8 @@ namespace Tests.Chat
             FlowLayoutPanel answers = Field<FlowLayoutPanel>(screen, "answersPanel");
             List<TrapezoidPanel> choices = Field<List<TrapezoidPanel>>(screen, "answerPanels");
             Assert.All(choices, choice => Assert.True(choice.Visible && choice.Bottom <= answers.Height, choice.Text));
+            // The answers lie two to a row, clear of the solution and next buttons' row below them.
+            Assert.True(answers.Bottom <= Field<ActionButton>(screen, "nextButton").Parent.Top, answers.Bounds.ToString());
 
             // A right answer (its cheque closes itself), the next question, then walking away, confirmed.
             Call(screen, "OnAnswerClick", choices[deck.CurrentLevel() - 1]);

@@ -21,5 +21,18 @@ namespace Tests.Navigation
             Assert.Equal(StringTable.TooFewDaysMessage(), scheduler.GetStatusMessage());
             Assert.Null(scheduler.GetPlan());
         }
+
+        [Fact]
+        public void A_plan_over_two_weeks_keeps_the_weekdays_ticked_in_the_planner()
+        {
+            // Monday 14 to Sunday 27 December, Monday to Friday ticked, as the planner names them.
+            int start = (int)FormatHelper.ToUnixSeconds(new DateTime(2026, 12, 14));
+            int end = (int)FormatHelper.ToUnixSeconds(new DateTime(2026, 12, 27));
+            List<string> weekdays = new List<string> { StringTable.xgo(), StringTable.xgp(), StringTable.xgq(), StringTable.xgr(), StringTable.xgs() };
+            BlockScheduler scheduler = new BlockScheduler(start, end, weekdays, new List<long>(), new List<LectureFolder>());
+
+            Assert.True(scheduler.TryPlan(), scheduler.GetStatusMessage());
+            Assert.Equal(StringTable.PlanReadyMessage(), scheduler.GetStatusMessage());
+        }
     }
 }

@@ -12,7 +12,8 @@ namespace ZenteVia.Properties
     /// in); a format has one placeholder per argument, and a template holds the placeholders
     /// that its callers replace; data that the code parses is the smallest value it accepts (an
     /// empty list, map, table or XML root, one country, and the one currency entry that price
-    /// lookups fall back to).
+    /// lookups fall back to), but for the course finder's faculties, those of the find data's
+    /// courses.
     /// </summary>
     internal class Resources
     {
@@ -205,7 +206,7 @@ namespace ZenteVia.Properties
         internal static Bitmap explosion => new Bitmap(1, 1);
         internal static Stream explosion_sound => Silence();
         internal static Bitmap export => new Bitmap(1, 1);
-        internal static string faculties => "[]";
+        internal static string faculties => "[\"Health Sciences\",\"Law\",\"Science\",\"Social Sciences\"]";
         internal static Bitmap file_file => new Bitmap(1, 1);
         internal static Bitmap filter => new Bitmap(1, 1);
         internal static Bitmap filter_edit => new Bitmap(1, 1);
