@@ -120,7 +120,11 @@ namespace App
 
         public static void SetRecentFiles(string json) => SetValue(nameof(SetRecentFiles), json);
 
-        public static string LoadSessions() => GetValue(nameof(StoreSessions), "");
+        /// <summary>
+        /// The saved study plans, a JSON map by name; an empty map while none is saved, which the
+        /// plan store adds its first plan to.
+        /// </summary>
+        public static string LoadSessions() => GetValue(nameof(StoreSessions), "{}");
 
         public static void StoreSessions(string json) => SetValue(nameof(StoreSessions), json);
 

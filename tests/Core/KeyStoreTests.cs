@@ -5,6 +5,7 @@ using Xunit;
 
 namespace Tests.Core
 {
+    [Collection("Database")]
     public class KeyStoreTests
     {
         [Fact]

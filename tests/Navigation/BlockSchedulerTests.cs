@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Admissions;
 using App;
 using App.Controls;
@@ -8,6 +9,7 @@ using Xunit;
 
 namespace Tests.Navigation
 {
+    [Collection("Database")]
     public class BlockSchedulerTests
     {
         [Fact]
@@ -33,6 +35,11 @@ namespace Tests.Navigation
 
             Assert.True(scheduler.TryPlan(), scheduler.GetStatusMessage());
             Assert.Equal(StringTable.PlanReadyMessage(), scheduler.GetStatusMessage());
+            // The planner saves the plan under the classroom's name, in a store that has none yet.
+            AppState2.UserDataDir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            KeyStore.iew();
+            Assert.True(global::Chat.SavedAnswerStore.SaveSession(scheduler.GetPlan(), "ADA"));
+            Assert.NotNull(global::Chat.SavedAnswerStore.LoadSession("ADA"));
         }
     }
 }

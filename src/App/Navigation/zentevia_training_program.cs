@@ -337,8 +337,8 @@ internal class CalendarForm {
  }
  private System.Windows.Forms.Panel CreateDayGrid ( int margin ) {
   // The grid width is capped at 350. Seven cells of 44 plus 2+2 margin take 336, so exactly seven
-  // fit per row.
-  System.Windows.Forms.FlowLayoutPanel grid = new System.Windows.Forms.FlowLayoutPanel (  ) { FlowDirection = System.Windows.Forms.FlowDirection.LeftToRight , AutoSize = true , AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink , MaximumSize = new System.Drawing.Size ( calendarPanel . Width - margin * 2 , 0 ) } ;
+  // fit per row; a WrapPanel, since Mono measures a plain flow panel as one row.
+  System.Windows.Forms.FlowLayoutPanel grid = new Dialogs.WrapPanel (  ) { FlowDirection = System.Windows.Forms.FlowDirection.LeftToRight , AutoSize = true , AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink , MaximumSize = new System.Drawing.Size ( calendarPanel . Width - margin * 2 , 0 ) } ;
   int spacing = 2 ;
   System.Windows.Forms.Padding cellMargin = new System.Windows.Forms.Padding ( spacing ) ;
   // 50 minus the margins on both sides minus 2 gives 44.
