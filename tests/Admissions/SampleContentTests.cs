@@ -132,15 +132,22 @@ namespace Tests.Admissions
             Assert.Equal(new[] { "Expand 3(a + 2).", "Solve 2x + 3 = 11." }, found.Select(i => i.Key.Text).OrderBy(i => i));
         }
 
-        [Fact]
-        public void A_mode_picked_from_the_setup_panel_list_shows_its_time_field_and_runs_as_that_mode()
+        // The setup panel on the sample bank, shown in a form of its own, on a fresh database.
+        private static ExamSetupPanel ShowSetupPanel(out Form host)
         {
             TestDatabase.UseFreshCopy();
             ExamSetupPanel setup = new ExamSetupPanel(800, 600);
             setup.LoadExam(Bank);
-            Form host = new Form();
+            host = new Form();
             host.Controls.Add(setup.Root());
             host.Show();
+            return setup;
+        }
+
+        [Fact]
+        public void A_mode_picked_from_the_setup_panel_list_shows_its_time_field_and_runs_as_that_mode()
+        {
+            ExamSetupPanel setup = ShowSetupPanel(out Form host);
             FieldInfo Field(string name) => typeof(ExamSetupPanel).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
             global::Dialogs.ComboBoxField mode = (global::Dialogs.ComboBoxField)Field("_modeField").GetValue(setup);
             Control time = (Control)Field("_timeField").GetValue(setup);
@@ -164,12 +171,7 @@ namespace Tests.Admissions
         [Fact]
         public void A_time_picked_in_the_setup_panel_reads_back_as_its_seconds()
         {
-            TestDatabase.UseFreshCopy();
-            ExamSetupPanel setup = new ExamSetupPanel(800, 600);
-            setup.LoadExam(Bank);
-            Form host = new Form();
-            host.Controls.Add(setup.Root());
-            host.Show();
+            ExamSetupPanel setup = ShowSetupPanel(out Form host);
             DateTimePicker picker = setup.Root().Controls.Cast<Control>().SelectMany(i => i.Controls.OfType<DateTimePicker>()).Single();
 
             Assert.Equal("1800", FormatHelper.ParseDurationToSeconds(picker.Text)); // the package's 00:30:00
