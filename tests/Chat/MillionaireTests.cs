@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using System.Windows.Forms.DataVisualization.Charting;
 using App;
 using App.Navigation;
 using Chat;
@@ -87,6 +88,19 @@ namespace Tests.Chat
             confirm.Stop();
             screen.ReleaseResources();
             return reached;
+        }
+
+        [Fact]
+        public void The_audience_lifeline_charts_one_column_for_each_remaining_answer_with_the_polls_shares()
+        {
+            // After the half lifeline two answers remain, B and D; B is the right one.
+            ChoiceChart poll = new ChoiceChart(new List<int> { 2, 4 }, 2);
+            using (Control panel = poll.CreateChart(400, 400))
+            {
+                Chart chart = ControlsOf(panel).OfType<Chart>().Single();
+                Assert.Equal(poll.percentages.Select(share => (double)share), chart.Series.Single().Points.Select(point => point.YValues[0]));
+                Assert.Equal(100, poll.percentages.Sum());
+            }
         }
 
         private static IEnumerable<Control> ControlsOf(Control parent)
