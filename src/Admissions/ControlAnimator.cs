@@ -168,7 +168,7 @@ namespace Admissions
             state["goal_top"] = top;
             int widthStep = (width - target.Width) / 20;
             int heightStep = (height - target.Height) / 20;
-            state["width_total_increment"] = Math.Sign(widthStep) * Convert.ToInt32(Math.Max(2, Math.Abs((float)widthStep)));
+            state["width_total_increment"] = Math.Sign(width - target.Width) * Convert.ToInt32(Math.Max(2, Math.Abs((float)widthStep)));
             state["height_total_increment"] = Math.Sign(heightStep) * Convert.ToInt32(Math.Max(2, Math.Abs((float)heightStep)));
             target.Visible = true;
             timer.Tag = state;
