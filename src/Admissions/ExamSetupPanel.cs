@@ -282,12 +282,21 @@ namespace Admissions
             shuffle = _shuffleQuestions.Checked; shuffleOptions = _shuffleOptions.Checked;
 
             //generate quiz container
-            session = await System.Threading.Tasks.Task.Run(() =>
+            try
             {
-                // Question shuffling only takes effect for registered users; option shuffling
-                // applies to everyone.
-                return new PracticeSession(scripts, time, mode, shuffle && AppState.IsRegistered, shuffleOptions, false, _section.Config.ContentName);
-            });
+                session = await System.Threading.Tasks.Task.Run(() =>
+                {
+                    // Question shuffling only takes effect for registered users; option shuffling
+                    // applies to everyone.
+                    return new PracticeSession(scripts, time, mode, shuffle && AppState.IsRegistered, shuffleOptions, false, _section.Config.ContentName);
+                });
+            }
+            catch (Exception ex)
+            {
+                _startButton.Enabled = true;
+                ControlFactory.ShowMessageDialog(ex.Message, StringTable.StartErrorTitle(), StringTable.GetString3(), null, null);
+                return;
+            }
             session.Category = subject;
             // Re-enabled before the checks below so that any early return leaves the button usable
             // again.
