@@ -439,7 +439,7 @@ class LectureEntry
             try
             {
                 System.IO.File.Delete(fullpath);
-                if (System.IO.Path.GetDirectoryName(fullpath) != System.IO.Path.GetTempPath()) System.IO.Directory.Delete(System.IO.Path.GetDirectoryName(fullpath), true);
+                if (System.IO.Path.GetDirectoryName(fullpath).TrimEnd(System.IO.Path.DirectorySeparatorChar, System.IO.Path.AltDirectorySeparatorChar) != System.IO.Path.GetTempPath().TrimEnd(System.IO.Path.DirectorySeparatorChar, System.IO.Path.AltDirectorySeparatorChar)) System.IO.Directory.Delete(System.IO.Path.GetDirectoryName(fullpath), true);
             }
             catch
             {
