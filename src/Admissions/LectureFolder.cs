@@ -316,17 +316,17 @@ class LectureFolder
     }
 
     /// <summary>
-    /// The folder leaves the workspace before its directory is deleted, so a failed delete still
-    /// leaves it unlisted.
+    /// The folder leaves the workspace before its cover is deleted, so a failed delete still
+    /// leaves it unlisted. The root is shared by every folder, so only this folder's cover goes.
     /// </summary>
     public void DeleteFolder()
     {
         Workspace.RemoveFolder(this);
 
-        string libraryFolder = RootPath();
-        if (Directory.Exists(libraryFolder))
+        string coverPath = CoverImagePath();
+        if (File.Exists(coverPath))
         {
-            Directory.Delete(libraryFolder, true);
+            File.Delete(coverPath);
         }
     }
 
