@@ -191,8 +191,9 @@ namespace Admissions
 				ChallengeResultRepository.ClearResults(delegate
 				{
 					SetBusy(false);
-					// The cache is not cleared here. If results already holds rows, this
-					// redisplays the cached list rather than reloading.
+					// The cache is emptied here, so UpdateResults reloads from the server
+					// rather than redisplaying the old list.
+					results.Clear();
 					UpdateResults();
 				});
 			}, StringTable.GetString3(), StringTable.GetString3());
