@@ -141,7 +141,7 @@ namespace Admissions
                     return ((int)Math.Round(TotalScore, 0)).ToString() ?? StringTable.GetString3();
                 }
 
-                double totalRatio = Math.Round(TotalScore / MaxScore, 0);
+                double totalRatio = Math.Round(MaxScore, 0);
                 return ((int)Math.Round(TotalScore, 0)).ToString() + StringTable.GetString5() + ((int)totalRatio).ToString();
             }
 
@@ -150,7 +150,7 @@ namespace Admissions
                 return ((int)Math.Round(Score, 0)).ToString() ?? StringTable.GetString3();
             }
 
-            double ratio = Math.Round(Score / MaxScore, 0);
+            double ratio = Math.Round(MaxScore, 0);
             return ((int)Math.Round(Score, 0)).ToString() + StringTable.GetString5() + ((int)ratio).ToString();
         }
         /// <summary>
