@@ -21,7 +21,7 @@ namespace Admissions
         private int _correct;
         /// <summary>
         /// Fixed item amount from the session total; used as the divisor in TargetPerHour and
-        /// TargetPercent, so zero is only guarded in TargetPerHour.
+        /// TargetPercent, so zero is guarded in both.
         /// </summary>
         private int _pos;
         /// <summary>
@@ -376,9 +376,13 @@ namespace Admissions
         /// <returns></returns>
         public double TargetPercent()
         {
-            // Integer arithmetic runs before conversion to double, so fractions are dropped; e.g.
-            // 100 * 7 / 9 = 77, not 77.78.
-            return 100 * ItemCount / DurationMinutes;
+            if (DurationMinutes == 0)
+            {
+                return 0;
+            }
+
+            // Double arithmetic keeps fractions; e.g. 100 * 7 / 9 = 77.78.
+            return ((double)100) * ItemCount / DurationMinutes;
         }
 
         /// <summary>
