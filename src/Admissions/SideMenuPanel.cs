@@ -62,12 +62,14 @@ namespace Admissions
 
             ImageExtensions.CaptureControlImage(hostPanel);
             TitleLabel.Text = title;
+            MenuPageBase previousPage;
+            if (menuPages.TryGetValue(currentMenu, out previousPage))
+                previousPage.Deactivate();
             currentMenu = menu;
             ClearContent();
             MenuPageBase page = menuPages[menu];
             page.Activate();
             contentPanel.Controls.Add(page.MenuControl);
-            menuPages[currentMenu].Deactivate();
         }
 
         public void SelectMenuWithControl(MenuList menu, Control control, string title = "")
