@@ -534,7 +534,7 @@ namespace Admissions
             answeredCount = Convert.ToInt32(state[StringTable.AnsweredKey()]);
             currentKey = state[StringTable.CurrentTopicKey()].ToString();
             active = true;
-            completed = true;
+            completed = false;
             // The start time is reset to now, so timing starts again from the resume rather than
             // from the original start.
             startTime = Convert.ToInt32(StringHelpers.FileTimeToUnixSeconds(DateTime.Now.ToFileTime()));
