@@ -148,6 +148,8 @@ namespace AiChat {
                 // Setting the selection raises SelectedIndexChanged, which applies the filter and
                 // updates the empty state.
                 subjectBox.SelectedIndex = 0;
+            } else {
+                bookmarkList.SetBookmarks(bookmarks);
             }
             UpdateEmptyState();
         }
