@@ -6,8 +6,8 @@ namespace AiChat {
         protected string key;
         protected object value;
         /// <summary>
-        /// Holds an absolute Unix time after ExtendTtl, yet the constructor stores the raw ttl
-        /// argument; 0 means it never expires.
+        /// Holds an absolute Unix time after the constructor or ExtendTtl; 0 means it never
+        /// expires.
         /// </summary>
         protected int ttlSeconds;
         protected int createdAt;
@@ -32,8 +32,8 @@ namespace AiChat {
         public CacheEntry(string entryKey, object entryValue = null, int ttl = 0) {
             key = entryKey;
             value = entryValue;
-            ttlSeconds = ttl;
             createdAt = (int)App.Controls.FormatHelper.NowInUnixSeconds();
+            ttlSeconds = ttl > 0 ? createdAt + ttl : ttl;
         }
         public bool IsExpired() {
             // Compares the current Unix time against ttlSeconds as an absolute deadline; e.g.
