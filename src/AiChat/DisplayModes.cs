@@ -118,6 +118,11 @@ namespace AiChat
                 return false;
             }
 
+            if (swatches[index] == selected)
+            {
+                selected = null;
+            }
+
             swatches.RemoveAt(index);
             Controls.RemoveAt(index);
 
