@@ -69,11 +69,15 @@ namespace AiChat
         public long PressDuration { get { return (DateTime.Now.ToFileTime() - pressTime) / 10000; } }
         public bool Enabled { get { return enabled; } set { enabled = value; } }
         System.Timers.Timer timer;
+        private System.Threading.SynchronizationContext tapContext;
         private void OnTimerElapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
-            // The timer is one-shot. It raises Elapsed on a thread-pool thread, not the UI thread,
-            // so the Tapped callback fired from here runs off the UI thread.
-            timer.Stop(); FireDelayedTap();
+            // The timer is one-shot. It raises Elapsed on a thread-pool thread, so the delayed tap
+            // is posted back to the context that started the timer when one is available.
+            timer.Stop();
+            var context = tapContext;
+            if (context != null) context.Post(_ => FireDelayedTap(), null);
+            else FireDelayedTap();
         }
         public event Action<float, float> Dragged;
         public event Action<float, float> Tapped;
@@ -198,6 +202,7 @@ namespace AiChat
                         if (!waitingForDoubleTap)
                         {
                             waitingForDoubleTap = true;
+                            tapContext = System.Threading.SynchronizationContext.Current;
                             timer.Interval = DoubleTapInterval;
                             timer.Start();
                         }
