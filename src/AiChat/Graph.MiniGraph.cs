@@ -285,7 +285,7 @@ namespace AiChat
         {
             // Skips the update before any canvas exists or when the theme is unchanged. With no
             // canvas, nightMode is also left as it is.
-            if ((gameCanvas == null) || (night == nightMode))
+            if ((miniGraph == null) || (night == nightMode))
             {
                 return;
             }
@@ -349,7 +349,7 @@ namespace AiChat
             // threshold line. Otherwise an empty FunctionSeries, with no Function set, is added
             // only to keep the legend entry.
             bool createY = true;
-            if (varialbes.Count > 1)
+            if (varialbes.Count > 0)
             {
                 if (varialbes.Contains(name))
                 {
