@@ -358,9 +358,9 @@ namespace AiChat
         {
             List<string> names = expression.GetVariables();
             bool flag = true;
-            // The value is constant when there is at most one name, or when every name is a known
+            // The value is constant when there are no names, or when every name is a known
             // variable and the solved variable is not among them.
-            if (names.Count > 1)
+            if (names.Count > 0)
             {
                 if (names.Contains(variableName))
                 {
