@@ -331,8 +331,8 @@ namespace AiChat
 		public static Dictionary<string, double> ComputeImageStats(Bitmap image)
 		{
 			Rectangle rect = new Rectangle(0, 0, image.Width, image.Height);
-			BitmapData data = image.LockBits(rect, System.Drawing.Imaging.ImageLockMode.ReadOnly, image.PixelFormat);
-			int bytesPerPixel = Image.GetPixelFormatSize(image.PixelFormat) / 8;
+			BitmapData data = image.LockBits(rect, System.Drawing.Imaging.ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
+			int bytesPerPixel = Image.GetPixelFormatSize(PixelFormat.Format24bppRgb) / 8;
 			int height = image.Height;
 			int width = image.Width;
 			int stride = data.Stride;
