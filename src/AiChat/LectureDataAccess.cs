@@ -53,9 +53,9 @@ namespace AiChat
             AsyncInvoker.RunThenAsync<LectureTestTable>(() =>
             {
                 var dbContext = new ZenteViaContext();
-                // There is no username filter, so SingleOrDefault throws when more than one user
-                // has a row for this code.
-                return dbContext.LectureTestTable.SingleOrDefault(d => d.MaterialCode.Equals(materialCode));
+                // There is no username filter, so when more than one user has a row for this
+                // code, the first returned is used.
+                return dbContext.LectureTestTable.FirstOrDefault(d => d.MaterialCode.Equals(materialCode));
             }, completeCB);
         }
 
