@@ -56,7 +56,8 @@ namespace AiChat
 			{
 				NamedOnnxValue.CreateFromTensor(App.StringTable.EncoderInputName(), inputTensor)
 			};
-			var encoderOutput = encoder.Run(encoderInputs).First();
+			var encoderResults = encoder.Run(encoderInputs);
+			var encoderOutput = encoderResults.First();
 			Tensor<float> memory = encoderOutput.AsTensor<float>();
 			// Decoding starts from token 1, which matches the processor's default start id. The
 			// configured start id is not used here.
@@ -65,6 +66,7 @@ namespace AiChat
 			// Memory is copied once and reused on every decode step, so the encoder runs only
 			// once.
 			var memoryTensor = new DenseTensor<float>(memory.ToArray(), memory.Dimensions);
+			encoderResults.Dispose();
 
 			for (int step = 0; step < this.processor.MaxDecodeSteps; step++)
 			{
@@ -80,7 +82,8 @@ namespace AiChat
 					NamedOnnxValue.CreateFromTensor(App.StringTable.DecoderMemoryName(), memoryTensor),
 					NamedOnnxValue.CreateFromTensor(App.StringTable.DecoderTokensName(), tokenTensor)
 				};
-				var decoderOutput = decoder.Run(decoderInputs).First();
+				var decoderResults = decoder.Run(decoderInputs);
+				var decoderOutput = decoderResults.First();
 				Tensor<float> logits = decoderOutput.AsTensor<float>();
 				float[] allLogits = logits.ToArray();
 				var dims = logits.Dimensions;
@@ -88,6 +91,7 @@ namespace AiChat
 				// takes the final row of size vocab from the flat buffer.
 				float[] lastLogits = new float[dims[dims.Length - 1]];
 				Array.Copy(allLogits, allLogits.Length - lastLogits.Length, lastLogits, 0, lastLogits.Length);
+				decoderResults.Dispose();
 				// Greedy decoding: on ties, IndexOf picks the lowest id.
 				int next = Array.IndexOf(lastLogits, lastLogits.Max());
 				if (next == processor.EndTokenId)
