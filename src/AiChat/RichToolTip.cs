@@ -218,9 +218,10 @@ namespace AiChat
             //文本集
             if (Items == null || Items.Count == 0)
             {
-                // The fallback text is always drawn in white, whatever ForeColor is, so a light
-                // FillColor makes it hard to read.
-                TextRenderer.DrawText(e.Graphics, e.ToolTipText ?? string.Empty, TextFont, e.Bounds, Color.White, TextFormatFlags.NoPrefix | TextFormatFlags.EndEllipsis | TextFormatFlags.VerticalCenter);
+                // The fallback text is drawn in ForeColor, or in black or white by the brightness of
+                // FillColor when ForeColor matches FillColor.
+                Color fallbackColor = ForeColor.ToArgb() != FillColor.ToArgb() ? ForeColor : (FillColor.GetBrightness() > 0.5f ? Color.Black : Color.White);
+                TextRenderer.DrawText(e.Graphics, e.ToolTipText ?? string.Empty, TextFont, e.Bounds, fallbackColor, TextFormatFlags.NoPrefix | TextFormatFlags.EndEllipsis | TextFormatFlags.VerticalCenter);
                 return;
             }
             // The interpolation mode is saved and restored so that bicubic scaling for the icons
