@@ -320,12 +320,14 @@ namespace AiChat
 
         private void OnDragged(float x, float y) => this.UpdateSelectionAsync();
 
-        private void OnReleased(float x, float y)
+        private async void OnReleased(float x, float y)
         {
             Rectangle rectangle = this.GetSelection();
-            // A short wait lets a running redraw finish before the selection is checked.
-            if (this.busy)
-                Thread.Sleep(100);
+            // Waits without blocking the UI thread until a running redraw finishes before the selection is checked.
+            while (this.busy && !this.closing)
+                await Task.Delay(100);
+            if (this.closing)
+                return;
             // A release on a selection under minSize restores the plain overlay and keeps it open
             // for another try.
             if (rectangle.Width < this.minSize || rectangle.Height < this.minSize)
