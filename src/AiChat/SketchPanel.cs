@@ -301,7 +301,7 @@ namespace AiChat
 			// This waits on a pool thread, not the UI thread. The loop ends early as soon as
 			// pendingIdle is cleared.
 			await Task.Run(() => WaitForIdle());
-			if (pendingIdle != null && pending == pendingIdle)
+			if (pendingIdle != null && ReferenceEquals(pending, pendingIdle))
 			{
 				pendingIdle?.Invoke();
 			}
