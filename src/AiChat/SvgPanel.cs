@@ -230,10 +230,10 @@ namespace AiChat
         private void OnGestureDragStarted(float x, float y) { Cursor = Cursors.SizeAll; }
         private void OnGestureReleased(float x, float y) { Cursor = Cursors.Hand; }
         /// <summary>
-        /// The wheel always zooms about the panel centre, not the cursor position. AllowZoom is not
+        /// The wheel always zooms about the panel centre, not the cursor position. AllowZoom is
         /// checked here.
         /// </summary>
-        private void OnGestureWheel(float factor, float x, float y) { ZoomCentered(factor); }
+        private void OnGestureWheel(float factor, float x, float y) { if (!AllowZoom) return; ZoomCentered(factor); }
 
         public SvgElement HitTest(float x, float y, bool recursive, bool exact) { return SvgDocument.HitTest(x, y, ClientSize.Width, ClientSize.Height, ContentAlignment, ViewMatrix, recursive, exact); }
         public void DisableInteraction()
