@@ -118,7 +118,12 @@ namespace Animation
         {
             elaspedTime = 0;
             lastIteration = 0;
-            if (tempImage != null)   tempImage.Dispose();
+            if (tempImage != null)
+            {
+                if (canvas.Image == tempImage) canvas.Image = null;
+                tempImage.Dispose();
+                tempImage = null;
+            }
         }
 
         protected void ClearCanvasImage()
@@ -289,14 +294,14 @@ namespace Animation
 
             if (canWidth > canHeight)
             {
-                outInterHeight = (canHeight - startingOutWidth)/ maxIter;
+                outInterHeight = (canHeight - startingOutWidth)/ Math.Max(1, maxIter);
                 outInterWidth = canWidth * outInterHeight / canHeight;
                 inInterHeight = startingOutWidth;
                 inInterWidth = canWidth * inInterHeight / canHeight;
             }
             else
             {
-                outInterWidth = (canWidth - startingOutWidth)/ maxIter;
+                outInterWidth = (canWidth - startingOutWidth)/ Math.Max(1, maxIter);
                 outInterHeight = canHeight * outInterWidth / canWidth;
                 inInterWidth = startingOutWidth;
                 inInterHeight = canHeight * inInterWidth / canWidth;
