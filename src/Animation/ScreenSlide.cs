@@ -93,6 +93,7 @@ namespace Animation
         /// </summary>
         public void Stop()
         {
+            if (timer == null) return;
             animationContainer.Left = endPoint.X;
             animationContainer.Top = endPoint.Y;
 
