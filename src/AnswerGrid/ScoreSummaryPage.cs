@@ -34,9 +34,8 @@ namespace AnswerGrid
             double target = Summary.TargetPerHour();
             double score = Summary.ScorePerHour();
             // Pace percent is score rate over target rate, truncated toward zero; a zero target
-            // gives infinity or NaN in double, and the int cast of that is not a meaningful
-            // percent.
-            int percent = (int)(score * 100.0 / target);
+            // would give infinity or NaN in double, so it is shown as zero percent instead.
+            int percent = target == 0.0 ? 0 : (int)(score * 100.0 / target);
             this.AddRing(StringTable.GetString2550(), NumericHelpers.FormatNumber(score, 3), percent);
         }
 
