@@ -116,8 +116,6 @@ namespace App.Banners
 			_ctrl.Height = overallHeight;
 
 			b.Dispose();
-			// This also disposes the Graphics passed in from paint event args.
-			g.Dispose();
 		}
 
 		#region Public Methods
@@ -132,6 +130,7 @@ namespace App.Banners
 			_ctrl.Invalidate(); // Force paint.
 			Graphics g = _ctrl.CreateGraphics();
 			Draw(g);
+			g.Dispose();
 		}
 
 		#endregion
