@@ -165,7 +165,6 @@ namespace App.Banners
 
 			backPath.Dispose(); backPath = null;
 			b.Dispose(); b = null;
-			g.Dispose(); g = null;
 		}
 
 		private void DrawToggle(Graphics g, Rectangle r)
@@ -223,6 +222,7 @@ namespace App.Banners
 			_ctrl.Invalidate(); // Force paint.
 			Graphics g = _ctrl.CreateGraphics();
 			Draw(g);
+			g.Dispose();
 		}
 
 		#endregion
