@@ -883,6 +883,12 @@ namespace App.Banners
 			foreach (KeyValuePair<string, float[]> segment in this.segments)
 			{
 				string command = segment.Key;
+				string smoothPrevious = (command == "S" || command == "s") ? "CcSs" : ((command == "T" || command == "t") ? "QqTt" : null);
+				if (smoothPrevious != null && (lastCommand.Length != 1 || smoothPrevious.IndexOf(lastCommand[0]) < 0))
+				{
+					control2X = currentX;
+					control2Y = currentY;
+				}
 				lastCommand = command;
 				float[] value = segment.Value;
 				// currentPoint holds the position before each segment. After the loop it is
@@ -952,6 +958,8 @@ namespace App.Banners
 				case "Q":
 					control1X = value[0];
 					control1Y = value[1];
+					control2X = control1X;
+					control2Y = control1Y;
 					endX = value[2];
 					endY = value[3];
 					currentX = endX;
@@ -961,6 +969,8 @@ namespace App.Banners
 				case "q":
 					control1X = value[0] + currentX;
 					control1Y = value[1] + currentY;
+					control2X = control1X;
+					control2Y = control1Y;
 					endX = value[2] + currentX;
 					endY = value[3] + currentY;
 					currentX = endX;
@@ -991,9 +1001,9 @@ namespace App.Banners
 					break;
 				case "S":
 					// Smooth curves reflect the previous second control point about the current
-					// point. Example: current (10,10) and last control (8,6) give (12,14). Before
-					// any curve, control2 is still (0,0), so the reflection is twice the current
-					// point.
+					// point. Example: current (10,10) and last control (8,6) give (12,14). After a
+					// command that is not a cubic curve, control2 is first set to the current
+					// point, so the reflection is the current point.
 					control1X = currentX * 2f - control2X;
 					control1Y = currentY * 2f - control2Y;
 					control2X = value[0];
@@ -1020,7 +1030,7 @@ namespace App.Banners
 					break;
 				case "T":
 					// For T and t, the reflected point is stored as control2 too, so a following T
-					// or S reflects this quadratic's control point.
+					// or t reflects this quadratic's control point.
 					control1X = currentX * 2f - control2X;
 					control1Y = currentY * 2f - control2Y;
 					control2X = control1X;
@@ -1161,12 +1171,8 @@ namespace App.Banners
 				(-x1 - centerXp) / radiusX,
 				(-y1 - centerYp) / radiusY
 			});
-			// VectorAngle gives the parametric angle on a circle. Atan2 with the radii turns it
-			// into the true geometric angle on the ellipse, which is what SKPath.ArcTo measures in
-			// its oval rectangle.
-			double parametricStart = startAngle;
-			startAngle = Math.Atan2(radiusY * Math.Sin(startAngle), radiusX * Math.Cos(startAngle));
-			sweepAngle = Math.Atan2(radiusY * Math.Sin(sweepAngle + parametricStart), radiusX * Math.Cos(sweepAngle + parametricStart)) - startAngle;
+			// VectorAngle gives the parametric angle on the ellipse, which is what SKPath.ArcTo
+			// measures, since it maps a unit circle onto its oval rectangle.
 			// The sweep sign must follow the sweep flag. A flag of 0 forces a negative
 			// (counter-clockwise) sweep and a flag of 1 a positive one, by adding or subtracting a
 			// full turn.
