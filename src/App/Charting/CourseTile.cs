@@ -150,6 +150,7 @@ namespace App.Charting
 
             Graphics g = ctlBase.CreateGraphics();
             DrawCardContent(g);
+            g.Dispose();
 
             return ctlBase;
         }
@@ -160,14 +161,14 @@ namespace App.Charting
             if (IsSelected) return;
 
             BackColor = DefaultBackColor;
-            DrawCardContent(((Control)sender).CreateGraphics());
+            using (Graphics g = ((Control)sender).CreateGraphics()) DrawCardContent(g);
         }
         private void CtlBase_MouseEnter(object sender, EventArgs e)
         {
             if (IsSelected) return;
 
             BackColor = SelectedHoverColor;
-            DrawCardContent(((Control)sender).CreateGraphics());
+            using (Graphics g = ((Control)sender).CreateGraphics()) DrawCardContent(g);
         }
         private void CtlBase_Click(object sender, EventArgs e)
         {
@@ -217,9 +218,8 @@ namespace App.Charting
             Rectangle RectText = GetTextRect();
             TextRenderer.DrawText(g, Text, TextFont, RectText, TextForeColor, Color.Transparent, TextFormatFlags.WordBreak | TextFormatFlags.VerticalCenter);
 
-            // Every caller hands over a Graphics it no longer needs, so the drawing routine
-            // disposes it, including the one from PaintEventArgs.
-            g.Dispose();
+            // The caller owns the Graphics and disposes it when needed; the one from
+            // PaintEventArgs belongs to the framework.
         }
 
         public override void Refresh()
@@ -229,6 +229,7 @@ namespace App.Charting
             BaseControl.Invalidate();
             Graphics g = BaseControl.CreateGraphics();
             DrawCardContent(g);
+            g.Dispose();
         }
 
         /// <summary>
