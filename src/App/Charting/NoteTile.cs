@@ -103,18 +103,25 @@ namespace App.Charting
 
             Graphics g = ctlBase.CreateGraphics();
             DrawCardContent(g);
+            g.Dispose();
 
             return ctlBase;
         }
         private void CtlBase_MouseLeave(object sender, EventArgs e)
         {
             BackColor = DefaultBackColor;
-            DrawCardContent(((Control)sender).CreateGraphics());
+            using (Graphics g = ((Control)sender).CreateGraphics())
+            {
+                DrawCardContent(g);
+            }
         }
         private void CtlBase_MouseEnter(object sender, EventArgs e)
         {
             BackColor = HoverBackColor;
-            DrawCardContent(((Control)sender).CreateGraphics());
+            using (Graphics g = ((Control)sender).CreateGraphics())
+            {
+                DrawCardContent(g);
+            }
         }
         private void CtlBase_Click(object sender, EventArgs e)
         {
@@ -174,9 +181,6 @@ namespace App.Charting
 
             // Arrow is centred vertically against the whole tile, header included.
             g.DrawImage(Arrow, new PointF(ColumnWidth - Arrow.Width - 10, (ControlVtSize - Arrow.Height) / 2));
-
-            // Disposes the Graphics passed in, as every caller expects.
-            g.Dispose();
         }
 
         /// <summary>
@@ -196,6 +200,7 @@ namespace App.Charting
             BaseControl.Invalidate();
             Graphics g = BaseControl.CreateGraphics();
             DrawCardContent(g);
+            g.Dispose();
         }
     }
 }
