@@ -108,8 +108,8 @@ namespace App.Charting
 			PlotArea plotSettings = this.gke;
 			SKPoint dataOrigo = plotSettings.gsc();
 			SKRect plotRect = plotSettings.gsb();
-			SKPoint pt2d = new SKPoint(plotRect.Left, dataOrigo.Y);
-			SKPoint pt2 = new SKPoint(plotRect.Right, dataOrigo.Y);
+			SKPoint pt2d = new SKPoint(dataOrigo.X, plotRect.Top);
+			SKPoint pt2 = new SKPoint(dataOrigo.X, plotRect.Bottom);
 			SKPaint axisPaint = this.glf();
 			SKPaint markPaint = this.glg();
 			foreach (float category in this.gld().Keys)
