@@ -144,9 +144,10 @@ namespace App.Charts.Axes
       this.Maximum((float)values.Max());
       this.BinCount(bins);
 
-      // Bins are equal width over [min, max]. When all values are equal, the width is zero and the
-      // division below is not finite.
+      // Bins are equal width over [min, max]. When all values are equal, the range is zero, so the
+      // default width of 1 is used instead.
       this.BinWidth((this.Maximum() - this.Minimum()) / this.BinCount());
+      if (this.BinWidth() == 0f) this.BinWidth(1f);
       this.Counts(new int[this.BinCount()]);
       this.Labels().Clear();
 
