@@ -112,15 +112,16 @@ namespace App.Charts.Axes
             // scale; for example with scale (2, 3) and origin (10, 100), the data point (1, 1)
             // maps to (12, 97).
             SKMatrix transformer = SKMatrix.CreateScaleTranslation(graphDividedFragment.Scale().X, -graphDividedFragment.Scale().Y, graphDividedFragment.Origin().X, graphDividedFragment.Origin().Y);
-            // Transform changes the stored path itself, so every Draw call applies the mapping
-            // again on top of the previous one.
-            this.Path.Transform(transformer);
+            // The mapping is applied to a copy, so the stored path keeps its data coordinates.
+            SKPath transformedPath = new SKPath(this.Path);
+            transformedPath.Transform(transformer);
             // The fill is drawn before the outline so the outline stays visible over the fill.
-            canvas.DrawPath(this.Path, fillingEditor);
+            canvas.DrawPath(transformedPath, fillingEditor);
             if (strokingEditor != null)
             {
-                canvas.DrawPath(this.Path, strokingEditor);
+                canvas.DrawPath(transformedPath, strokingEditor);
             }
+            transformedPath.Dispose();
         }
         /// <summary>Draws this shape.</summary>
         /// <param name="canvas">The canvas.</param>
