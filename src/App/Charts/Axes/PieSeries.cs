@@ -24,9 +24,9 @@ namespace App.Charts.Axes
         public float StrokeWidth { get; set; } = 1f;
 
         /// <summary>
-        /// Defaults to 1, which leaves the slices almost fully transparent unless callers set it.
+        /// Defaults to 255, which draws the slices fully opaque unless callers set it.
         /// </summary>
-        public byte Alpha { get; set; } = 1;
+        public byte Alpha { get; set; } = 255;
 
         public PieSeries()
         {
