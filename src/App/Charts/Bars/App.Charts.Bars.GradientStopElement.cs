@@ -38,13 +38,13 @@ namespace App.Charts.Bars
             if (style != null)
             {
                 // Opacities scale to 0–255, and a negative value counts as unset. When both are
-                // set they are averaged: 0.4 and 0.8 give 102 and 204, then 153.
+                // set they are multiplied together with the colour's own alpha.
                 int firstAlpha = (int)((style.FillOpacity * 255f));
                 int secondAlpha = (int)((style.Opacity * 255f));
 
                 if (firstAlpha >= 0 && secondAlpha >= 0)
                 {
-                    color = color.WithAlpha((byte)((firstAlpha + secondAlpha) / 2));
+                    color = color.WithAlpha((byte)(color.Alpha * firstAlpha * secondAlpha / (255 * 255)));
                 }
                 else if (firstAlpha >= 0)
                 {
