@@ -36,9 +36,8 @@ namespace App.Charts.Bars
         {
             ElementStyle style = new ElementStyle();
             style.ParseStyle(declarations.Trim());
-            // Dictionary.Add throws on a duplicate trimmed selector, so a sheet that repeats a
-            // selector fails to construct.
-            rules.Add(selector.Trim(), style);
+            // A repeated trimmed selector replaces the rule stored for it earlier in the sheet.
+            rules[selector.Trim()] = style;
         }
 
         public ElementStyle GetRule(string selector)
