@@ -328,9 +328,8 @@ namespace App.Charts.Bars
                 return false;
             }
             double num = Evaluate();
-            // Values outside the Int32 range make Convert.ToInt32 throw instead of returning
-            // false.
-            return Convert.ToInt32(num) == num;
+            // Values outside the Int32 range, infinity and NaN return false.
+            return num >= int.MinValue && num <= int.MaxValue && Convert.ToInt32(num) == num;
         }
 
         public bool IsLinearTerms()
@@ -831,8 +830,8 @@ namespace App.Charts.Bars
 
         /// <summary>
         /// Adds two terms. Two plain numbers fold into one number. Like terms become (a ±
-        /// b)·common, where each coefficient keeps its own sign. Unlike terms come back wrapped as
-        /// two factors of a product, not as a sum.
+        /// b)·common, where each coefficient keeps its own sign. Unlike terms come back wrapped
+        /// together as a single sum factor.
         /// </summary>
         public Expression3 Add3(Expression3 other)
         {
@@ -846,8 +845,7 @@ namespace App.Charts.Bars
                 Expression2 left = new Expression2(this);
                 Expression2 right = new Expression2(other);
                 Expression3 expression = new Expression3();
-                expression.Terms.Add(new WrappedExpression(left));
-                expression.Terms.Add(new WrappedExpression(right));
+                expression.Terms.Add(new WrappedExpression(new Expression2(left.GetTerms().Concat(right.GetTerms()).ToList())));
                 return expression;
             }
             Expression3 common = Clone().WithoutConstants();
