@@ -446,11 +446,12 @@ namespace App.Charts.Bars
 
                     if (smooth == true)
                     {
-                        // With smoothing on, segments of exactly two points are not drawn at all.
+                        // With smoothing on, segments of exactly two points are drawn as a straight line.
                         if (segment.Count > 2)
                         {
                             DrawSmoothCurve(canvas, segment.ToArray(), linePaint);
                         }
+                        else canvas.DrawPoints(SkiaSharp.SKPointMode.Polygon, segment.ToArray(), linePaint);
                     }
                     else canvas.DrawPoints(SkiaSharp.SKPointMode.Polygon, segment.ToArray(), linePaint);
                 }
