@@ -377,6 +377,11 @@ namespace App.Controls {
                 return x;
             }
 
+            // A smaller x gives the difference the other way round with a leading minus sign.
+            if (IsLessThan(x, y)) {
+                return MathHelpers.MinusSymbol + SubtractNumbers(y, x, z);
+            }
+
             var num = 0;
             var num2 = 0;
             if (length2 > 0) {
@@ -402,6 +407,15 @@ namespace App.Controls {
 
             var num3 = num - num2;
             return SubtractNumbers(x, y, z) + num3;
+        }
+
+        /// <summary>
+        /// True when the digit string x is smaller in value than the digit string y.
+        /// </summary>
+        private static bool IsLessThan(string x, string y) {
+            var a = x.TrimStart('0');
+            var b = y.TrimStart('0');
+            return a.Length != b.Length ? a.Length < b.Length : string.CompareOrdinal(a, b) < 0;
         }
 
         /// <summary>
