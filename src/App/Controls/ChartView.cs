@@ -373,6 +373,9 @@ namespace App.Controls
         private Chart InitializeData(IEnumerable<double> xData, IEnumerable<double> yData, SeriesChartType chartType, string chartTitle = "Chart", string chartAxisXTitle = "x", string chartAxisYTitle = "Frequency", string chartLegend = "", bool isShowPoint = true, bool isVisibleInLegend = true, bool chartAxisYShowMinorGridLines = false, ChartDashStyle borderDashStyle = ChartDashStyle.Solid)
         {
             PlotChart = new Chart();
+            LastInterval = 0;
+            LastMinimum = 0;
+            LastMaximum = 0;
             var series = AddSeries(xData, yData, chartType, chartLegend, isShowPoint, isVisibleInLegend, null, borderDashStyle);
             // Min and Max throw on empty xData, so at least one X value is required.
             var area = SetChartArea(xData.Count(), chartAxisXTitle, chartAxisYTitle, chartAxisYShowMinorGridLines, true, xData.Min(), xData.Max());
@@ -398,6 +401,9 @@ namespace App.Controls
         private Chart InitializeData(IEnumerable<string> xLabelData, IEnumerable<double> yData, SeriesChartType chartType, string chartTitle = "Chart", string chartAxisXTitle = "x", string chartAxisYTitle = "Frequency", string chartLegend = "", bool isShowPoint = true, bool isVisibleInLegend = true, bool chartAxisYShowMinorGridLines = false, ChartDashStyle borderDashStyle = ChartDashStyle.Solid)
         {
             PlotChart = new Chart();
+            LastInterval = 0;
+            LastMinimum = 0;
+            LastMaximum = 0;
             var series = AddSeries(xLabelData, yData, chartType, chartLegend, isShowPoint, isVisibleInLegend, borderDashStyle: borderDashStyle);
             var area = SetChartArea(xLabelData.Count(), chartAxisXTitle, chartAxisYTitle, chartAxisYShowMinorGridLines, false, 0, 0);
             var legend = SetLegend();
@@ -527,7 +533,7 @@ namespace App.Controls
                 }
                 num = MathHelpers.RoundSignificant(num, IntervalDigits);
             }
-            // The interval never shrinks while this instance lives. Adding a series with a narrow
+            // The interval never shrinks until a new chart is built. Adding a series with a narrow
             // range keeps the wider spacing set by an earlier, wider series. For example, a first
             // interval of 10 followed by a computed 2 stays at 10.
             num = Math.Max(num, LastInterval);
