@@ -745,6 +745,7 @@ namespace App.Controls
                 // This footprint is the divisor below, so a child at Left 0 and width 0 makes it
                 // zero.
                 int originalTotalWidth = child.Width + (2 * originalLeft);
+                if (originalTotalWidth == 0) { return; }
                 child.Width = ((leftAvailable - (child.Margin.Left + child.Margin.Right)) * child.Width) / originalTotalWidth;
                 child.Left = (leftAvailable - (child.Width + child.Margin.Left + child.Margin.Right)) / 2;
             }
@@ -979,7 +980,11 @@ namespace App.Controls
         {
             Control cttControl = (Control)sender;
             int wControlPadding = 10;
-            SizeF wControlTextSize = cttControl.CreateGraphics().MeasureString(cttControl.Text, cttControl.Font);
+            SizeF wControlTextSize;
+            using (Graphics wGraphics = cttControl.CreateGraphics())
+            {
+                wControlTextSize = wGraphics.MeasureString(cttControl.Text, cttControl.Font);
+            }
             int wWidth = Convert.ToInt32(wControlTextSize.Width) + wControlPadding + 5;
             int wHeight = Convert.ToInt32(wControlTextSize.Height) + wControlPadding;
             cttControl.Width = wWidth;
