@@ -35,7 +35,7 @@ namespace App.Controls
             int result = 0;
             foreach (T item in source)
             {
-                if (item.Equals(value)) { return result; }
+                if (System.Collections.Generic.EqualityComparer<T>.Default.Equals(item, value)) { return result; }
                 result++;
             }
             return -1;
@@ -52,11 +52,11 @@ namespace App.Controls
             // The element count is the distance divided by step, plus one, because both ends are
             // included.
             int length = (Math.Abs(end - start) / step) + 1;
-            int direction = (length == 1) ? 1 : Math.Sign(end - start + 1);
+            int direction = (length == 1) ? 1 : Math.Sign(end - start);
             int[] array = new int[length];
             int index = 0;
             int i = start;
-            while (i <= end)
+            while (index < length)
             {
                 array[index] = i;
                 index++;
@@ -68,12 +68,12 @@ namespace App.Controls
         public static decimal TruncateDecimal(this decimal value, int decimals) { return Convert.ToDecimal(TruncateDouble((double)value, decimals)); }
         /// <summary>
         /// Cuts the value after the given number of decimals by working on its text. When the first
-        /// dropped digit is 5 or more (character code 53 or above), it adds one unit in the last
-        /// kept place.
+        /// dropped digit is 5 or more (character code 53 or above), it moves the result one unit
+        /// away from zero in the last kept place.
         /// </summary>
         public static double TruncateDouble(this double value, int decimals)
         {
-            string text = value.ToString();
+            string text = value.ToString(System.Globalization.CultureInfo.InvariantCulture);
             int length = text.Length;
             string result = StringTable.GetString3();
             int decimalCount = 0;
@@ -87,13 +87,13 @@ namespace App.Controls
                 if (!pastPoint && code == 46) { pastPoint = true; }
                 else
                 {
-                    if (pastPoint && decimalCount == decimals) { if (code >= 53) { roundUp = Math.Pow(10, -decimals); } break; }
+                    if (pastPoint && decimalCount == decimals) { if (code >= 53) { roundUp = Math.Sign(value) * Math.Pow(10, -decimals); } break; }
                     if (pastPoint && decimalCount == 0) { result += StringTable.GetString18(); }
                     result += text[i];
                     if (pastPoint) { decimalCount++; }
                 }
             }
-            return Convert.ToDouble(result) + roundUp;
+            return Convert.ToDouble(result, System.Globalization.CultureInfo.InvariantCulture) + roundUp;
         }
 
         /// <param name="mean">Media</param>
