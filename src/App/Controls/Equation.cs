@@ -155,11 +155,11 @@ namespace App.Controls {
                 Expression3 half = second.Copy();
                 second.Sign2(MathHelpers.PlusSymbol);
                 // The square added to both sides is built from the coefficient divided by the
-                // fixed term and then halved. Its sign does not depend on the sign of the linear
+                // fixed term and then squared. Its sign does not depend on the sign of the linear
                 // term.
                 Expression2 square = (Expression2)second.Copy().DivideBy(new Expression3(StringTable.GetString17(), null));
                 square.Render(null, null);
-                square = square.DivideByNumber(2D);
+                square = (Expression2)((Expression3)square).MultiplyBy((Expression3)square);
                 LeftSide = LeftSide.AddExpression(square);
                 RightSide = RightSide.AddExpression(square);
                 EquationSolver.AddStepLinesToList(ref steps, LeftSide.ToString(), RightSide.Render(null, null), separator);
@@ -267,7 +267,7 @@ namespace App.Controls {
                 }
                 if (mode == WhatStaysLeft.ALL_UNKNOWNS) {
                     if ((!(leftTerm == null)) && leftTerm.HasUnknown()) kept.AddTerm(leftTerm);
-                    else if (!(leftTerm == null)) moved.AddTerm(leftTerm);
+                    else if (!(leftTerm == null)) moved.SubtractTerm(leftTerm.Copy());
                     if ((!(rightTerm == null)) && rightTerm.HasUnknown()) kept.SubtractTerm(rightTerm);
                     else if (!(rightTerm == null)) moved.AddTerm(rightTerm);
                     continue;
