@@ -304,9 +304,9 @@ namespace App.Controls
             return frick;
         }
         /// <summary>
-        /// Runs all three solvers first and then takes the earliest one reporting success, checked
-        /// in the order quadratic, linear, formula. All three always run, so an exception in any of
-        /// them escapes even if an earlier one would have succeeded.
+        /// Runs the solvers and then takes the earliest one reporting success, checked in the order
+        /// quadratic, linear, formula. The formula solver runs only when neither earlier one
+        /// succeeded.
         /// </summary>
         public static Dictionary<string, Object> SolveFirstSuccessful(string x)
         {
@@ -322,7 +322,9 @@ namespace App.Controls
 
             Dictionary<string, Object> check = SolveQuadraticEquation(x, StringTable.GetString22());
             Dictionary<string, Object> check2 = SolveLinearEquation(x, StringTable.GetString22());
-            Dictionary<string, Object> check3 = SolveEquation(x, StringTable.GetString22());
+            Dictionary<string, Object> check3 = (System.Convert.ToDouble(check[StringTable.GetString82()]) == 1
+                || System.Convert.ToDouble(check2[StringTable.GetString82()]) == 1)
+                ? null : SolveEquation(x, StringTable.GetString22());
 
             if (System.Convert.ToDouble(check[StringTable.GetString82()]) == 1)
             {
