@@ -1917,8 +1917,9 @@ namespace App.Controls
                 }
                 if (dc)
                 {
+                    int before = this.TermCount();
                     RemoveTerms(by, 1);
-                    removed++;
+                    removed += before - this.TermCount();
                 }
             }
             if (y)
@@ -2163,6 +2164,7 @@ namespace App.Controls
                 }
                 count--;
             }
+            this.NormalizeConnectors();
         }
 
         /// <summary>
@@ -2215,7 +2217,7 @@ namespace App.Controls
             Expression2 powerX = this.powers[x];
             Expression2 powerY = this.powers[y];
             // Connectors differ, so swap unless the later factor is already the divided one.
-            if (connectorX != connectorY)
+            if (!ConnectorsCompatible(connectorX, connectorY))
             {
                 return !(connectorY == TermItemConnector.DIVIDE);
             }
@@ -2374,7 +2376,10 @@ namespace App.Controls
             if (ContainsVariable(variable))
             {
                 int index = this.items.IndexOf(variable);
-                result.RemoveTerms(index, 1);
+                if (index >= 0)
+                {
+                    result.RemoveTerms(index, 1);
+                }
             }
             result.EnsureNonEmpty();
             return result;
@@ -2542,20 +2547,25 @@ namespace App.Controls
                 Expression2 power = this.powers[index];
                 Expression2 baseValue = this.bases[index];
                 Operation root = (Operation)this.items[index];
-                // With no power, a non-integer power or a power of ±1, the root is replaced by the
-                // term from GetTerm and the method returns after that one change. A null from
-                // GetTerm ends the loop and leaves the root in place.
+                // With no power or a power of ±1, the root is replaced by the term from GetTerm,
+                // on its side of the fraction bar, and the method returns after that one change. A
+                // non-integer power, or a null from GetTerm, ends the loop and leaves the root in
+                // place.
                 if (power == null ||
                     !power.IsSingleConstant() ||
                     KindOf(power.SingleConstantValue()) != TermItemType.INTEGER)
                 {
+                    if (power != null)
+                    {
+                        break;
+                    }
                     Expression3 term = root.GetTerm();
                     if (term == null)
                     {
                         break;
                     }
                     RemoveTerms(index, 1);
-                    this.InsertExpression(index, term, TermItemConnector.TIMES);
+                    this.InsertExpression(index, term, connector);
                     return;
                 }
                 int exponent = Convert.ToInt32(power.SingleConstantValue());
@@ -2567,7 +2577,7 @@ namespace App.Controls
                         break;
                     }
                     this.RemoveTerms(index, 1);
-                    this.InsertExpression(index, term, TermItemConnector.TIMES);
+                    this.InsertExpression(index, term, exponent > 0 ? connector : (connector == TermItemConnector.DIVIDE ? TermItemConnector.TIMES : TermItemConnector.DIVIDE));
                     return;
                 }
                 if (exponent < 0)
@@ -3173,7 +3183,7 @@ namespace App.Controls
             sign = MathHelpers.PlusSymbol;
             if (sum == null)
             {
-                sum.AddTerm(new Expression3(StringTable.GetString11(), (StepRecorder)null));
+                sum = new Expression2(StringTable.GetString11(), (StepRecorder)null);
                 this.AppendItem(0, Expression3.TermItemType.ZERO, null, null, Expression3.TermItemConnector.NONE);
             }
             else if (sum.ItemCount() == 1)
