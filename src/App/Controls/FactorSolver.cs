@@ -118,8 +118,9 @@ namespace App.Controls
        factors.Add(expression.Clone());
        return result;
       }
-      // When every root is found, the product of the linear factors is returned as the result.
-      if (factorCount == degree)
+      // When every root is found and the leading coefficients agree, the product of the linear
+      // factors is returned as the result.
+      if (factorCount == degree && Math.Round(LeadingValue(product) - coefficients[0], MathHelpers.Precision) == 0.0)
       {
        result[StringTable.GetString360()] = factors;
        result[StringTable.GetString361()] = product;
@@ -155,6 +156,16 @@ namespace App.Controls
       }
       result[StringTable.GetString361()] = product;
       return result;
+     }
+
+     private static double LeadingValue(Expression3 product)
+     {
+      Expression3 expanded = product.Copy();
+      expanded.RunRule(null, null);
+      Expression2 multiplied = (Expression2)expanded.Values2()[0];
+      multiplied.Render(null, null);
+      multiplied.SortTerms(null);
+      return multiplied.GetItemValues()[0];
      }
 
      /// <summary>
