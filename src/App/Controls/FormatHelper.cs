@@ -33,7 +33,7 @@ namespace App.Controls
             string[] texts = new string[values.Length];
             for (int i = 0; i < values.Length; i++)
             {
-                texts[i] = ToShortDuration(values[i].ToString());
+                texts[i] = ToShortDuration(((long)values[i]).ToString());
             }
             return texts;
         }
@@ -258,7 +258,7 @@ namespace App.Controls
         public static string UnixToTimeAgo(long unixSeconds)
         {
             var time = FromUnixSeconds(unixSeconds);
-            return TimeUntil(time);
+            return ToTimeAgo(unixSeconds);
         }
         public static string TimeUntil(DateTime time)
         {
