@@ -204,7 +204,7 @@ namespace App.Controls
                 {
                     var2axisY = variables[0];
                 }
-                else
+                else if (variables.Count > 1)
                 {
                     var2axisY = variables[1];
                 }
