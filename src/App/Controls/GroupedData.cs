@@ -168,7 +168,7 @@ namespace App.Controls {
             // The first value whose running frequency reaches each position is taken. With values
             // 1,2,3 and frequencies 1,2,1, the cumulative counts are 1,3,4, so both positions 2
             // and 3 land on value 2, and the median is 2.
-            for (int i = 0; i < GroupCount; ++i) {
+            for (int i = 0; i < _kvp.Count; ++i) {
                 _b3 = false;
                 KeyValuePair<double, double> kvp = _kvp[i];
                 _cum = _cum + kvp.Value;
