@@ -250,9 +250,9 @@ namespace App.Controls {
 
       table.Rows.Add(StringTable.GetString49(), StringTable.GetString49(), StringTable.GetString49());
 
-      // With frequencies 2, 5 and 3 and the modal class 20-29, this gives 19.5 + 2 / (2 + 3) * 10
-      // = 23.5. Zero before and after frequencies divide zero by zero.
-      double mode = lowerLimit + frequencyBefore / (frequencyBefore + frequencyAfter) * width;
+      // With frequencies 2, 5 and 3 and the modal class 20-29, this gives 19.5 + 3 / (3 + 2) * 10
+      // = 25.5. Neighbours equal to the modal frequency divide zero by zero.
+      double mode = lowerLimit + (maxFrequency - frequencyBefore) / ((maxFrequency - frequencyBefore) + (maxFrequency - frequencyAfter)) * width;
 
       lines.Add(MarkupBuilder.WorkingsCloseMarkup + MarkupBuilder.ToMarkupTable(table, StringTable.GetString395(), StringTable.GetString395()));
 
