@@ -280,8 +280,9 @@ namespace App.Controls
         {
             // A full Bitmap copy is made first so that Clone works on any Image subtype. The area
             // must lie inside the image, or Clone throws.
-            Bitmap bitmap = new Bitmap(image);
-            return bitmap.Clone(area, bitmap.PixelFormat);
+            using (Bitmap bitmap = new Bitmap(image)) {
+                return bitmap.Clone(area, bitmap.PixelFormat);
+            }
         }
 
         /// <summary>
@@ -1088,7 +1089,7 @@ namespace App.Controls
 
                 penroundborder.Dispose();
 
-                var rec2 = new Rectangle(0, 0, size.Width - 2 * borderWidth, size.Height - 2 * borderWidth); // 矩形减去描边部分
+                var rec2 = new Rectangle(borderWidth, borderWidth, size.Width - 2 * borderWidth, size.Height - 2 * borderWidth); // 矩形减去描边部分
                 graphics.FillRectangle(brush, rec2);                        // 填充背景
             } else {
                 graphics.FillRectangle(brush, rec);                         // 填充背景
@@ -1328,12 +1329,14 @@ namespace App.Controls
                 switch (name)
                 {
                     case "M":
+                        path.StartFigure();
                         startX = args[0];
                         startY = args[1];
                         curX = startX;
                         curY = startY;
                         break;
                     case "m":
+                        path.StartFigure();
                         startX = args[0] + curX;
                         startY = args[1] + curY;
                         curX = startX;
@@ -1388,6 +1391,8 @@ namespace App.Controls
                     case "Q":
                         ctrl1X = args[0];
                         ctrl1Y = args[1];
+                        ctrl2X = ctrl1X;
+                        ctrl2Y = ctrl1Y;
                         endX = args[2];
                         endY = args[3];
                         // The quadratic curve is passed to AddBeziers as a cubic whose two control
@@ -1405,6 +1410,8 @@ namespace App.Controls
                     case "q":
                         ctrl1X = args[0] + curX;
                         ctrl1Y = args[1] + curY;
+                        ctrl2X = ctrl1X;
+                        ctrl2Y = ctrl1Y;
                         endX = args[2] + curX;
                         endY = args[3] + curY;
                         points = new List<PointF>();
@@ -1884,10 +1891,13 @@ namespace App.Controls
         public static Image LoadImageFromFile(String path)
         {
             Image image;
-            // The image is decoded from a stream opened read-only, and the using block closes it,
-            // so the file is not held open by the returned image.
+            // The image is decoded from an in-memory copy of a stream opened read-only, and the
+            // using block closes the file stream, so the file is not held open by the returned image.
             using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read)) {
-                image = Image.FromStream(fs);
+                var ms = new MemoryStream();
+                fs.CopyTo(ms);
+                ms.Position = 0;
+                image = Image.FromStream(ms);
                 fs.Close();
             }
             return image;
@@ -1989,8 +1999,10 @@ namespace App.Controls
             // thickness 10 gives an 80x80 circle at (10,10), so the pen stroke stays inside the
             // control.
             float min = Math.Min(host.Width, host.Height) - 2 * thickness;
-            Pen drawPen = new Pen(new SolidBrush(trackColor), thickness);        //画笔
-            Pen drawPen1 = new Pen(new SolidBrush(progressColor), thickness);       //画笔
+            var trackBrush = new SolidBrush(trackColor);
+            var progressBrush = new SolidBrush(progressColor);
+            Pen drawPen = new Pen(trackBrush, thickness);        //画笔
+            Pen drawPen1 = new Pen(progressBrush, thickness);       //画笔
 
             // Round caps make both ends of the progress arc rounded instead of square.
             drawPen1.SetLineCap(LineCap.Round, LineCap.Round, DashCap.Round);//这个为了让画笔结束是圆形的
@@ -2004,6 +2016,11 @@ namespace App.Controls
             // degrees (twelve o'clock) and sweeps clockwise, lies on top of it. For example,
             // percent 25 gives an angle of 90, a quarter turn ending at three o'clock.
             graphic.DrawArc(drawPen1, rect, -90, angel);
+            drawPen.Dispose();
+            drawPen1.Dispose();
+            trackBrush.Dispose();
+            progressBrush.Dispose();
+            graphic.Dispose();
 
         }
     }
