@@ -108,7 +108,7 @@ public class ImageSlideEffect
 		t.Enabled = false;
 		// This compares the scaled width against the duration cap, so how it ends depends on attr
 		// and the speed values.
-		if (Math.Abs(currentWidth) >= time)
+		if (Math.Abs(currentWidth) >= time || v >= end)
 		{
 			//最終的にメソッドを起動
 			Finish();
@@ -117,7 +117,7 @@ public class ImageSlideEffect
 		v += interval / 1000f;
 		// Elapsed time is clamped to the duration, so the width stops changing once time is
 		// reached.
-		v = Math.Min(v, time);
+		v = Math.Min(v, end);
 		float size = acceleration2 * v + 0.5f * v * v * currentpro;
 		currentWidth = this.acceleration*size;
 		// Each frame draws on a fresh copy of the new content. Earlier canvases and Graphics
