@@ -185,7 +185,7 @@ namespace App.Controls
         /// empty string, so the three lists always have equal length.
         /// </summary>
         public static Dictionary<string, List<string>> ExtractOperations(string x,
-            string constantRegex= "\\d+(?=_\\(\\w+\\))",
+            string constantRegex= "\\d+(?:\\.\\d+)?(?=_\\(\\w+\\))",
             string variableRegex = "(?<=_\\()\\w+(?=\\))",
             string binaryOperatorRegex = "[+\\-*/]")
         {
@@ -269,7 +269,7 @@ namespace App.Controls
             int result = 1;
             foreach (var item in x)
             {
-                result = (Convert.ToInt32(item) * result) / ucln;
+                result = (Convert.ToInt32(item) * result) / new List<int> { Convert.ToInt32(item), result }.Gcd();
             }
             return result;
         }
@@ -340,7 +340,7 @@ namespace App.Controls
         public static double RoundDecimals(double x, int y)
         {
             int z = OrderOfMagnitude(x);
-            return Math.Round(x, Math.Max(y, y + z), MidpointRounding.AwayFromZero);
+            return Math.Round(x, Math.Min(15, Math.Max(y, y + z)), MidpointRounding.AwayFromZero);
         }
 
         public static double[] RoundAll(double[] x, int z)
