@@ -14,6 +14,7 @@ namespace App.Controls
         private float sweepAngle = 45;
         private float startAngle;
         private Rectangle pieBounds;
+        private bool pieBoundsDefaulted;
         private ContentAlignment textAlign = ContentAlignment.MiddleCenter;
         /// <summary>
         /// Transparent is ignored and the previous colour is kept.
@@ -21,7 +22,7 @@ namespace App.Controls
         public Color FillColor { get => fillColor; set {if(value != Color.Transparent) { fillColor = value; Invalidate(); }  } }
         public float StartAngle { get => startAngle; set { startAngle = value; Invalidate(); } }
         public float SweepAngle { get => sweepAngle; set { sweepAngle = value; Invalidate(); } }
-        public Rectangle PieBounds { get => pieBounds; set { pieBounds = value; Invalidate(); } }
+        public Rectangle PieBounds { get => pieBounds; set { pieBounds = value; pieBoundsDefaulted = false; Invalidate(); } }
         /// <summary>
         /// Stored only; the label is always drawn centred whatever this is set to.
         /// </summary>
@@ -49,11 +50,13 @@ namespace App.Controls
         }
         private void EnsureBounds()
         {
-            // Bounds default on first paint to Location and Size, which are in parent coordinates,
-            // so a panel placed away from the origin draws the pie offset. Only a zero width
-            // triggers this default.
-            if (pieBounds.Width == 0)
-                pieBounds = new Rectangle(Location, Size);
+            // Bounds default to the client rectangle and follow it on every paint until set
+            // explicitly. Only a zero width triggers this default.
+            if (pieBounds.Width == 0 || pieBoundsDefaulted)
+            {
+                pieBounds = ClientRectangle;
+                pieBoundsDefaulted = true;
+            }
         }
         private void DrawPie(Graphics gr)
         {
