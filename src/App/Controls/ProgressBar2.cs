@@ -27,12 +27,12 @@ namespace App.Controls
         private int barThickness;
         private bool showNeedle = true;
         /// <summary>
-        /// These setters do not call Invalidate, so a new value shows only after the next repaint,
+        /// Apart from Value, these setters do not call Invalidate, so a new value shows only after the next repaint,
         /// for example on a resize or text change.
         /// </summary>
         public int Maximum { get => maximum; set => maximum = value; }
         public int Minimum { get => minimum; set => minimum = value; }
-        public int Value { get => progressValue; set => progressValue = value; }
+        public int Value { get => progressValue; set { progressValue = value; Invalidate(); } }
         public LineCap StartCap { get => startCap; set => startCap = value; }
         public LineCap EndCap { get => endCap; set => endCap = value; }
         public Color TrackColor { get => trackColor; set => trackColor = value; }
