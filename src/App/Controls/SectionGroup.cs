@@ -69,13 +69,18 @@ class SectionGroup
         {
             to.ParentSection = this;
         }
-        // Calling this again reuses the panels but empties them; BuildControl then re-adds the
-        // header and item panel in order.
+        // Calling this again reuses the panels but empties them (an open group's items are added
+        // back); BuildControl then re-adds the header and item panel in order.
         if (destn != null)
         {
             basic2!.Controls.Clear();
             destn.Controls.Clear();
             destn.Controls.Add(ld);
+            if (IsExpanded)
+            {
+                IsExpanded = false;
+                Expand();
+            }
         }
         else
         {
