@@ -178,7 +178,7 @@ namespace App.Controls
                 Match match = Regex.Match(part, AngleUnitPattern(), RegexOptions.IgnoreCase);
                 if (match.Success)
                 {
-                    Operation.SetAngleUnit(match.Groups[2].Value.StartsWith(DegreePrefix()) ? Operation.AngleUnit.DEGREE : Operation.AngleUnit.RADIAN);
+                    Operation.SetAngleUnit(match.Groups[2].Value.StartsWith(DegreePrefix(), StringComparison.OrdinalIgnoreCase) ? Operation.AngleUnit.DEGREE : Operation.AngleUnit.RADIAN);
                 }
                 else
                 {
