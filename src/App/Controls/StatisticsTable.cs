@@ -462,6 +462,8 @@ class StatisticsTable
         {
             p = MathHelpers.CleanEntries(x.Split(Separator[0]), true);
             q = Array.ConvertAll<string, double>(MathHelpers.CleanEntries(y.Split(Separator[0]), true), Convert.ToDouble);
+            // Values past the last label have no label to pair with and are left out.
+            if(q.Length > p.Length) Array.Resize(ref q, p.Length);
         }
 
         var ab = new ChartView();
