@@ -966,10 +966,9 @@ namespace App.Controls
                         double product = Convert.ToDouble(groupValues[0]) * number;
                         groupValues[0] = product;
                         // The stored value is rounded to MathHelpers.Precision only when rounding
-                        // changes its Int32 conversion. Convert.ToInt32 throws OverflowException
-                        // when the value is outside the Int32 range or not a number, which
-                        // includes the infinity from dividing by 0.
-                        if (Convert.ToInt32(product) != Convert.ToInt32(Math.Round(product, MathHelpers.Precision)))
+                        // changes its nearest whole value. Values outside the Int32 range and the
+                        // infinity from dividing by 0 are compared as doubles.
+                        if (Math.Round(product) != Math.Round(Math.Round(product, MathHelpers.Precision)))
                         {
                             groupValues[0] = Math.Round(product, MathHelpers.Precision);
                         }
@@ -978,7 +977,7 @@ namespace App.Controls
                     {
                         double quotient = Convert.ToDouble(groupValues[0]) / number;
                         groupValues[0] = quotient;
-                        if (Convert.ToInt32(quotient) != Convert.ToInt32(Math.Round(quotient, MathHelpers.Precision)))
+                        if (Math.Round(quotient) != Math.Round(Math.Round(quotient, MathHelpers.Precision)))
                         {
                             groupValues[0] = Math.Round(quotient, MathHelpers.Precision);
                         }
@@ -1013,8 +1012,8 @@ namespace App.Controls
                 }
             }
             // The starting 1 is dropped only when no constant was folded and the first kept entry
-            // is not multiplied, so a leading division keeps its 1 as numerator.
-            if ((constantCount == 0) && (groupValues.Count > 1) && (groupConnectors[1] != Expression3.TermItemConnector.TIMES))
+            // is not divided, so a leading division keeps its 1 as numerator.
+            if ((constantCount == 0) && (groupValues.Count > 1) && (groupConnectors[1] != Expression3.TermItemConnector.DIVIDE))
             {
                 groupValues.RemoveAt(0);
                 groupFactors.RemoveAt(0);
