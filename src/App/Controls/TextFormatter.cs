@@ -484,6 +484,7 @@ namespace App.Controls
 				int questionLen = getE - (getS + id);
 				if (questionLen < 1)
 				{
+					startIndex = getE + ie;
 					continue;
 				}
 				// Each item becomes one row, and its text is split into cells on the first
