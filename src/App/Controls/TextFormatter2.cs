@@ -249,7 +249,7 @@ namespace App.Controls
                 working = working.Replace(value, placeholder);
                 percents[placeholder] = value;
             }
-            if (!Regex.Replace(working, StringTable.GetString574(), StringTable.GetString3()).Replace(working, StringTable.GetString575()).Contains(StringTable.GetString5()))
+            if (!Regex.Replace(working, StringTable.GetString574(), StringTable.GetString3()).Replace(StringTable.GetString575(), StringTable.GetString3()).Contains(StringTable.GetString5()))
             {
                 return formula;
             }
