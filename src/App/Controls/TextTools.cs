@@ -265,7 +265,7 @@ public class TextTools
             string p3 = j3.Trim();
             // The delimiter item is left uncleaned so that IndexOf(delimiter) in the callers still
             // finds it.
-            p3 =    p3.Equals(delimiter) ? p3 : CleanPhrase(p3) ;
+            p3 =    p3.Equals(delimiter.ToLower()) ? delimiter : CleanPhrase(p3) ;
             if (p3.Length > 0)
             {
                 p6.Add(p3);
