@@ -54,9 +54,9 @@ class TopicHandler
 
         y = MathHelpers.CleanEntries(y, true);
 
-        if(CurrentTopic == SubTopics.CALCULATOR)
+        if(CurrentTopic == SubTopics.CALCULATOR && y.Length > 0)
         {
-            // Only the first cleaned entry is evaluated; this fails if cleaning leaves no entries.
+            // Only the first cleaned entry is evaluated; if cleaning leaves no entries, null is returned.
             return SolveCalculation(y[0]);
         }
 
