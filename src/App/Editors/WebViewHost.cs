@@ -104,9 +104,9 @@ public bool IsNavigationComplete() { return navigationComplete; }
 
 public static String EscapeScriptText(String text)
 {
-// Only backslash, double quote and newline are escaped, so the output is safe only inside a
+// Only backslash, double quote, carriage return and newline are escaped, so the output is safe only inside a
 // double-quoted JavaScript string; backslashes go first so the later escapes are not doubled.
-return text.Replace("\\","\\\\").Replace("\"","\\\"").Replace("\n","\\n");
+return text.Replace("\\","\\\\").Replace("\"","\\\"").Replace("\r","\\r").Replace("\n","\\n");
 }
 
 // 执行 JS，无需关心结果
@@ -300,7 +300,8 @@ if (GetScriptHandlers().Count>0&&!String.IsNullOrEmpty(message))
 {
 try
 {
-var values=JsonConvert.DeserializeObject<Dictionary<String,Object>>(message);
+String parsed=message.StartsWith("\"")?JsonConvert.DeserializeObject<String>(message):message;
+var values=JsonConvert.DeserializeObject<Dictionary<String,Object>>(parsed);
 if (values != null)
 {
 // Every matching key runs its handler, so one message can trigger several handlers.
