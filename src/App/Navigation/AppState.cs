@@ -583,16 +583,16 @@ namespace App.Navigation
             // pointed at WebTemplatePath.
             var isIn = AppState2.IsRegistered;
             html = isIn ? ReplaceEmbeddedFilePaths(html) : html;
-            var w = (isIn ? Resources.cbt_html_template : Resources.cbt_html_webbrowser_template)
-                .Replace("https://ZenteViaCBT.com/", isIn ? "https://zenteviacbt.local/" : WebTemplatePath);
+            var w = (isIn ? Resources.cbt_html_template : Resources.cbt_html_webbrowser_template);
 
 
             string encode = GetDefaultFooter();
             // The page content is inserted last, so the earlier replacements never rewrite text
             // inside it.
             var s = w.Replace("https://ZenteViaCBT.com/content", GetSiteName())
-                .Replace("content/ZenteVia.exe.config", encode)
-                .Replace("https://ZenteViaCBT.com/$Content", html);
+                .Replace("content/ZenteVia.exe.config", encode);
+            s = Regex.Replace(s, @"https://ZenteViaCBT\.com/(?!\$Content)", m => isIn ? "https://zenteviacbt.local/" : WebTemplatePath);
+            s = s.Replace("https://ZenteViaCBT.com/$Content", html);
             return s;
         }
         /// <summary>
@@ -602,10 +602,10 @@ namespace App.Navigation
         public static string RenderTemplateText(string html, string lyrics = "")
         {
             var isIn = AppState2.IsRegistered;
-            html = html.Replace("https://ZenteViaCBT.com/", isIn ? "https://zenteviacbt.local/" : WebTemplatePath);
             var encode = GetDefaultFooter();
             html = html.Replace("https://ZenteViaCBT.com/content", GetSiteName());
             html = html.Replace("content/ZenteVia.exe.config", encode);
+            html = Regex.Replace(html, @"https://ZenteViaCBT\.com/(?!\$Content)", m => isIn ? "https://zenteviacbt.local/" : WebTemplatePath);
             html = html.Replace("https://ZenteViaCBT.com/$Content", lyrics);
             return html;
         }
