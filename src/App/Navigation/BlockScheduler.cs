@@ -84,6 +84,8 @@ namespace App.Navigation
             planned = false;
             plan = null;
             candidates = new List<Candidate>();
+            order = null;
+            cursor = 0;
             remainingMinutes = 0;
             foreach (LectureFolder folder in folders)
             {
