@@ -782,17 +782,14 @@ internal class ControlFactory
 			// still passed to the callback in full as the last two arguments.
 			int startSeconds = (int)StringHelpers.FileTimeToUnixSeconds(startPicker.Value.ToFileTime());
 			int endSeconds = (int)StringHelpers.FileTimeToUnixSeconds(endPicker.Value.ToFileTime());
-			// Integer division by 86400 then multiplying back truncates to the start of the day in
-			// whole UTC days. For example, 1700050000 becomes 1699920000. This boundary follows
-			// the Unix day, not the local calendar day.
-			startSeconds = startSeconds / 86400 * 86400;
-			// The end is moved to the last second of its day, so the range includes the whole end
-			// day. For example, 1700050000 becomes 1699920000 + 86399 = 1700006399. Start and end
-			// are not compared, so an end before the start is passed through as it is.
-			endSeconds = endSeconds / 86400 * 86400 + 86399;
-			// The title shows the pickers' own dates in local time, while the seconds above are
-			// rounded to UTC day boundaries. The two can therefore name different days near
-			// midnight.
+			// The start is moved to the beginning of the picked local calendar day.
+			startSeconds = (int)StringHelpers.FileTimeToUnixSeconds(startPicker.Value.Date.ToFileTime());
+			// The end is moved to the last second of its local day, so the range includes the whole
+			// end day. Start and end are not compared, so an end before the start is passed
+			// through as it is.
+			endSeconds = (int)StringHelpers.FileTimeToUnixSeconds(endPicker.Value.Date.AddDays(1).ToFileTime()) - 1;
+			// The title shows the pickers' own dates in local time, matching the local day
+			// boundaries used for the seconds above.
 			string title = string.Concat(exportTitle, StringTable.GetRangePrefix(), startPicker.Value.ToLocalTime().ToString(StringTable.GetDateFormat()), StringTable.GetRangeSeparator(), endPicker.Value.ToLocalTime().ToString(StringTable.GetDateFormat()));
 			onExportRequested?.Invoke(title, startSeconds, endSeconds, startPicker.Value.ToFileTime(), endPicker.Value.ToFileTime());
 		}, StringTable.GetString3(), StringTable.GetString3());
