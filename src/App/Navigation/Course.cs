@@ -107,8 +107,7 @@ namespace App.Navigation
         }
         /// <summary>
         /// Serialises every numeric field, including groups that were absent on input and were
-        /// therefore written as zeros. Element text is escaped, but the keyword list is not passed
-        /// through EscapeSpecial.
+        /// therefore written as zeros. Element text is escaped, including the joined keyword list.
         /// </summary>
         public string ToXml()
         {
@@ -141,7 +140,7 @@ namespace App.Navigation
             // when parsing.
             if (Keywords.Count > 0)
             {
-                body                               += ReportCatalog.FormatTag(StringTable.GetKeywordsTag(), string.Join(StringTable.GetString68(), Keywords), null);
+                body                               += ReportCatalog.FormatTag(StringTable.GetKeywordsTag(), ReportCatalog.EscapeSpecial(string.Join(StringTable.GetString68(), Keywords)), null);
             }
             body                                   += ReportCatalog.FormatTag(StringTable.GetRationaleTag(), ReportCatalog.EscapeSpecial(Rationale), null);
             body                                   += ReportCatalog.FormatTag(StringTable.GetObjectivesTag(), ReportCatalog.EscapeSpecial(Objectives), null);
