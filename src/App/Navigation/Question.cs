@@ -711,7 +711,7 @@ namespace App.Navigation
 				text += value;
 				letterIndex++;
 			}
-			if (!this.IsSubjective())
+			if (this.IsMultipleChoice())
 			{
 				// Adding 64 turns a 1-based index into a capital letter, so 1 becomes "A" and 3
 				// becomes "C".
@@ -893,9 +893,9 @@ namespace App.Navigation
 		public bool TryRestoreState(Dictionary<string, object> state)
 		{
 			bool result;
-			// The state is applied only when its path differs from this question, and the method
-			// returns false on a match.
-			if (state[StringTable.twr()].ToString().Equals(this.Path))
+			// The state is applied only when its path matches this question, and the method
+			// returns false otherwise.
+			if (!state[StringTable.twr()].ToString().Equals(this.Path))
 			{
 				result = false;
 			}
