@@ -304,7 +304,7 @@ namespace App.Navigation
                     parent = root.Elements(groupElement).Where(element => element.Attribute(nameAttribute).Value.Equals(groupName)).ElementAt(0);
                 }
                 // Ordering uses SortAttribute while the values read below use CurrentKey.
-                rows = parent.Elements(groupElement).OrderByDescending(element => int.Parse(element.Attribute(SortAttribute).Value));
+                rows = parent.Elements(itemElement).OrderByDescending(element => int.Parse(element.Attribute(SortAttribute).Value));
                 rowCount = rows.Count();
                 for (int index = 0; index < rowCount; index++)
                 {
@@ -393,9 +393,8 @@ namespace App.Navigation
                         }
                     }
                 }
-                string fileName = reportFiles[code];
-                // The file is written to reportFiles[code] as given, without BasePath joined in
-                // front.
+                string fileName = StringHelpers.CombinePaths(new string[] { BasePath, reportFiles[code] });
+                // The file is written to reportFiles[code] with BasePath joined in front.
                 root.Save(fileName);
             }
         }
