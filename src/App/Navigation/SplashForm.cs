@@ -56,11 +56,13 @@ namespace App.Navigation
             PopupDialog.SetFontFamily(FontSet.MediumFont.FontFamily);
             // When there is no session and Skia is unavailable, the app starts a fresh copy of
             // itself with an argument and exits. Application.Exit does not stop this constructor,
-            // so the worker below still starts.
+            // so it returns here and closing is put off to Load.
             if (!AppState2.HasSession && !AppServices.IsSkiaAvailable())
             {
                 Process.Start(Application.ExecutablePath, StringTable.wnj());
                 Application.Exit();
+                this.closeOnLoad = true;
+                return;
             }
             // Started before the font pass and before Load, so the init work can finish before the
             // animation does; TryProceed waits for both flags either way.
