@@ -131,6 +131,10 @@ namespace App.Navigation
         {
             List<string> firstTokens = Tokenize(first);
             List<string> secondTokens = Tokenize(second);
+            if (firstTokens.Count == 0 || secondTokens.Count == 0)
+            {
+                return 0;
+            }
             var weights = InverseDocumentFrequency(new List<List<string>> { firstTokens, secondTokens });
             var firstVector = ApplyWeights(firstTokens, weights);
             var secondVector = ApplyWeights(secondTokens, weights);
