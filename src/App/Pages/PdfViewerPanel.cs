@@ -322,7 +322,14 @@ namespace App.Pages
                 // Progress tracking stays off until the document is loaded and its saved page is
                 // known.
                 currentlyReadingPageNumber = -1;
+                PdfViewer viewerForThisLoad = pdfViewerControl;
                 Stream documentStreamOffUiThread = await Task.Run(() => fileEntry.OpenStream(true));
+                // The viewer may have been replaced or reset while the stream was opening.
+                if (pdfViewerControl == null || pdfViewerControl != viewerForThisLoad)
+                {
+                    documentStreamOffUiThread?.Dispose();
+                    return;
+                }
                 pdfViewerControl.Document = PdfDocument.Load(documentStreamOffUiThread);
                 StudyProgress fileInfo = host.GetLectureSet().GetActivityState(null);
                 // A stored page of 0 means the file was never opened, so page 1 is recorded as
