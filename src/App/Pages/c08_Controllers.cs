@@ -338,7 +338,10 @@ namespace App.Pages
                 {
                     // Decoding failures are swallowed, and progress is still reported as 100
                     // below.
-                    this.imageBox.Image = Image.FromStream(stream);
+                    using (Image loaded = Image.FromStream(stream))
+                    {
+                        this.imageBox.Image = new Bitmap(loaded);
+                    }
                     stream.Dispose();
                 }
                 catch
