@@ -715,9 +715,9 @@ public class BasicCalculator
     private string findNumberBeingTyped()
     {
         findNumberBeingRead();
-        // Only the first match in the readable equation is returned.
-        Match numBeingTyped = Regex.Match(readableTxt, numProc);
-        return numBeingTyped.Success ? numBeingTyped.Value : resFront;
+        // The last match in the readable equation is the number being typed.
+        MatchCollection numsBeingTyped = Regex.Matches(readableTxt, numProc);
+        return numsBeingTyped.Count > 0 ? numsBeingTyped[numsBeingTyped.Count - 1].Value : resFront;
     }
 
     /// <summary>
