@@ -443,6 +443,8 @@ public class Calculator
     }
     private void XPowerYButton_Click(object sender, EventArgs e)
     {
+        try
+        {
         int strLength = this.tbCalcText.Length;
         if (tbCalcText.Equals(Res.EmptyInputStr) || binaryOperators.Contains(tbCalcText))
         {
@@ -483,6 +485,11 @@ public class Calculator
         TbCalculator.Focus();
         TbCalculator.SelectionStart = TbCalculator.TextLength;
         NewInputStarted = true;
+        }
+        catch
+        {
+            beepSound.Play();
+        }
     }
     private string ComputeExponentOp(string baseVal, string exponent, string opType)
     {
@@ -752,6 +759,7 @@ public class Calculator
             inBttn.Text = Res.EqualsStr;
             EqualsButton_Click(inBttn, null);
             tbCalcText += e.KeyChar.ToString();
+            NewInputStarted = false;
             TbCalculator.Text = tbCalcText;
             TbCalculator.Focus();
             TbCalculator.SelectionStart = TbCalculator.TextLength;
