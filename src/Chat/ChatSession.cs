@@ -134,7 +134,7 @@ namespace Chat {
                     // The walk stops at the limit only on a non-tool message, so a tool result is
                     // never cut away from what comes before it. With limit 10 and a tool message
                     // as the tenth, the walk keeps going past it.
-                    if (history.Count == HistoryLimit() && !message.IsTool()) { break; }
+                    if (history.Count >= HistoryLimit() && !message.IsTool()) { break; }
                 }
             }
 
