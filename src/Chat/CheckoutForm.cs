@@ -696,6 +696,15 @@ namespace Chat {
 		// NOTIFY OUTCOME OF LONG-RUNNING FUNCTION
 		// 7.[WorkCompletedHandler]
 		private void WorkCompletedHandler(object sender, RunWorkerCompletedEventArgs e) {
+			if (e.Error != null) { // job failed, so e.Result cannot be read
+				if (generateButton != null) { generateButton.Text = StringTable.urr(); generateButton.Enabled = true; }
+				if (cardButton != null) { cardButton.Text = StringTable.urr(); cardButton.Enabled = true; }
+				if (cashButton != null) { cashButton.Text = StringTable.urr(); cashButton.Enabled = true; }
+				new PopupDialog(null) {
+					Owner = HostControl.FindForm()
+				}.ShowMessage(e.Error.Message, StringTable.voq(), StringTable.GetString129(), null, null, null, null, null);
+				return;
+			}
 			// One worker serves three kinds of job, so the completed handler tells them apart by
 			// the runtime type of e.Result. DoWorkHandler always sets e.Result to the argument
 			// object it was given. A new job type needs a branch in both handlers.
@@ -933,6 +942,9 @@ namespace Chat {
 				string name = BankCountryBox.Text.Trim();
 				string number = BankAccountBox.Text.Trim();
 				LoginRequest request = new LoginRequest(name, number);
+				if (Owner.worker.IsBusy) { // another job is still running on the shared worker
+					return;
+				}
 				Owner.cashButton.Enabled = false;
 				Owner.cashButton.Text = StringHelpers.ToTitleCase(StringTable.xrr());
 				// The cash button stays disabled until the cash branch of WorkCompletedHandler
