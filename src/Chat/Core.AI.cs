@@ -381,7 +381,7 @@ internal class ChatPanel {
 
 	public static string WrapSpoken(string x) { return StringTable.GetString2340() + x + StringTable.GetString2339(); }
 
-	public void ShowAt(Form x) { ownerForm = x; chatForm.Show(x);
+	public void ShowAt(Form x) { ownerForm = x; dismissed = false; chatForm.Show(x);
 		int screenWidth = UiMetrics.ScreenWorkingWidth(); int screenHeight = UiMetrics.ScreenWorkingHeight();
 		// Places the window 20 px in from the bottom-right corner of the working area.
 		chatForm.Left = screenWidth - chatForm.Width - 20; chatForm.Top = screenHeight - chatForm.Height - 20;
