@@ -27,7 +27,7 @@ namespace Chat
 
         public void StopAll()
         {
-            this.player.ClearCompleted();
+            this.player.StopAndClear();
             this.Busy = false;
         }
 
