@@ -207,6 +207,7 @@ public bool IsEmpty()
         {
             // The timer stays off during the animation so ticks cannot start a second transition.
             this.timer.Enabled = false;
+            this.isAnimating = true;
             // The current image is cloned before being handed to the transition, which needs a
             // picture already set, as Restart does.
             var previousImage = this.pictureBox.Image.Clone() as System.Drawing.Image;
