@@ -110,7 +110,7 @@ namespace Chat
       {
          dialog.AddControl(CreateStatCard(StringTable.StatCardTitle8(),
          FormatHelper.ToShortDuration(metrics.Metric2),
-         StringTable.StatCardDescription8(), 100f,
+         StringTable.StatCardDescription8(), 1f,
          FormatHelper.ToClockText((long)metrics.Metric2)),
          widthFactor);
       }
