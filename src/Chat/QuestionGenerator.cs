@@ -284,9 +284,12 @@ namespace Chat
                 {
                     var v = intList[i];
 
-                    // Multiplying by an offset of 1 repeats x itself. Distinct only removes
-                    // duplicates within the list, so x can still appear twice after the overwrite
-                    // below.
+                    // Multiplying by an offset of 1 repeats x itself. Such products are skipped,
+                    // since x would otherwise appear twice after the overwrite below.
+                    if (x * v == x)
+                    {
+                        continue;
+                    }
                     answerList.Add(x * v);
                 }
             }
@@ -304,6 +307,10 @@ namespace Chat
                     if (possitiveAnswer == true)
                     {
                         answer = Convert.ToInt32(answer);
+                    }
+                    if (answer == x)
+                    {
+                        continue;
                     }
                     answerList.Add(answer);
                 }
