@@ -53,6 +53,7 @@ namespace Chat
         }
         public static void GetFilteredResults(Action<List<ResultTable>> Completion, string Username, int StartDate, int EndDate, bool Ascending, string ExamType = "", int Limit = -1) {
             bool user_is_empty = String.IsNullOrEmpty(Username), mode_is_empty = String.IsNullOrEmpty(ExamType);
+            string user_upper = user_is_empty ? Username : Username.ToUpper(), mode_upper = mode_is_empty ? ExamType : ExamType.ToUpper();
             if (Limit <= 0) Limit = 1000000;
             // An end date of zero or less means "up to now", with a margin of 10000 seconds (about
             // 2.8 hours) so rows saved just after this call still fall in range.
@@ -63,7 +64,7 @@ namespace Chat
                     // Both branches use the same filter and differ only in sort direction. An
                     // empty Username or ExamType matches every row, and the date bounds are
                     // inclusive at both ends.
-                    return Ascending ? dc.ResultTable.Where(item => (user_is_empty || item.Username.Equals(Username, StringComparison.OrdinalIgnoreCase)) && item.EntryDate >= StartDate && item.EntryDate <= EndDate && (mode_is_empty || item.ExamType.Equals(ExamType, StringComparison.OrdinalIgnoreCase))).OrderBy(item => item.EntryDate).Take(Limit).ToList() : dc.ResultTable.Where(item => (user_is_empty || item.Username.Equals(Username, StringComparison.OrdinalIgnoreCase)) && item.EntryDate >= StartDate && item.EntryDate <= EndDate && (mode_is_empty || item.ExamType.Equals(ExamType, StringComparison.OrdinalIgnoreCase))).OrderByDescending(item => item.EntryDate).Take(Limit).ToList();
+                    return Ascending ? dc.ResultTable.Where(item => (user_is_empty || item.Username.ToUpper() == user_upper) && item.EntryDate >= StartDate && item.EntryDate <= EndDate && (mode_is_empty || item.ExamType.ToUpper() == mode_upper)).OrderBy(item => item.EntryDate).Take(Limit).ToList() : dc.ResultTable.Where(item => (user_is_empty || item.Username.ToUpper() == user_upper) && item.EntryDate >= StartDate && item.EntryDate <= EndDate && (mode_is_empty || item.ExamType.ToUpper() == mode_upper)).OrderByDescending(item => item.EntryDate).Take(Limit).ToList();
                 }
             }, Completion);
         }
@@ -139,7 +140,8 @@ namespace Chat
             using (AiChat.ZenteViaContext db = new AiChat.ZenteViaContext())
             {
                 // An empty or null Username returns summaries for every learner.
-                List<ResultTable> tables = String.IsNullOrEmpty(Username) ? db.ResultTable.ToList() : db.ResultTable.Where(item => item.Username.Equals(Username, StringComparison.OrdinalIgnoreCase)).ToList();
+                string user_upper = String.IsNullOrEmpty(Username) ? Username : Username.ToUpper();
+                List<ResultTable> tables = String.IsNullOrEmpty(Username) ? db.ResultTable.ToList() : db.ResultTable.Where(item => item.Username.ToUpper() == user_upper).ToList();
                 List<Admissions.SessionResult> result = new List<Admissions.SessionResult>();
                 foreach (var item in tables)
                 {
