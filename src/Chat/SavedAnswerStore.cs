@@ -64,7 +64,7 @@ namespace Chat
 			Dictionary<string, List<Dictionary<string, object>>> dictionary = new Dictionary<string, List<Dictionary<string, object>>>();
 			try
 			{
-				dictionary = JsonConvert.DeserializeObject<Dictionary<string, List<Dictionary<string, object>>>>(KeyStore.LoadSessions());
+				dictionary = JsonConvert.DeserializeObject<Dictionary<string, List<Dictionary<string, object>>>>(KeyStore.LoadSessions()) ?? new Dictionary<string, List<Dictionary<string, object>>>();
 			}
 			catch
 			{
