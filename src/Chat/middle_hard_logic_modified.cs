@@ -509,9 +509,9 @@ namespace Chat
         void FinishGame()
         {
             // reached is a 1-based rung count: 0 if no safe level was passed, otherwise 5 or 10.
-            // On a win at level 15 this gives 10, not 15, because GetSafeLevelIndex never returns
+            // On a win at level 15 it is MaxLevel, since GetSafeLevelIndex never returns
             // safeLevels[2].
-            int reached = GetSafeLevelIndex() + 1;
+            int reached = IsFinalLevel() ? MaxLevel : GetSafeLevelIndex() + 1;
             onRoundOver(level, reached, elapsedSeconds);
             ResetRoundState();
             soundPlayer.PlayWin();
