@@ -230,8 +230,8 @@ namespace Chat
         public void MinTimeToSubmit(int x) => minTimeToSubmit = x;
 
         /// <summary>
-        /// The dictionary has no negative-mark entry, so a round trip through this method and the
-        /// dictionary constructor resets NegativeMark to 0. MinTimeToSubmit is always written, so
+        /// The dictionary includes the negative-mark entry, so NegativeMark survives a round trip
+        /// through this method and the dictionary constructor. MinTimeToSubmit is always written, so
         /// it does survive.
         /// </summary>
         public System.Collections.Generic.Dictionary<string, object> ToDictionary()
@@ -246,6 +246,7 @@ namespace Chat
                 {App.StringTable.ModeKey(), Mode()},
                 {App.StringTable.ObtainableMarkKey(), ObtainableMark()},
                 {App.StringTable.ObtainableMarkTypeKey(), ObtainableMarkType()},
+                {App.StringTable.NegativeMarkKey(), NegativeMark()},
                 {App.StringTable.MinTimeToSubmitKey(), MinTimeToSubmit()}
             };
         }
