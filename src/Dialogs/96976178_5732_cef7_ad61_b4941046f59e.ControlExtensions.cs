@@ -349,9 +349,15 @@ namespace Dialogs
             for (int i = 0; i < length; i++)
             {
                 var character = result[i].ToString();
-                // The index advances one char at a time. At a surrogate pair, the low half on the
-                // next pass makes ConvertToUtf32 throw.
-                var codePoint = char.ConvertToUtf32(result, i);
+                // The index advances one char at a time, except at a surrogate pair, which is
+                // read as one code point and skips its low half.
+                int codePoint = result[i];
+                if (char.IsSurrogatePair(result, i))
+                {
+                    codePoint = char.ConvertToUtf32(result, i);
+                    character = result.Substring(i, 2);
+                    i++;
+                }
 
                 // The same table is also checked for keys built from a code point wrapped in fixed
                 // text. Only code points above 256 are looked up; everything else is appended
