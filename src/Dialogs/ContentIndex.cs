@@ -92,9 +92,13 @@ namespace Dialogs
             Dictionary<string, string> p = samples[i];
             string samples_owner = Path.Combine(this.samples_owner, p[StringTable.tit()]);
             string key = p[StringTable.tit()].Split('.')[0];
-            // The key is the file stem repeated three times, lower-cased and cut to 8 characters;
+            // The key is the file stem repeated three times, or more until it has 8 characters,
+            // lower-cased and cut to 8 characters;
             // a stem of "ab" gives "abababab". An empty stem makes Substring throw.
-            key = (key + key + key).ToLower().Substring(0, 8);
+            string repeated = key + key + key;
+            while (key.Length > 0 && repeated.Length < 8)
+                repeated += key;
+            key = repeated.ToLower().Substring(0, 8);
             Dictionary<string, string> data = new Dictionary<string, string>();
 
             // Decrypt with key
