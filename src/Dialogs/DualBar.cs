@@ -29,6 +29,7 @@ namespace Dialogs
 					return;
 				}
 				this.percent = value;
+				this.Invalidate();
 			}
 		}
 		public System.Drawing.Color LeftColor
