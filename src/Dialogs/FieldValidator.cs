@@ -84,7 +84,7 @@ namespace Dialogs
         }
 
         /// <summary>
-        /// Rules are copied by reference, not duplicated; transforms are not copied at all.
+        /// Rules and transforms are copied by reference, not duplicated.
         /// </summary>
         public virtual FieldValidator CloneWithName(string datavariablename)
         {
@@ -93,6 +93,10 @@ namespace Dialogs
             foreach (var i in rules)
             {
                 hi.AddRule(i);
+            }
+            foreach (var t in transforms)
+            {
+                hi.AddTransform(t);
             }
             return hi;
         }
@@ -146,12 +150,12 @@ namespace Dialogs
 
         public static FieldValidator CreateShortTextField(String colname, bool mandatory = true, bool upper = false)
         {
-            // The upper argument is passed as the constructor's mandatory flag, and mandatory
+            // The mandatory argument is passed as the constructor's mandatory flag, and upper
             // controls the uppercase transform.
-            FieldValidator hi = new FieldValidator(colname, upper);
+            FieldValidator hi = new FieldValidator(colname, mandatory);
             hi.AddRule(new LengthRule(1, 50));
             hi.AddRule(new RegexRule(App.StringTable.tlq()));
-            if (mandatory)
+            if (upper)
             {
                 hi.AddTransform(new UpperCaseTransform());
             }
