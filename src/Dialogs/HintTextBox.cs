@@ -62,6 +62,17 @@ namespace Dialogs
             DrawHint();
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            // The base disposal can raise focus or visibility events that enable the timer again,
+            // so the timer is disposed after it.
+            base.Dispose(disposing);
+            if (disposing)
+            {
+                refreshTimer.Dispose();
+            }
+        }
+
         protected override void OnTextChanged(EventArgs x)
         {
             base.OnTextChanged(x);
