@@ -333,10 +333,14 @@ namespace Dialogs
             int strLen = stringValueOut.Length;
             for (int i = 0; i < strLen; i++)
             {
-                string newChar = stringValueOut[i].ToString();
+                string newChar = Char.IsSurrogatePair(stringValueOut, i) ? stringValueOut.Substring(i, 2) : stringValueOut[i].ToString();
                 // The lookup key is the decimal code point wrapped in a prefix and a suffix. It
                 // must be built the same way as the corresponding keys in the rule table.
-                int chrUnicode = Char.ConvertToUtf32(stringValueOut, i);
+                int chrUnicode = newChar.Length == 2 ? Char.ConvertToUtf32(stringValueOut[i], stringValueOut[i + 1]) : stringValueOut[i];
+                if (newChar.Length == 2)
+                {
+                    i++;
+                }
                 string numConvertKey = StringTable.CodePointKeyPrefix() + chrUnicode.ToString() + StringTable.CodePointKeySuffix();
                 // Code points of 256 and below are never looked up, so ASCII and Latin-1
                 // characters pass through unchanged.
