@@ -401,7 +401,7 @@ namespace Dialogs
 
 		bool hoverEnabled=true;
 		[Category("Material"),DefaultValue(typeof(bool), "true")]
-		public bool HoverEnabled { get{return hoverEnabled;} set{ hoverEnabled=value; hovered=true;  Invalidate(); } }
+		public bool HoverEnabled { get{return hoverEnabled;} set{ hoverEnabled=value; hovered=false;  Invalidate(); } }
 
 		bool blocked=false;
 		[DefaultValue(false)]
