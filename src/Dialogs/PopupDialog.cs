@@ -527,7 +527,7 @@ namespace Dialogs
             label.Top = spacing;
             label.Text = message;
             label.Font = labelFont;
-            label.ForeColor = Color.White;
+            label.ForeColor = foreColor;
             CreateInputPanel();
             inputPanel.Controls.Add(label);
             SetTitle(title);
@@ -1014,7 +1014,7 @@ namespace Dialogs
             textBox.Width = inputWidth;
             textBox.TextChanged += OnTextChanged;
             textBox.Tag = this;
-            if (field.Entered != null)
+            if (field.Entered != null && field.Entered != TextChangedHandler)
             {
                 textBox.TextChanged += field.Entered;
             }
@@ -1045,7 +1045,7 @@ namespace Dialogs
             comboBox.Text = selected;
             comboBox.SelectedIndexChanged += OnSelectionChanged;
             comboBox.Tag = this;
-            if (field.Left != null)
+            if (field.Left != null && field.Left != SelectionChangedHandler)
             {
                 comboBox.SelectedIndexChanged += field.Left;
             }
@@ -1074,7 +1074,7 @@ namespace Dialogs
             checkBox.Checked = isChecked;
             checkBox.CheckStateChanged += OnCheckChanged;
             checkBox.Tag = this;
-            if (field.Clicked != null)
+            if (field.Clicked != null && field.Clicked != CheckChangedHandler)
             {
                 checkBox.CheckStateChanged += field.Clicked;
             }
@@ -1167,7 +1167,7 @@ namespace Dialogs
             radioButton.Checked = isChecked;
             radioButton.CheckedChanged += OnCheckChanged;
             radioButton.Tag = this;
-            if (field.Clicked != null)
+            if (field.Clicked != null && field.Clicked != CheckChangedHandler)
             {
                 radioButton.CheckedChanged += field.Clicked;
             }
