@@ -66,9 +66,9 @@ namespace Dialogs
                 Font = ValueFont,
             };
 
-            // Only the panel and the value label raise Clicked; a click on the badge label does
-            // not.
+            // The panel, the badge label and the value label all raise Clicked.
             divElement.Click += clickOnItem;
+            BadgeLabel.Click += clickOnItem;
             ValueLabel.Click += clickOnItem;
 
             divElement.Controls.Add(BadgeLabel);
