@@ -80,10 +80,14 @@ namespace Dialogs
                     List<MapArea> lst = new List<MapArea>();
                     lst.Add(df);
                     string d = df.GetAttribute(search_tem);
-                    // Areas sharing an attribute value overwrite each other, yet the value is
-                    // added to temCh again each time, so it is asked more than once.
-                    queried_facts[d] = lst;
-                    temCh.Add(d);
+                    // Areas sharing an attribute value are grouped, and the value is asked once.
+                    if (queried_facts.ContainsKey(d))
+                        queried_facts[d].Add(df);
+                    else
+                    {
+                        queried_facts[d] = lst;
+                        temCh.Add(d);
+                    }
                 }
                 condition = StringTable.tjn();
             }
@@ -95,9 +99,14 @@ namespace Dialogs
                     lst.Add(df);
                     foreach (string im in df.Tags)
                     {
-                        // Every tag of an area points to the same one-item list.
-                        queried_facts[im] = lst;
-                        temCh.Add(im);
+                        // Areas sharing a tag are grouped, and the tag is asked once.
+                        if (queried_facts.ContainsKey(im))
+                            queried_facts[im].Add(df);
+                        else
+                        {
+                            queried_facts[im] = new List<MapArea>(lst);
+                            temCh.Add(im);
+                        }
                     }
                 }
                 condition = StringTable.tjo();
