@@ -211,8 +211,10 @@ namespace Dialogs
         /// </summary>
         private void Redraw()
         {
-            Graphics xGraph = CreateGraphics();
-            DrawContent(xGraph);
+            using (Graphics xGraph = CreateGraphics())
+            {
+                DrawContent(xGraph);
+            }
         }
 
         private void DrawContent(Graphics x)
