@@ -602,7 +602,7 @@ namespace Dialogs
         {
             foreach (SvgElement child in this.Children)
             {
-                if (child.Id != null)
+                if (child != null && child.Id != null)
                 {
                     this.Document.RemoveElement(child.Id);
                 }
@@ -753,7 +753,7 @@ namespace Dialogs
             List<SvgElement> list = new List<SvgElement>();
             foreach (SvgElement child in this.Children)
             {
-                if (child.Properties.GetClasses().Contains(className))
+                if (child != null && child.Properties.GetClasses().Contains(className))
                 {
                     list.Add(child);
                 }
@@ -766,6 +766,10 @@ namespace Dialogs
             List<SvgElement> list = new List<SvgElement>();
             foreach (SvgElement child in this.Children)
             {
+                if (child == null)
+                {
+                    continue;
+                }
                 if (child.TagName.Equals(tagName))
                 {
                     list.Add(child);
@@ -833,7 +837,10 @@ namespace Dialogs
             {
                 foreach (SvgElement child in this.Children)
                 {
-                    child.SetProperty(name, value, recursive);
+                    if (child != null)
+                    {
+                        child.SetProperty(name, value, recursive);
+                    }
                 }
             }
         }
@@ -1068,7 +1075,10 @@ namespace Dialogs
             }
             foreach (SvgElement child in this.Children)
             {
-                list.AddRange(child.FindByName(name));
+                if (child != null)
+                {
+                    list.AddRange(child.FindByName(name));
+                }
             }
             return list;
         }
@@ -1089,7 +1099,10 @@ namespace Dialogs
             }
             foreach (SvgElement child in this.Children)
             {
-                list.AddRange(child.FindByNames(names));
+                if (child != null)
+                {
+                    list.AddRange(child.FindByNames(names));
+                }
             }
             return list;
         }
@@ -1097,10 +1110,13 @@ namespace Dialogs
         public List<SvgElement> GetAllDescendants()
         {
             List<SvgElement> list = new List<SvgElement>();
-            list.AddRange(this.Children);
+            list.AddRange(this.Children.Where(child => child != null));
             foreach (SvgElement child in this.Children)
             {
-                list.AddRange(child.GetAllDescendants());
+                if (child != null)
+                {
+                    list.AddRange(child.GetAllDescendants());
+                }
             }
             return list;
         }
