@@ -368,8 +368,8 @@ namespace Dialogs
 
         /// <summary>
         /// Builds the matrix that maps viewbox coordinates onto render_area using
-        /// ComputeAlignedRect for the size. The scales come from the aligned size only, so the
-        /// alignment offset of that rectangle is not carried into the translation.
+        /// ComputeAlignedRect for the size. The scales come from the aligned size, and the
+        /// alignment offset of that rectangle is added to the translation.
         /// </summary>
         public static SKMatrix ComputeFitMatrix(SKRect vbox,
             SKRect render_area,
@@ -381,8 +381,8 @@ namespace Dialogs
             var scale_y = actual.Height / vbox.Height;
 
             return MatrixHelper.Translate(SKMatrix.CreateScale(scale_x, scale_y),
-                render_area.Left - vbox.Left * scale_x,
-                render_area.Top - vbox.Top * scale_y);
+                render_area.Left + actual.Left - vbox.Left * scale_x,
+                render_area.Top + actual.Top - vbox.Top * scale_y);
         }
 
         public static SKSize MeasureTextWithPadding(string text, 
