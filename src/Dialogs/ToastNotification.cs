@@ -46,8 +46,8 @@ namespace Dialogs
             this.minHeight = minHeight;
             this.maxHeight = maxHeight;
             this.closeHandler = closeHandler;
-            // The message is measured at the fixed toast width to get its wrapped height.
-            textHeight = ImageExtensions.MeasureTextFitted(option.Message, titleFont, new Size(width, 0)).Height;
+            // The message is measured at the text label's width to get its wrapped height.
+            textHeight = ImageExtensions.MeasureTextFitted(option.Message, titleFont, new Size(width - 3 * margin - iconSize, 0)).Height;
 
             // Height is clamped to minHeight..maxHeight. For example, text 60 gives 60 + 20 + 8 =
             // 88. With max 120, text 200 clamps to 120.
