@@ -245,7 +245,7 @@ namespace Lib
             symbolToTextMap[@"\{8362\}"] = "₪";
             symbolToTextMap[@"\{179\}"] = "³";
             symbolToTextMap["&plus;"] = "+";
-            symbolToTextMap["&le;"] = "<=";
+            symbolToTextMap["&le;"] = "≤";
             symbolToTextMap["&ge;"] = ">=";
             symbolToTextMap["&lt;"] = "<";
             symbolToTextMap["&rt;"] = ">";
@@ -361,8 +361,8 @@ namespace Lib
 
             return regex.Replace(formattedText, new MatchEvaluator((a) =>
             {
-                string oneCharUnicode = Regex.Replace(a.Value, pattern, "\\u$1");
-                return $"&#{oneCharUnicode}";
+                string oneCharUnicode = ((int)a.Value[0]).ToString();
+                return $"&#{oneCharUnicode};";
             }));
         }
         /// <summary>
@@ -398,7 +398,7 @@ namespace Lib
         {
             // Operator-like characters lose their surrounding whitespace and are wrapped in
             // commas, with "&#" in front.
-            string pattern = @"\s*([\\u0028\u0028\u0029\u002B\u002D\u00F7\u00AB\u00B4\u00B6\u00BB\u02C6\u02C7\u02D8\u02D9\u02DA\u02DB\u02DD\u030C\u0338\u2190-\u2212])\s*";
+            string pattern = @"\s*([\u0028\u0028\u0029\u002B\u002D\u00F7\u00AB\u00B4\u00B6\u00BB\u02C6\u02C7\u02D8\u02D9\u02DA\u02DB\u02DD\u030C\u0338\u2190-\u2212])\s*";
             Regex regex = new Regex(pattern);
 
             return regex.Replace(formattedText, new MatchEvaluator((a) =>
@@ -417,8 +417,8 @@ namespace Lib
 
             return regex.Replace(formattedText, new MatchEvaluator((a) =>
             {
-                string oneCharUnicode = Regex.Replace(a.Value, pattern, "\\u$1");
-                return $"&#{oneCharUnicode}";
+                string oneCharUnicode = ((int)a.Value[0]).ToString();
+                return $"&#{oneCharUnicode};";
             }));
         }
 
