@@ -234,8 +234,8 @@ namespace MathSolver
             {
                 bool continued = true;
                 int keyLen = key.Length;
-                // The pattern is the key without its last character, with each '*' escaped for the
-                // regex.
+                // The pattern is the key, then the content, then the end indicator, all escaped for
+                // the regex.
                 string tempKey = key.Substring(0, keyLen - 1).Replace("*","\\*"); 
 
                 string first = specialTag[key][1];
@@ -246,7 +246,7 @@ namespace MathSolver
                     continued = false;
                     // This searches str, which is rewritten on each match, and repeats until the
                     // pattern is no longer found.
-                    Match found = Regex.Match(str, tempKey + match);
+                    Match found = Regex.Match(str, Regex.Escape(key) + match + Regex.Escape(specialTag[key][0]));
                     if (found.Success)
                     {
                         continued = true;
@@ -254,7 +254,7 @@ namespace MathSolver
                         string foundStr = found.Value;
                         int foundLen = foundStr.Length;
 
-                        string middle = foundStr.Substring(keyLen, foundLen - keyLen -1);
+                        string middle = found.Groups[1].Value;
                         str = str.Replace(foundStr, first + middle + second);
                     }
                 }
@@ -370,11 +370,10 @@ namespace MathSolver
                     secondIndex = str.IndexOf(tData[2], firstIndex + startTagLength);
                     if (secondIndex < 0)  {isContinue = false; break;}
 
-                    // Assumes a one-character start marker when checking for an empty row, and
-                    // skips one character past it.
-                    if (firstIndex == secondIndex - 1) //Empty cell: [s][e]
+                    // An empty row is skipped past its end marker.
+                    if (firstIndex == secondIndex - startTagLength) //Empty cell: [s][e]
                     {
-                        searchFrom += 1;
+                        searchFrom = secondIndex + endTagLength;
                     }
                     else //Not empty cell: [s]...[e]
                     {
