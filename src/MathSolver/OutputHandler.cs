@@ -370,7 +370,7 @@ namespace MathSolver
                 preReplaceMatches[temp_sep] = match_i;
             }
 
-            if (!Regex.Replace(s, AppSettings.STRING_CONTAIN_DIFFERENT_VARIABLE, MathOperation.EMPTY_STRING).Replace(s, AppSettings.STRING_CONTAIN_MORE_THAN_ONE_EQUAL_SIGN).Contains(MathOperation.NEGATIVE_SIGN))
+            if (!Regex.Replace(s, AppSettings.STRING_CONTAIN_DIFFERENT_VARIABLE, MathOperation.EMPTY_STRING).Replace(AppSettings.STRING_CONTAIN_MORE_THAN_ONE_EQUAL_SIGN, MathOperation.EMPTY_STRING).Contains(MathOperation.NEGATIVE_SIGN))
             {
                 return work;
             }
