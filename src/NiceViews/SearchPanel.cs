@@ -176,12 +176,14 @@ namespace NiceViews
 	
 		/// <summary>
 		/// Draws outside of OnPaint so property and hover changes show at once; the Graphics from
-		/// CreateGraphics is not disposed here.
+		/// CreateGraphics is disposed once drawing ends.
 		/// </summary>
 		private void Render()
 		{
-			Graphics graph = CreateGraphics();
-			Render(graph);
+			using (Graphics graph = CreateGraphics())
+			{
+				Render(graph);
+			}
 		}
 		
 	
