@@ -684,7 +684,7 @@ public static class ResizeHandler
             // Example: width 100 at Left 50 gives 200 total, so the child takes half of the new
             // reference width.
             int fullWithOfCtrl = myctrl.Width + 2 * offSetOfCtrl;
-            myctrl.Width = (refW - (myctrl.Margin.Left + myctrl.Margin.Right)) * myctrl.Width / fullWithOfCtrl;
+            myctrl.Width = Math.Max(1, (refW - (myctrl.Margin.Left + myctrl.Margin.Right)) * myctrl.Width / fullWithOfCtrl);
             myctrl.Left = (refW - (myctrl.Width + myctrl.Margin.Left + myctrl.Margin.Right)) / 2;
         }
     }
