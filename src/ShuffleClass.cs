@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Globalization;
 
 /// <summary>
 /// Shared Random so repeated calls in quick succession don't reuse the same time-based seed.
@@ -66,10 +67,10 @@ public static class ShuffleClass
     private static int[] RangeFromSub(int startNum, int endNum, int step)
     {
         int num = Math.Abs(endNum - startNum) / step + 1;
-        int num2 = ((num != 1) ? Math.Sign(endNum - startNum + 1) : 1);
+        int num2 = ((num != 1) ? Math.Sign(endNum - startNum) : 1);
         int[] array = new int[num];
         int num3 = 0;
-        for (int i = startNum; i <= endNum; i += step * num2)
+        for (int i = startNum; num3 < num; i += step * num2)
         {
             array[num3] = i;
             num3++;
@@ -90,7 +91,7 @@ public static class ShuffleClass
     /// </summary>
     public static double RoundOff(this double num, int dp)
     {
-        string num2 = num.ToString();
+        string num2 = num.ToString(CultureInfo.InvariantCulture);
         int length = num2.Length;
         string text = Localization.Strings.sez();
         int num3 = 0;
@@ -113,7 +114,7 @@ public static class ShuffleClass
                 {
                     break;
                 }
-                num4 = Math.Pow(10.0, -dp);
+                num4 = Math.Pow(10.0, -dp) * (num < 0 ? -1 : 1);
                 break;
             }
 
@@ -128,7 +129,7 @@ public static class ShuffleClass
                 num3++;
             }
         }
-        return Convert.ToDouble(text) + num4;
+        return Convert.ToDouble(text, CultureInfo.InvariantCulture) + num4;
     }
 
     public static double RandNormal(double mean, double stddev)
