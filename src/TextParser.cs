@@ -388,8 +388,8 @@ public class TextParser
     {
         int count = entitylist.Count;
         // step is the exclusive end of the window. With count 5, index 1, radius 3, it takes
-        // positions 2 and 3 only, radius - 1 words.
-        int step = Math.Min(count, index + radius);
+        // positions 2, 3 and 4, radius words.
+        int step = Math.Min(count, index + radius + 1);
         // Also covers the last position. With index -1 and a list longer than one, the window
         // starts at position 0.
         if (index >= count - 1)
