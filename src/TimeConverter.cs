@@ -31,7 +31,7 @@ public static class TimeConverter
         string[] result = new string[valsInSec.Length];
         for (int i = 0; i < valsInSec.Length; i++)
         {
-            result[i] = ToVerboseHMS(valsInSec[i].ToString());
+            result[i] = ToVerboseHMS(((long)valsInSec[i]).ToString());
         }
         return result;
     }
