@@ -184,17 +184,17 @@ public class Transition
         // The timer is stopped while a frame is drawn, so slow drawing never queues overlapping
         // ticks.
         theTicksWatcher.Enabled = false;
-        // Ends once the angle reaches the total distance in either direction. The stop handler
-        // runs inside Dispose.
-        if (Math.Abs (rotationAngle) >= theTotalDistance)
+        // Ends once the angle reaches the total distance in either direction, or the total time
+        // has elapsed. The stop handler runs inside Dispose.
+        if (Math.Abs (rotationAngle) >= theTotalDistance || actualElapsedTime >= theTotalTime)
         {
             Dispose();
             return;
         }
         //advance the elapsed time
         actualElapsedTime += updateInterval / 1000f;
-        // Clamps elapsed seconds by the distance value, not by the total time.
-        actualElapsedTime = Math.Min(actualElapsedTime, theTotalDistance);
+        // Clamps elapsed seconds by the total time.
+        actualElapsedTime = Math.Min(actualElapsedTime, theTotalTime);
 
         //The acceleration equation, to improve smoothness
         float updatedPositionVariance = theInitialVelocity * actualElapsedTime + 0.5f * actualElapsedTime * actualElapsedTime * attachedForce;
