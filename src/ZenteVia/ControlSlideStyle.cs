@@ -80,9 +80,9 @@ namespace ZenteVia
             double length = Math.Round(Math.Sqrt(lengthX * lengthX + lengthY * lengthY));
 
             // Example: 100 px from the target at step 10 gives 10 repeats, so each offset is one
-            // tenth of the remaining distance. If already at the finish, length is 0 and the
-            // division gives NaN, which Convert.ToInt32 rejects with an exception.
-            double repeatCount = length / movStep;
+            // tenth of the remaining distance. The length is taken as at least 1, so the division
+            // stays finite when already at the finish.
+            double repeatCount = Math.Max(length, 1) / movStep;
 
             int leftOffset = -Convert.ToInt32((InCtrl.Left - finishLeft) / repeatCount);
             int topOffset = Convert.ToInt32(-(InCtrl.Top - finishTop) / repeatCount);
@@ -149,7 +149,7 @@ namespace ZenteVia
 
             double length = Math.Round(Math.Sqrt(lengthX * lengthX + lengthY * lengthY));
 
-            double repeatCount = length / movStep;
+            double repeatCount = Math.Max(length, 1) / movStep;
 
             int leftOffset = -Convert.ToInt32((InCtrl.Left - finishLeft) / repeatCount);
             int topOffset = Convert.ToInt32(-(InCtrl.Top - finishTop) / repeatCount);
@@ -194,14 +194,14 @@ namespace ZenteVia
             tagMap[STRINGS.FINALTOP_KEY] = finalTop;
 
             // The per-tick change is 1/20 of the size difference, at least 2 px. Example: growing
-            // from 100 to 500 gives 20 px per side per tick. A difference under 20 gives 0, so the
-            // sign is 0 and the growth is 0.
+            // from 100 to 500 gives 20 px per side per tick. For the height, a difference under 20
+            // gives 0, so the sign is 0 and the growth is 0; the width sign uses the full difference.
             int widthDiff = (finalWidth - ctrToMove.Width) / GROWTH_STEP;
             int heightDiff = (finalHeight - ctrToMove.Height) / GROWTH_STEP;
 
             // The sign comes from the width and height separately, so one can grow while the other
             // shrinks.
-            tagMap[STRINGS.WIDTH_GROWTH_KEY] = Math.Sign(widthDiff) * Convert.ToInt32(Math.Max(MOVE_UP_STEP, Math.Abs(widthDiff)));
+            tagMap[STRINGS.WIDTH_GROWTH_KEY] = Math.Sign(finalWidth - ctrToMove.Width) * Convert.ToInt32(Math.Max(MOVE_UP_STEP, Math.Abs(widthDiff)));
             tagMap[STRINGS.HEIGHT_GROWTH_KEY] = Math.Sign(heightDiff) * Convert.ToInt32(Math.Max(MOVE_UP_STEP, Math.Abs(heightDiff)));
 
             ctrToMove.Visible = true;
