@@ -126,7 +126,7 @@ namespace ZenteVia.LiveChat
                     ["role"] = ECHATROLE.USER.ToString()
                 };
                 JToken response = await this.PostWithRetryAsync(
-                    this.config.GetChatSocketUri(),
+                    this.config.GetChatApiUri(),
                     request,
                     cancellationToken).ConfigureAwait(false);
                 if (response == null)
