@@ -204,9 +204,11 @@ namespace ZenteVia
             {
                 // ok, restart this program
                 Process.Start(Application.ExecutablePath, Strings.Linux32_Argument());
-                // Application.Exit does not stop the constructor; the code below still runs in
-                // this process.
+                // Application.Exit does not stop the constructor, so the flag makes the Load
+                // handler close the form instead.
                 Application.Exit();
+                is_exit = true;
+                return;
             }
 
             AppSession.SetMainControl(this);
