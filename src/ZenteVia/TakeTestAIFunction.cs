@@ -44,8 +44,12 @@ namespace ZenteVia
                 return new ParameterBag(false, StringTable.xlb(), null);
             }
 
-            // An unknown season gives null here and fails at the first chapter lookup.
+            // An unknown season gives null here.
             ExamSection content = sfo.GetBank(season);
+            if (content == null)
+            {
+                return new ParameterBag(false, StringTable.xkg(), null);
+            }
             ////Get tests based on itemNo.
             var itemSfos = new List<string>();
 
