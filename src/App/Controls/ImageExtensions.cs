@@ -1770,7 +1770,9 @@ namespace App.Controls
             Image image;
             // The stream is disposed right after decoding.
             using (System.IO.MemoryStream memStream = new System.IO.MemoryStream(Convert.FromBase64String(base64))) {
-                image = Image.FromStream(memStream);
+                using (Image loaded = Image.FromStream(memStream)) {
+                    image = new Bitmap(loaded);
+                }
             }
             return image;
         }
