@@ -707,7 +707,7 @@ public static class ResizeHandler
                 int refW = clientW - padding;
                 int offSetOfCtrl = myctrl.Left;
                 int fullWithOfCtrl = myctrl.Width + 2 * offSetOfCtrl;
-                myctrl.Width = (refW - (myctrl.Margin.Left + myctrl.Margin.Right)) * myctrl.Width / fullWithOfCtrl;
+                myctrl.Width = Math.Max(1, (refW - (myctrl.Margin.Left + myctrl.Margin.Right)) * myctrl.Width / fullWithOfCtrl);
                 myctrl.Left = (refW - (myctrl.Width + myctrl.Margin.Left + myctrl.Margin.Right)) / 2;
             }
         }
@@ -909,7 +909,11 @@ public static class ResizeHandler
     {
         Control ctrl = (Control)sender;
         int xMargin = 10;
-        SizeF tempSize = ctrl.CreateGraphics().MeasureString(ctrl.Text, ctrl.Font);
+        SizeF tempSize;
+        using (Graphics tempGraphics = ctrl.CreateGraphics())
+        {
+            tempSize = tempGraphics.MeasureString(ctrl.Text, ctrl.Font);
+        }
         int x = Convert.ToInt32(tempSize.Width) + xMargin + 5;
         int y = Convert.ToInt32(tempSize.Height) + xMargin;
         ctrl.Width = x;
