@@ -746,7 +746,7 @@ namespace App.Controls
                 // zero.
                 int originalTotalWidth = child.Width + (2 * originalLeft);
                 if (originalTotalWidth == 0) { return; }
-                child.Width = ((leftAvailable - (child.Margin.Left + child.Margin.Right)) * child.Width) / originalTotalWidth;
+                child.Width = Math.Max(MINIMUM_RESIZED_SIZE, ((leftAvailable - (child.Margin.Left + child.Margin.Right)) * child.Width) / originalTotalWidth);
                 child.Left = (leftAvailable - (child.Width + child.Margin.Left + child.Margin.Right)) / 2;
             }
         }
@@ -770,7 +770,8 @@ namespace App.Controls
                     int originalLeft = child.Left;
                     int originalWidth = child.Width;
                     int originalTotalWidth = child.Width + (2 * originalLeft);
-                    child.Width = ((leftAvailable - (child.Margin.Left + child.Margin.Right)) * child.Width) / originalTotalWidth;
+                    if (originalTotalWidth == 0) { continue; }
+                    child.Width = Math.Max(MINIMUM_RESIZED_SIZE, ((leftAvailable - (child.Margin.Left + child.Margin.Right)) * child.Width) / originalTotalWidth);
                     child.Left = (leftAvailable - (child.Width + child.Margin.Left + child.Margin.Right)) / 2;
                 }
             }
