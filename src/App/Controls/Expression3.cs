@@ -1873,8 +1873,9 @@ namespace App.Controls
                 }
                 if (dc)
                 {
+                    int before = this.TermCount();
                     RemoveTerms(by, 1);
-                    removed++;
+                    removed += before - this.TermCount();
                 }
             }
             if (y)
