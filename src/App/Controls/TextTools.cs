@@ -341,7 +341,7 @@ public class TextTools
     private static List<string> GetFollowingNGrams(List<string> str_list, int nO_renzoku, int r)
     {
         int surlenn = str_list.Count;
-        int whole_len = Math.Min(surlenn, nO_renzoku + r);
+        int whole_len = Math.Min(surlenn, nO_renzoku + r + 1);
         // A delimiter at the last index has nothing after it. A missing delimiter (-1) reads from
         // index 0.
         if (nO_renzoku >= surlenn - 1)
