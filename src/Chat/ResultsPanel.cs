@@ -224,13 +224,11 @@ namespace Chat {
                 Int32 fromSeconds = (Int32)(StringHelpers.FileTimeToUnixSeconds(date.ToFileTime()));
                 date = toPicker.Value;
                 Int32 toSeconds = (Int32)(StringHelpers.FileTimeToUnixSeconds(date.ToFileTime()));
-                // Both ends are rounded on Unix seconds, so day boundaries fall at UTC midnight,
-                // not local midnight. For example, 1700000000 / 86400 = 19675, and 19675 * 86400 =
-                // 1699920000 is the start of that day. The end becomes 1699920000 + 86399 =
-                // 1700006399, the last second of the same day, so the chosen "to" day is included
-                // in full.
-                fromSeconds = fromSeconds / 86400 * 86400;
-                toSeconds = toSeconds / 86400 * 86400 + 86399;
+                // The start is moved to the beginning of the picked local calendar day, and the
+                // end to the last second of its local day, so the chosen "to" day is included in
+                // full.
+                fromSeconds = (Int32)(StringHelpers.FileTimeToUnixSeconds(fromPicker.Value.Date.ToFileTime()));
+                toSeconds = (Int32)(StringHelpers.FileTimeToUnixSeconds(toPicker.Value.Date.AddDays(1).ToFileTime())) - 1;
                 String rangePrefix = StringTable.xpd();
                 date = fromPicker.Value;
                 // The local-time values are used only for the filter caption. The query uses
