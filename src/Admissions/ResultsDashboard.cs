@@ -548,12 +548,10 @@ namespace Admissions
             {
                 string className = classBox.Text;
 
-                // Snaps to the start of the UTC day: seconds / 86400 * 86400 drops the time of
-                // day, so 100000 becomes 86400.
-                int from = (int)StringHelpers.FileTimeToUnixSeconds(fromPicker.Value.ToFileTime()) / 86400 * 86400;
-                // Extends to the last second of that UTC day, so the whole end date is included;
-                // 100000 becomes 172799.
-                int to = (int)StringHelpers.FileTimeToUnixSeconds(toPicker.Value.ToFileTime()) / 86400 * 86400 + 86399;
+                // Snaps to the start of the picked local calendar day.
+                int from = (int)StringHelpers.FileTimeToUnixSeconds(fromPicker.Value.Date.ToFileTime());
+                // Extends to the last second of that local day, so the whole end date is included.
+                int to = (int)StringHelpers.FileTimeToUnixSeconds(toPicker.Value.Date.AddDays(1).ToFileTime()) - 1;
 
                 string range = DateStatusText() + fromPicker.Value.ToLocalTime().ToString(StatusDateFormatText()) +
                                 DateStatusConnectorText() + toPicker.Value.ToLocalTime().ToString(StatusDateFormatText());
