@@ -75,7 +75,8 @@ namespace Chat
         {
             using (AiChat.ZenteViaContext db = new AiChat.ZenteViaContext())
             {
-                return db.ResultTable.Where(item => item.Username.Equals(user, StringComparison.OrdinalIgnoreCase)).ToList();
+                string userUpper = string.IsNullOrEmpty(user) ? user : user.ToUpper();
+                return db.ResultTable.Where(item => item.Username.ToUpper() == userUpper).ToList();
             }
         }
 
