@@ -16,7 +16,8 @@ namespace AiChat
             {
                 // Username is matched ignoring case, but the material code must match exactly. If
                 // several rows match, the first returned is used. Returns null when none match.
-                var result = dbContext.LectureTestTable.Where(d => d.Username.Equals(username, StringComparison.OrdinalIgnoreCase) && materialCode.Equals(d.MaterialCode)).ToList();
+                string usernameUpper = String.IsNullOrEmpty(username) ? username : username.ToUpper();
+                var result = dbContext.LectureTestTable.Where(d => d.Username.ToUpper() == usernameUpper && materialCode.Equals(d.MaterialCode)).ToList();
                 if (result.Count > 0)
                 {
                     return result[0];
@@ -33,7 +34,8 @@ namespace AiChat
             AsyncInvoker.RunThenAsync<List<LectureTestTable>>(() =>
             {
                 var dbContext = new ZenteViaContext();
-                return dbContext.LectureTestTable.Where(d => d.Username.Equals(username, StringComparison.OrdinalIgnoreCase) && materialCodeList.Contains(d.MaterialCode)).ToList();
+                string usernameUpper = String.IsNullOrEmpty(username) ? username : username.ToUpper();
+                return dbContext.LectureTestTable.Where(d => d.Username.ToUpper() == usernameUpper && materialCodeList.Contains(d.MaterialCode)).ToList();
             }, completeCB);
         }
 
@@ -43,7 +45,8 @@ namespace AiChat
             {
                 using (var dbContext = new ZenteViaContext())
                 {
-                    return dbContext.LectureTestTable.Where(d => d.Username.Equals(username, StringComparison.OrdinalIgnoreCase)).ToList();
+                    string usernameUpper = String.IsNullOrEmpty(username) ? username : username.ToUpper();
+                    return dbContext.LectureTestTable.Where(d => d.Username.ToUpper() == usernameUpper).ToList();
                 }
             }, completeCB);
         }
