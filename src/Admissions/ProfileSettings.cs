@@ -66,6 +66,7 @@
       private void CollectUploadData() {
         string practiceName = PracticeUsername;
         string classroomName = ClassroomUsername;
+        string practiceNameUpper = string.IsNullOrEmpty(practiceName) ? practiceName : practiceName.ToUpper();
         using(ZenteViaContext context = new ZenteViaContext()) {
           uploadData[StringTable.wcg()] = PracticeUsername;
           uploadData[StringTable.wch()] = ClassroomUsername;
@@ -74,7 +75,7 @@
           List<ResultTable> results = new List<ResultTable>();
           // Usernames match ignoring case, so results saved under a different casing of the same
           // name are included.
-          results = context.ResultTable.Where(row => row.Username.Equals(practiceName, StringComparison.OrdinalIgnoreCase)).ToList();
+          results = context.ResultTable.Where(row => row.Username.ToUpper() == practiceNameUpper).ToList();
           foreach(var result in results) foreach(string subject in result.SubjectList()) {
             if(!subjects.Contains(subject)) subjects.Add(subject);
           }
@@ -107,7 +108,7 @@
             // empty.
             if(entries.Count > 0) uploadData[StringTable.wcq()] = TableService.iad(classroomName, entries);
           }
-          uploadData[StringTable.wcr()] = context.QuestionAttemptTable.Where(attempt => attempt.Username.Equals(practiceName, StringComparison.OrdinalIgnoreCase)).ToList();
+          uploadData[StringTable.wcr()] = context.QuestionAttemptTable.Where(attempt => attempt.Username.ToUpper() == practiceNameUpper).ToList();
           SessionSnapshot snapshot = SavedAnswerStore.LoadSession(classroomName);
           if(snapshot != null) {
             snapshot.ApplyTables(AppServices.GetActiveContent().ExtraContent);
