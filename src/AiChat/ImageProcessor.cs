@@ -175,10 +175,8 @@ namespace AiChat
 			float maxValue = 0f;
 			Rectangle rect = new Rectangle(0, 0, image.Width, image.Height);
 			BitmapData data = image.LockBits
-			(rect, ImageLockMode.ReadOnly, image.PixelFormat);
-			// Assumes at least 3 bytes per pixel in B, G, R order, so formats under 24 bits per
-			// pixel would read the wrong bytes or run past the row.
-			int bytesPerPixel = Image.GetPixelFormatSize(image.PixelFormat) / 8;
+			(rect, ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
+			int bytesPerPixel = Image.GetPixelFormatSize(PixelFormat.Format24bppRgb) / 8;
 			int stride = data.Stride;
 			int byteCount = Math.Abs(stride) * height;
 			byte[] pixels = new byte[byteCount];
