@@ -139,6 +139,7 @@ namespace Animation
         /// </summary>
         public void Stop()
         {
+            if (timer == null) return;
             timer.Enabled = false;
 
             // The timer is set to null after disposal, so Start cannot be called again after Stop.
@@ -281,6 +282,7 @@ namespace Animation
         /// </summary>
         public void Stop()
         {
+            if (this.timer == null) return;
             this.timer.Enabled = false;
 
             timer.Dispose();
