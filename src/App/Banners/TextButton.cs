@@ -113,8 +113,6 @@ namespace App.Banners
 
 			_ctrl.Width = overallWidth;
 			_ctrl.Height = overallHeight;
-
-			g.Dispose();
 		}
 
 		#region Public Methods
@@ -127,6 +125,7 @@ namespace App.Banners
 			_ctrl.Invalidate(); // Force paint.
 			Graphics g = _ctrl.CreateGraphics();
 			Draw(g);
+			g.Dispose();
 		}
 
 		#endregion
