@@ -215,6 +215,12 @@ namespace App.Charts.Bars
             foreach (KeyValuePair<string, float[]> entry in commands)
             {
                 string command = entry.Key;
+                string smoothPrevious = (command == "S" || command == "s") ? "CcSs" : ((command == "T" || command == "t") ? "QqTt" : null);
+                if (smoothPrevious != null && (lastCommand.Length != 1 || smoothPrevious.IndexOf(lastCommand[0]) < 0))
+                {
+                    control2X = currentX;
+                    control2Y = currentY;
+                }
                 lastCommand = command;
 
                 float[] values = entry.Value;
@@ -290,6 +296,8 @@ namespace App.Charts.Bars
                     case "Q":
                         control1X = values[0];
                         control1Y = values[1];
+                        control2X = control1X;
+                        control2Y = control1Y;
                         endX = values[2];
                         endY = values[3];
                         currentX = endX;
@@ -299,6 +307,8 @@ namespace App.Charts.Bars
                     case "q":
                         control1X = values[0] + currentX;
                         control1Y = values[1] + currentY;
+                        control2X = control1X;
+                        control2Y = control1Y;
                         endX = values[2] + currentX;
                         endY = values[3] + currentY;
                         currentX = endX;
@@ -503,12 +513,6 @@ namespace App.Charts.Bars
 
             double startAngle = VectorAngle(new double[] { 1, 0 }, new double[] { (x1Prime - centerXPrime) / radiusX, (y1Prime - centerYPrime) / radiusY });
             double sweepAngle = VectorAngle(new double[] { (x1Prime - centerXPrime) / radiusX, (y1Prime - centerYPrime) / radiusY }, new double[] { (-x1Prime - centerXPrime) / radiusX, (-y1Prime - centerYPrime) / radiusY });
-
-            double originalStart = startAngle;
-            // Parametric angles are turned into true angles on the ellipse, because the oval
-            // passed to ArcTo is measured geometrically.
-            startAngle = Math.Atan2(radiusY * Math.Sin(startAngle), radiusX * Math.Cos(startAngle));
-            sweepAngle = Math.Atan2(radiusY * Math.Sin(sweepAngle + originalStart), radiusX * Math.Cos(sweepAngle + originalStart)) - startAngle;
 
             // Sweep flag 0 forces a negative sweep and 1 a positive one; other flag values leave
             // the computed sign.
