@@ -121,8 +121,8 @@ namespace App.Charts.Axes
       SKPoint origin = area.Origin();
       SKRect bounds = area.Bounds();
 
-      SKPoint axisLeft = new SKPoint(bounds.Left, origin.Y);
-      SKPoint axisRight = new SKPoint(bounds.Right, origin.Y);
+      SKPoint axisLeft = new SKPoint(origin.X, bounds.Top);
+      SKPoint axisRight = new SKPoint(origin.X, bounds.Bottom);
       SKPaint majorPaint = GetMajorPaint();
       SKPaint minorPaint = GetMinorPaint();
 
