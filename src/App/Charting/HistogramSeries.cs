@@ -106,12 +106,16 @@ namespace App.Charting
 			this.BinCount = aBars;
 			// Example: values from 0 to 10 with 5 bars give a bin width of 2.
 			this.BinWidth = (this.MaxValue - this.MinValue) / (float)this.BinCount;
+			if (this.BinWidth == 0f)
+			{
+				this.BinWidth = 1f;
+			}
 			this.Bins = new int[this.BinCount];
 			this.Labels.Clear();
 			foreach (double value in aValues)
 			{
 				// The maximum value would compute index BinCount, so Min places it in the last
-				// bin; when all values are equal, the width is 0 and every value goes into bin 0.
+				// bin.
 				int binIndex = this.BinWidth > 0f ? Math.Min(this.BinCount - 1, (int)((value - (double)this.MinValue) / (double)this.BinWidth)) : 0;
 				this.Bins[binIndex]++;
 			}
