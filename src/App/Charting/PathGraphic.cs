@@ -66,8 +66,8 @@ namespace App.Charting
         /// Maps data coordinates to screen coordinates. x is scaled and shifted by the origin, and
         /// the y scale is negated so larger values are drawn higher. For example, with scale
         /// (10,10) and origin (50,200), the point (2,3) becomes (70,170). The transform is applied
-        /// to Shape itself, not to a copy. The fill is drawn before the outline so the stroke stays
-        /// on top.
+        /// to a copy, so Shape keeps its data coordinates. The fill is drawn before the outline so
+        /// the stroke stays on top.
         /// </summary>
         protected override void RenderPath(SKCanvas canvas, PlotArea area, HorizontalAxis xAxis, VerticalAxis yAxis)
         {
@@ -76,13 +76,15 @@ namespace App.Charting
             SKPaint outline = CreateOutlinePaint();
 
             SKMatrix matrix = SKMatrix.CreateScaleTranslation(area.GetScale().X, -area.GetScale().Y, area.GetOrigin().X, area.GetOrigin().Y);
-            Shape.Transform(matrix);
+            SKPath transformedShape = new SKPath(Shape);
+            transformedShape.Transform(matrix);
 
-            canvas.DrawPath(Shape, fill);
+            canvas.DrawPath(transformedShape, fill);
             if (outline != null)
             {
-                canvas.DrawPath(Shape, outline);
+                canvas.DrawPath(transformedShape, outline);
             }
+            transformedShape.Dispose();
         }
 
         public override void RenderRect(SKCanvas canvas, SKRect rect)
