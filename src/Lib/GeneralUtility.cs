@@ -304,9 +304,15 @@ namespace Lib
             for (int i = 0; i < len; i++)
             {
                 string newCharToAppend = formattedText[i].ToString();
-                // ConvertToUtf32 throws on a lone surrogate. A surrogate pair yields one code, but
-                // both halves are still appended.
-                int code = Char.ConvertToUtf32(formattedText, i);
+                // The index advances one char at a time, except at a surrogate pair, which is
+                // read as one code point and skips its low half.
+                int code = formattedText[i];
+                if (Char.IsSurrogatePair(formattedText, i))
+                {
+                    code = Char.ConvertToUtf32(formattedText, i);
+                    newCharToAppend = formattedText.Substring(i, 2);
+                    i++;
+                }
 
                 if (code > 256)
                 {
