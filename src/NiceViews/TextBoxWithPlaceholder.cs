@@ -54,6 +54,17 @@ namespace NiceViews
             this.Repaint();
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            // The base disposal can raise focus or visibility events that enable the timer again,
+            // so the timer is disposed after it.
+            base.Dispose(disposing);
+            if (disposing)
+            {
+                timer.Dispose();
+            }
+        }
+
         protected override void OnTextChanged(System.EventArgs e)
         {
             base.OnTextChanged(e);
