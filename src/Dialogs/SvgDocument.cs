@@ -262,6 +262,7 @@ namespace Dialogs
             {
                 var current = stack[stack.Count - 1];
                 stack.RemoveAt(stack.Count - 1);
+                if (current == null) continue;
 
                 // Elements that are not renderable or not displayed are pruned together with their
                 // whole subtree.
