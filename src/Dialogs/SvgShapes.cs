@@ -97,6 +97,10 @@ namespace Dialogs
             SKPath path = new SKPath();
             foreach (SvgElement child in Children)
             {
+                if (child == null)
+                {
+                    continue;
+                }
                 SKPath childPath = child.CreatePath();
                 if (!childPath.IsEmpty)
                 {
