@@ -878,6 +878,9 @@ namespace Chat {
 				string email = EmailBox.Text.Trim();
 				string info = PhoneNumberBox.Text.Trim();
 				UpdateChecker request = new UpdateChecker(phone, email, info);
+				if (Owner.worker.IsBusy) { // another job is still running on the shared worker
+					return;
+				}
 				Owner.cardButton.Enabled = false;
 				Owner.cardButton.Text = StringHelpers.ToTitleCase(StringTable.xrr());
 				// The card button stays disabled until the card branch of WorkCompletedHandler
