@@ -80,7 +80,7 @@ namespace Admissions
             if (!selection.Subjects.All(isTaken)) return false;
             foreach (var combination in selection.Combinations)
             {
-                if (combination.nrz().Count(isTaken) < combination.nry()) return false;
+                if (combination.Subjects().Count(isTaken) < combination.PickCount()) return false;
             }
             return true;
         }

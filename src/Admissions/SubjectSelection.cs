@@ -15,13 +15,13 @@
       private const string EnglishLanguageName = "English Language";
       private string language = StringTable.GetString3();
       private List<string> subjects = new List<string>();
-      private List<ajr> combinations = new List<ajr>();
+      private List<SubjectCombination> combinations = new List<SubjectCombination>();
       private List<List<string>> pairings = new List<List<string>>();
       private int requiredCount;
       public int RequiredCount { get => requiredCount; set => requiredCount = value; }
       public string Language { get => language; set => language = value; }
       public List<string> Subjects { get => subjects; set => subjects = value; }
-      public List<ajr> Combinations { get => combinations; set => combinations = value; }
+      public List<SubjectCombination> Combinations { get => combinations; set => combinations = value; }
       public List<List<string>> Pairings { get => pairings; set => pairings = value; }
       public SubjectSelection(int count, string selectedLanguage = "") {
         RequiredCount = count;
@@ -37,8 +37,8 @@
         RequiredCount = Convert.ToInt32(values[StringTable.wbn()]);
         Subjects = ListConverter.ToTypedList<string>(values[StringTable.wbo()]);
         var combinationTexts = ListConverter.ToTypedList<string>(values[StringTable.wbp()]);
-        Combinations = new List<ajr>();
-        foreach(var text in combinationTexts) Combinations.Add(new ajr(text));
+        Combinations = new List<SubjectCombination>();
+        foreach(var text in combinationTexts) Combinations.Add(new SubjectCombination(text));
         Pairings = ListConverter.ToTypedList<List<string>>(values[StringTable.wbq()]);
       }
       /// <summary>
@@ -48,7 +48,7 @@
       public SubjectSelection(XElement element) {
         RequiredCount = Convert.ToInt32(element.Attribute(StringTable.wbl()).Value);
         Subjects = element.Element(StringTable.wbr()).Value.Trim().Split(',').ToList();
-        foreach(XElement child in element.Elements(StringTable.GetString273())) Combinations.Add(new ajr(child));
+        foreach(XElement child in element.Elements(StringTable.GetString273())) Combinations.Add(new SubjectCombination(child));
         foreach(XElement child in element.Elements(StringTable.wbs())) Pairings.Add(child.Value.Trim().Split(',').ToList());
       }
       public string ToJson() {
@@ -56,7 +56,7 @@
         values[StringTable.wbn()] = RequiredCount;
         values[StringTable.wbo()] = Subjects;
         List<string> combinationTexts = new List<string>();
-        foreach(var combination in Combinations) combinationTexts.Add(combination.nsa());
+        foreach(var combination in Combinations) combinationTexts.Add(combination.ToJson());
         values[StringTable.wbp()] = combinationTexts;
         values[StringTable.wbq()] = Pairings;
         return JsonConvert.SerializeObject(values);
@@ -68,7 +68,7 @@
       public SubjectSelection Clone() {
         var copy = new SubjectSelection(RequiredCount, Language);
         copy.Subjects.AddRange(Subjects);
-        foreach(var combination in Combinations) copy.Combinations.Add(combination.nsb());
+        foreach(var combination in Combinations) copy.Combinations.Add(combination.Clone());
         foreach(var pairing in Pairings) copy.Pairings.Add(new List<string>(pairing));
         return copy;
       }
@@ -84,12 +84,12 @@
         foreach(var combination in Combinations) {
           // Overlap is checked before the combination's subjects are added, so a subject repeated
           // inside a single combination is not caught here.
-          if(used.Intersect(combination.nrz()).Count() > 0) return false;
-          used.AddRange(combination.nrz());
+          if(used.Intersect(combination.Subjects()).Count() > 0) return false;
+          used.AddRange(combination.Subjects());
           // Each combination adds its pick count, not its subject count; with three fixed subjects
           // and combinations picking one and two, the total is six.
-          total += combination.nry();
-          if(combination.nrz().Count <= 1 || combination.nry() == 0) return false;
+          total += combination.PickCount();
+          if(combination.Subjects().Count <= 1 || combination.PickCount() == 0) return false;
         }
         // An empty combination list still passes if the fixed subjects alone meet the required
         // count.
@@ -108,10 +108,10 @@
           // Position is one-based so the message names the combination as a learner would count
           // it.
           position++;
-          if(used.Intersect(combination.nrz()).Count() > 0) return string.Format(StringTable.wbu(), name, position);
-          used.AddRange(combination.nrz());
-          total += combination.nry();
-          if(combination.nrz().Count <= 1 || combination.nry() == 0) return string.Format(StringTable.wbv(), name, position);
+          if(used.Intersect(combination.Subjects()).Count() > 0) return string.Format(StringTable.wbu(), name, position);
+          used.AddRange(combination.Subjects());
+          total += combination.PickCount();
+          if(combination.Subjects().Count <= 1 || combination.PickCount() == 0) return string.Format(StringTable.wbv(), name, position);
         }
         if(total != RequiredCount) return string.Format(StringTable.wbw(), name, RequiredCount);
         return StringTable.GetString3();
@@ -119,7 +119,7 @@
       public string BuildReport(string name) {
         string report = StringTable.wbx() + String.Join(StringTable.GetString68(), Subjects) + StringTable.wby();
         foreach(var combination in Combinations) {
-          report += combination.nsc();
+          report += combination.ToXml();
         }
         foreach(var pairing in Pairings) {
           report += StringTable.wbz() + String.Join(StringTable.GetString68(), pairing) + StringTable.wca();
