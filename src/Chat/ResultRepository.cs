@@ -127,7 +127,7 @@ namespace Chat
             SaveResult(result_table, () => {
                 // This also runs if the save failed, because SaveResult swallows its exceptions
                 // and still calls its completion.
-                StatisticsService.ifv(information, ExamType, () =>
+                StatisticsService.UpdateStatistics(information, ExamType, () =>
                 {
                     if (Completion != null) Completion(result_table);
                 });

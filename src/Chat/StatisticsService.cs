@@ -17,7 +17,7 @@ namespace Chat
         /// Called after the result row of a finished test is saved; the row already carries what
         /// the statistics read, so done runs at once.
         /// </summary>
-        public static void ifv(Admissions.SessionResult information, string examType, Action done)
+        public static void UpdateStatistics(Admissions.SessionResult information, string examType, Action done)
         {
             done?.Invoke();
         }
@@ -26,7 +26,7 @@ namespace Chat
         /// Statistics per subject of the user's practices in one season (the content name of the
         /// result), for the given subject, or for all subjects when it is empty.
         /// </summary>
-        public static Dictionary<string, TopicStatistics> ifv(string subject, string season, string user)
+        public static Dictionary<string, TopicStatistics> GetTopicStatistics(string subject, string season, string user)
         {
             Dictionary<string, TopicStatistics> stats = new Dictionary<string, TopicStatistics>();
             foreach (ResultTable row in LoadRows(user))
@@ -58,7 +58,7 @@ namespace Chat
         /// The seasons (content names) in which the user practised the given subject, each once,
         /// in the order first practised.
         /// </summary>
-        public static List<string> ifv(string subject, string user)
+        public static List<string> GetPracticedSeasons(string subject, string user)
         {
             List<string> seasons = new List<string>();
             foreach (ResultTable row in LoadRows(user).OrderBy(item => item.EntryDate))

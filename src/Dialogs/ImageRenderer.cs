@@ -65,7 +65,7 @@ namespace Dialogs
             }
 
             // Set Content to its wrapper
-            foreach (SvgElement item in the_map_factis(dict, mmap.GetRootElement()))
+            foreach (SvgElement item in MatchMapElements(dict, mmap.GetRootElement()))
             {
                 // Lookup uses the lower-cased element name; dict keys must be lower case to match.
                 string nameI = dict[item.Properties.Name.ToLower()];
@@ -92,7 +92,7 @@ namespace Dialogs
             }
         }
 
-        private List<SvgElement> the_map_factis(Dictionary<string, string> dict, SvgElement mr)
+        private List<SvgElement> MatchMapElements(Dictionary<string, string> dict, SvgElement mr)
         {
             // So, dict has content in all its keys. we just put it to facts rendered....
             List<string> showup = dict.Keys.ToList();

@@ -21,7 +21,7 @@ namespace ZenteVia
             //Extract parameter data appropriately
             var season = ParameterData[StringTable.umv()].ToString();
             // Results are keyed per topic; each becomes one row.
-            var tsets = Chat.StatisticsService.ifv(ParameterData[StringTable.uin()].ToString(), season, user);
+            var tsets = Chat.StatisticsService.GetTopicStatistics(ParameterData[StringTable.uin()].ToString(), season, user);
             if (tsets.Count == 0)
             {
                 return new ParameterBag(false, StringTable.xkv(), null);

@@ -17,7 +17,7 @@ namespace ZenteVia
             var user = ParameterData[StringTable.use()].ToString();
             var dbFolder = ParameterData[StringTable.umv()].ToString();
 
-            var list = Chat.StatisticsService.ifv(dbFolder, user);
+            var list = Chat.StatisticsService.GetPracticedSeasons(dbFolder, user);
             if (list.Count == 0)
             {
                 // An empty result is a failure whose message names the folder searched.
