@@ -29,6 +29,26 @@ namespace Tests.Admissions
             return new Question(element, true, false, "");
         }
 
+        [Fact]
+        public void A_fill_in_question_s_full_text_shows_its_answer()
+        {
+            // One option, the answer's text, as the bookmark and result lists show it.
+            var element = new XElement("question",
+                new XAttribute(StringTable.twr(), "g/2020/1"),
+                new XAttribute(StringTable.sup(), "1"),
+                new XAttribute(StringTable.wpo(), "1"),
+                new XElement(StringTable.sul(), "The capital of France"),
+                new XElement(StringTable.sun(), "Paris"),
+                new XElement(StringTable.suo(), "solution"),
+                new XElement(StringTable.suq(), "1"),
+                new XElement(StringTable.umr(), "Geography"),
+                new XElement(StringTable.sum(), "Paris"));
+
+            string text = new Question(element, true, false, "").ToFullText();
+            Assert.Contains("The capital of France", text);
+            Assert.Contains("Paris", text);
+        }
+
         private static PracticeSession MakeSession()
         {
             var record = new ExamRecord("Maths", true, new List<Question> { MakeQuestion("m/2020/1"), MakeQuestion("m/2020/2"), MakeQuestion("m/2020/3") });
@@ -55,6 +75,17 @@ namespace Tests.Admissions
             session.MarkCurrentAnswered();
             Assert.Equal(1, session.AnsweredCount);
             Assert.Equal(29, session.RemainingCount);
+        }
+
+        [Fact]
+        public void A_study_session_with_no_time_set_gets_a_summary_with_a_zero_time_percent()
+        {
+            // Study is the one mode the setup panel starts with a time of zero.
+            var record = new ExamRecord("Maths", true, new List<Question> { MakeQuestion("m/2020/1") });
+            SessionResult summary = new PracticeSession(new List<ExamRecord> { record }, 0, PracticeSession.StudyMode, "Study").CreateProgressStats();
+
+            // The summary page's time ring.
+            Assert.Equal(0, summary.TargetPercentWhole());
         }
 
         [Fact]

@@ -140,6 +140,15 @@ namespace Tests.Backend
         }
 
         [Fact]
+        public void A_score_out_of_a_maximum_shows_the_maximum()
+        {
+            ScoreEntry entry = new ScoreEntry { Score = 7.0, TotalScore = 7.0, MaxScore = 10.0 };
+            // As the cup page shows it, by subject and by total.
+            Assert.Equal("7" + StringTable.GetString5() + "10", entry.FormatScore(false));
+            Assert.Equal("7" + StringTable.GetString5() + "10", entry.FormatScore(true));
+        }
+
+        [Fact]
         public void Feedback_is_stored() => standIn.Run(SendFeedback);
 
         private static void SendFeedback()

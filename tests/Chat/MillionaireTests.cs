@@ -31,6 +31,29 @@ namespace Tests.Chat
         [Fact]
         public void A_walk_away_on_the_sample_general_set_ends_the_round_with_the_rungs_answered()
         {
+            int reached = OnTheSampleGeneralSet(Play, "walking away");
+            Assert.Equal(1, reached);
+        }
+
+        [Fact]
+        public void Answering_all_fifteen_questions_right_ends_the_round_with_fifteen_rungs()
+        {
+            bool registered = AppState.IsRegistered;
+            // Unregistered players stop at the fifth question.
+            AppState.IsRegistered = true;
+            try
+            {
+                Assert.Equal(15, OnTheSampleGeneralSet(PlayToTheTop, "the last question"));
+            }
+            finally
+            {
+                AppState.IsRegistered = registered;
+            }
+        }
+
+        // The rungs reached that the game reports at the end of the round played.
+        private static int OnTheSampleGeneralSet(Func<int> play, string ending)
+        {
             // The program's start folder is the test host's; the game screen reads the package from
             // the start folder's data, here the data folder beside the tests.
             FieldInfo data = typeof(AppState2).GetField(nameof(AppState2.StartupResourcesDir));
@@ -41,29 +64,57 @@ namespace Tests.Chat
             // The game's dialogs are modal, so it plays on a thread of its own that must come back.
             Thread game = new Thread(() =>
             {
-                try { reached = Play(); } catch (Exception e) { failure = e.ToString(); }
+                try { reached = play(); } catch (Exception e) { failure = e.ToString(); }
             }) { IsBackground = true };
             game.SetApartmentState(ApartmentState.STA);
             game.Start();
             bool back = game.Join(60000);
             data.SetValue(null, startup);
-            Assert.True(back, "the game did not come back from walking away");
+            Assert.True(back, "the game did not come back from " + ending);
             Assert.True(failure == null, failure);
-            Assert.Equal(1, reached);
+            return reached;
         }
 
-        private static int Play()
+        private static GameScreen2 Start(Action<int> onRoundOver, out QuestionDeck deck)
         {
             // The hidden group of the sample package, as the millionaire menu starts it.
             QuizSet general = new ExamCatalog(AppState2.StartupResourcesDir, AppState.AuthorId, true).FirstSection().ObjectiveBank.Groups.Single(group => group.IsHidden());
             general.SetActiveTopic(StringTable.AllTopics());
             general.SetActiveCount(200);
-            QuestionDeck deck = new QuestionDeck(new ExamRecord(general, false, true, true, false));
-            int reached = -1;
-            GameScreen2 screen = new GameScreen2(new Panel { Width = 950, Height = 416 }, new Bitmap(1, 1), (level, rungs, seconds) => reached = rungs);
+            deck = new QuestionDeck(new ExamRecord(general, false, true, true, false));
+            GameScreen2 screen = new GameScreen2(new Panel { Width = 950, Height = 416 }, new Bitmap(1, 1), (level, rungs, seconds) => onRoundOver(rungs));
             screen.AttachQuestions(deck);
             screen.ResetGame();
             screen.ContinueRound();
+            return screen;
+        }
+
+        private static int PlayToTheTop()
+        {
+            int reached = -1;
+            GameScreen2 screen = Start(rungs => reached = rungs, out QuestionDeck deck);
+            List<TrapezoidPanel> choices = Field<List<TrapezoidPanel>>(screen, "answerPanels");
+            // Each right answer's cheque is closed once it is open.
+            System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 100 };
+            closer.Tick += (sender, args) => Application.OpenForms.OfType<PopupDialog>().ToList().ForEach(dialog => dialog.Close());
+            closer.Start();
+            for (int question = 1; question <= 15; question++)
+            {
+                if (question > 1)
+                {
+                    Call(screen, "OnNextClick");
+                }
+                Call(screen, "OnAnswerClick", choices[deck.CurrentLevel() - 1]);
+            }
+            closer.Stop();
+            screen.ReleaseResources();
+            return reached;
+        }
+
+        private static int Play()
+        {
+            int reached = -1;
+            GameScreen2 screen = Start(rungs => reached = rungs, out QuestionDeck deck);
 
             FlowLayoutPanel answers = Field<FlowLayoutPanel>(screen, "answersPanel");
             List<TrapezoidPanel> choices = Field<List<TrapezoidPanel>>(screen, "answerPanels");

@@ -43,6 +43,11 @@ namespace Tests.Chat
             Assert.Single(readBack);
             Assert.Equal(finished.ExamId, readBack[0].ExamId);
             Assert.Equal(finished.CurrentScore, readBack[0].CurrentScore);
+
+            // The results page's filter by learner, whatever the case typed.
+            TaskCompletionSource<List<global::ZenteVia.ResultTable>> filtered = new TaskCompletionSource<List<global::ZenteVia.ResultTable>>();
+            ResultRepository.GetFilteredResults(rows => filtered.TrySetResult(rows), "ada", 0, 0, true);
+            Assert.Equal(row0.Id, Assert.Single(await Within10s(filtered)).Id);
         }
 
         [Fact]
