@@ -382,7 +382,7 @@ namespace Admissions
             }
 
             // Double arithmetic keeps fractions; e.g. 100 * 7 / 9 = 77.78.
-            return ((double)100) * ItemCount / DurationMinutes;
+            return 100.0 * ItemCount / DurationMinutes;
         }
 
         /// <summary>
