@@ -129,13 +129,9 @@ namespace AnswerGrid
             _image.Dispose();
             var mappath = StringHelpers.CombinePaths(new string[] { filepath, _of[StringTable.MapFileKey()] });
             var name = Path.GetFileNameWithoutExtension(mappath);
-            // The map file's decryption key comes from its own file name: the name repeated three
-            // times, or more until it has 8 characters, lowercased, first 8 characters. For a map
-            // file "asia.dat" that gives "asiaasia". An empty name would throw here.
-            var repeated = name + name + name;
-            while (name.Length > 0 && repeated.Length < 8)
-                repeated += name;
-            var hh = repeated.ToLower().Substring(0, 8);
+            // The map file's decryption key comes from its own file name. For a map file
+            // "asia.dat" that gives "asiaasia".
+            var hh = Dialogs.ContentIndex.FileKey(name);
             var mapdata = JsonConvert.DeserializeObject<Dictionary<string, string>>(Hasher.ReadEncryptedFile(mappath, hh, null));
             // The previous ImageMap is released before a new one is loaded, so switching between
             // sets does not keep several map images in memory.

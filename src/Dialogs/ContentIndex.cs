@@ -86,19 +86,25 @@ namespace Dialogs
             return LoadItem(IndexOfName(flag));
         }
 
+        /// <summary>
+        /// The key of an encrypted data file, made from its file stem: the stem repeated three
+        /// times, or more until it has 8 characters, lower-cased and cut to 8 characters; a stem of
+        /// "ab" gives "abababab". An empty stem makes Substring throw.
+        /// </summary>
+        public static string FileKey(string stem)
+        {
+            string repeated = stem + stem + stem;
+            while (stem.Length > 0 && repeated.Length < 8)
+                repeated += stem;
+            return repeated.ToLower().Substring(0, 8);
+        }
+
         // Retrieve StudyGroup object by index in samples
         public StudyGroup LoadItem(int i)
         {
             Dictionary<string, string> p = samples[i];
             string samples_owner = Path.Combine(this.samples_owner, p[StringTable.tit()]);
-            string key = p[StringTable.tit()].Split('.')[0];
-            // The key is the file stem repeated three times, or more until it has 8 characters,
-            // lower-cased and cut to 8 characters;
-            // a stem of "ab" gives "abababab". An empty stem makes Substring throw.
-            string repeated = key + key + key;
-            while (key.Length > 0 && repeated.Length < 8)
-                repeated += key;
-            key = repeated.ToLower().Substring(0, 8);
+            string key = FileKey(p[StringTable.tit()].Split('.')[0]);
             Dictionary<string, string> data = new Dictionary<string, string>();
 
             // Decrypt with key

@@ -200,10 +200,8 @@ namespace App.Charting
             string dataPath = Common.PathCombine(new string[] { baseDirectory, entry[Strings.tna()] });
 
             string fileName = Path.GetFileNameWithoutExtension(dataPath);
-            // The per-file content key is the file name repeated three times, lowercased, then cut
-            // to 8 characters; e.g. "ab" gives "abababab". A name shorter than 3 characters would
-            // make the tripled string shorter than 8 and Substring would throw.
-            string key = (fileName + fileName + fileName).ToLower().Substring(0, 8);
+            // The per-file content key is made from the file name; e.g. "ab" gives "abababab".
+            string key = Dialogs.ContentIndex.FileKey(fileName);
 
             Dictionary<string, string> data = JsonConvert.DeserializeObject<Dictionary<string, string>>(ContentLoader.eaf(dataPath, key));
 
