@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Xml.Linq;
 using Admissions;
 using App;
@@ -11,21 +12,20 @@ namespace Tests.Admissions
     public class PracticeSessionTests
     {
         // A four-option objective question whose correct option is "2", worth one mark.
-        private static Question MakeQuestion(string path)
+        private static Question MakeQuestion(string path) => MakeQuestion(path, "text", "2", "a", "b", "c", "d");
+
+        private static Question MakeQuestion(string path, string text, string answer, params string[] options)
         {
             var element = new XElement("question",
                 new XAttribute(StringTable.twr(), path),
                 new XAttribute(StringTable.sup(), "1"),
-                new XAttribute(StringTable.wpo(), "4"),
-                new XElement(StringTable.sul(), "text"),
-                new XElement(StringTable.sun(), "2"),
+                new XAttribute(StringTable.wpo(), options.Length.ToString()),
+                new XElement(StringTable.sul(), text),
+                new XElement(StringTable.sun(), answer),
                 new XElement(StringTable.suo(), "solution"),
                 new XElement(StringTable.suq(), "1"),
                 new XElement(StringTable.umr(), "Algebra"),
-                new XElement(StringTable.sum(), "a"),
-                new XElement(StringTable.sum(), "b"),
-                new XElement(StringTable.sum(), "c"),
-                new XElement(StringTable.sum(), "d"));
+                options.Select(option => new XElement(StringTable.sum(), option)));
             return new Question(element, true, false, "");
         }
 
@@ -33,18 +33,7 @@ namespace Tests.Admissions
         public void A_fill_in_question_s_full_text_shows_its_answer()
         {
             // One option, the answer's text, as the bookmark and result lists show it.
-            var element = new XElement("question",
-                new XAttribute(StringTable.twr(), "g/2020/1"),
-                new XAttribute(StringTable.sup(), "1"),
-                new XAttribute(StringTable.wpo(), "1"),
-                new XElement(StringTable.sul(), "The capital of France"),
-                new XElement(StringTable.sun(), "Paris"),
-                new XElement(StringTable.suo(), "solution"),
-                new XElement(StringTable.suq(), "1"),
-                new XElement(StringTable.umr(), "Geography"),
-                new XElement(StringTable.sum(), "Paris"));
-
-            string text = new Question(element, true, false, "").ToFullText();
+            string text = MakeQuestion("g/2020/1", "The capital of France", "Paris", "Paris").ToFullText();
             Assert.Contains("The capital of France", text);
             Assert.Contains("Paris", text);
         }
