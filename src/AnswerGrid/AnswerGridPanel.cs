@@ -198,6 +198,11 @@ namespace AnswerGrid
         /// <param name="y">Whether the cell is highlighted.</param>
         public override void SetIndexVisible(int x, bool y)
         {
+            // Before any section has been selected, index calls do nothing.
+            if (string.IsNullOrEmpty(this.currentGroup))
+            {
+                return;
+            }
             int qn = this.ToOverallIndex(x);
             cells[qn - 1].SetIsHighlighted(y);
             // Unlike AddItem, this resets the panel after the change and does not just

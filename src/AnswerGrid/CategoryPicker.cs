@@ -159,6 +159,10 @@ namespace AnswerGrid
 
         public override void SetIndexVisible(int position, bool isWatch)
         {
+            if (string.IsNullOrEmpty(m_CurrentUnit))
+            {
+                return;
+            }
             // A highlighted badge counts as answered in the title total, so the count is redrawn
             // straight after.
             m_Knobs[m_CurrentUnit][position - 1].SetIsHighlighted(isWatch);

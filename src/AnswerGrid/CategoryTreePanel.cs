@@ -325,6 +325,10 @@ namespace AnswerGrid
 
         public override void SetIndexVisible(int position, bool isWatch)
         {
+            if (string.IsNullOrEmpty(m_CurrentUnit))
+            {
+                return;
+            }
             int nodeIdx = ToGlobalIndex(position);
             m_Knobs[nodeIdx - 1].SetIsFaded(isWatch);
             Reset();

@@ -92,5 +92,16 @@ namespace Tests.Admissions
             Assert.Equal(1.0, resumed.GetCurrentTopic().TotalScore);
             Assert.Equal(2, resumed.GetCurrentTopic().CorrectCount);
         }
+
+        // Each answer grid the exam window can show ignores a highlight before a section is shown.
+        [Fact]
+        public void A_highlight_before_any_section_is_shown_is_ignored()
+        {
+            var counts = new Dictionary<string, int> { ["A"] = 3 };
+            var sections = new List<string> { "A" };
+
+            new global::AnswerGrid.AnswerGridPanel(counts, sections).SetIndexVisible(1, true);
+            new global::AnswerGrid.CategoryPicker(counts, sections).SetIndexVisible(1, true);
+        }
     }
 }
