@@ -67,8 +67,9 @@ namespace Dialogs
             // Set Content to its wrapper
             foreach (SvgElement item in MatchMapElements(dict, mmap.GetRootElement()))
             {
-                // Lookup uses the lower-cased element name; dict keys must be lower case to match.
-                string nameI = dict[item.Properties.Name.ToLower()];
+                // Lookup uses the lower-cased, trimmed element name, as MatchMapElements matched
+                // it; dict keys must be lower case to match.
+                string nameI = dict[item.Properties.Name.ToLower().Trim()];
                 item.SetProperty(StringTable.tja(), nameI);
             }
 

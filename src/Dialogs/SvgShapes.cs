@@ -229,15 +229,14 @@ namespace Dialogs
         {
             SKRect shapeBounds = shape.GetBounds();
             List<SvgElement> stops = new List<SvgElement>();
-            // A reference (its first character is dropped before lookup) inherits the referenced
-            // gradient's stops first, then this one's. It also merges this style over a copy of
+            // A reference (its first character is dropped before lookup) gives this gradient the
+            // referenced gradient's stops when it has none of its own. It also merges this style over a copy of
             // the referenced style and stores the result back, so later calls see the merged
             // style.
             if (!string.IsNullOrEmpty(Properties.Href))
             {
                 SvgElement referenced = Document.GetElement(Properties.Href.Substring(1));
-                stops.AddRange(referenced.Children);
-                stops.AddRange(Children);
+                stops.AddRange(Children.Count > 0 ? Children : referenced.Children);
                 ElementStyle style = referenced.Properties.Copy();
                 style.Merge(Properties);
                 Properties = style;

@@ -37,5 +37,15 @@ namespace Tests.Dialogs
             Assert.Equal(SKColors.Blue, bitmap.GetPixel(10, 10));
             Assert.Equal(0, bitmap.GetPixel(1, 1).Alpha);
         }
+
+        [Fact]
+        public void An_unknown_tag_is_left_out_and_the_shapes_beside_it_are_drawn()
+        {
+            SvgDocument document = new SvgDocument(Markup("<unknown/><" + StringTable.GetRectTagName() + " width=\"20\" height=\"20\" fill=\"red\"/>"));
+
+            SKBitmap bitmap = document.RenderBitmap(20, 20, SVGContentAlignment.TopLeft);
+
+            Assert.Equal(SKColors.Red, bitmap.GetPixel(10, 10));
+        }
     }
 }

@@ -77,11 +77,9 @@ namespace App.Charts.Bars
 
         public override void DrawContent(SKCanvas canvas, SKPaint paint)
         {
-            List<SvgElement> ordered = new List<SvgElement>(Children);
-
-            // Children are drawn in ascending ZIndex order; List.Sort is not stable, so equal keys
-            // may swap order.
-            ordered.Sort((x, y) => x.Properties.ZIndex.CompareTo(y.Properties.ZIndex));
+            // Children are drawn in ascending ZIndex order; OrderBy is stable, so equal keys keep
+            // document order. Null children get key 0 and are skipped below.
+            List<SvgElement> ordered = Children.OrderBy(child => child == null ? 0 : child.Properties.ZIndex).ToList();
 
             foreach (SvgElement child in ordered)
             {

@@ -31,12 +31,12 @@ namespace App.Charts.Functions
             //check xlink:href
             if (!string.IsNullOrEmpty(Properties.Href))
             {
-                // Substring(1) drops the leading reference character. The merged style, where this
+                // Substring(1) drops the leading reference character. Own stops are used when
+                // present, otherwise the referenced gradient's. The merged style, where this
                 // element's values are applied over a copy of the referenced one, replaces
                 // Properties on this element beyond this call.
                 SvgElement referenced = Document.GetElement(Properties.Href.Substring(1));
-                stops.AddRange(referenced.Children);
-                stops.AddRange(Children);
+                stops.AddRange(Children.Count > 0 ? Children : referenced.Children);
 
                 ElementStyle merged = referenced.Properties.Copy();
                 merged.Merge(Properties);
@@ -56,9 +56,9 @@ namespace App.Charts.Functions
             }
 
             // The centre is a percentage of the rectangle when flagged, otherwise absolute, and is
-            // shifted by the negative left/top. With width 200 and 50%, x is 100 minus Left.
-            float x1 = -rect.Left + (Properties.IsPercent(StringTable.tws()) ? rect.Width * Properties.Cx / 100 : Properties.Cx);
-            float y1 = -rect.Top + (Properties.IsPercent(StringTable.twt()) ? rect.Height * Properties.Cy / 100 : Properties.Cy);
+            // offset from the left/top. With width 200 and 50%, x is Left plus 100.
+            float x1 = rect.Left + (Properties.IsPercent(StringTable.tws()) ? rect.Width * Properties.Cx / 100 : Properties.Cx);
+            float y1 = rect.Top + (Properties.IsPercent(StringTable.twt()) ? rect.Height * Properties.Cy / 100 : Properties.Cy);
 
             // The radius is used as given, with no percentage scaling.
             float radius = Properties.R;
