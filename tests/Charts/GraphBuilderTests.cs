@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using AiChat;
 using SkiaSharp;
 using Xunit;
@@ -44,6 +45,22 @@ namespace Tests.Charts
             Assert.Null(tracker.GetEquation());
             Assert.False(tracker.IsFunction());
             Assert.False(tracker.IsRelation());
+        }
+
+        // A vertical line has no y values of its own; its shading runs the chart's full height.
+        [Fact]
+        public void A_vertical_inequality_line_is_shaded_over_the_whole_height()
+        {
+            foreach (string separator in new[] { App.Controls.MathHelpers.LessSymbol, App.Controls.MathHelpers.GreaterSymbol })
+            {
+                App.Controls.ChartView chart = new App.Controls.ChartView();
+                chart.ShowCategorical(new System.Windows.Forms.Panel(), new double[] { 0, 1 }, new double[] { 0, 1 }, System.Windows.Forms.DataVisualization.Charting.SeriesChartType.Line);
+
+                App.Controls.ChartRenderer.PlotRangeBars(ref chart, new List<string> { separator }, new List<double[]> { new double[] { 2, -10 } }, new List<double[]> { new double[0] }, -4, 4);
+
+                double[] range = chart.PlotChart.Series[chart.PlotChart.Series.Count - 1].Points[0].YValues;
+                Assert.NotEqual(range[0], range[1]);
+            }
         }
     }
 }

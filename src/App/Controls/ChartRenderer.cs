@@ -271,17 +271,18 @@ namespace App.Controls
         double[] xs = xValueSets[Math.Min(i, xCount - 1)];
         double[] ys = yValueSets[i];
         string separator = separators[i];
-        // For vertical lines, a flat y pair at the padded top or bottom, together with the x pair
-        // set earlier, shades the half-plane on the correct side of the line.
+        // For vertical lines, a flat y pair at the padded bottom for "<"-type separators and the
+        // padded top otherwise, opposite the baseline below, together with the x pair set
+        // earlier, shades the half-plane on the correct side of the line.
         if (System.Linq.Enumerable.Count(ys) == 0)
         {
          if (separator.Contains(MathHelpers.LessSymbol))
          {
-          ys = new double[] { maxY, maxY };
+          ys = new double[] { minY, minY };
          }
          else
          {
-          ys = new double[] { minY, minY };
+          ys = new double[] { maxY, maxY };
          }
         }
         // Only an exact "=" is skipped. "≤" and "≥" still shade, because they contain the less or
