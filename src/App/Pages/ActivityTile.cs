@@ -190,10 +190,10 @@ internal class ActivityTile : SectionItem
 
     private void OnPaint(object x, PaintEventArgs y)
     {
-        this.Draw(y.Graphics);
+        this.Draw(y.Graphics, false);
     }
 
-    private void Draw(Graphics x)
+    private void Draw(Graphics x, bool disposeGraphics = true)
     {
         x.SmoothingMode = SmoothingMode.HighQuality;
         x.InterpolationMode = InterpolationMode.HighQualityBicubic;
@@ -222,9 +222,12 @@ internal class ActivityTile : SectionItem
         val4.Dispose();
         Rectangle val5 = GetTextBounds();
         TextRenderer.DrawText(x, this.title, this.font, val5, this.textColor, Color.Transparent, TextFormatFlags.VerticalCenter | TextFormatFlags.WordBreak);
-        // Every caller hands over the Graphics to be disposed here, including the one from
-        // PaintEventArgs.
-        x.Dispose();
+        // Graphics from CreateGraphics are disposed here; the paint event's belongs to the
+        // framework and is left alone.
+        if (disposeGraphics)
+        {
+            x.Dispose();
+        }
     }
 
     public override void Refresh()

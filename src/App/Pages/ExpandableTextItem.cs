@@ -130,7 +130,7 @@ internal class ExpandableTextItem : SectionHeader
 
     private void OnPaint(object x, PaintEventArgs y)
     {
-        this.Draw(y.Graphics);
+        this.Draw(y.Graphics, false);
     }
 
     private Rectangle GetTitleBounds()
@@ -152,7 +152,7 @@ internal class ExpandableTextItem : SectionHeader
         return new Rectangle(10, num, GetTextWidth(), this.subtitleHeight);
     }
 
-    private void Draw(Graphics x)
+    private void Draw(Graphics x, bool disposeGraphics = true)
     {
         x.SmoothingMode = SmoothingMode.HighQuality;
         x.InterpolationMode = InterpolationMode.HighQualityBicubic;
@@ -174,8 +174,12 @@ internal class ExpandableTextItem : SectionHeader
         val3.Dispose();
         // The arrow is right-aligned 10 px from the edge and centred vertically.
         x.DrawImage(this.arrow, new PointF(z_width_size - this.arrow.Width - 10, (sort_time - this.arrow.Height) / 2));
-        // Disposes the Graphics it is given, including the paint event's.
-        x.Dispose();
+        // Disposes Graphics from CreateGraphics, but not the paint event's, which the framework
+        // owns.
+        if (disposeGraphics)
+        {
+            x.Dispose();
+        }
     }
 
     public override void ApplyExpanded(bool x)
