@@ -187,17 +187,17 @@ class LectureEntry
     }
 
     /// <summary>
-    /// Loaded text content is written back to the local cache first, so the saved FileSize matches
-    /// the file on disk. Content that was never loaded is left untouched. flushContent is not read.
+    /// Loaded text content is written back to the local cache first, encrypted as Content() reads
+    /// it, and the saved FileSize is its decrypted length. Content that was never loaded is left
+    /// untouched. flushContent is not read.
     /// </summary>
     public Dictionary<string, object> ToDictionary(bool flushContent = false)
     {
         if (IsFileKind() && File.IsText() && _contentLoaded)
         {
-            System.IO.File.WriteAllText(LocalFilePath(), _content);
+            System.IO.File.WriteAllBytes(LocalFilePath(), Convert.FromBase64String(Hasher.Encrypt(_content, EncryptionKey())));
 
-            System.IO.FileInfo txtFile = new System.IO.FileInfo(LocalFilePath());
-            File.FileSize = txtFile.Length;
+            File.FileSize = System.Text.Encoding.UTF8.GetByteCount(_content);
         }
 
         // File and Test are stored as objects, not flattened; LoadFromDictionary reads them back

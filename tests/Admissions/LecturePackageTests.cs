@@ -20,9 +20,9 @@ namespace Tests.Admissions
     [Collection("Database")]
     public class LecturePackageTests
     {
-        private static ContentPackage SamplePackage()
+        private static ContentPackage SamplePackage(string dataFolder = null)
         {
-            string template = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, StringTable.GetString2781(), StringTable.GetString2660());
+            string template = Path.Combine(dataFolder ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, StringTable.GetString2781()), StringTable.GetString2660());
             return new ExamCatalog(template, StringTable.GetString3(), true).FirstSection();
         }
 
@@ -103,10 +103,39 @@ namespace Tests.Admissions
 
             Control sidebar = Field<SplitContainer>(window, "splitContainer").Panel1;
             List<Rectangle> entries = list.Sections.Single().Items.Select(item => sidebar.RectangleToClient(item.GetCachedControl().RectangleToScreen(item.GetCachedControl().ClientRectangle))).ToList();
+            // The header and the entries paint on the Graphics they are given and leave it usable.
+            foreach (Control control in list.Sections.Single().Items.Select(item => item.GetCachedControl()).Append(list.Sections.Single().Header.GetControl()))
+            {
+                using (Bitmap bitmap = new Bitmap(control.Width, control.Height))
+                using (Graphics graphics = Graphics.FromImage(bitmap))
+                {
+                    typeof(Control).GetMethod("OnPaint", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { new PaintEventArgs(graphics, control.ClientRectangle) });
+                    graphics.FillRectangle(Brushes.Red, 0, 0, 1, 1);
+                }
+            }
             Field<Form>(window, "mForm").Close();
             Assert.Equal(2, entries.Count);
             Assert.All(entries, entry => Assert.True(entry.Width > 0 && entry.Left >= 0 && entry.Right <= sidebar.Width, entry + " is not within the sidebar, " + sidebar.Width + " wide"));
             Assert.True(entries[1].Top >= entries[0].Bottom, "the second entry is beside the first");
+        }
+
+        [Fact]
+        public void A_loaded_text_entry_is_saved_back_so_that_it_opens_again()
+        {
+            string copy = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            string data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, StringTable.GetString2781());
+            foreach (string file in Directory.GetFiles(data, "*", SearchOption.AllDirectories))
+            {
+                string target = Path.Combine(copy, file.Substring(data.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target);
+            }
+            LectureEntry entry = SamplePackage(copy).ExtraContent.FindFolder("text").Entries[0];
+            string content = entry.Content();
+
+            entry.ToDictionary();
+
+            Assert.Equal(content, SamplePackage(copy).ExtraContent.FindFolder("text").Entries[0].Content());
         }
     }
 }
