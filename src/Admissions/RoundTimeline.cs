@@ -571,11 +571,14 @@ namespace Admissions
 			this.BuildContent();
 			this.Container.Controls.Add(this.Content);
 
-			// Round 1 is selected first. Host must already be set, so this call only works through
-			// the TopBar constructor.
+			// Round 1 is selected first. A presenter made on a plain panel has no Host, and so no
+			// back icon.
 			this.selectedRound = 1;
-			this.Host.LeftIcon.Visible = false;
-			this.Host.LeftActivated = (o, ae) => this.SlideBack();
+			if (this.Host != null)
+			{
+				this.Host.LeftIcon.Visible = false;
+				this.Host.LeftActivated = (o, ae) => this.SlideBack();
+			}
 
 			this.results = new ResultsPanel(this.width, this.height, this.config);
 
@@ -661,8 +664,11 @@ namespace Admissions
 							  {
 								  // Title and timers are changed when the slide begins. The
 								  // results content is filled in by the completion handler.
-								  this.Host.Title.Text = this.title + string.Format(StringTable.xrx(), StringTable.vse(), StringTable.xry(), x);
-								  this.Host.LeftIcon.Visible = true;
+								  if (this.Host != null)
+								  {
+									  this.Host.Title.Text = this.title + string.Format(StringTable.xrx(), StringTable.vse(), StringTable.xry(), x);
+									  this.Host.LeftIcon.Visible = true;
+								  }
 								  // Both screens stop polling while they are hidden behind the
 								  // results view and resume in SlideBack.
 								  this.timeline.SetTimerEnabled(false);
@@ -697,7 +703,7 @@ namespace Admissions
 
 		public void NavigateWith(AnimationBase x = null)
 		{
-			this.Host.Close(x);
+			this.Host?.Close(x);
 		}
 	}
 }

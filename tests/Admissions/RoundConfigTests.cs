@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using Admissions;
 using App.Navigation;
 using Xunit;
@@ -25,6 +27,10 @@ namespace Tests.Admissions
                 Assert.True(config.rounds[1].IsActive());
                 Assert.True(config.rounds[2].IsUpcoming());
                 Assert.Equal(3, new RoundTimeline(400, 300, config, null).Canvas().Controls.Count);
+                // The page's presenter also shows the rounds on a plain panel.
+                typeof(AppServices).GetField("settingsStore", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, config);
+                Panel panel = new Panel { Width = 800, Height = 500 };
+                Assert.Contains(new TimelinePresenter(panel).Content, panel.Controls.Cast<Control>());
                 // The next load pairs the same rows.
                 Assert.Equal(new[] { 1, 2, 3 }, new RoundConfig().rounds.Select(round => round.GetTable().Id));
             }
