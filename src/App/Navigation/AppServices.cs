@@ -120,9 +120,9 @@ namespace App.Navigation
                 // list that CollectIds returned.
                 contentMap[StringTable.ProgramsKey()].Insert(0, StringTable.AllOptionText());
                 contentMap.Add(StringTable.ObjectiveTopicsKey(), ExamCatalog.GetShared().FirstSection().GetObjectiveTopics());
-                // The theory key is filled from GetObjectiveTopics as well, so both keys start
-                // with the same topics.
-                contentMap.Add(StringTable.TheoryTopicsKey(), ExamCatalog.GetShared().FirstSection().GetObjectiveTopics());
+                // The theory key is filled from the theory bank. Without one it gets the objective
+                // topics, as the leaderboard needs at least one subject under each key.
+                contentMap.Add(StringTable.TheoryTopicsKey(), ExamCatalog.GetShared().FirstSection().HasTheoryBank() ? ExamCatalog.GetShared().FirstSection().TheoryBank.GetActiveNames() : ExamCatalog.GetShared().FirstSection().GetObjectiveTopics());
             }
             return contentMap;
         }
