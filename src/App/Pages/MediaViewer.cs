@@ -16,10 +16,11 @@ namespace App.Pages
     internal class MediaViewer : PageBase
     {
         /// <summary>
-        /// The poll timer adds this interval's worth (10 s) to watch time on each tick, so changing
-        /// it without changing the +10 below skews progress.
+        /// The poll timer adds the time since the last count, at most this interval's worth
+        /// (10 s), to watch time on each tick.
         /// </summary>
         private const int MediaProgressPollIntervalMs = 10000;
+        private DateTime _lastProgressUtc;
         private AxWindowsMediaPlayer _wmp;
         private Timer _pollTimer;
         /// <summary>
@@ -77,9 +78,9 @@ namespace App.Pages
         }
 
         /// <summary>
-        /// Watch time grows by 10 s per call whether or not the user seeks, so progress measures
-        /// time spent, not position reached. Example: 30 ticks on a 600 s video gives 300 * 100 /
-        /// 600 = 50%.
+        /// Watch time grows by the time since the last count (10 s per tick) whether or not the user
+        /// seeks, so progress measures time spent, not position reached. Example: 30 ticks on a
+        /// 600 s video gives 300 * 100 / 600 = 50%.
         /// </summary>
         private void MaybeIncrementReadProgressAndNotifyUi()
         {
@@ -88,7 +89,9 @@ namespace App.Pages
                 return;
             }
             StudyProgress componentInfo = host.GetLectureSet().GetActivityState(null);
-            componentInfo.SetWatchTime(componentInfo.GetWatchTime() + 10);
+            int seconds = (int)Math.Min(MediaProgressPollIntervalMs / 1000, Math.Round((DateTime.UtcNow - _lastProgressUtc).TotalSeconds));
+            _lastProgressUtc = DateTime.UtcNow;
+            componentInfo.SetWatchTime(componentInfo.GetWatchTime() + seconds);
             componentInfo.GetVideoTime();
             // Clamped to 100 because watch time keeps growing on replays past the media duration.
             int newProgressPct = Math.Min(100, (int)(100 * componentInfo.GetWatchTime() / _currentMediaDurationSeconds));
@@ -130,6 +133,10 @@ namespace App.Pages
                 if (_currentMediaDurationSeconds > 1000000.0)
                 {
                     _currentMediaDurationSeconds = host.CurrentLecture().File.Duration;
+                }
+                if (!_pollTimer.Enabled)
+                {
+                    _lastProgressUtc = DateTime.UtcNow;
                 }
                 _pollTimer.Enabled = true;
             }
