@@ -35,5 +35,18 @@ namespace Tests.Controls
                 Operation.SetAngleUnit(Operation.AngleUnit.RADIAN);
             }
         }
+
+        // An empty step gets a section of its own, and the steps beside it keep their lines.
+        [Fact]
+        public void Stepwise_workings_with_an_empty_first_step_keep_the_next_step_whole()
+        {
+            List<string> lines = new List<string> { "a", "b", "c" };
+
+            MarkupBuilder.BuildStepwiseWorkings(ref lines, new List<int> { 0, 3 });
+
+            Assert.Equal(4, lines.Count);
+            Assert.EndsWith("a", lines[1]);
+            Assert.Equal("c" + App.StringTable.SectionClose(), lines[3]);
+        }
     }
 }

@@ -271,8 +271,8 @@ namespace App.Controls
         /// <summary>
         /// Splits the lines into numbered, switchable sections, one per entry in stepSizes, and
         /// adds a header line with the step links at the start. The step sizes must add up to no
-        /// more than lines.Count. A zero size puts the opening and closing of a section on lines
-        /// that belong to the steps next to it. With fewer than two steps the lines are left alone.
+        /// more than lines.Count. A zero size gives an empty section placed between its neighbours.
+        /// With fewer than two steps the lines are left alone.
         /// </summary>
         public static void BuildStepwiseWorkings(ref List<string> lines, List<int> stepSizes)
         {
@@ -284,6 +284,7 @@ namespace App.Controls
             string template = StepTemplate();
             int start = 0;
             int end = 0;
+            string leading = GetString3();
             for (int step = 0; step < stepCount; step++)
             {
                 // Example: with step sizes [2,3], step 0 covers lines 0 to 1 and step 1 covers
@@ -309,14 +310,23 @@ namespace App.Controls
                     targets = targets + GetString68() + target;
                 }
                 header += string.Format(template, id, cssClass, target, label);
-                lines[start] = string.Format(StepSectionTemplate(), target, state) + lines[start];
-                lines[end - 1] = lines[end - 1] + SectionClose();
+                string section = string.Format(StepSectionTemplate(), target, state);
+                if (end == start)
+                {
+                    // A zero size gets an empty section after the line before it, or after the header.
+                    if (start == 0) leading += section + SectionClose(); else lines[start - 1] += section + SectionClose();
+                }
+                else
+                {
+                    lines[start] = section + lines[start];
+                    lines[end - 1] = lines[end - 1] + SectionClose();
+                }
                 start = end;
             }
             // The id and target lists are joined with GetString68 and put into the header only
             // after the loop, once every step is known.
             header = header.Replace(StepIdsMarker(), ids).Replace(StepTargetsMarker(), targets);
-            header += SectionClose();
+            header += SectionClose() + leading;
             // The header goes in last, so the line positions used in the loop stay correct.
             lines.Insert(0, header);
         }
