@@ -76,10 +76,9 @@ namespace App.Controls
                 // The parameters are sent in the URL query string, not in the form body.
                 client.QueryString = formParameters;
                 Uri u = new Uri(requestUrl);
-                client.UploadFileAsync(u, StringTable.GetString79(), fileFullPath, UserState);
-                
                 if (callback != null)
                     client.UploadFileCompleted += new UploadFileCompletedEventHandler(callback);
+                client.UploadFileAsync(u, StringTable.GetString79(), fileFullPath, UserState);
                 return true;
             }
             catch
