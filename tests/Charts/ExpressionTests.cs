@@ -59,5 +59,12 @@ namespace Tests.Charts
             Assert.True(expression.IsConstant());
             Assert.Equal(4.0, expression.Evaluate(), 10);
         }
+
+        [Fact]
+        public void Round_keeps_the_digits_asked_for_and_is_no_number_for_a_count_out_of_range()
+        {
+            Assert.Equal(1.3, Parse("round(x,1)").Evaluate(At(1.26)), 10);
+            Assert.True(double.IsNaN(Parse("round(x,20)").Evaluate(At(1.26))));
+        }
     }
 }

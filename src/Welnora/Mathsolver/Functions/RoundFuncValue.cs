@@ -23,9 +23,9 @@ namespace Welnora.Mathsolver.Functions
 
             if (Arguments.Count > 1) { digits = Arguments[1].Evaluate(); }
 
-            // The digit count is truncated toward zero, so 2.9 means 2 digits; Math.Round throws
-            // for a count outside 0 to 15.
-            return Math.Round(Arguments[0].Evaluate(), (int)digits);
+            // The digit count is truncated toward zero, so 2.9 means 2 digits; a count outside 0
+            // to 15, where Math.Round would throw, gives NaN.
+            return !(digits > -1 && digits < 16) ? double.NaN : Math.Round(Arguments[0].Evaluate(), (int)digits);
         }
 
         public override double EvaluateWithVariables(Dictionary<string, double> variables)
@@ -34,7 +34,7 @@ namespace Welnora.Mathsolver.Functions
 
             if (Arguments.Count > 1) { digits = Arguments[1].Evaluate(variables); }
 
-            return Math.Round(Arguments[0].Evaluate(variables), (int)digits);
+            return !(digits > -1 && digits < 16) ? double.NaN : Math.Round(Arguments[0].Evaluate(variables), (int)digits);
         }
 
         protected override FunctionValue DifferentiateValue(string variable)
