@@ -34,10 +34,10 @@ namespace MathSolver
         public static Dictionary<string, string[]> tableTag = new Dictionary<string, string[]>();
         public static Dictionary<string, string> specificChar = new Dictionary<string, string>();
 
-        public static readonly string REPLACE_TAG_SEPARATOR = Environment.NewLine;
-        public static readonly string STYLE_TAG_SEPARATOR = Environment.NewLine;
-        public static readonly string SPECIAL_TAG_SEPARATOR = Environment.NewLine;
-        public static readonly string TABLE_TAG_SEPARATOR = Environment.NewLine;
+        public static readonly string REPLACE_TAG_SEPARATOR = ",";
+        public static readonly string STYLE_TAG_SEPARATOR = ",";
+        public static readonly string SPECIAL_TAG_SEPARATOR = ",";
+        public static readonly string TABLE_TAG_SEPARATOR = ",";
         public static readonly string WEIRD_CHAR_SEPARATOR = "\t";
         public static readonly string REPLACE_TAG_DATA = ZenteVia.Properties.Resources.TextDict;
         public static readonly string STYLE_TAG_DATA = ZenteVia.Properties.Resources.TextDict2;

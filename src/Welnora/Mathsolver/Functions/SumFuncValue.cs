@@ -94,15 +94,16 @@ namespace Welnora.Mathsolver.Functions
         {
             MathExpression mainArgument = Arguments[0];
 
-            // A constant body returns its value once and is not multiplied by the number of terms.
-            if (mainArgument.IsMfNumber()) { return mainArgument.GetMfNumber(); }
+            // A constant body without both bounds returns its value once; with bounds it is added
+            // once per term in the loop below.
+            if (mainArgument.IsMfNumber() && (!InfiniteFrom || !InfiniteTo)) { return mainArgument.GetMfNumber(); }
 
             List<string> vars = mainArgument.GetMfVariables();
             Dictionary<string, MathExpression> assignedVariable = From.GetMfAssignedVariable();
 
             if (assignedVariable.Count == 0 && From.IsMfNumber()) // From is only number
             {
-                assignedVariable[vars[0]] = From.Clone();
+                assignedVariable[vars.Count > 0 ? vars[0] : string.Empty] = From.Clone();
             }
 
             // With no usable lower bound the sum is undefined.
