@@ -33,6 +33,8 @@ namespace Tests.AiChat
         private static List<global::Chat.ChatMessage> Run(global::Chat.ChatMessage reply)
         {
             var done = new TaskCompletionSource<List<global::Chat.ChatMessage>>();
+            // The runner's completion comes back on the pool, not on a form context left by another test.
+            System.Threading.SynchronizationContext.SetSynchronizationContext(null);
             new AiFunctionRunner().RunToolCalls(reply.Attachments(), (results, action) => done.SetResult(results));
             Assert.True(done.Task.Wait(10000));
             return done.Task.Result;
