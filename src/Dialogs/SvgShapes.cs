@@ -230,9 +230,9 @@ namespace Dialogs
             SKRect shapeBounds = shape.GetBounds();
             List<SvgElement> stops = new List<SvgElement>();
             // A reference (its first character is dropped before lookup) gives this gradient the
-            // referenced gradient's stops when it has none of its own. It also merges this style over a copy of
-            // the referenced style and stores the result back, so later calls see the merged
-            // style.
+            // referenced gradient's stops when it has none of its own. It also merges this style
+            // over a copy of the referenced style and stores the result back, so later calls see
+            // the merged style.
             if (!string.IsNullOrEmpty(Properties.Href))
             {
                 SvgElement referenced = Document.GetElement(Properties.Href.Substring(1));

@@ -119,10 +119,11 @@ namespace App.Navigation
                 // Puts the "all" option at index 0, ahead of every collected id. This changes the
                 // list that CollectIds returned.
                 contentMap[StringTable.ProgramsKey()].Insert(0, StringTable.AllOptionText());
-                contentMap.Add(StringTable.ObjectiveTopicsKey(), ExamCatalog.GetShared().FirstSection().GetObjectiveTopics());
+                ContentPackage section = ExamCatalog.GetShared().FirstSection();
+                contentMap.Add(StringTable.ObjectiveTopicsKey(), section.GetObjectiveTopics());
                 // The theory key is filled from the theory bank. Without one it gets the objective
                 // topics, as the leaderboard needs at least one subject under each key.
-                contentMap.Add(StringTable.TheoryTopicsKey(), ExamCatalog.GetShared().FirstSection().HasTheoryBank() ? ExamCatalog.GetShared().FirstSection().TheoryBank.GetActiveNames() : ExamCatalog.GetShared().FirstSection().GetObjectiveTopics());
+                contentMap.Add(StringTable.TheoryTopicsKey(), section.HasTheoryBank() ? section.TheoryBank.GetActiveNames() : section.GetObjectiveTopics());
             }
             return contentMap;
         }
