@@ -298,12 +298,12 @@ namespace Admissions
 		public DateTime GetStart()
 		{
 			var start = new DateTime(1970, 1, 1, 0, 0, 0);
-			// The start is read as seconds since 1970-01-01, for example 1800000000 gives a moment
-			// in 2027. The cast to int limits this to values up to 2147483647, and the DateTime
-			// has no kind, so it is compared directly with local DateTime.Now.
+			// The start is read as seconds since 1970-01-01 UTC, for example 1800000000 gives a
+			// moment in 2027. The cast to int limits this to values up to 2147483647, and the
+			// moment is turned into local time, so it compares with local DateTime.Now.
 			start = start.AddSeconds((int)this.startEpoch);
 
-			return start;
+			return start.ToLocalTime();
 		}
 
 		public DateTime GetEnd()
@@ -314,7 +314,7 @@ namespace Admissions
 			// 09:00 ends at 11:00.
 			end = end.AddSeconds(this.durationSeconds);
 
-			return end;
+			return end.ToLocalTime();
 		}
 
 		public int GetRemainingSeconds()

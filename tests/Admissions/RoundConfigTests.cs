@@ -41,6 +41,14 @@ namespace Tests.Admissions
         }
 
         [Fact]
+        public void A_round_that_began_a_minute_ago_is_open_in_a_zone_away_from_utc()
+        {
+            long start = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 60;
+
+            TestTimeZone.Use("Pacific/Kiritimati", () => Assert.True(new RoundEntry(1, start, 3600, null, null).IsActive()));
+        }
+
+        [Fact]
         public void Without_a_schedule_there_are_no_rounds()
         {
             TestDatabase.UseFreshCopy();
