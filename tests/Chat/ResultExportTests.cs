@@ -37,5 +37,14 @@ namespace Tests.Chat
                 Assert.Equal("Ada", row["Candidate"]);
             }
         }
+
+        [Fact]
+        public void The_submit_date_is_the_saved_moment_in_local_time()
+        {
+            // 1800000000 is 08:00 UTC on 15 January 2027, an hour later in Lagos.
+            global::ZenteVia.ResultTable saved = new global::ZenteVia.ResultTable { EntryDate = 1800000000 };
+
+            TestTimeZone.Use("Africa/Lagos", () => Assert.Equal("09:00 AM  January 15, 2027", saved.FormattedEntryDate()));
+        }
     }
 }
