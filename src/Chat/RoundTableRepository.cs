@@ -84,7 +84,7 @@ namespace Chat
         }
 
         /// <summary>
-        /// This routes through the upsert, so a round whose Id has no saved row writes nothing.
+        /// This routes through the upsert, so a round whose Id has no saved row is inserted.
         /// </summary>
         public static void AddRoundTableAsync(RoundTable round, Action after)
         {
@@ -100,13 +100,17 @@ namespace Chat
                     foreach (var round in roundList)
                     {
                         // SingleOrDefault throws if two rows share the Id. When no row matches,
-                        // the round is skipped rather than inserted.
+                        // the round is inserted.
                         var savedRound = db.RoundTable.SingleOrDefault(item => item.Id == round.Id);
                         if (savedRound != null)
                         {
                             // Copies every scalar property of the passed round onto the tracked
                             // row, so it overwrites fields the caller left at their defaults.
                             db.Entry(savedRound).CurrentValues.SetValues(round);
+                        }
+                        else
+                        {
+                            db.RoundTable.Add(round);
                         }
                     }
                     db.SaveChanges();

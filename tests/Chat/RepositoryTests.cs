@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests.Chat
 {
-    // Both tests point the static database file at their own copy, so they must not run at once.
+    // Each test points the static database file at its own copy, so they must not run at once.
     [Collection("Database")]
     public class RepositoryTests
     {
@@ -66,6 +66,17 @@ namespace Tests.Chat
             global::ZenteVia.ScoreTable best = await Within10s(loaded);
             Assert.Equal(7.0, best.Score);
             Assert.Equal(200, best.Time);
+        }
+
+        [Fact]
+        public async Task A_round_with_no_saved_row_is_inserted_by_the_upsert()
+        {
+            TestDatabase.UseFreshCopy();
+            TaskCompletionSource<bool> done = new TaskCompletionSource<bool>();
+            RoundTableRepository.AddRoundTableAsync(new global::ZenteVia.RoundTable { Id = 1, Round = 1, Subjects = "[]", Started = 1 }, () => done.TrySetResult(true));
+            await Within10s(done);
+
+            Assert.Equal(1, Assert.Single(RoundTableRepository.LoadOrCreateRounds(1, new string[0])).Started);
         }
     }
 }
