@@ -66,5 +66,11 @@ namespace Tests.Charts
             Assert.Equal(1.3, Parse("round(x,1)").Evaluate(At(1.26)), 10);
             Assert.True(double.IsNaN(Parse("round(x,20)").Evaluate(At(1.26))));
         }
+
+        [Fact]
+        public void Round_is_flat_between_its_steps_so_its_derivative_is_zero()
+        {
+            Assert.Equal(0.0, Parse("round(x*x)").Differentiate("x").Evaluate(At(1.3)), 10);
+        }
     }
 }

@@ -37,9 +37,12 @@ namespace Welnora.Mathsolver.Functions
             return !(digits > -1 && digits < 16) ? double.NaN : Math.Round(Arguments[0].Evaluate(variables), (int)digits);
         }
 
+        /// <summary>
+        /// Rounding is flat between its steps, so the derivative is zero.
+        /// </summary>
         protected override FunctionValue DifferentiateValue(string variable)
         {
-            return new RoundFuncValue(MapArguments(variable));
+            return new NumberValue(0);
         }
     }
 }
