@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using App;
+using App.Charts.Bars;
 using Dialogs;
 using SkiaSharp;
 using Welnora.SVGraphics;
@@ -46,6 +48,27 @@ namespace Tests.Dialogs
             SKBitmap bitmap = document.RenderBitmap(20, 20, SVGContentAlignment.TopLeft);
 
             Assert.Equal(SKColors.Red, bitmap.GetPixel(10, 10));
+        }
+
+        [Fact]
+        public void A_rotated_arc_stays_in_its_path_so_the_whole_shape_is_filled()
+        {
+            SvgDocument document = new SvgDocument(Markup("<" + StringTable.GetString293() + " d=\"\" fill=\"red\"/>"));
+            // The path reader's own command letters, as the notepad hands its strokes to a path.
+            ((SvgPathElement)document.GetRootElement().Children[0]).GetCommands().AddRange(new[]
+            {
+                Command("M", 0, 0), Command("L", 10, 0), Command("A", 5, 5, 45, 0, 1, 10, 10), Command("L", 0, 10), Command("Z")
+            });
+
+            SKBitmap bitmap = document.RenderBitmap(20, 20, SVGContentAlignment.TopLeft);
+
+            Assert.Equal(SKColors.Red, bitmap.GetPixel(2, 2));
+            Assert.Equal(SKColors.Red, bitmap.GetPixel(13, 5));
+        }
+
+        private static KeyValuePair<string, float[]> Command(string letter, params float[] values)
+        {
+            return new KeyValuePair<string, float[]>(letter, values);
         }
     }
 }

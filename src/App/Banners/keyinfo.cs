@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
@@ -720,8 +721,9 @@ namespace App.Banners
 				this.eod(Strings.tgg(), data);
 			}
 			// Every number in the path data is reparsed and rewritten with the format ygg before
-			// tokenizing, so the later regex sees numbers in one form.
-			this.env.ekp = Regex.Replace(this.env.ekp, Strings.xtp(), number => Convert.ToSingle(number.Value).ToString(Strings.ygg()), RegexOptions.IgnoreCase);
+			// tokenizing, so the later regex sees numbers in one form. Path numbers use a dot
+			// whatever the culture.
+			this.env.ekp = Regex.Replace(this.env.ekp, Strings.xtp(), number => Convert.ToSingle(number.Value, CultureInfo.InvariantCulture).ToString(Strings.ygg(), CultureInfo.InvariantCulture), RegexOptions.IgnoreCase);
 			this.segments = new List<KeyValuePair<string, float[]>>();
 			Regex regex = new Regex(Strings.xtq(), RegexOptions.IgnoreCase);
 			foreach (Match match in regex.Matches(this.env.ekp.Replace(Strings.sfz(), Strings.sim()).Replace(Strings.sfu(), Strings.xtr())))
@@ -737,7 +739,7 @@ namespace App.Banners
 					List<float> list = new List<float>();
 					try
 					{
-						list = this.SplitNumbers(text).Select(value => Convert.ToSingle(value)).ToList();
+						list = this.SplitNumbers(text).Select(value => Convert.ToSingle(value, CultureInfo.InvariantCulture)).ToList();
 					}
 					catch (Exception)
 					{
@@ -1106,7 +1108,8 @@ namespace App.Banners
 			radiusY = array[5];
 			SKRect rect = new SKRect(centerX - radiusX, centerY - radiusY, radiusX + centerX, radiusY + centerY);
 			// ArcTo only draws axis-aligned ovals. With a rotation, the arc is built in a separate
-			// path, rotated about the oval center, and appended.
+			// path, rotated about the oval center, and added to the current contour, its first point
+			// joined to the pen with a line.
 			if (rotation == 0f)
 			{
 				path.ArcTo(rect, startAngle, sweepAngle, false);
@@ -1116,7 +1119,7 @@ namespace App.Banners
 			arc.ArcTo(rect, startAngle, sweepAngle, false);
 			SKMatrix matrix = SKMatrix.CreateRotationDegrees(rotation, rect.Left + rect.Width / 2f, rect.Top + rect.Height / 2f);
 			arc.Transform(matrix);
-			path.AddPath(arc, SKPathAddMode.Append);
+			path.AddPath(arc, SKPathAddMode.Extend);
 		}
 
 		/// <summary>

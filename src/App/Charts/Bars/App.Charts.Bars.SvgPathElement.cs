@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using App;
 using Dialogs;
@@ -50,8 +51,9 @@ namespace App.Charts.Bars
             }
 
             // Every number in the text is run through Convert.ToSingle and formatted again before
-            // tokenising, so later splitting always sees one numeric form.
-            Properties.PathData = Regex.Replace(Properties.PathData, StringTable.xjp(), (Match x) => Convert.ToSingle(x.Value).ToString(StringTable.xut()), RegexOptions.IgnoreCase);
+            // tokenising, so later splitting always sees one numeric form. Path numbers use a dot
+            // whatever the culture.
+            Properties.PathData = Regex.Replace(Properties.PathData, StringTable.xjp(), (Match x) => Convert.ToSingle(x.Value, CultureInfo.InvariantCulture).ToString(StringTable.xut(), CultureInfo.InvariantCulture), RegexOptions.IgnoreCase);
             commands = new List<KeyValuePair<string, float[]>>();
             // Group 1 of each match is the command letter and group 2 its raw argument text.
             Regex commandRegex = new Regex(StringTable.xjq(), RegexOptions.IgnoreCase);
@@ -72,7 +74,7 @@ namespace App.Charts.Bars
                 // entries from earlier matches stay in the list built so far.
                 try
                 {
-                    values = SplitValues(arguments).Select(x => Convert.ToSingle(x)).ToList();
+                    values = SplitValues(arguments).Select(x => Convert.ToSingle(x, CultureInfo.InvariantCulture)).ToList();
                 }
                 catch (Exception)
                 {
@@ -463,13 +465,13 @@ namespace App.Charts.Bars
             else
             {
                 // A rotated arc is built on its own, rotated about the oval centre, and then added
-                // as a separate contour.
+                // to the current contour, its first point joined to the pen with a line.
                 SKPath arcPath = new SKPath();
                 arcPath.ArcTo(oval, startAngle, sweepAngle, false);
 
                 SKMatrix rotationMatrix = SKMatrix.CreateRotationDegrees((float)rotation, oval.Left + oval.Width / 2, oval.Top + oval.Height / 2);
                 arcPath.Transform(rotationMatrix);
-                path.AddPath(arcPath);
+                path.AddPath(arcPath, SKPathAddMode.Extend);
             }
         }
 
