@@ -60,8 +60,9 @@ namespace App.Charts.Functions
             float x1 = rect.Left + (Properties.IsPercent(StringTable.tws()) ? rect.Width * Properties.Cx / 100 : Properties.Cx);
             float y1 = rect.Top + (Properties.IsPercent(StringTable.twt()) ? rect.Height * Properties.Cy / 100 : Properties.Cy);
 
-            // The radius is used as given, with no percentage scaling.
-            float radius = Properties.R;
+            // A percentage radius is scaled by the rectangle's normalised diagonal,
+            // sqrt((w² + h²) / 2), otherwise it is used as given.
+            float radius = Properties.IsPercent("r") ? (float)Math.Sqrt((rect.Width * rect.Width + rect.Height * rect.Height) / 2) * Properties.R / 100 : Properties.R;
 
             int count = stops.Count;
             SKColor[] colors = new SKColor[count];
