@@ -423,8 +423,8 @@ namespace App.Navigation
         }
         /// <summary>
         /// Level indexes the admission tables from 1. A course loaded without the weight group has
-        /// Level 0 and throws IndexOutOfRangeException here, and so does a level beyond the table
-        /// length.
+        /// Level 0 and gets an empty range and cutoff, as FormatRangeCaption gives for it; a level
+        /// beyond the table length throws IndexOutOfRangeException.
         /// </summary>
         public string BuildDetailedBlock()
         {
@@ -433,8 +433,8 @@ namespace App.Navigation
             var weightStyle                         = StringTable.GetWeightStyle();
             var header                              = string.Format(StringTable.GetHeaderFormat(), Code, Department.Name) + StringTable.GetHeaderSuffix();
             var level                               = Level;
-            var cutoff                              = AdmissionTexts.CutoffOptions[level - 1];
-            var rangeLabel                          = AdmissionTexts.RangeLabels[level - 1];
+            var cutoff                              = level == 0 ? StringTable.GetString3() : AdmissionTexts.CutoffOptions[level - 1];
+            var rangeLabel                          = level == 0 ? StringTable.GetString3() : AdmissionTexts.RangeLabels[level - 1];
             var range                               = string.Format(rangeFormat, rangeLabel);
             var caption                             = AdmissionTexts.FormatRangeCaption(level, Code, Department.Name);
             var rangeSection                        = string.Format(StringTable.GetRangeSectionFormat(), sectionStyle, range, cutoff, caption);
