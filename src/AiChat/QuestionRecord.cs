@@ -213,8 +213,7 @@ namespace AiChat {
             return GetAnswers()[ParseQuestionId() - 1].ToString();
         }
         public System.Collections.Generic.Dictionary<string, object> ToDictionary() {
-            // Season and year are not written, so a round trip drops them.
-            return new System.Collections.Generic.Dictionary<string, object> { [App.StringTable.twr()] = GetExamType(), [App.StringTable.umm()] = GetSubject(), [App.StringTable.umn()] = GetQuestionId(), [App.StringTable.umo()] = GetCorrect(), [App.StringTable.ump()] = GetIncorrect(), [App.StringTable.umq()] = GetSkipped(), [App.StringTable.umt()] = GetAnswers(), [App.StringTable.umu()] = GetMark(), [App.StringTable.suq()] = GetTotalMark(), [App.StringTable.umv()] = GetHeading(), [App.StringTable.umr()] = GetSubtitle(), [App.StringTable.umx()] = GetKind() };
+            return new System.Collections.Generic.Dictionary<string, object> { [App.StringTable.twr()] = GetExamType(), [App.StringTable.umm()] = GetSubject(), [App.StringTable.umw()] = GetSeason(), [App.StringTable.GetYearField()] = GetYear(), [App.StringTable.umn()] = GetQuestionId(), [App.StringTable.umo()] = GetCorrect(), [App.StringTable.ump()] = GetIncorrect(), [App.StringTable.umq()] = GetSkipped(), [App.StringTable.umt()] = GetAnswers(), [App.StringTable.umu()] = GetMark(), [App.StringTable.suq()] = GetTotalMark(), [App.StringTable.umv()] = GetHeading(), [App.StringTable.umr()] = GetSubtitle(), [App.StringTable.umx()] = GetKind() };
         }
         public bool HasFullMark() {
             // Marks are doubles, so equality uses a tolerance of 1e-8.
