@@ -314,7 +314,14 @@ namespace App.Controls
                 if (end == start)
                 {
                     // A zero size gets an empty section after the line before it, or after the header.
-                    if (start == 0) leading += section + SectionClose(); else lines[start - 1] += section + SectionClose();
+                    if (start == 0)
+                    {
+                        leading += section + SectionClose();
+                    }
+                    else
+                    {
+                        lines[start - 1] += section + SectionClose();
+                    }
                 }
                 else
                 {
